@@ -1,0 +1,24 @@
+namespace LanviRo.Desktop.Controls
+{
+    using System;
+    using System.Windows.Forms;
+
+    public delegate void MsgHandler();
+
+    public enum ScrollDirection { Left, Right };
+    public enum State { None, Pressed };
+    public enum TriState { Left, Middle, Right };
+    /// <summary>
+    /// Corners combine two edges, so TopLeft equals 0x5 and can be tested with bitwise AND.
+    /// </summary>
+    [Flags]
+    public enum ePlacement { Left = 0x1, Right = 0x2, Top =0x4, Bottom =0x8, 
+							TopLeft = 0x1 | 0x4, TopRight = 0x2 | 0x4, BottomLeft = 0x1 | 0x8, 
+							BottomRight = 0x2| 0x8 };
+
+    /// <summary>
+    /// The message is passed by ref so handlers can change it, such as its Result.
+    /// </summary>
+    [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1045:DoNotPassTypesByReference", Justification="Give me a break")]
+    public delegate void WndProcHandler(ref Message m);
+}

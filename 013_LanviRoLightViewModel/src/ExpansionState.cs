@@ -1,0 +1,9 @@
+namespace LanviRo.Light.ViewModel
+{
+    public enum ExpansionState
+    {
+        Closed = 0,
+        Drawer = 1,
+        Full = 2
+    }
+}

@@ -1,0 +1,9 @@
+namespace LanviRo.Light.ViewModel
+{
+    public enum Resolution
+    {
+        None,
+        UseDesktop,
+        UseDevice
+    }
+}

@@ -1,0 +1,10 @@
+namespace LanviRo.Light.ViewModel
+{
+    public enum SettingType
+    {
+        Device,
+        Music,
+        Videos,
+        Photos
+    }
+}

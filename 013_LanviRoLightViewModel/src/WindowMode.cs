@@ -1,0 +1,9 @@
+namespace LanviRo.Light.ViewModel
+{
+    public enum WindowMode
+    {
+        Show = 0,
+        Manual,
+        Restore
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace LanviRo.Model.Interfaces
+{
+  /// <summary>
+  /// Called when device authentication finishes; error carries the failure, if any.
+  /// </summary>
+  public delegate void DeviceAuthenticationCompleteHandler(IDevice device, Exception error);
+}

@@ -1,0 +1,19 @@
+namespace LanviRo.Model.Interfaces
+{
+	///
+	/// These are Predefined Podcast episode filter options.	
+	///
+    public enum EpisodeFilterOption
+    {
+	    /// <summary>
+	    /// Order counts if these values are persisted or compared by number; new options should be
+	    /// added at the end.
+	    /// </summary>
+	    Latest, 
+	    ThreeLatest, 
+	    SevenLatest,
+	    NotOlderThanSevenDays,
+	    NotOlderThanThreeWeeks,
+	    NotPlayed 
+    }
+}

@@ -1,0 +1,12 @@
+namespace LanviRo.Model.Interfaces
+{
+    /// <summary>
+    /// The explicit values keep each source's number fixed when stored or compared.
+    /// </summary>
+    public enum FriendSourceType
+    {
+        Outlook = 0,
+        FaceBook = 1,
+        WebMail = 2,
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using Solbenex.Components.Common;
+
+namespace LanviRo.Model.Interfaces
+{
+    public interface IUserModel
+    {
+        string Id { get; }
+
+        bool StopDrmNotifications { get; set; }
+
+        string LastNotice { get; set; }
+
+        int WindowHandleId { get; set; }
+
+        event EventHandler Shutdown;
+        event EventHandler PrepareForShutdown;
+
+        event EventHandler DrmNotificationChanged;
+
+        void PrepareModelForShutdown();
+        void ShutdownModel();
+    }
+}

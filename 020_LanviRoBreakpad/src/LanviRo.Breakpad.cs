@@ -1,0 +1,30 @@
+using System;
+using System.Runtime.InteropServices;
+
+using google_breakpad;
+
+namespace LanviRo.Breakpad{
+	public class Breakpad{
+		
+		private static unsafe ExceptionHandler* handler;
+
+		private Breakpad () {}
+		
+		/// <summary>
+		/// Call only while an exception is being handled; otherwise GetExceptionPointers yields
+		/// zero and a null pointer is passed on.
+		/// </summary>
+		public static unsafe void WriteMinidump (Exception exn) {
+			_EXCEPTION_POINTERS* exceptionPtr;
+			
+			// Get our exception pointers
+			IntPtr exceptionPtrs = Marshal.GetExceptionPointers ();
+			// This pointer is valid only during the current exception dispatch, so it must not be
+			// stored.
+			exceptionPtr = (_EXCEPTION_POINTERS*) exceptionPtrs.ToPointer ();
+
+			// Force a minidump write
+			Module1.mr (handler, exceptionPtr);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace LanviRo.Importers
+{
+    using System;
+
+    public interface IImport
+    {
+        IDownloadItem CreateDownloadItem(Uri link);
+    }
+}

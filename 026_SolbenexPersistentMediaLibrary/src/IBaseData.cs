@@ -1,0 +1,8 @@
+namespace Solbenex.PersistentMediaLibrary {
+  /// <summary>
+  /// Database identity shared by the stored records.
+  /// </summary>
+  public interface IBaseData {
+    int Id { get; }
+  }
+}

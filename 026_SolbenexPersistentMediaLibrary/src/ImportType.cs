@@ -1,0 +1,9 @@
+namespace Solbenex.PersistentMediaLibrary {
+  /// <summary>
+  /// How the item is fetched.
+  /// </summary>
+  public enum ImportType {
+    MediaDownload,
+    HttpDownload
+  }
+}

@@ -1,0 +1,6 @@
+namespace Solbenex.PersistentMediaLibrary {
+  /// <summary>
+  /// Returns true to overwrite the modified playlist.
+  /// </summary>
+  public delegate bool OverwriteModifiedPlaylistHandler(PlaylistData playlistData);
+}

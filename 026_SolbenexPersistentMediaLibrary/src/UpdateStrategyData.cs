@@ -1,0 +1,11 @@
+namespace Solbenex.PersistentMediaLibrary {
+  /// <summary>
+  /// Which podcast episodes are kept. StrategyQuantity gives the amount.
+  /// </summary>
+  public enum UpdateStrategyData {
+    KeepLatestEpisodes,
+    KeepUnplayedEpisodes,
+    KeepEpisodesYoungerThan,
+    KeepAll
+  }
+}

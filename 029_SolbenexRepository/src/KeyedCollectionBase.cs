@@ -1,0 +1,48 @@
+namespace Solbenex.Repository {
+	using System;
+	using System.Collections.Generic;
+	using System.Collections.ObjectModel;
+
+	using Solbenex.Components.Common;
+
+	/// <summary>
+	/// Base class for all keyed collections
+	/// </summary>
+	public abstract class KeyedCollectionBase<TKey, TItem> : KeyedCollection<TKey, TItem> where TItem : class {
+		/// <summary>
+		/// Default constructor
+		/// </summary>
+		protected KeyedCollectionBase() : base() {
+		}
+
+		protected KeyedCollectionBase(IEqualityComparer<TKey> equalityComparer) : base(equalityComparer) {
+		}
+
+		/// <summary>
+		/// An item that fails to add, for example a null item or a duplicate key, is logged and
+		/// skipped. The rest are still added.
+		/// </summary>
+		public void AddRange(IEnumerable<TItem> list) {
+			foreach (TItem item in list) {
+				try {
+					Add(item);
+				} catch(Exception e) {
+					ErrorLog.Default.WriteError(e, "AddRange");
+				}
+			}
+		}
+
+		/// <summary>
+		/// Sorts the collection
+		/// </summary>
+		/// <param name="comparer"></param>
+		public void Sort(IComparer<TItem> comparer) {
+			// Sorting does nothing unless Items is a List. The key lookup is unaffected because it
+			// maps keys to items, not to positions.
+			List<TItem> list = Items as List<TItem>;
+			if(list != null) {
+				list.Sort(comparer);
+			}
+		}
+	}
+}
