@@ -1,0 +1,9 @@
+namespace Solbenex.Common
+{
+	/// <summary>
+	/// Marks the observable collections, whatever their item type.
+	/// </summary>
+	public interface IObservableCollection
+	{
+	}
+}

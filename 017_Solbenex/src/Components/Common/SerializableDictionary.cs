@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Xml;
+using System.Xml.Schema;
+using System.Xml.Serialization;
+
+namespace Solbenex.Components.Common
+{
+	/// <summary>
+	/// A dictionary the XmlSerializer can write and read: each pair is an &lt;item&gt; holding a
+	/// &lt;key&gt; and a &lt;value&gt;, each written with the XmlSerializer of its type.
+	/// </summary>
+	[XmlRoot("dictionary")]
+	public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IXmlSerializable
+	{
+		public SerializableDictionary()
+		{
+		}
+
+		public SerializableDictionary(int capacity)
+			: base(capacity)
+		{
+		}
+
+		public XmlSchema GetSchema()
+		{
+			return null;
+		}
+
+		public void ReadXml(XmlReader reader)
+		{
+			XmlSerializer keySerializer = new XmlSerializer(typeof(TKey));
+			XmlSerializer valueSerializer = new XmlSerializer(typeof(TValue));
+
+			bool wasEmpty = reader.IsEmptyElement;
+			reader.Read();
+			if (wasEmpty)
+			{
+				return;
+			}
+
+			reader.MoveToContent();
+			while (reader.NodeType != XmlNodeType.EndElement)
+			{
+				reader.ReadStartElement("item");
+				reader.ReadStartElement("key");
+				TKey key = (TKey)keySerializer.Deserialize(reader);
+				reader.ReadEndElement();
+				reader.ReadStartElement("value");
+				TValue value = (TValue)valueSerializer.Deserialize(reader);
+				reader.ReadEndElement();
+				reader.ReadEndElement();
+				this[key] = value;
+				reader.MoveToContent();
+			}
+			reader.ReadEndElement();
+		}
+
+		public void WriteXml(XmlWriter writer)
+		{
+			XmlSerializer keySerializer = new XmlSerializer(typeof(TKey));
+			XmlSerializer valueSerializer = new XmlSerializer(typeof(TValue));
+
+			foreach (KeyValuePair<TKey, TValue> pair in this)
+			{
+				writer.WriteStartElement("item");
+				writer.WriteStartElement("key");
+				keySerializer.Serialize(writer, pair.Key);
+				writer.WriteEndElement();
+				writer.WriteStartElement("value");
+				valueSerializer.Serialize(writer, pair.Value);
+				writer.WriteEndElement();
+				writer.WriteEndElement();
+			}
+		}
+	}
+}

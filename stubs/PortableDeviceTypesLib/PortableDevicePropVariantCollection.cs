@@ -1,0 +1,19 @@
+// Stand-in for PortableDeviceTypesLib (WPD COM interop): the PortableDevicePropVariantCollection
+// list of variants (object ids, persistent ids), held in memory as copies of the values added.
+using System;
+using System.Collections.Generic;
+using PortableDeviceApiLib;
+
+namespace PortableDeviceTypesLib
+{
+    public class PortableDevicePropVariantCollection : IPortableDevicePropVariantCollection
+    {
+        private readonly List<object> items = new List<object>();
+
+        /// <summary>Adds a copy of the variant's value; the caller keeps ownership of the variant.</summary>
+        public void Add(ref tag_inner_PROPVARIANT pValue)
+        {
+            items.Add(PropVariants.ToObject(ref pValue));
+        }
+    }
+}
