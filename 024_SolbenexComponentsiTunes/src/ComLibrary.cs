@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using iTunesLib;
 
 using Solbenex.Components.Common;
-using Solbenex.Components.Metadata;
 
 namespace Solbenex.Components.iTunes
 {

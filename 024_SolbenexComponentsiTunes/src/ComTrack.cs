@@ -137,6 +137,15 @@ namespace Solbenex.Components.iTunes
         /// </summary>
         public int SkipCount { get { return 0; } }
 
+        /// <summary>
+        /// Not read from the player either: the persistent ID of a track needs the application
+        /// object, which this wrapper does not hold, and the frame size is not exposed. The values
+        /// are the ones an XML track without those keys gives.
+        /// </summary>
+        public string PersistentID { get { return String.Empty; } }
+        public long FrameWidth { get { return 0; } }
+        public long FrameHeight { get { return 0; } }
+
         #endregion
 
         #region IMetadata

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using Solbenex.Components.Common;
 using Solbenex.Components.iTunes;
 using NHibernate;
@@ -119,7 +120,7 @@ namespace Solbenex.PersistentMediaLibrary
 				Uri uri = PLImporterUtil.MakeMediaDataUri(filePath);
 				// Files with no library entry are silently ignored; the remaining ones are then
 				// removed from disk as well as from the library.
-				MediaData mediaData = mediaDataAccess.CheckForExisting(uri);
+				MediaData mediaData = mediaDataAccess.CheckForExisting<MediaData>(uri);
 				if (mediaData != null)
 					mediaDataDeleteList.Add(mediaData);
 			}

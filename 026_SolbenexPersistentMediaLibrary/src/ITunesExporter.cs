@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using Solbenex.Components.iTunes;
 using System.IO;
 using Solbenex.Components.Common;
-using Solbenex.Components.Common.Configuration;
-using Solbenex.Components.iTunes.Local;
-using Solbenex.ManagedDI;
 using NHibernate;
-using Solbenex.Components.iTunes.Util;
 
 namespace Solbenex.PersistentMediaLibrary {
     public class ITunesExporter : IPLExporter, IDisposable {

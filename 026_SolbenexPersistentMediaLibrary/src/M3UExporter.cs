@@ -4,7 +4,7 @@ using System.IO;
 using DC=Solbenex.Components;
 using DCI=Solbenex.Components.iTunes;
 using Solbenex.Components.Common;
-using Solbenex.Components.Common.M3u;
+using static Solbenex.Components.Common.M3u;
 using NHibernate;
 
 namespace Solbenex.PersistentMediaLibrary {

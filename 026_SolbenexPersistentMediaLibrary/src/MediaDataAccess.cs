@@ -404,7 +404,7 @@ namespace Solbenex.PersistentMediaLibrary
 
             // Automatic flushing is turned off for this session, so a distinct read never writes
             // pending changes.
-            session.FlushMode = FlushMode.Never;
+            session.FlushMode = FlushMode.Manual;
             
             string hql = "SELECT DISTINCT " + columnName + " FROM MediaData "; 
             // Empty strings are excluded; NULL values also fail the != comparison and are left

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DC=Solbenex.Components;
 using Solbenex.Components.Common;
-using Solbenex.Components.Common.Tasks;
 using NHibernate;
 
 namespace Solbenex.PersistentMediaLibrary {

@@ -415,7 +415,7 @@ namespace Solbenex.PersistentMediaLibrary {
         throw new ArgumentException("Invalid column name.", "columnName");
       }
       // The session only reads here, so automatic flushing is turned off.
-      session.FlushMode = FlushMode.Never;
+      session.FlushMode = FlushMode.Manual;
       //WARN: Deleted is Boolean, in SQLServer this must be cast to varchar 
       string sql = "SELECT DISTINCT " + columnName + " FROM NodeData ";
       // Rows whose value equals the empty string are left out of the distinct list.

@@ -147,7 +147,7 @@ namespace Solbenex.PersistentMediaLibrary
 				{
 					list = GetAll<T>(sessionFactory);
 				}
-				catch (ObjectNotFoundException e)
+				catch (NHibernate.ObjectNotFoundException e)
 				{
 					// The identifier is cast to int, so this assumes the missing entity has an
 					// integer key.

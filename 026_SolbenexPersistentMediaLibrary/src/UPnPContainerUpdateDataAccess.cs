@@ -164,6 +164,7 @@ namespace Solbenex.PersistentMediaLibrary
             using (IPLTransaction transaction = new PLTransaction(sessionFactory))
 			{
             	Delete<T>(updateData, deleteOption, transaction);
+				transaction.Commit();
 			}
 
 			return updateData;

@@ -1,24 +1,52 @@
 // Stand-in for SQL Server Compact (System.Data.SqlServerCe): command, data adapter and engine.
-// A command can only run on an open connection, and no SqlCeConnection ever opens, so every
-// execution fails; the data adapter's Fill fails when it opens the connection.
+// A command hands its text, parameters and execution on to a System.Data.SQLite command on the
+// connection's SQLite database; SQLite errors come back as SqlCeException.
 using System.Data;
 using System.Data.Common;
+using System.Data.SQLite;
 
 namespace System.Data.SqlServerCe
 {
     public sealed class SqlCeCommand : DbCommand
     {
-        public override string CommandText { get; set; }
+        private readonly SQLiteCommand inner = new SQLiteCommand();
+        private SqlCeConnection connection;
 
-        public override int CommandTimeout { get; set; }
+        public override string CommandText
+        {
+            get { return inner.CommandText; }
+            set { inner.CommandText = value; }
+        }
 
-        public override CommandType CommandType { get; set; } = CommandType.Text;
+        public override int CommandTimeout
+        {
+            get { return inner.CommandTimeout; }
+            set { inner.CommandTimeout = value; }
+        }
 
-        public override UpdateRowSource UpdatedRowSource { get; set; }
+        public override CommandType CommandType
+        {
+            get { return inner.CommandType; }
+            set { inner.CommandType = value; }
+        }
+
+        public override UpdateRowSource UpdatedRowSource
+        {
+            get { return inner.UpdatedRowSource; }
+            set { inner.UpdatedRowSource = value; }
+        }
 
         public override bool DesignTimeVisible { get; set; }
 
-        public new SqlCeConnection Connection { get; set; }
+        public new SqlCeConnection Connection
+        {
+            get { return connection; }
+            set
+            {
+                connection = value;
+                inner.Connection = value != null ? value.Inner : null;
+            }
+        }
 
         protected override DbConnection DbConnection
         {
@@ -26,48 +54,66 @@ namespace System.Data.SqlServerCe
             set { Connection = (SqlCeConnection)value; }
         }
 
-        /// <summary>
-        /// No parameters: none can be made (CreateDbParameter), and no command ever runs.
-        /// </summary>
         protected override DbParameterCollection DbParameterCollection
         {
-            get { return null; }
+            get { return inner.Parameters; }
         }
 
-        protected override DbTransaction DbTransaction { get; set; }
+        protected override DbTransaction DbTransaction
+        {
+            get { return inner.Transaction; }
+            set { inner.Transaction = (SQLiteTransaction)value; }
+        }
 
         public override void Cancel()
         {
+            inner.Cancel();
         }
 
         public override void Prepare()
         {
-            throw RequiresOpenConnection("Prepare");
+            Run(() => { inner.Prepare(); return 0; });
         }
 
         protected override DbParameter CreateDbParameter()
         {
-            throw new NotSupportedException("Parameters are not part of this SQL Server Compact stand-in.");
+            return inner.CreateParameter();
         }
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
-            throw RequiresOpenConnection("ExecuteReader");
+            return Run(() => inner.ExecuteReader(behavior));
         }
 
         public override int ExecuteNonQuery()
         {
-            throw RequiresOpenConnection("ExecuteNonQuery");
+            return Run(() => inner.ExecuteNonQuery());
         }
 
         public override object ExecuteScalar()
         {
-            throw RequiresOpenConnection("ExecuteScalar");
+            return Run(() => inner.ExecuteScalar());
         }
 
-        private static InvalidOperationException RequiresOpenConnection(string method)
+        protected override void Dispose(bool disposing)
         {
-            return new InvalidOperationException(method + " requires an open connection.");
+            if (disposing)
+            {
+                inner.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private static T Run<T>(Func<T> execute)
+        {
+            try
+            {
+                return execute();
+            }
+            catch (SQLiteException e)
+            {
+                throw new SqlCeException(e.Message, e);
+            }
         }
     }
 
@@ -80,8 +126,8 @@ namespace System.Data.SqlServerCe
     }
 
     /// <summary>
-    /// Database engine operations on an .sdf file; upgrading needs the engine, so it fails like
-    /// opening does.
+    /// Database engine operations on an .sdf file. An SQLite file has no older format to bring
+    /// up to date, so Upgrade only checks that the database opens.
     /// </summary>
     public sealed class SqlCeEngine : IDisposable
     {
@@ -94,7 +140,10 @@ namespace System.Data.SqlServerCe
 
         public void Upgrade()
         {
-            throw SqlCeException.CannotOpen(connectionString);
+            using (SqlCeConnection connection = new SqlCeConnection(connectionString))
+            {
+                connection.Open();
+            }
         }
 
         public void Dispose()

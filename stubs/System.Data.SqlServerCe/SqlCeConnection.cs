@@ -1,15 +1,18 @@
 // Stand-in for SQL Server Compact (System.Data.SqlServerCe): the connection.
-// The code uses SQL Server Compact only to read settings out of a retired .sdf database. This
-// engine cannot be had here, so opening a database fails with SqlCeException, which the callers
-// already catch (a missing file is reported as such). Nothing is ever read or written.
+// An .sdf file here is an SQLite database: the connection hands on to System.Data.SQLite. Of the
+// connection string only the Data Source is used; the size limit and the password are SQL Server
+// Compact settings that SQLite has no counterpart for (Debian's SQLite does not encrypt). As with
+// SQL Server Compact, opening a file that does not exist fails and creates nothing.
 using System.Data;
 using System.Data.Common;
+using System.Data.SQLite;
 using System.IO;
 
 namespace System.Data.SqlServerCe
 {
     public sealed class SqlCeConnection : DbConnection
     {
+        private readonly SQLiteConnection inner = new SQLiteConnection();
         private string connectionString;
 
         public SqlCeConnection(string connectionString)
@@ -35,39 +38,67 @@ namespace System.Data.SqlServerCe
 
         public override string ServerVersion
         {
-            get { throw SqlCeException.NotOpen(); }
+            get { return inner.ServerVersion; }
         }
 
-        /// <summary>
-        /// Always Closed: Open never succeeds.
-        /// </summary>
         public override ConnectionState State
         {
-            get { return ConnectionState.Closed; }
+            get { return inner.State; }
+        }
+
+        internal SQLiteConnection Inner
+        {
+            get { return inner; }
         }
 
         public override void Open()
         {
-            throw SqlCeException.CannotOpen(connectionString);
+            string path = DataSource;
+            if (!File.Exists(path))
+            {
+                throw new SqlCeException("The database file cannot be found: " + path);
+            }
+            SQLiteConnectionStringBuilder builder = new SQLiteConnectionStringBuilder();
+            builder.DataSource = path;
+            builder.FailIfMissing = true;
+            inner.ConnectionString = builder.ConnectionString;
+            try
+            {
+                inner.Open();
+            }
+            catch (SQLiteException e)
+            {
+                throw new SqlCeException("The database cannot be opened: " + path, e);
+            }
         }
 
         public override void Close()
         {
+            inner.Close();
         }
 
         public override void ChangeDatabase(string databaseName)
         {
-            throw SqlCeException.NotOpen();
+            throw new NotSupportedException("A SQL Server Compact database is one file; there is no other database to change to.");
         }
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
         {
-            throw SqlCeException.NotOpen();
+            return inner.BeginTransaction(isolationLevel);
         }
 
         protected override DbCommand CreateDbCommand()
         {
             return new SqlCeCommand { Connection = this };
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                inner.Dispose();
+            }
+            base.Dispose(disposing);
         }
     }
 
@@ -78,19 +109,8 @@ namespace System.Data.SqlServerCe
         {
         }
 
-        internal static SqlCeException CannotOpen(string connectionString)
+        public SqlCeException(string message, Exception innerException) : base(message, innerException)
         {
-            string path = DataSourceOf(connectionString);
-            if (!File.Exists(path))
-            {
-                return new SqlCeException("The database file cannot be found: " + path);
-            }
-            return new SqlCeException("SQL Server Compact is not available on this system; the database cannot be opened: " + path);
-        }
-
-        internal static InvalidOperationException NotOpen()
-        {
-            return new InvalidOperationException("The connection is not open.");
         }
 
         internal static string DataSourceOf(string connectionString)

@@ -6,7 +6,8 @@ namespace LanviRo.Services.Statistics
   public enum MediaPlayedType : int
   {
     Audio = 0,
-    Video = 1
+    Video = 1,
+    Image = 2
   }
 
   public class MediaPlayedAction : StatisticsAction

@@ -9,6 +9,8 @@ namespace LanviRo.Services.Statistics
 		Flickr = 1,
 		Facebook = 2,
 		Twitter = 3,
+		Photo = 4,
+		Video = 5,
 	}
 
 	public class MediaPublishedAction : StatisticsAction

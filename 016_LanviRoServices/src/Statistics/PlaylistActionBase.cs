@@ -8,7 +8,8 @@ namespace LanviRo.Services.Statistics
     User = 0,
     Smart = 1,
     Party = 2,
-    Podcast = 3
+    Podcast = 3,
+    Playlist = 4
   }
 
   /// <summary>

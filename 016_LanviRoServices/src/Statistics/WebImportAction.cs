@@ -3,7 +3,8 @@ namespace LanviRo.Services.Statistics
   public enum WebImportType : int
   {
     Audio = 0,
-    Video = 1
+    Video = 1,
+    ImportLink = 5
   }
 
   public class WebImportAction : StatisticsAction

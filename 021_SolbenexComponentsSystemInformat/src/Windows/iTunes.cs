@@ -175,7 +175,7 @@ namespace Solbenex.Components.SystemInformation.Windows
 				
 				foreach( ITrack track in tracks )
 				{
-					// Tracks with VideoKind.Unknown are counted as music; every other kind not
+					// Tracks with VideoKind.None are counted as music; every other kind not
 					// matched above is counted as a movie.
 					switch( track.VideoKind )
 					{
@@ -197,7 +197,7 @@ namespace Solbenex.Components.SystemInformation.Windows
 						}
 						
 						break;
-					case VideoKind.Unknown:
+					case VideoKind.None:
 						
 						this.musicCount++;
 						if( track.Protected )
@@ -239,7 +239,7 @@ namespace Solbenex.Components.SystemInformation.Windows
 					{
 						this.purchasedTvShowCount++;
 					}
-					else if( track.VideoKind == VideoKind.Unknown )
+					else if( track.VideoKind == VideoKind.None )
 					{
 						this.purchasedMusicCount++;
 					}
@@ -286,9 +286,9 @@ namespace Solbenex.Components.SystemInformation.Windows
 						subscriptions[ subscription ]++;
 					}
 					
-                    // As in the other playlists, Unknown counts as audio and any other kind as
+                    // As in the other playlists, None counts as audio and any other kind as
                     // video.
-                    if( track.VideoKind == VideoKind.Unknown )
+                    if( track.VideoKind == VideoKind.None )
                     {
                         audioEpisodeCount++;
                     }

@@ -69,12 +69,17 @@ namespace Solbenex.Components.Common
 	/// </summary>
 	public class FactoryEnumerator<TResult, TSource> : IEnumerator<TResult>
 	{
+		/// <summary>
+		/// Makes the result for one source item.
+		/// </summary>
+		public delegate TResult FactoryDelegate(TSource source);
+
 		private readonly IEnumerator<TSource> source;
-		private readonly Func<TSource, TResult> factory;
+		private readonly FactoryDelegate factory;
 		private TResult current;
 		private bool hasCurrent;
 
-		public FactoryEnumerator(IEnumerator<TSource> source, Func<TSource, TResult> factory)
+		public FactoryEnumerator(IEnumerator<TSource> source, FactoryDelegate factory)
 		{
 			this.source = source;
 			this.factory = factory;

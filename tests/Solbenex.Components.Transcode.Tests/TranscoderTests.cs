@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Solbenex.Components.Common;
+using Xunit;
+
+namespace Solbenex.Components.Transcode.Tests
+{
+	/// <summary>
+	/// Starts the transcoding server once for the tests, logging the engine's arguments to a file.
+	/// </summary>
+	public sealed class TranscoderServer : IDisposable
+	{
+		public readonly string Folder = Path.Combine(Path.GetTempPath(), "transcode-" + Guid.NewGuid().ToString("N"));
+		public readonly string LogPath;
+
+		public TranscoderServer()
+		{
+			Directory.CreateDirectory(Folder);
+			LogPath = Path.Combine(Folder, "engine.log");
+			Transcoder.Initialize();
+
+			// Mono's WaitForInputIdle does not wait for the server, so wait here until it answers.
+			for (var attempt = 0; ; attempt++)
+			{
+				try
+				{
+					new Transcoder().SetLogFile(LogPath);
+					break;
+				}
+				catch (Exception) when (attempt < 100)
+				{
+					Thread.Sleep(100);
+				}
+			}
+		}
+
+		public void Dispose()
+		{
+			Transcoder.Terminate();
+			Directory.Delete(Folder, true);
+		}
+	}
+
+	public class TranscoderTests : IClassFixture<TranscoderServer>
+	{
+		readonly TranscoderServer server;
+
+		public TranscoderTests(TranscoderServer server)
+		{
+			this.server = server;
+		}
+
+		string WriteSource(string name, int size)
+		{
+			var path = Path.Combine(server.Folder, name);
+			File.WriteAllBytes(path, Enumerable.Range(0, size).Select(i => (byte)i).ToArray());
+			return path;
+		}
+
+		static Profile Mp3Profile()
+		{
+			var profile = new Profile();
+			profile.AudioSettings.Encoding = AudioEncoding.MpegAudio;
+			profile.AudioSettings.Bitrate = 128000;
+			profile.AudioSettings.SamplingRate = 44100;
+			profile.AudioSettings.Channels = Channels.Stereo;
+			return profile;
+		}
+
+		/// <summary>The arguments the engine got for the transcode into this sink.</summary>
+		string EngineArgs(string sinkPath)
+		{
+			return File.ReadAllLines(server.LogPath).Last(line => line.Contains(" transcode ") && line.EndsWith(sinkPath));
+		}
+
+		[Fact]
+		public void StreamIsTranscodedOnTheServerWithProgressToItsEnd()
+		{
+			var source = WriteSource("song.mp3", 300000);
+			var sink = Path.Combine(server.Folder, "song-out.mp3");
+			var transcoder = new Transcoder();
+			var progress = new List<float>();
+
+			using (var stream = File.OpenRead(source))
+			{
+				var metadata = transcoder.GetMetadata(stream, "song.mp3");
+				Assert.Equal(MediaType.Audio, metadata.Type);
+				Assert.True(metadata.HasAudio);
+
+				transcoder.Transcode(metadata, stream, sink, Mp3Profile(), p => { progress.Add(p); return true; });
+			}
+
+			Assert.True(progress.Count > 2);
+			Assert.Equal(progress.OrderBy(p => p), progress);
+			Assert.Equal(1.0f, progress.Last());
+			Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(sink));
+		}
+
+		[Fact]
+		public void ProgressAnsweringFalseStopsTheTranscode()
+		{
+			var source = WriteSource("stop.mp3", 300000);
+			var transcoder = new Transcoder();
+			var metadata = transcoder.GetMetadata(source);
+
+			Assert.ThrowsAny<Exception>(() =>
+				transcoder.Transcode(metadata, source, Path.Combine(server.Folder, "stop-out.mp3"), Mp3Profile(), p => false));
+		}
+
+		[Fact]
+		public void AudioProfileGivesQualityOverBitrateAndTheDurationLimit()
+		{
+			var source = WriteSource("limit.mp3", 1000);
+			var sink = Path.Combine(server.Folder, "limit-out.mp3");
+			var profile = Mp3Profile();
+			profile.AudioSettings.Quality = 4;
+			profile.MaxDuration = new Time(30.0);
+			var metadata = new Metadata { Type = MediaType.Audio, HasAudio = true };
+
+			new Transcoder().Transcode(metadata, source, sink, profile, null);
+
+			Assert.EndsWith(" transcode -i " + source + " -t 30 -acodec libmp3lame -aq 4 -ar 44100 -ac 2 " + sink, EngineArgs(sink));
+		}
+
+		[Fact]
+		public void WideVideoIsLetterboxedIntoTheProfileFrame()
+		{
+			var source = WriteSource("wide.mp4", 1000);
+			var sink = Path.Combine(server.Folder, "wide-out.mp4");
+			var profile = new Profile { FileFormat = FileFormat.MpegFileFormat };
+			profile.VideoSettings.Encoding = VideoEncoding.Mpeg4Video;
+			profile.VideoSettings.FrameWidth = 320;
+			profile.VideoSettings.FrameHeight = 240;
+			var metadata = new Metadata { Type = MediaType.Video };
+			metadata.VideoMetadata.Width = 1280;
+			metadata.VideoMetadata.Height = 720;
+
+			new Transcoder().Transcode(metadata, source, sink, profile, null);
+
+			Assert.Contains(" -f mp4 -vcodec mpeg4 -s 320x180 -padtop 28 -padbottom 32 -padleft 0 -padright 0 -aspect 1.333333 " + sink, EngineArgs(sink));
+		}
+	}
+}
