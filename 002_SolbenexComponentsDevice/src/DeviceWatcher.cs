@@ -93,6 +93,7 @@ namespace Solbenex.Components.Device
                         DriveInfo drive = FindDrive(drives, driveLetter);
                         if (drive == null)
                         {
+                            watched.Remove(driveLetter);
                             changes.Add(new KeyValuePair<DeviceWatcherEventArgs, bool>(new DeviceWatcherEventArgs(driveLetter, false, true), false));
                         }
                         else

@@ -11,9 +11,10 @@ namespace Solbenex.Components.Device
     /// device can't be had on every machine, so a folder stands for one: the folder named by the
     /// environment variable LANVIRO_MSC_FOLDER is listed, while it exists, as a connected
     /// removable drive whose name is the folder's full path with a trailing separator. The MSC
-    /// classes then read and write real files in it.
+    /// classes then read and write real files in it. The class is public because
+    /// MSCDevice.IsPortable takes one.
     /// </summary>
-    internal sealed class DriveInfo
+    public sealed class DriveInfo
     {
         /// <summary>
         /// The environment variable naming the folder that stands for a removable drive.

@@ -36,7 +36,8 @@ namespace Solbenex.Components.Device {
         /// Example: "E:\Music\a.mp3" has root "E:\", giving "/Music/a.mp3".
         /// </summary>
         private void UpdateFullPath() {
-            string driveLetter = Path.GetPathRoot(fileInfo.FullName);
+            // The drive's root; for the folder standing in for a drive it is that folder (see DriveInfo).
+            string driveLetter = DriveInfo.GetPathRoot(fileInfo.FullName);
             //chop off the drive letter and the trailing slash and use forward slashes
             fullPath = "/" + fileInfo.FullName.Substring(driveLetter.Length).Replace('\\', '/');
         }
@@ -158,7 +159,8 @@ namespace Solbenex.Components.Device {
                 // Built once on first use from the path root, e.g. "E:\". A rename stays on the
                 // same drive, so the cached storage still applies.
                 if (storage == null) {
-                    string driveLetter = Path.GetPathRoot(fileInfo.FullName);
+                    // The drive's root; for the folder standing in for a drive it is that folder (see DriveInfo).
+                    string driveLetter = DriveInfo.GetPathRoot(fileInfo.FullName);
                     var driveInfo = DeviceInfo.TryGetDeviceInfo(driveLetter);
                     MSCDevice device = new MSCDevice(driveLetter, driveInfo);
                     storage = new MSCStorage(device);

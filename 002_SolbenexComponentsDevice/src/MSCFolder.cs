@@ -76,7 +76,8 @@ namespace Solbenex.Components.Device {
         /// </summary>
         private void SetCanonicalPath(string value) {
             canonicalPath = NormalizePath(value);
-            string driveLetter = Path.GetPathRoot(canonicalPath);
+            // The drive's root; for the folder standing in for a drive it is that folder (see DriveInfo).
+            string driveLetter = DriveInfo.GetPathRoot(canonicalPath);
             //chop off the drive letter and the trailing slash and use forward slashes
             fullPath = "/" + canonicalPath.Substring(driveLetter.Length).Replace('\\', '/');
         }
@@ -117,7 +118,8 @@ namespace Solbenex.Components.Device {
         public IStorage Storage {
             get {
                 if (storage == null) {
-                    string driveLetter = Path.GetPathRoot(canonicalPath);
+                    // The drive's root; for the folder standing in for a drive it is that folder (see DriveInfo).
+                    string driveLetter = DriveInfo.GetPathRoot(canonicalPath);
                     var driveInfo = DeviceInfo.TryGetDeviceInfo(driveLetter);
                     MSCDevice device = new MSCDevice(driveLetter, driveInfo);
                     storage = new MSCStorage(device);

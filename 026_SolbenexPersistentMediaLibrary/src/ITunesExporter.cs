@@ -35,7 +35,7 @@ namespace Solbenex.PersistentMediaLibrary {
             if (!initialized) {
                 this.iTunesLibrary = new LibraryRelay();
                 // This lock is held for the life of the exporter and released only in Dispose.
-                this.iTunesLibrary.LockState(LibraryRelay.RelayState.WriteLastModified);
+                this.iTunesLibrary.LockState(LibraryRelay.RelayState.Com);
                 this.iTunesPlaylists = new Dictionary<string, IPlaylist>();
                 foreach (var p in this.iTunesLibrary.GetPlaylists()) {
                     // The map is keyed by PersistentID and filled once. Playlists created by later

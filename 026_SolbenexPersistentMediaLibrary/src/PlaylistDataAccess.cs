@@ -254,5 +254,10 @@ namespace Solbenex.PersistentMediaLibrary
             // Returning false lets the insert go ahead.
             return false;
         }
+
+        public System.Threading.Tasks.Task<bool> OnPreInsertAsync(PreInsertEvent @event, System.Threading.CancellationToken cancellationToken)
+        {
+            return System.Threading.Tasks.Task.FromResult(OnPreInsert(@event));
+        }
     }
 }

@@ -198,6 +198,7 @@ namespace Solbenex.Repository
         {
             try
             {
+                data.GenerateThumbnail(failedIds);
                 data.GenerateMetadata(failedIds);
             }
             catch (Exception ex)

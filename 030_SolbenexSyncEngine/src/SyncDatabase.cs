@@ -583,6 +583,24 @@ namespace Solbenex.SyncEngine
 				else if (e.Entity is PlaylistSyncRecord)
 					database.PostDeletePlaylistEvent((PlaylistSyncRecord)e.Entity);
 			}
+
+			public System.Threading.Tasks.Task OnPostInsertAsync(PostInsertEvent e, System.Threading.CancellationToken cancellationToken)
+			{
+				OnPostInsert(e);
+				return System.Threading.Tasks.Task.CompletedTask;
+			}
+
+			public System.Threading.Tasks.Task OnPostUpdateAsync(PostUpdateEvent e, System.Threading.CancellationToken cancellationToken)
+			{
+				OnPostUpdate(e);
+				return System.Threading.Tasks.Task.CompletedTask;
+			}
+
+			public System.Threading.Tasks.Task OnPostDeleteAsync(PostDeleteEvent e, System.Threading.CancellationToken cancellationToken)
+			{
+				OnPostDelete(e);
+				return System.Threading.Tasks.Task.CompletedTask;
+			}
 		}
 
 		/// <summary>

@@ -25,6 +25,17 @@ namespace Solbenex.SyncEngine
 			Exports,
 			AnalyzingResults,
 			FlushingDatabase,
+
+			// Names the model and the views read for the phases above.
+			Started = Planning,
+			ImportMedia = DesktopAdditions,
+			CollectingMedia = DesktopAdditions,
+			AddingMedia = DeviceAdditions,
+			TransferringMedia = DeviceAdditions,
+			RemoveMedia = DeviceRemovals,
+			UpdatingMetadata = Metadata,
+			ExportMedia = Exports,
+			Committing = FlushingDatabase,
 		}
 
 		public delegate void TaskStartedHandler<T>(SyncTask task, T element);
@@ -33,6 +44,11 @@ namespace Solbenex.SyncEngine
 			Insertion,
 			Modification,
 			Deletion,
+
+			// Names the views read for the tasks above.
+			UpdateMedia = Modification,
+			Remove = Deletion,
+			RemoveMedia = Deletion,
 		}
 
 		public class SyncPhaseEventArgs : EventArgs
@@ -46,6 +62,13 @@ namespace Solbenex.SyncEngine
 				this.Result = result;
 				this.Phase = phase;
 				this.Plan = plan;
+			}
+
+			/// <summary>
+			/// A phase raised before there is a plan or a result.
+			/// </summary>
+			public SyncPhaseEventArgs (SyncPhase phase) : this (phase, null, null)
+			{
 			}
 		}
 
@@ -1848,7 +1871,7 @@ namespace Solbenex.SyncEngine
 				var idChanges = new Dictionary<string, string>();
 				try {
 					var errorDictionary = desktopRepository.Export (
-						ExportTarget.iTunes, mediaItems, playlists, idChanges, progress);
+						ExportTarget.ITunes, mediaItems, playlists, idChanges, progress);
 					// Export can assign new desktop playlist ids. They are written back to the
 					// sync database so the records still match next time.
 					if(idChanges.Count > 0 ) {

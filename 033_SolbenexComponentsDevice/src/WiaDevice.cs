@@ -148,6 +148,43 @@ namespace Solbenex.Components.Device
             }
         }
 
+        public bool SupportsM3UPlaylist
+        {
+            get 
+            {
+                return false;
+            }
+        }
+
+        public PhysicalProtocol PhysicalProtocol
+        {
+            get 
+            {
+                return PhysicalProtocol.Unknown;
+            }
+        }
+
+        public ApplicationProtocol ApplicationProtocol
+        {
+            get 
+            {
+                return ApplicationProtocol.Unknown;
+            }
+        }
+
+        /// <summary>
+        /// Full paths are not supported (SupportsFullPaths is false), so nothing is found.
+        /// </summary>
+        public IFile GetFile(string fullPath)
+        {
+            return null;
+        }
+
+        public IFolder GetFolder(string fullPath)
+        {
+            return null;
+        }
+
         public bool IsMounted
         {
             get 

@@ -14,6 +14,19 @@ namespace Solbenex.Components.Device
 			mPropertyStorage = propertyStorage;
         }
 
+        /// <summary>
+        /// Reads a property of the item as text, or returns the default when it cannot be read.
+        /// </summary>
+        public string Get(uint propertyId, string defaultValue)
+        {
+            object value;
+            if (mPropertyStorage.GetProperty(propertyId, out value) == 0 && value != null)
+            {
+                return value.ToString();
+            }
+            return defaultValue;
+        }
+
         #region Private Members
 		private CComDispatchWrapper<IProperties>			mPropertyStorage;
         #endregion

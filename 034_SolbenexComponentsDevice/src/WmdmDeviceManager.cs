@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
-using Metadata;
 
 namespace Solbenex.Components.Device
 {

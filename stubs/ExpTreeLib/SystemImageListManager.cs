@@ -17,7 +17,8 @@ namespace ExpTreeLib
         }
 
         /// <summary>
-        /// A new icon each call (16x16 when small, else 32x32); the caller disposes it.
+        /// A new icon each call, of the stock icon's size nearest 16x16 when small, else 32x32; the caller
+        /// disposes it.
         /// </summary>
         public static Icon GetIcon(int index, bool smallIcon)
         {

@@ -1,6 +1,6 @@
 // Stands in for the native transcoding engine that the transcoding server loads. It does not decode:
-// a probe tells the media from the name's extension, and a transcode copies the first input (the file
-// after the first -i, else the first source stream) unchanged to the sink, the last argument,
+// a probe tells the media from the name's extension, and a transcode copies the first input (the first
+// source stream, else the file after the first -i) unchanged to the sink, the last argument,
 // reporting progress as the share of the input read. The engine's log lines go to the log file.
 using System;
 using System.Collections.Generic;
@@ -81,14 +81,15 @@ namespace TranscodeEngine
 		{
 			Log("transcode " + string.Join(" ", args));
 
-			var inputIndex = Array.IndexOf(args, "-i");
 			var sinkPath = args[args.Length - 1];
+			var ownsInput = inputs == null || inputs.Length == 0 || inputs[0] == null;
+			var inputIndex = Array.IndexOf(args, "-i");
 
 			Stream input;
-			if (inputIndex >= 0 && inputIndex + 1 < args.Length)
-				input = File.OpenRead(args[inputIndex + 1]);
-			else if (inputs != null && inputs.Length > 0 && inputs[0] != null)
+			if (!ownsInput)
 				input = inputs[0];
+			else if (inputIndex >= 0 && inputIndex + 1 < args.Length)
+				input = File.OpenRead(args[inputIndex + 1]);
 			else
 				throw new ArgumentException("The transcode has no input");
 
@@ -119,7 +120,7 @@ namespace TranscodeEngine
 			}
 			finally
 			{
-				if (inputIndex >= 0)
+				if (ownsInput)
 					input.Dispose();
 			}
 

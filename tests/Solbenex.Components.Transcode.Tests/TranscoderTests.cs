@@ -106,8 +106,9 @@ namespace Solbenex.Components.Transcode.Tests
 			var transcoder = new Transcoder();
 			var metadata = transcoder.GetMetadata(source);
 
-			Assert.ThrowsAny<Exception>(() =>
+			var ex = Assert.Throws<InvalidOperationException>(() =>
 				transcoder.Transcode(metadata, source, Path.Combine(server.Folder, "stop-out.mp3"), Mp3Profile(), p => false));
+			Assert.Contains("engine code 255", ex.Message);
 		}
 
 		[Fact]
@@ -126,21 +127,21 @@ namespace Solbenex.Components.Transcode.Tests
 		}
 
 		[Fact]
-		public void WideVideoIsLetterboxedIntoTheProfileFrame()
+		public void WideVideoIsLetterboxedOnEvenLinesIntoTheProfileFrame()
 		{
 			var source = WriteSource("wide.mp4", 1000);
 			var sink = Path.Combine(server.Folder, "wide-out.mp4");
 			var profile = new Profile { FileFormat = FileFormat.MpegFileFormat };
 			profile.VideoSettings.Encoding = VideoEncoding.Mpeg4Video;
 			profile.VideoSettings.FrameWidth = 320;
-			profile.VideoSettings.FrameHeight = 240;
+			profile.VideoSettings.FrameHeight = 250;
 			var metadata = new Metadata { Type = MediaType.Video };
 			metadata.VideoMetadata.Width = 1280;
 			metadata.VideoMetadata.Height = 720;
 
 			new Transcoder().Transcode(metadata, source, sink, profile, null);
 
-			Assert.Contains(" -f mp4 -vcodec mpeg4 -s 320x180 -padtop 28 -padbottom 32 -padleft 0 -padright 0 -aspect 1.333333 " + sink, EngineArgs(sink));
+			Assert.Contains(" -f mp4 -vcodec mpeg4 -s 320x180 -padtop 34 -padbottom 36 -padleft 0 -padright 0 -aspect 1.28 " + sink, EngineArgs(sink));
 		}
 	}
 }

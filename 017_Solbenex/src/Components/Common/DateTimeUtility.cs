@@ -13,5 +13,14 @@ namespace Solbenex.Components.Common
 		{
 			return UnixEpoch.AddSeconds(secondsSinceEpoch).ToLocalTime();
 		}
+
+		/// <summary>
+		/// Drops the fraction of a second, so a date read back from a database or a file system that
+		/// keeps whole seconds compares equal to the one that was stored. The kind is kept.
+		/// </summary>
+		public static DateTime NormalizeResolution(this DateTime dateTime)
+		{
+			return new DateTime(dateTime.Ticks - dateTime.Ticks % TimeSpan.TicksPerSecond, dateTime.Kind);
+		}
 	}
 }

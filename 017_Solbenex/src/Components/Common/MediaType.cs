@@ -57,8 +57,8 @@ namespace Solbenex.Components.Common
 		PROGRAM_CONTENT = 12,
 
 		/// <summary>
-		/// A file that holds both an audio and a video stream.
+		/// A file that holds both an audio and a video stream: a video.
 		/// </summary>
-		AudioVideo = 13,
+		AudioVideo = Video,
 	}
 }
