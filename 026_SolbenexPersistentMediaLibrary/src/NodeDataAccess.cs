@@ -456,8 +456,8 @@ namespace Solbenex.PersistentMediaLibrary {
       // The list is loaded before the session closes, so lazy members on the returned items can no
       // longer load.
       using (ISession session = sessionFactory.OpenSession()) {
-        // Deleted is compared with the string "0"; GetDeleted uses "1" for rows marked deleted.
-        return session.CreateCriteria(typeof(T)).Add(Restrictions.Eq("Deleted", "0")).List<T>();
+        // Deleted is compared with false here; GetDeleted uses true for rows marked deleted.
+        return session.CreateCriteria(typeof(T)).Add(Restrictions.Eq("Deleted", false)).List<T>();
       }      
     }
 
@@ -468,7 +468,7 @@ namespace Solbenex.PersistentMediaLibrary {
     /// <returns>List of nodes of type T marked Deleted.</returns>    
     public ICollection<T> GetDeleted<T>() where T : NodeData {      
       using (ISession session = sessionFactory.OpenSession()) {
-        return session.CreateCriteria(typeof(T)).Add(Restrictions.Eq("Deleted", "1")).List<T>();
+        return session.CreateCriteria(typeof(T)).Add(Restrictions.Eq("Deleted", true)).List<T>();
       }                  
     }
     #endregion Get

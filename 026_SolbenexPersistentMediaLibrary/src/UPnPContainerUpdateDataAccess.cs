@@ -257,7 +257,7 @@ namespace Solbenex.PersistentMediaLibrary
 		{
             using (ISession session = sessionFactory.OpenSession())
 			{
-				return session.CreateCriteria(typeof(T)).Add(Restrictions.Eq("Deleted", "0")).List<T>();
+				return session.CreateCriteria(typeof(T)).Add(Restrictions.Eq("Deleted", false)).List<T>();
             }
 		}
 
@@ -266,7 +266,7 @@ namespace Solbenex.PersistentMediaLibrary
 		{
             using (ISession session = sessionFactory.OpenSession())
 			{
-				return session.CreateCriteria(typeof(T)).Add(Restrictions.Eq("Deleted", "1")).List<T>();
+				return session.CreateCriteria(typeof(T)).Add(Restrictions.Eq("Deleted", true)).List<T>();
 			}
 		}
 	}

@@ -14,11 +14,12 @@ namespace Solbenex.SyncEngine
         public MediaCountingList()
         {
             // Every MediaType key is seeded with zero, so the indexer in Add and Remove never
-            // throws for these four types.
+            // throws for these five types.
             Counter = new Dictionary<MediaType, int>(4);
             Counter[MediaType.Audio] = 0;
             Counter[MediaType.Podcast] = 0;
             Counter[MediaType.Video] = 0;
+            Counter[MediaType.Image] = 0;
             Counter[MediaType.None] = 0;
         }
 

@@ -50,5 +50,111 @@ namespace Solbenex.Components.Common
 			return !string.IsNullOrEmpty(fileName)
 				&& string.Equals(System.IO.Path.GetExtension(fileName), ".m4p", System.StringComparison.OrdinalIgnoreCase);
 		}
+
+		/// <summary>
+		/// The media type a file extension (with its dot, case ignored) stands for; MediaType.None
+		/// for any other extension.
+		/// </summary>
+		public static MediaType GetMediaType(string extension)
+		{
+			return MetadataUtil.MediaTypeFromFile(extension);
+		}
+
+		/// <summary>
+		/// The file format a file extension (with its dot, case ignored) stands for;
+		/// FileFormat.None for any other extension.
+		/// </summary>
+		public static FileFormat GetFileFormat(string extension)
+		{
+			switch ((extension ?? string.Empty).ToLowerInvariant())
+			{
+				case ".asf": case ".wma": case ".wmv": return FileFormat.Asf;
+				case ".avi": return FileFormat.Avi;
+				case ".divx": return FileFormat.Divx;
+				case ".flv": return FileFormat.Flv;
+				case ".mkv": case ".mka": return FileFormat.Mkv;
+				case ".mp4": return FileFormat.Mp4;
+				case ".m4v": return FileFormat.M4V;
+				case ".m4a": return FileFormat.M4A;
+				case ".mpg": case ".mpeg": return FileFormat.Mpg;
+				case ".ogg": return FileFormat.Ogg;
+				case ".ogm": return FileFormat.OGM;
+				case ".3g2": return FileFormat.ThreeG2;
+				case ".3gp": return FileFormat.ThreeGp;
+				case ".wav": return FileFormat.Wav;
+				case ".mp3": return FileFormat.Mp3;
+				case ".svi": return FileFormat.SVI;
+				case ".jpg": case ".jpeg": return FileFormat.Jpeg;
+				case ".gif": return FileFormat.Gif;
+				case ".png": return FileFormat.Png;
+				case ".bmp": return FileFormat.Bmp;
+				default: return FileFormat.None;
+			}
+		}
+
+		/// <summary>
+		/// The name with every character that a file name cannot hold left out.
+		/// </summary>
+		public static string MakeValidFileName(string name)
+		{
+			return MakeValidFileName(name, string.Empty);
+		}
+
+		/// <summary>
+		/// The name with every character that a file name cannot hold replaced, for example "a/b"
+		/// with "_" gives "a_b".
+		/// </summary>
+		public static string MakeValidFileName(string name, string replacement)
+		{
+			return Replace(name, System.IO.Path.GetInvalidFileNameChars(), replacement);
+		}
+
+		/// <summary>
+		/// The folder path with every character that a file name cannot hold replaced in each of
+		/// its parts; the separators '/' and '\' stay.
+		/// </summary>
+		public static string MakeValidFolderPath(string path, string replacement)
+		{
+			System.Collections.Generic.List<char> invalid = new System.Collections.Generic.List<char>(System.IO.Path.GetInvalidFileNameChars());
+			invalid.Remove('/');
+			invalid.Remove('\\');
+			return Replace(path, invalid.ToArray(), replacement);
+		}
+
+		/// <summary>
+		/// True when every character of the text is 7-bit ASCII.
+		/// </summary>
+		public static bool IsAsciiString(string text)
+		{
+			foreach (char c in text)
+			{
+				if (c > 127)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		private static string Replace(string text, char[] characters, string replacement)
+		{
+			if (string.IsNullOrEmpty(text))
+			{
+				return text;
+			}
+			System.Text.StringBuilder builder = new System.Text.StringBuilder(text.Length);
+			foreach (char c in text)
+			{
+				if (System.Array.IndexOf(characters, c) >= 0)
+				{
+					builder.Append(replacement);
+				}
+				else
+				{
+					builder.Append(c);
+				}
+			}
+			return builder.ToString();
+		}
 	}
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Xml.Serialization;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Runtime.Serialization.Json;
 using Solbenex.Components.Crypto;
 using System.Security.Cryptography;
 
@@ -26,7 +27,12 @@ namespace Solbenex.Components.Common
             /// <summary>
             /// Serialize in binary format
             /// </summary>
-            Binary
+            Binary,
+
+            /// <summary>
+            /// Serialize in JSON format.
+            /// </summary>
+            JSON
         }
 
         /// <summary>
@@ -129,6 +135,11 @@ namespace Solbenex.Components.Common
                                 StreamReader sr = new StreamReader(tmpStream);
                                 result = (T)xs.Deserialize(sr);
                             }
+                            else if (properties.Format == SerializeFormat.JSON)
+                            {
+                                DataContractJsonSerializer js = new DataContractJsonSerializer(typeof(T));
+                                result = (T)js.ReadObject(tmpStream);
+                            }
                             else
                             {
                                 IFormatter formatter = new BinaryFormatter();
@@ -205,6 +216,11 @@ namespace Solbenex.Components.Common
                         StreamWriter sw = new StreamWriter(tmpStream);
                         XmlSerializer xs = new XmlSerializer(typeof(T));
                         xs.Serialize(sw, value);
+                    }
+                    else if (format == SerializeFormat.JSON)
+                    {
+                        DataContractJsonSerializer js = new DataContractJsonSerializer(typeof(T));
+                        js.WriteObject(tmpStream, value);
                     }
                     else
                     {
