@@ -205,7 +205,7 @@ namespace Solbenex.Components.DeviceUtilities
                 List<string> keys = new List<string>();
                 // Throws if the record folder cannot be found or created, for example on a
                 // read-only root.
-                IFile[] files = GetRecordStoreFolder().GetFiles();
+                IEnumerable<IFile> files = GetRecordStoreFolder().GetFiles();
                 foreach (IFile file in files)
                     keys.Add(file.Name);
                 return keys;

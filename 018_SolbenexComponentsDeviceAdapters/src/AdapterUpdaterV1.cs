@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using Solbenex.Components.Common;
 using Solbenex.Components.Device;
 using Solbenex.Components.Transcode;
+using Solbenex.Components.DeviceRepositories;
 
 namespace Solbenex.Components.DeviceAdapters
 {
@@ -251,7 +252,7 @@ namespace Solbenex.Components.DeviceAdapters
             {
                 profile = new VideoEncodeProfile();
                 profile.Id = Guid.NewGuid().ToString();
-                if (oldProfile.FileFormat == FileFormat.Unknown)
+                if (oldProfile.FileFormat == Common.FileFormat.Unknown)
                 {
                     throw new ArgumentException("File format must be specified for upgrade of adapter to successfully complete.");
                 }
@@ -269,7 +270,7 @@ namespace Solbenex.Components.DeviceAdapters
             {
                 profile = new AudioEncodeProfile();
                 profile.Id = Guid.NewGuid().ToString();
-                if (oldProfile.FileFormat == FileFormat.Unknown)
+                if (oldProfile.FileFormat == Common.FileFormat.Unknown)
                 {
                     throw new ArgumentException("File format must be specified for upgrade of adapter to successfully complete.");
                 }
@@ -302,7 +303,7 @@ namespace Solbenex.Components.DeviceAdapters
             VideoEncodeSettings settings = new VideoEncodeSettings();
             // Encoding and average bitrate are mandatory. Every other setting is copied only when
             // positive and is otherwise left unspecified.
-            if (oldVideoSettings.Encoding == VideoEncoding.Unknown)
+            if (oldVideoSettings.Encoding == Common.VideoEncoding.Unknown)
             {
                 throw new ArgumentException("Video encoding must be specified for upgrade of adapter to successfully complete.", "oldVideoSettings");
             }
@@ -366,7 +367,7 @@ namespace Solbenex.Components.DeviceAdapters
         static private AudioEncodeSettings Update(AudioSettings oldAudioSettings)
         {
             AudioEncodeSettings settings = new AudioEncodeSettings();
-            if (oldAudioSettings.Encoding == AudioEncoding.Unknown)
+            if (oldAudioSettings.Encoding == Common.AudioEncoding.Unknown)
             {
                 throw new ArgumentException("Audio encoding must be specified for upgrade of adapter to successfully complete.", "oldAudioSettings");
             }
@@ -406,7 +407,7 @@ namespace Solbenex.Components.DeviceAdapters
         static private ImageEncodeSettings Update(ImageSettings oldImageSettings)
         {
             ImageEncodeSettings settings = new ImageEncodeSettings();
-            if (oldImageSettings.Encoding == ImageEncoding.Unknown)
+            if (oldImageSettings.Encoding == Common.ImageEncoding.Unknown)
             {
                 throw new ArgumentException("Image encoding must be specified for upgrade of adapter to successfully complete.", "oldImageSettings");
             }
@@ -680,7 +681,7 @@ namespace Solbenex.Components.DeviceAdapters
                 mediaFolder.MaximumIndex = (uint)folderSpec.FormatMax;
                 mediaFolder.MaximumIndexSpecified = true;
             }
-            if (folderSpec.Capitalization != DeviceRepositoryFactory.FolderSpec.Capitalize.None)
+            if (folderSpec.Capitalization != DeviceRepositoryFactory.FolderSpec.CapitalizationType.None)
             {
                 mediaFolder.Capitalization = CapitalizationConverter.Convert(folderSpec.Capitalization);
                 mediaFolder.CapitalizationSpecified = true;

@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using Solbenex.Components.Common;
-using Solbenex.Components.Utility;
 
 namespace Solbenex.Repository {
 	public class AlbumArtworkerInfo : IAlbumArtworkerInfo {

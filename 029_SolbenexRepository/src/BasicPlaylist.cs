@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Solbenex.Components.Common;
 using Solbenex.Components.Device;
-using Solbenex.Repository.Internal;
 
 namespace Solbenex.Repository
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using Solbenex.Components;
 using Solbenex.Components.Common;
 using Solbenex.PersistentMediaLibrary;
-using Solbenex.Repository.Internal;
 
 namespace Solbenex.Repository
 {

@@ -6,8 +6,6 @@ using Solbenex.Components.Device;
 using Solbenex.Components.DeviceAdapters;
 using Solbenex.Components.DeviceUtilities;
 using Solbenex.PersistentMediaLibrary;
-using Solbenex.PersistentMediaLibrary.Desktop;
-using IMetadata.Provider;
 using SharePodLib;
 using System.Net;
 using System.Threading;
@@ -52,7 +50,7 @@ namespace Solbenex.Repository
         /// Maps repository ID to (device ID, original serial). It is used to translate removals and
         /// to detect one player on two connections. It is guarded by the lock object above.
         /// </summary>
-        private readonly IDictionary<string, Tuple<string, string>> idMap = new Dictionary<string, Tuple<string, string>>();
+        private readonly IDictionary<string, System.Tuple<string, string>> idMap = new Dictionary<string, System.Tuple<string, string>>();
 
         #endregion
 

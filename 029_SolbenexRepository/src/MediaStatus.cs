@@ -14,5 +14,10 @@ namespace Solbenex.Repository
 		PendingUpload,
 		PendingDownload,
 		Missing,
+		/// <summary>
+		/// Other spellings of None: an episode not downloaded, a media item of no known state.
+		/// </summary>
+		NotDownloaded = None,
+		Unknown = None,
 	}
 }

@@ -5,16 +5,8 @@ using System.Drawing.Imaging;
 using System.Text;
 
 using Solbenex.Components.Common;
-using Solbenex.Components.DeviceAdapters.TabletUploader;
-using Solbenex.Metadata;
-using Solbenex.Metadata.TaglibSharp;
 using Solbenex.PersistentMediaLibrary;
-using Solbenex.PersistentMediaLibrary.DeviceSync;
-using Solbenex.PersistentMediaLibrary.LiveSync;
-using Solbenex.PersistentMediaLibrary.SharePod;
 
-using LanviRo.Infrastructure.Configuration;
-using LanviRo.PodcastClient.Subscription;
 using LanviRo.PodcastClient.Parser;
 using LanviRo.PodcastClient;
 

@@ -5,9 +5,7 @@ using System.Drawing;
 
 using Solbenex.PersistentMediaLibrary;
 
-using LanviRo.Infrastructure.Configuration;
 using Solbenex.Components.Common;
-using LanviRo.PodcastClient.Subscription;
 using LanviRo.PodcastClient.Parser;
 
 namespace Solbenex.Repository

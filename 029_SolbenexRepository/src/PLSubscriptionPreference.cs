@@ -1,4 +1,3 @@
-using Solbenex.Components.Framework;
 using Solbenex.PersistentMediaLibrary;
 
 namespace Solbenex.Repository

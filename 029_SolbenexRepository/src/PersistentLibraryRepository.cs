@@ -1679,6 +1679,24 @@ namespace Solbenex.Repository
 			return null;
 		}
 
+		/// <summary>
+		/// The subscription whose feed the episode came from; null for media that is not a library
+		/// episode or belongs to no subscription.
+		/// </summary>
+		public IPodcast GetSubscriptionByEpisode(IPodcastMedia episode)
+		{
+			PLMedia plMedia = episode as PLMedia;
+			if (plMedia == null)
+				return null;
+			int podcastId = subscriptionManager.GetSubscriptionIdByMediaId(plMedia.MediaData.Id);
+			if (podcastId < 0)
+				return null;
+			IPodcastData podcastData = playlistDataAccess.GetById(podcastId) as IPodcastData;
+			if (podcastData == null)
+				return null;
+			return new PLPodcast(podcastData, sessionFactory, this);
+		}
+
 		public bool IsPersisted(IPlaylist playlist)
 		{
 			PLPlaylist pl = (PLPlaylist)playlist;
@@ -1900,6 +1918,24 @@ namespace Solbenex.Repository
 			{
 				this.changeListener.DeletedImportInfo(new PLImportInfo(@event.Entity as ImportData, this));
 			}
+		}
+
+		public System.Threading.Tasks.Task OnPostInsertAsync(NHibernate.Event.PostInsertEvent @event, CancellationToken cancellationToken)
+		{
+			OnPostInsert(@event);
+			return System.Threading.Tasks.Task.CompletedTask;
+		}
+
+		public System.Threading.Tasks.Task OnPostUpdateAsync(NHibernate.Event.PostUpdateEvent @event, CancellationToken cancellationToken)
+		{
+			OnPostUpdate(@event);
+			return System.Threading.Tasks.Task.CompletedTask;
+		}
+
+		public System.Threading.Tasks.Task OnPostDeleteAsync(NHibernate.Event.PostDeleteEvent @event, CancellationToken cancellationToken)
+		{
+			OnPostDelete(@event);
+			return System.Threading.Tasks.Task.CompletedTask;
 		}
 
 		#endregion

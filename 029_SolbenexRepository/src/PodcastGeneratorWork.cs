@@ -4,10 +4,8 @@ using System.Drawing.Imaging;
 
 using Solbenex.Components.Common;
 using Solbenex.PersistentMediaLibrary;
-using LanviRo.PodcastClient.Subscription;
 using Wintellect.PowerCollections;
 
-using LanviRo.Infrastructure.Configuration;
 
 namespace Solbenex.Repository
 {

@@ -1,6 +1,5 @@
 using System;
 using Solbenex.Components.Common;
-using Solbenex.Components.Downloader;
 using Solbenex.PersistentMediaLibrary;
 
 namespace Solbenex.Repository

@@ -112,6 +112,24 @@ namespace Solbenex.Repository
                     database.PostDeleteEvent( e.Entity );
                 }
             }
+
+            public System.Threading.Tasks.Task OnPostInsertAsync( PostInsertEvent e, System.Threading.CancellationToken cancellationToken )
+            {
+                OnPostInsert( e );
+                return System.Threading.Tasks.Task.CompletedTask;
+            }
+
+            public System.Threading.Tasks.Task OnPostUpdateAsync( PostUpdateEvent e, System.Threading.CancellationToken cancellationToken )
+            {
+                OnPostUpdate( e );
+                return System.Threading.Tasks.Task.CompletedTask;
+            }
+
+            public System.Threading.Tasks.Task OnPostDeleteAsync( PostDeleteEvent e, System.Threading.CancellationToken cancellationToken )
+            {
+                OnPostDelete( e );
+                return System.Threading.Tasks.Task.CompletedTask;
+            }
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Solbenex.Components.Common;
 using Solbenex.Components.Device;
-using Solbenex.Metadata.Media;
 
 using NHibernate;
 

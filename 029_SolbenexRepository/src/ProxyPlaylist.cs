@@ -4,11 +4,9 @@ using Solbenex.Components.Device;
 using Solbenex.Components.Common;
 using Solbenex.Components.DeviceUtilities;
 using Solbenex.PersistentMediaLibrary;
-using Solbenex.Metadata;
 
 using NHibernate;
 using NHibernate.Criterion;
-using Solbenex.Service;
 
 namespace Solbenex.Repository {
     /// Designed to wrap real Playlist but be cheaply recreated if necessary.

@@ -1,6 +1,4 @@
 using System;
-using lanviRo;
-using lanviRo.PowerCollections;
 
 namespace Solbenex.Repository {
 	/// <summary>

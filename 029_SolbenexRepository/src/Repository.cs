@@ -11,6 +11,13 @@ namespace Solbenex.Repository
     /// </summary>
     DownloadTimeout,
     NoArtWorkFound,
+    /// <summary>
+    /// Other spellings of the values above, as the album-art dialog and service use them.
+    /// </summary>
+    None = NoError,
+    Exception = DownloadFailed,
+    Timeout = DownloadTimeout,
+    NotFound = NoArtWorkFound,
   }
 
   public delegate void DownloadThumbnailErrorDelegate( AlbumArtError albumArtError );

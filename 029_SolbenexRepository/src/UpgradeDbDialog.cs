@@ -7,9 +7,8 @@ namespace Solbenex.Repository {
 	using System.Windows.Forms;
 	
 	using Solbenex.Components.Common;
+	using Solbenex.PersistentMediaLibrary;
 
-	using LanviRo.Configuration;
-	using LanviRo.DAL;	
 	
 	public class UpgradeDbDialog : Form {
 		bool cancelled;

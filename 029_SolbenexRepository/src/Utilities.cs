@@ -10,11 +10,11 @@ using Solbenex.Components.DeviceUtilities;
 using Solbenex.Components.Transcode;
 using Solbenex.PersistentMediaLibrary;
 using TagLib;
-using FolderImageInfo=Solbenex.Components.Common.Pair<string, Solbenex.Components.Common.Thumbnail>;
 
 using Solbenex.Components.DeviceAdapters;
 using Solbenex.Components.Device;
 using LanviRo.PodcastClient;
+using FileFormat = Solbenex.Components.Common.FileFormat;
 
 namespace Solbenex.Repository
 {
@@ -192,7 +192,7 @@ namespace Solbenex.Repository
                     if (stream != null)
                     {
                         //Old tags that were transcoded, get a tag reference.
-                        TagLib.File srcFile = TagLib.File.Create(new TagLib.File.StreamAbstraction(original.FileName, stream));
+                        TagLib.File srcFile = TagLib.File.Create(new TagLibStreamAbstraction(original.FileName, stream));
 
                         //The newly transcoded file.
                         TagLib.File dstFile = TagLib.File.Create(dstFilePath);

@@ -14,9 +14,9 @@ namespace Solbenex.Repository {
 	using SharePodLib;
 	using SharePodLib.Parsers.iTunesDB;
 	using SharePodLib.IPodDevice.FileSystems;
+	using MediaType = Solbenex.Components.Common.MediaType;
 
 	using LanviRo;
-	using LanviRo.Enhancements;
 
 	/// <summary>
 	/// iPod repository class which maps between iPod database and IMediaRepository
@@ -222,7 +222,7 @@ namespace Solbenex.Repository {
 			ulong playlistId;
 			// A non-numeric playlist id gives null.
 			if(ulong.TryParse(playlistID, out playlistId)) {
-				SharePodLib.Parsers.iTunesDB.Playlist item = iPod.Playlists.GetPlaylistById(playlistId);
+				global::SharePodLib.Parsers.iTunesDB.Playlist item = iPod.Playlists.GetPlaylistById(playlistId);
 				if(item != null) {
 					playlist = new iPodPlaylist(iPod, item, this);
 				}
@@ -248,7 +248,7 @@ namespace Solbenex.Repository {
 		public IPlaylist CreatePlaylist(string playlistName, MediaCollectionType type) {
 			// A playlist with the same name is removed before adding, so the result is always
 			// newly added. SaveChanges writes the database before returning.
-			SharePodLib.Parsers.iTunesDB.Playlist playlistData = iPod.Playlists.GetPlaylistByName(playlistName);
+			global::SharePodLib.Parsers.iTunesDB.Playlist playlistData = iPod.Playlists.GetPlaylistByName(playlistName);
 			if(playlistData != null) {
 				iPod.Playlists.Remove(playlistData, false); //removes it from active playlists
 			}

@@ -200,6 +200,11 @@ namespace Solbenex.Repository.Properties
 			}
 		}
 
+		internal static string ThumbnailFileFilter
+		{
+			get { return ResourceManager.GetString("ThumbnailFileFilter", resourceCulture); }
+		}
+
 		internal static string Unavailable
 		{
 			get { return ResourceManager.GetString("Unavailable", resourceCulture); }
