@@ -8,9 +8,9 @@ using System.Windows.Input;
 namespace LanviRo.Desktop.Controls.WPF
 {
     public enum RepeatStyle {
-        Off,
-        All,
-        Single
+        Unrepeated,
+        RepeatAll,
+        RepeatOne
     }
 
     public interface IMediaPlayerView

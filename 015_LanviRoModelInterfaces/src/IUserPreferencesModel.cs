@@ -3,7 +3,6 @@ namespace LanviRo.Model.Interfaces
 	using System;
 	using System.Collections.Generic;
 	using System.Windows.Forms;
-	using lanviRoCommon;
 	using Solbenex.Components.Common;
 
 	public interface IUserPreferencesModel

@@ -6,7 +6,6 @@ using Ninject.Core.Binding;
 using LanviRo.Plugins.Common;
 using LanviRo.Publishing.FlickrPlugin;
 using LanviRo.Publishing.YouTubePlugin;
-using lanviRo.Plugins.YouTubeUpload;
 using System.Runtime;
 using System.Runtime.Serialization;
 using Ninject.Conditions;
@@ -14,7 +13,6 @@ using Ninject.Core.Parameters;
 using Ninject.Core.Infrastructure;
 using Ninject.Core.Binding.Syntax;
 using Ninject.Core.Behavior;
-using LanviRo.Model.Interfaces.Enums;
 
 namespace LanviRo.Publishing.Plugins
 {

@@ -13,7 +13,7 @@ namespace Solbenex.Repository
         /// Copies the items into a new list of another type; an item that is not of that type
         /// throws InvalidCastException.
         /// </summary>
-        public static List<TOut> Covariant<TIn, TOut>(IEnumerable<TIn> items)
+        public static List<TOut> Covariant<TIn, TOut>(this IEnumerable<TIn> items)
         {
             List<TOut> result = new List<TOut>();
             foreach (TIn item in items)
@@ -26,7 +26,7 @@ namespace Solbenex.Repository
         /// <summary>
         /// Copies the items that match into a new list.
         /// </summary>
-        public static List<T> Filter<T>(IEnumerable<T> items, Predicate<T> match)
+        public static List<T> Filter<T>(this IEnumerable<T> items, Predicate<T> match)
         {
             return Filter<T, T>(items, match);
         }
@@ -34,7 +34,7 @@ namespace Solbenex.Repository
         /// <summary>
         /// Copies the items that match into a new list of another type they are cast to.
         /// </summary>
-        public static List<TOut> Filter<TIn, TOut>(IEnumerable<TIn> items, Predicate<TIn> match)
+        public static List<TOut> Filter<TIn, TOut>(this IEnumerable<TIn> items, Predicate<TIn> match)
         {
             List<TOut> result = new List<TOut>();
             foreach (TIn item in items)
@@ -51,7 +51,7 @@ namespace Solbenex.Repository
         /// Converts each item into a new list. An item converted to null is left out, so a
         /// converter can drop items by returning null.
         /// </summary>
-        public static List<TOut> Transform<TIn, TOut>(IEnumerable<TIn> items, Converter<TIn, TOut> converter)
+        public static List<TOut> Transform<TIn, TOut>(this IEnumerable<TIn> items, Converter<TIn, TOut> converter)
         {
             List<TOut> result = new List<TOut>();
             foreach (TIn item in items)
@@ -68,7 +68,7 @@ namespace Solbenex.Repository
         /// <summary>
         /// Returns the first item that matches, or the default (null) when none does.
         /// </summary>
-        public static T Find<T>(IEnumerable<T> items, Predicate<T> match)
+        public static T Find<T>(this IEnumerable<T> items, Predicate<T> match)
         {
             foreach (T item in items)
             {

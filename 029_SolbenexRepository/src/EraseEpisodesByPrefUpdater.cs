@@ -35,7 +35,7 @@ namespace Solbenex.Repository
             IList<IPodcastMedia> episodes = null;
             switch (sp.Data.UpdateStrategy)
             {
-                case PersistentMediaLibrary.UpdateStrategyData.KeepLatestEpisodeIHaventPlayed:
+                case PersistentMediaLibrary.UpdateStrategyData.KeepUnplayedEpisodes:
                     episodes = PLMediaUtil.GetSortedPodcastEpisodes(podcast);
                     // The sorted list ends with the newest episode, so the loops walk from newest
                     // to oldest.
@@ -92,7 +92,7 @@ namespace Solbenex.Repository
                         }
                     }
                     break;
-                case PersistentMediaLibrary.UpdateStrategyData.KeepEpisodesLessThanbeen:
+                case PersistentMediaLibrary.UpdateStrategyData.KeepEpisodesYoungerThan:
                     {
                         // Here the quantity counts days, for example 7 keeps episodes published
                         // within the last 7 days.
@@ -158,7 +158,7 @@ namespace Solbenex.Repository
                     episodesCopy.Add((IPodcastMedia)episode);
                 }
 
-                if (sp.Data.UpdateStrategy == PersistentMediaLibrary.UpdateStrategyData.KeepLatestEpisodeIHaventPlayed)
+                if (sp.Data.UpdateStrategy == PersistentMediaLibrary.UpdateStrategyData.KeepUnplayedEpisodes)
                 {
                     foreach (var episode in episodesCopy)
                     {
@@ -193,7 +193,7 @@ namespace Solbenex.Repository
                         }
                     }
                 }
-                else if (sp.Data.UpdateStrategy == PersistentMediaLibrary.UpdateStrategyData.KeepEpisodesLessThanbeen)
+                else if (sp.Data.UpdateStrategy == PersistentMediaLibrary.UpdateStrategyData.KeepEpisodesYoungerThan)
                 {
                     DateTime timeThreshold = DateTime.Now.Subtract(new TimeSpan(maxNumEpisodeToKeep, 0, 0, 0));
                     foreach (var episode in episodesCopy)

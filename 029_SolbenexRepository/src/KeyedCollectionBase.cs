@@ -33,6 +33,20 @@ namespace Solbenex.Repository {
 		}
 
 		/// <summary>
+		/// The position of the item whose key equals the given item's key, so a new instance of an
+		/// item finds the stored one; -1 when no item has that key.
+		/// </summary>
+		protected int FindItemIndex(TItem item) {
+			TKey key = GetKeyForItem(item);
+			for (int i = 0; i < Items.Count; i++) {
+				if (Comparer.Equals(GetKeyForItem(Items[i]), key)) {
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		/// <summary>
 		/// Sorts the collection
 		/// </summary>
 		/// <param name="comparer"></param>

@@ -109,7 +109,7 @@ namespace Solbenex.Repository {
 				// Resolved once and then cached. Podcast kinds look up the episode by media id;
 				// other kinds wrap the stored data.
 				if (media == null && ImportData.MediaData != null) {
-					if(ImportKind == ImportKind.Podcast || ImportKind == ImportKind.PodcastDirect) {
+					if(ImportKind == ImportKind.PodcastEpisode || ImportKind == ImportKind.PodcastEpisodeUserInitiated) {
 						media = ((IPodcastRepository)persistentLibraryRepository).GetEpisodeByMediaId(ImportData.MediaData.Id);
 					} else {
 						media = new PLMedia(ImportData.MediaData, persistentLibraryRepository);

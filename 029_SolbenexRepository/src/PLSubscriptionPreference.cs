@@ -36,7 +36,7 @@ namespace Solbenex.Repository
                 {
                     case Solbenex.PersistentMediaLibrary.UpdateStrategyData.KeepAll:
                         return UpdateStrategy.KeepAll;
-                    case Solbenex.PersistentMediaLibrary.UpdateStrategyData.KeepLatestEpisodeIHaventPlayed:
+                    case Solbenex.PersistentMediaLibrary.UpdateStrategyData.KeepUnplayedEpisodes:
                         return UpdateStrategy.KeepEpisodesIHaventPlayed;
                     case Solbenex.PersistentMediaLibrary.UpdateStrategyData.KeepLatestEpisodes:
                         // Quantities map to buckets: 1 or less gives one episode, 2–3 gives three,
@@ -54,7 +54,7 @@ namespace Solbenex.Repository
                             return UpdateStrategy.Keep7LatestEpisodes;
                         }
                         break;
-                    case Solbenex.PersistentMediaLibrary.UpdateStrategyData.KeepEpisodesLessThanbeen:
+                    case Solbenex.PersistentMediaLibrary.UpdateStrategyData.KeepEpisodesYoungerThan:
                         // Up to 7 days maps to the one-week choice; anything longer maps to the
                         // four-week choice, which is stored as 31 days.
                         if (subscriptionPrefData.StrategyQuantity <= 7)
@@ -87,14 +87,14 @@ namespace Solbenex.Repository
                         qty = 7;
                         break;
                     case UpdateStrategy.KeepEpisodesIHaventPlayed:
-                        updateStrategy = Solbenex.PersistentMediaLibrary.UpdateStrategyData.KeepLatestEpisodeIHaventPlayed;
+                        updateStrategy = Solbenex.PersistentMediaLibrary.UpdateStrategyData.KeepUnplayedEpisodes;
                         break;
                     case UpdateStrategy.KeepEpisodesLessThan4WeeksOld:
-                        updateStrategy = Solbenex.PersistentMediaLibrary.UpdateStrategyData.KeepEpisodesLessThanbeen;
+                        updateStrategy = Solbenex.PersistentMediaLibrary.UpdateStrategyData.KeepEpisodesYoungerThan;
                         qty = 31;
                         break;
                     case UpdateStrategy.KeepEpisodesLessThan7DaysOld:
-                        updateStrategy = Solbenex.PersistentMediaLibrary.UpdateStrategyData.KeepEpisodesLessThanbeen;
+                        updateStrategy = Solbenex.PersistentMediaLibrary.UpdateStrategyData.KeepEpisodesYoungerThan;
                         qty = 7;
                         break;
                     case UpdateStrategy.KeepAll:

@@ -1803,6 +1803,17 @@ namespace Solbenex.Repository
 			}
 		}
 
+		/// <summary>
+		/// A subscription's data gives a podcast, any other playlist data a plain playlist.
+		/// </summary>
+		private IPlaylist MakePlaylist(PlaylistData playlistData)
+		{
+			IPodcastData podcastData = playlistData as IPodcastData;
+			if (podcastData != null)
+				return new PLPodcast(podcastData, sessionFactory, this);
+			return new PLPlaylist(playlistData, this.playlistDataAccess, this.playlistThumbnailAccess, this);
+		}
+
 		private PLMedia MakeMedia(MediaData mediaData)
 		{
 			if (mediaData is PodcastEpisode)

@@ -16,6 +16,7 @@ using Solbenex.PersistentMediaLibrary;
 using LanviRo.Services;
 using NHibernate;
 using NHibernate.Criterion;
+using StreamUtility = Solbenex.Components.Common.StreamUtility;
 
 #pragma warning disable 1591
 

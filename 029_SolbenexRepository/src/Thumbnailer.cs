@@ -89,6 +89,15 @@ namespace Solbenex.Repository
         }
 
         /// <summary>
+        /// A library podcast's picture, made from its feed image by the metadata generator (the
+        /// default podcast picture is returned meanwhile).
+        /// </summary>
+        internal Thumbnail GetThumbnail(PLPodcast podcast, ThumbnailUpdated<IPlaylist> thumbnailUpdated)
+        {
+            return MetadataGenerator.Instance.GetThumbnail(podcast, thumbnailUpdated);
+        }
+
+        /// <summary>
         /// The album's artwork, cached in memory until the album changes; null when it has none.
         /// Encrypted artwork is read through GResourceAdapter.
         /// </summary>

@@ -15,6 +15,8 @@ using Solbenex.Components.DeviceAdapters;
 using Solbenex.Components.Device;
 using LanviRo.PodcastClient;
 using FileFormat = Solbenex.Components.Common.FileFormat;
+using ImageEncoding = Solbenex.Components.Common.ImageEncoding;
+using AudioEncoding = Solbenex.Components.Common.AudioEncoding;
 
 namespace Solbenex.Repository
 {
@@ -264,7 +266,7 @@ namespace Solbenex.Repository
                     {
                         // Bitrate is in bits per second, so a 200 s track at 128000 gives 200 *
                         // 128000 / 8 = 3,200,000 bytes.
-                        destinationSize = (UInt64)((metadata.Duration.TotalSeconds * bitRate) / 8d);
+                        destinationSize = (UInt64)((metadata.Duration.Seconds * bitRate) / 8d);
                     }
                 }
             }

@@ -15,6 +15,10 @@ namespace Solbenex.Repository {
 	using SharePodLib.Parsers.iTunesDB;
 	using SharePodLib.IPodDevice.FileSystems;
 	using MediaType = Solbenex.Components.Common.MediaType;
+	using FileFormat = Solbenex.Components.Common.FileFormat;
+	using VideoEncoding = Solbenex.Components.Common.VideoEncoding;
+	using AudioEncoding = Solbenex.Components.Common.AudioEncoding;
+	using ImageEncoding = Solbenex.Components.Common.ImageEncoding;
 
 	using LanviRo;
 

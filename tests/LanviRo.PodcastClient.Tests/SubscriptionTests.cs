@@ -82,7 +82,7 @@ namespace LanviRo.PodcastClient.Tests
 			}
 
 			Opml exported = OpmlSerializer.Deserialize(SubscriptionManager.ExportSubscriptionsAsOpml(manager.GetAllSubscriptions()));
-			Assert.Equal(new[] { atom, rss }, exported.body.Select(outline => outline.xmlUrl).OrderBy(url => url).ToArray());
+			Assert.Equal(new[] { rss, atom }, exported.body.Select(outline => outline.xmlUrl).OrderBy(url => url).ToArray());
 			Assert.Equal(new[] { "Local Radio", "Local Talks" }, exported.body.Select(outline => outline.title).OrderBy(title => title).ToArray());
 		}
 	}

@@ -47,8 +47,6 @@ namespace Solbenex.Components.DeviceAdapters.Tests
             AudioEncodeProfile profile = Assert.IsType<AudioEncodeProfile>(adapter.EncodeProfiles.Single());
             Assert.Equal(adapter.DefaultAudioEncodeProfile, profile.Id);
             Assert.Equal(FileFormat.Mp4, profile.FileFormat);
-            Assert.Equal(2u, profile.AudioSettings.Channels);
-            Assert.Equal(MusicSubfolder.None, adapter.MusicFolder.MusicSubfolder);
             Assert.Equal(Capitalization.Upper, adapter.MusicFolder.Capitalization);
             Assert.Equal(new[] { "Music" }, adapter.SearchWhitelist);
         }

@@ -13,6 +13,11 @@ namespace Solbenex.Components.Common
 		private static readonly string[] unknownValues = { "<unknown>", "unknown", "unknown artist", "unknown album" };
 
 		/// <summary>
+		/// The placeholder stored for a missing album name or artist.
+		/// </summary>
+		private const string UnknownValue = "<unknown>";
+
+		/// <summary>
 		/// True for a missing tag: null, blank, or a placeholder such as "&lt;unknown&gt;" or
 		/// "Unknown Artist" (case ignored).
 		/// </summary>
@@ -48,6 +53,42 @@ namespace Solbenex.Components.Common
 				}
 				return id.ToString();
 			}
+		}
+
+		/// <summary>
+		/// The album name as albums are stored: a missing name becomes "&lt;unknown&gt;".
+		/// </summary>
+		public static string GetAlbumName(string albumName)
+		{
+			return IsUnknownValue(albumName) ? UnknownValue : albumName;
+		}
+
+		/// <summary>
+		/// The album artist as albums are stored: a missing artist becomes "&lt;unknown&gt;".
+		/// </summary>
+		public static string GetAlbumArtist(string albumArtist)
+		{
+			return IsUnknownValue(albumArtist) ? UnknownValue : albumArtist;
+		}
+
+		/// <summary>
+		/// True for a file name that, without its extension, is 32 hexadecimal digits (an MD5 hash
+		/// as ComputeAlbumId gives).
+		/// </summary>
+		public static bool HasMD5Format(string fileName)
+		{
+			if (string.IsNullOrEmpty(fileName))
+				return false;
+
+			string name = System.IO.Path.GetFileNameWithoutExtension(fileName);
+			if (name.Length != 32)
+				return false;
+			foreach (char c in name)
+			{
+				if (!Uri.IsHexDigit(c))
+					return false;
+			}
+			return true;
 		}
 
 		private static string Normalize(string value)

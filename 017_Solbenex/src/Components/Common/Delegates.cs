@@ -1,7 +1,7 @@
 namespace Solbenex.Components.Common
 {
 	/// <summary>
-	/// Reports progress of a long operation, from 0 to 100.
+	/// Reports progress of a long operation, from 0 to 1.
 	/// </summary>
 	public delegate void ProgressDelegate(double percentComplete);
 

@@ -8,7 +8,7 @@ namespace Solbenex.Components.Common
 
 		/// <summary>
 		/// Copies the source stream from its current position to its end into the sink. The length
-		/// is only used to report progress (0 to 100); with a length of 0 or less, the source's own
+		/// is only used to report progress (0 to 1); with a length of 0 or less, the source's own
 		/// length is used when it can seek, otherwise no progress is reported.
 		/// </summary>
 		public static void CopyStream(Stream source, Stream sink, long sourceLength, ProgressDelegate progress)
@@ -27,7 +27,7 @@ namespace Solbenex.Components.Common
 				copied += read;
 				if (progress != null && sourceLength > 0)
 				{
-					progress(System.Math.Min(100.0, copied * 100.0 / sourceLength));
+					progress(System.Math.Min(1.0, (double)copied / sourceLength));
 				}
 			}
 		}

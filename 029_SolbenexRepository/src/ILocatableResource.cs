@@ -1,0 +1,13 @@
+using System;
+
+namespace Solbenex.Repository
+{
+    /// <summary>
+    /// A device file or resource that has an address of its own (a file path as a URI), so it can
+    /// be read in place instead of through its stream.
+    /// </summary>
+    public interface ILocatableResource
+    {
+        Uri Location { get; }
+    }
+}
