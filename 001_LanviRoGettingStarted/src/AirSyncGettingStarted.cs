@@ -10,7 +10,7 @@ using LanviRo.GettingStarted.Properties;
 namespace LanviRo.GettingStarted
 {
 	[GettingStartedPlugIn("D80CC691-5E6F-40c9-8969-62631D44738D")]
-	public class AirSyncGettingStarted : GettingStartedControl
+	public partial class AirSyncGettingStarted : GettingStartedControl
 	{
 		private const int RENDER_WIDTH = 700;
 

@@ -13,7 +13,7 @@ namespace Solbenex.Components.Device {
     /// <summary>
     /// Wraps one FileInfo. FullPath is relative to the drive root and uses forward slashes.
     /// </summary>
-    internal class MSCFile : IFile {
+    internal class MSCFile : IFile, ILocatableResource {
         #region # fields #
 
         private readonly FileInfo fileInfo;

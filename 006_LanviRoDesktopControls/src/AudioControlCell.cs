@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using LanviRo.Desktop.Library;
 
 namespace LanviRo.Desktop.Controls
 {

@@ -5,15 +5,12 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 using LanviRo.Desktop.Controls.Properties;
-using LanviRo.Desktop.Interfaces;
 using LanviRo.Infrastructure.Themes;
 using Solbenex;
 using Solbenex.Components;
 using Solbenex.Components.Common;
 using LanviRo.Model.Implementation;
 using Solbenex.Repository;
-using Solbenex.Repository.Interfaces;
-using Solbenex.Xml;
 
 namespace LanviRo.Desktop.Controls {
 	public struct TrackPurchase : IPurchase {

@@ -3,5 +3,5 @@ namespace LanviRo.Desktop.Controls
     /// <summary>
     /// Badge shown for the current playback state.
     /// </summary>
-    public enum PlaybackBadge { Stopped, Paused, Playing };
+    public enum PlaybackBadge { Stopped, Paused, Playing, None = Stopped, Pause = Paused, Play = Playing };
 }

@@ -9,9 +9,6 @@ using Solbenex.Components.Common;
 using Solbenex.Components.iTunes;
 using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
-using CoreServices;
-using LanviRo.Infrastructure.Implementation;
-using LanviRo.Infrastructure.Interfaces;
 using LanviRo.Model.Interfaces;
 using LanviRo.Model.Implementation;
 

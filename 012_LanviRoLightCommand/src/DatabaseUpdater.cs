@@ -2,7 +2,6 @@ using System.IO;
 using System.Threading;
 using System.Windows.Input;
 using Solbenex.Components.Common;
-using Solbenex.Components.Tasks;
 using Solbenex.Components.iTunes;
 using Solbenex.PersistentMediaLibrary;
 using LanviRo.Model.Implementation;

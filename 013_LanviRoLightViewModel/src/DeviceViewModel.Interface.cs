@@ -2,10 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Media.Imaging;
 using System.Windows;
-using Repository.Hardware;
-using Solbenex.Components.Common.Util;
-using SyncEngine;
-using SyncEngine.Event;
 using LanviRo.Light.ViewModel.Properties;
 using LanviRo.Model.Interfaces;
 using LanviRo.Model.Implementation;
@@ -14,7 +10,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System.Drawing;
 using GalaSoft.MvvmLight.Threading;
-using Solbenex.Components.Workers;
 
 namespace LanviRo.Light.ViewModel
 {

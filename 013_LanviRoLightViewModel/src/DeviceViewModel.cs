@@ -15,10 +15,6 @@ using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using Solbenex.Common.SyncSetting;
-using Solbenex.Components.Ipod;
-using Solbenex.Components.Input;
-using Solbenex.Components.Util;
 using Solbenex.Components.Common;
 using Solbenex.Repository;
 

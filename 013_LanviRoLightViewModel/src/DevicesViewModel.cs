@@ -9,17 +9,13 @@ using System.Windows.Input;
 using System.Collections.Concurrent;
 using System.Windows.Threading;
 using Solbenex.Components.Common;
-using Solbenex.HW.Apple.Model;
 using Solbenex.Repository;
-using Solbenex.Sync;
 using System.Windows;
 
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 
-using LanviRo.Light.Common;
-using LanviRo.Light.Model;
 using LanviRo.Light.Command;
 using LanviRo.Light.ViewModel.Properties;
 using LanviRo.Model.Interfaces;

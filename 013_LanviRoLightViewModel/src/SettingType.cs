@@ -5,6 +5,12 @@ namespace LanviRo.Light.ViewModel
         Device,
         Music,
         Videos,
-        Photos
+        Photos,
+
+        // Pages that SettingTypeToHeightConverter sizes.
+        SelectSource,
+        NonUniqueMedia,
+        LicenseInformation,
+        EULA
     }
 }

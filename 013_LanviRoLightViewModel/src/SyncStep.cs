@@ -8,6 +8,10 @@ namespace LanviRo.Light.ViewModel
         Deletion,
         Metadata,
         Export,
-        Finalizing
+        Finalizing,
+
+        // Names the step views read for the steps above.
+        Importing = Import,
+        Exporting = Export
     }
 }

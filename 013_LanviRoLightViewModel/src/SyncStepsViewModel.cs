@@ -153,7 +153,7 @@ namespace LanviRo.Light.ViewModel {
         }
 
         internal string CurrentStepLabel {
-            get { return SyncStepBase.GetLabel(currentStep); }
+            get { return SyncStepBase.GetLabel(currentStep, 0); }
         }
 
         internal void Reset() {

@@ -1,7 +1,7 @@
 using GalaSoft.MvvmLight.Command;
 using Solbenex.Repository;
 using Solbenex.SyncEngine;
-using Solbenex.SyncEngine.Synchronizer;
+using static Solbenex.SyncEngine.Synchronizer;
 using LanviRo.Infrastructure;
 using LanviRo.Light.Command;
 using LanviRo.Light.ViewModel.Properties;

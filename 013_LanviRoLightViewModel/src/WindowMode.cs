@@ -4,6 +4,11 @@ namespace LanviRo.Light.ViewModel
     {
         Show = 0,
         Manual,
-        Restore
+        Restore,
+
+        // Names the device window manager reads: a manual connect hands the connect window over
+        // to the device, and a restored device takes back its window without bringing it forward.
+        Replace = Manual,
+        Hidden = Restore
     }
 }

@@ -125,7 +125,7 @@ namespace LanviRo.Model.Implementation
             {
                 try
                 {
-                    return Math.Max(MediaRepository.TotalCapacity, 0);
+                    return Math.Max((long)MediaRepository.TotalCapacity, 0);
                 }
                 catch (Exception)
                 {
@@ -140,7 +140,7 @@ namespace LanviRo.Model.Implementation
             {
                 try
                 {
-                    return Math.Max(MediaRepository.FreeCapacity, 0);
+                    return Math.Max((long)MediaRepository.FreeCapacity, 0);
                 }
                 catch (Exception)
                 {

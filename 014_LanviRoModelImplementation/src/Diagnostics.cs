@@ -174,7 +174,7 @@ namespace LanviRo.Model.Implementation
                 {
                     MethodDelegate packageInformation = null;
 
-                    string deviceTag = Utilities.GetDatabaseFilename(device.MediaRepository);
+                    string deviceTag = Utilities.GetDatabaseFilename(device.MediaRepository, null);
 
                     zipFile.TryAddItem(GetGeneralInformation(device), deviceTag + "general.txt");
 

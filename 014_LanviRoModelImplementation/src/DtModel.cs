@@ -24,6 +24,8 @@ namespace LanviRo.Model.Implementation
         readonly IUserPreferencesModel userPreferences;
         readonly IUserModel userModel;
         readonly DeviceModel deviceModel;
+        readonly PlayerSettings playerSettings;
+        readonly PlayQueue playQueue;
         readonly JobQueue methodInvoker;
 
         bool disposed = false;
@@ -38,6 +40,8 @@ namespace LanviRo.Model.Implementation
             userPreferences = new UserPreferencesModel(userModel);
             mediaLibrary = new PersistentMediaLibraryModel();
             deviceModel = new DeviceModel();
+            playerSettings = new PlayerSettings(userPreferences);
+            playQueue = new PlayQueue();
             methodInvoker = new JobQueue("DtModel");
 
             // Runs once per process, because the constructor runs only through the guarded
@@ -69,7 +73,12 @@ namespace LanviRo.Model.Implementation
                     lock (singletonLock)
                     {
                         if (instance == null)
+                        {
                             instance = new DtModel();
+                            // The library opens once the model is reachable, since Start reads
+                            // the user and preferences through Instance.
+                            instance.mediaLibrary.Start();
+                        }
                     }
                 }
                 return instance;
@@ -94,6 +103,16 @@ namespace LanviRo.Model.Implementation
         public DeviceModel DeviceManager
         {
             get { return deviceModel; }
+        }
+
+        public PlayerSettings PlayerSettings
+        {
+            get { return playerSettings; }
+        }
+
+        public PlayQueue PlayQueue
+        {
+            get { return playQueue; }
         }
 
         public SyncSourceSet CreateSyncSource(IDevice device)

@@ -6,7 +6,7 @@ using LanviRo.Model.Interfaces;
 using Solbenex.Components.Common;
 using Solbenex.Repository;
 using Solbenex.SyncEngine;
-using Solbenex.SyncEngine.Synchronizer;
+using static Solbenex.SyncEngine.Synchronizer;
 
 namespace LanviRo.Model.Implementation
 {

@@ -16,8 +16,9 @@ namespace LanviRo.Model.Implementation
 		{
 			// Singletons share one instance for the whole kernel; unmarked bindings give a new
 			// instance on each request.
-			Bind<IUserModel> ().To<UserModel> ().Using<SingletonBehavior> ();
-			Bind<IDeviceModel> ().To<DeviceModel> ().Using<SingletonBehavior> ();
+			// The user and device models are the ones DtModel holds, so both reach one instance.
+			Bind<IUserModel> ().ToMethod (context => DtModel.Instance.User).Using<SingletonBehavior> ();
+			Bind<IDeviceModel> ().ToMethod (context => DtModel.Instance.DeviceManager).Using<SingletonBehavior> ();
 			Bind<IApplicationSettingModel> ().To<ApplicationSettingModel> ().Using<SingletonBehavior> ();
 			Bind<IWindowsRegistryUserPreferencesModel> ().To<WindowsRegistryUserPreferencesModel> ().Using<SingletonBehavior> ();
 			Bind<IFormStateModel> ().To<FormStateModel> ();

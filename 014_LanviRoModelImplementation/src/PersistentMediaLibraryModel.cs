@@ -59,6 +59,8 @@ namespace LanviRo.Model.Implementation
             DtModel.Instance.User.Shutdown += userModel_Shutdown;
 
             IUserPreferencesModel prefs = DtModel.Instance.UserPreferences;
+            // Library folders kept by older versions are taken over before the paths are read.
+            SQLCERetirement.Migrate(prefs);
 
             PLRepositoryCreateInfo createInfo = new PLRepositoryCreateInfo {
                 VideosPath = prefs.GetDefaultPathFor(MediaType.Video),
@@ -120,7 +122,7 @@ namespace LanviRo.Model.Implementation
         public void AdobtITunesChanges()
         {
             // only proceed if we are initialized or better
-            if( ITunesPlaylistImportConflictHandler != null && (int) LoadingState >= (int) LoadingState.Ready )
+            if( ITunesPlaylistImportConflictHandler != null && (int) LoadingState >= (int) LoadingState.LoadingDone )
             {
                 DateTime fileModDate = iTunesUtility.TryGetXmlLibraryFileModDate();
                 // The stored time is advanced before the async import is queued. A second call
@@ -242,15 +244,15 @@ namespace LanviRo.Model.Implementation
         public void LoadingStatus(LoadingState state, string item, int percent, LibraryStatistics stats)
         {
             // Statistics flags only accumulate and are never cleared here. Load-failure flags are
-            // added once loading reaches MediaLoaded or later, based on failures counted by the
+            // added once loading reaches LoadingDone or later, based on failures counted by the
             // notifiers.
             LibraryStats |= stats;
-            if( (int) state >= (int) LoadingState.MediaLoaded )
+            if( (int) state >= (int) LoadingState.LoadingDone )
             {
                 if( mediaLoadFailures > 0 )
-                    LibraryStats |= LibraryStatistics.MediaLoadFailures;
+                    LibraryStats |= LibraryStatistics.MediaLoadFailure;
                 if( playlistLoadFailures > 0 )
-                    LibraryStats |= LibraryStatistics.PlaylistLoadFailures;
+                    LibraryStats |= LibraryStatistics.PlaylistLoadFailure;
             }
 
             // This runs on whichever thread the repository reports progress from. Handlers that
@@ -661,14 +663,14 @@ namespace LanviRo.Model.Implementation
             {
                 switch( importerId )
                 {
-                    case PLImporterID.ITunesImporter:
+                    case PLImporterID.ITunes:
                         // For iTunes, protected media are passed along with the playlist reimport.
                         List<Predicate<PLMedia>> predicates = new List<Predicate<PLMedia>>(1) { media => media.Protected };
                         IList<PLMedia> protectedIPodMedia = GetFilteredMedia(predicates, null, null);
                         persistentLibraryRepository.ReimportITunesPlaylists(onPlaylistImportConflict, protectedIPodMedia, plProgress);
                         break;
 
-                    case PLImporterID.WMPImporter:
+                    case PLImporterID.WMP:
                         persistentLibraryRepository.ReimportWmpPlaylists(onPlaylistImportConflict, plProgress);
                         break;
 

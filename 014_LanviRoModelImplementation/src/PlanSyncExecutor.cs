@@ -25,7 +25,7 @@ namespace LanviRo.Model.Implementation {
 			return ExecuteSyncPlanning(synchronizer, () => synchronizer.PlanCopyToDesktop(progress));
 		}
 		
-		private static SyncPlan ExecuteSyncPlanning(Synchronizer synchronizer, MethodDelegate<SyncPlan> plan) {
+		private static SyncPlan ExecuteSyncPlanning(Synchronizer synchronizer, Func<SyncPlan> plan) {
 			try {
 				return plan();
 			} catch (CancelException) {

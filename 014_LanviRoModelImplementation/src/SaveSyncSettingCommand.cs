@@ -9,9 +9,14 @@ namespace LanviRo.Model.Implementation {
 	/// <summary>
 	/// Writes a device's sync settings locally and on the device.
 	/// </summary>
-	public class SaveSyncSettingCommand : CancelableCommandBase {
+	public class SaveSyncSettingCommand : CancelableCommandBase, ISaveSyncSettingCommand {
 		
-		public IDevice Device { get; private set; }
+		public IDevice Device { get; set; }
+
+		public ISyncSettings SyncSettings { get; set; }
+
+		public SaveSyncSettingCommand() {
+		}
 
 		public SaveSyncSettingCommand(IDevice device) {
 			Device = device;
@@ -51,7 +56,7 @@ namespace LanviRo.Model.Implementation {
 
 			var repoStore = Device.MediaRepository as IRecordStorage;
 			var serializer = new RecordStorageSerializer(repoStore);
-			serializer.Set<ISyncSettings>(DtModel.Instance.User.Id, Device.SyncSettings, RecordStorageSerializer.SerializeFormat.BinaryBase64);
+			serializer.Set<ISyncSettings>(DtModel.Instance.User.Id, Device.SyncSettings, RecordStorageSerializer.SerializeFormat.Binary);
 		}
 	}
 }

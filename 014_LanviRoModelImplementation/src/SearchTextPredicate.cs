@@ -17,13 +17,13 @@ namespace LanviRo.Model.Implementation {
 		}
 		
 		public bool Match(IMedia media) {
-			if (((filterItems & FilterItems.ALL) == FilterItems.ALL) || String.IsNullOrEmpty(searchText)) {
+			if (((filterItems & FilterItems.None) == FilterItems.None) || String.IsNullOrEmpty(searchText)) {
 				return true;
 			}
 			// match search text
 			String lSearchText = searchText.ToLower(CultureInfo.CurrentCulture);
 			bool flag = false;
-			if ((filterItems & FilterItems.Title) == FilterItems.Title) {
+			if ((filterItems & FilterItems.Name) == FilterItems.Name) {
 				flag = media.Title.ToLower(CultureInfo.CurrentCulture).Contains(lSearchText);
 			}
 			if (!flag && ((filterItems & FilterItems.Artist) == FilterItems.Artist)) {

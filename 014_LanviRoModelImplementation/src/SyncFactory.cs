@@ -205,9 +205,9 @@ namespace LanviRo.Model.Implementation
             {
                 switch(syncSetting.EpisodeFilterOption)
                 {
-                    case EpisodeFilterOption.One:
-                    case EpisodeFilterOption.Three:
-                    case EpisodeFilterOption.Seven:
+                    case EpisodeFilterOption.Latest:
+                    case EpisodeFilterOption.ThreeLatest:
+                    case EpisodeFilterOption.SevenLatest:
                         // The episodes are copied so GetLatestEpisodes works on its own list and
                         // the sorted podcast list is left unchanged.
                         var mediaListCopy = new List<IMedia>();
@@ -217,12 +217,12 @@ namespace LanviRo.Model.Implementation
                         }
                         mediaList.AddRange(GetLatestEpisodes(device, mediaListCopy, ToMostRecentCount(syncSetting.EpisodeFilterOption)));
                         break;
-                    case EpisodeFilterOption.PublishedSinceAWeek:
-                    case EpisodeFilterOption.PublishedSinceThreeWeeks:
+                    case EpisodeFilterOption.NotOlderThanSevenDays:
+                    case EpisodeFilterOption.NotOlderThanThreeWeeks:
                         mediaList.AddRange(GetEpisodesPublishedSince(device, podcastList, ToPublicationDate(syncSetting.EpisodeFilterOption)));
                         break;
                     // This option keeps only episodes that have never been played.
-                    case EpisodeFilterOption.TotallyLame:
+                    case EpisodeFilterOption.NotPlayed:
                         mediaList.AddRange(GetEpisodesNotPlayed(device, podcastList));
                         break;
                 }
@@ -312,7 +312,7 @@ namespace LanviRo.Model.Implementation
 
         private static bool IsMediaSyncable(IDevice device, IMedia episode)
         {
-            return episode.Status == MediaStatus.Good && CanInsertMedia(device, episode);
+            return episode.Status == MediaStatus.Downloaded && CanInsertMedia(device, episode);
         }
 
         /// <summary>
@@ -340,11 +340,11 @@ namespace LanviRo.Model.Implementation
         {
             switch (option)
             {
-                case EpisodeFilterOption.One:
+                case EpisodeFilterOption.Latest:
                     return 1;
-                case EpisodeFilterOption.Three:
+                case EpisodeFilterOption.ThreeLatest:
                     return 3;
-                case EpisodeFilterOption.Seven:
+                case EpisodeFilterOption.SevenLatest:
                     return 7;
                 // Unknown options fall back to the single most recent episode.
                 default:
@@ -356,9 +356,9 @@ namespace LanviRo.Model.Implementation
         {
             switch (option)
             {
-                case EpisodeFilterOption.PublishedSinceAWeek:
+                case EpisodeFilterOption.NotOlderThanSevenDays:
                     return DateTime.Now - TimeSpan.FromDays(7);
-                case EpisodeFilterOption.PublishedSinceThreeWeeks:
+                case EpisodeFilterOption.NotOlderThanThreeWeeks:
                     // Three weeks means 21 days back from now.
                     return DateTime.Now - TimeSpan.FromDays(3 * 7);
                 default:

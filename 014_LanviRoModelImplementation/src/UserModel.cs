@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Solbenex.Components.Common;
+using LanviRo.Infrastructure.Data;
 using LanviRo.Model.Implementation.Properties;
 using LanviRo.Model.Interfaces;
 
@@ -97,6 +98,31 @@ namespace LanviRo.Model.Implementation
         {
             ErrorLog.Default.WriteMessage("Shutdown model...");
             Shutdown(this, EventArgs.Empty);
+        }
+
+        public string PicturesRootPath { get; private set; }
+
+        public string MusicRootPath { get; private set; }
+
+        public string VideosRootPath { get; private set; }
+
+        /// <summary>
+        /// Reads the root folders this user had in the retired local database; the paths stay
+        /// unset when the user has no such database or no row in it.
+        /// </summary>
+        public void LoadMediaPaths()
+        {
+            ILocalDatabase database = LocalDatabase.Instance;
+            if (!database.SetDBConnectionString(userId))
+                return;
+
+            MediaPath mediaPath = database.LoadMediaPath();
+            if (mediaPath == null)
+                return;
+
+            PicturesRootPath = mediaPath.PhotoPath;
+            MusicRootPath = mediaPath.AudioPath;
+            VideosRootPath = mediaPath.VideoPath;
         }
 
         #endregion

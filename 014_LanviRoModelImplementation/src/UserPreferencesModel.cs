@@ -9,7 +9,7 @@ using LanviRo.Model.Interfaces;
 using Solbenex.Components.Common;
 using Solbenex.Components.Crypto;
 using Solbenex.Components.iTunes;
-using LibrarySource = Solbenex.Components.Common.LibrarySource;
+using LibrarySource = LanviRo.Model.Interfaces.LibrarySource;
 
 namespace LanviRo.Model.Implementation
 {
@@ -178,7 +178,7 @@ namespace LanviRo.Model.Implementation
             musicPlayerVolume = 50;  //Default is 50 percent
             musicPlayerVolumeMute = false;
             thumbnailIconSize = 50;
-            syncResultsShowOption = SyncResultsShowOption.OnlyIfThereAreFailures;
+            syncResultsShowOption = SyncResultsShowOption.ShowErrors;
 
             formStateModels = null;
             dirtyItems = 0;
@@ -287,7 +287,7 @@ namespace LanviRo.Model.Implementation
             if (!ColumnStateModel.IsVald(plPlaylistColumnState))
             {
                 plPlaylistColumnState = new ColumnStateModel();
-                plPlaylistColumnState.SortColumn = ColumnId.trackNum;
+                plPlaylistColumnState.SortColumn = ColumnId.TrackNumber;
             }
             if (!ColumnStateModel.IsVald(devicePicturesColumnState))
                 devicePicturesColumnState = new ColumnStateModel();
@@ -318,10 +318,10 @@ namespace LanviRo.Model.Implementation
             }
 
             // A stored NotSet is mapped to the same value the constructor uses,
-            // OnlyIfThereAreFailures.
+            // ShowErrors.
             if (syncResultsShowOption == SyncResultsShowOption.NotSet)
             {
-                syncResultsShowOption = SyncResultsShowOption.OnlyIfThereAreFailures;
+                syncResultsShowOption = SyncResultsShowOption.ShowErrors;
             }
 
             if (String.IsNullOrEmpty(friendlyUpnpName))
@@ -1394,7 +1394,7 @@ namespace LanviRo.Model.Implementation
 
                 // verify we can access the path
                 LibrarySourceError error = VerifyPath(path);
-                if (error == LibrarySourceError.NoError)
+                if (error == LibrarySourceError.None)
                 {
                     // add the new item
                     sources.Add(new LibrarySource
@@ -1440,11 +1440,11 @@ namespace LanviRo.Model.Implementation
         /// <returns>NoError or an error type</returns>
         private static LibrarySourceError VerifyPath(string path)
         {
-            var err = LibrarySourceError.NoError;
+            var err = LibrarySourceError.None;
 
             if (!Directory.Exists(path))
             {
-                err = LibrarySourceError.AccessError;
+                err = LibrarySourceError.PathMissing;
             }
             else if (path.Length > 240)  // keep some room for <newfoldername> in //?/ path
             {

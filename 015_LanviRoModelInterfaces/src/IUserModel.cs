@@ -20,5 +20,15 @@ namespace LanviRo.Model.Interfaces
 
         void PrepareModelForShutdown();
         void ShutdownModel();
+
+        /// <summary>
+        /// Reads the media root folders kept by older versions in the local database into the
+        /// three root path properties.
+        /// </summary>
+        void LoadMediaPaths();
+
+        string PicturesRootPath { get; }
+        string MusicRootPath { get; }
+        string VideosRootPath { get; }
     }
 }

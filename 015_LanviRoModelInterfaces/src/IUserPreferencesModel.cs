@@ -205,6 +205,8 @@ namespace LanviRo.Model.Interfaces
 		ITunes,
 
 		WindowsMedia,
+
+		Playlist,
 	}
 
 	/// <summary>
@@ -214,6 +216,8 @@ namespace LanviRo.Model.Interfaces
 	[Flags]
 	public enum SyncResultsShowOption
 	{
+		NotSet = 0x00,
+
 		ShowSuccessful = 0x01,
 
 		ShowErrors = 0x02,

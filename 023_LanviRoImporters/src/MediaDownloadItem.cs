@@ -75,7 +75,7 @@ namespace LanviRo.Importers
                         ErrorLog.Default.WriteError(ex, "Unable to rename " + this.TempFilename + " to " + filename);
                         throw;
                     }
-                } while (!File.Exists(filename));
+                } while (File.Exists(this.TempFilename));
             }
             catch (Exception ex)
             {

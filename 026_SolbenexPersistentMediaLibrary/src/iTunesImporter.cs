@@ -60,6 +60,16 @@ namespace Solbenex.PersistentMediaLibrary
         }
 
         /// <summary>
+        /// The artwork iTunes keeps for the track with this persistent ID, or null when there is
+        /// none. The iTunes library (ITrack) gives no access to artwork, so callers fall back to the
+        /// artwork in the file's own tags.
+        /// </summary>
+        public static Thumbnail CreateThumbnail(string persistentId)
+        {
+            return null;
+        }
+
+        /// <summary>
         /// Finds the library entry a protected file was imported under before it moved: a record
         /// marked deleted with the same file name, size and protection. Null when there is none.
         /// </summary>

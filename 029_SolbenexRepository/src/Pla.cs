@@ -39,7 +39,7 @@ namespace Solbenex.Repository {
 		static public void Write(List<Item> items, Stream stream)
 		{
 			// The writer is flushed but not disposed, so the caller keeps ownership of the stream.
-			TextWriter writer = new StreamWriter(stream);
+			TextWriter writer = new StreamWriter(stream, Encoding.Unicode);
 			writer.WriteLine("PLP PLAYLIST");
 			writer.WriteLine("VERSION 1.20");
 			writer.WriteLine("");

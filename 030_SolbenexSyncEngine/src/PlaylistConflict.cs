@@ -99,6 +99,7 @@ namespace Solbenex.SyncEngine
             // Calling both removes the change from each side's plan, so neither change is applied.
             ResolveUsingDesktopChange();
             ResolveUsingDeviceChange();
+            Resolution = ConflictResolution.SkipConflict;
 
             // The playlist is listed in Skips so it stays out of the storage delta calculation for
             // the device.

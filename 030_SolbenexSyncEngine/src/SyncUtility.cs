@@ -27,17 +27,5 @@ namespace Solbenex.SyncEngine {
         public static void MoveElement<T>(this ObservableCollection<T> items, int oldIndex, int newIndex) {
             items.Move(oldIndex, newIndex);
         }
-
-        public static List<TOut> Transform<TIn, TOut>(this IEnumerable<TIn> items, Converter<TIn, TOut> converter) {
-            return CollectionExtension.Transform(items, converter);
-        }
-
-        public static IList<T> Filter<T>(this IEnumerable<T> items, Predicate<T> match) {
-            return CollectionExtension.Filter(items, match);
-        }
-
-        public static IEnumerable<TOut> Covariant<TIn, TOut>(this IEnumerable<TIn> items) {
-            return CollectionExtension.Covariant<TIn, TOut>(items);
-        }
     }
 }

@@ -162,6 +162,9 @@ namespace Ninject.Core
 
             try
             {
+                if (binding.Method != null)
+                    return binding.Method(context);
+
                 Type type = binding.Implementation;
                 IParameterCollection parameters = context.Parameters;
                 object unused;

@@ -142,5 +142,57 @@ namespace LanviRo.Model.Implementation.Properties {
                 this["WindowHandleId"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        [global::System.Configuration.SettingsProviderAttribute(typeof(global::Solbenex.Components.Common.RegistrySettingsProvider))]
+        public bool MigratedFromSQLCE {
+            get {
+                return ((bool)(this["MigratedFromSQLCE"]));
+            }
+            set {
+                this["MigratedFromSQLCE"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://address.yahoo.com/")]
+        [global::System.Configuration.SettingsProviderAttribute(typeof(global::Solbenex.Components.Common.RegistrySettingsProvider))]
+        public string YahooContactsAddress {
+            get {
+                return ((string)(this["YahooContactsAddress"]));
+            }
+            set {
+                this["YahooContactsAddress"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://people.live.com/")]
+        [global::System.Configuration.SettingsProviderAttribute(typeof(global::Solbenex.Components.Common.RegistrySettingsProvider))]
+        public string HotmailContactsAddress {
+            get {
+                return ((string)(this["HotmailContactsAddress"]));
+            }
+            set {
+                this["HotmailContactsAddress"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.google.com/contacts/")]
+        [global::System.Configuration.SettingsProviderAttribute(typeof(global::Solbenex.Components.Common.RegistrySettingsProvider))]
+        public string GmailContactsAddress {
+            get {
+                return ((string)(this["GmailContactsAddress"]));
+            }
+            set {
+                this["GmailContactsAddress"] = value;
+            }
+        }
     }
 }

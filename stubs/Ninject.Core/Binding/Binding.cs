@@ -19,6 +19,9 @@ namespace Ninject.Core.Binding
         /// <summary>The type built for the service; set by To&lt;T&gt;() or ToSelf().</summary>
         public Type Implementation { get; set; }
 
+        /// <summary>Set by ToMethod&lt;T&gt;(): builds the instance instead of a constructor.</summary>
+        public Func<IContext, object> Method { get; set; }
+
         /// <summary>Null for a binding that applies to every request.</summary>
         public ICondition<IContext> Condition { get; set; }
 

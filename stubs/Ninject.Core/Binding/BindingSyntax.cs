@@ -12,6 +12,9 @@ namespace Ninject.Core.Binding.Syntax
         IBindingConditionBehaviorSyntax To<T>();
 
         IBindingConditionBehaviorSyntax ToSelf();
+
+        /// <summary>The instance is what the method returns for the request's context.</summary>
+        IBindingConditionBehaviorSyntax ToMethod<T>(Func<IContext, T> method);
     }
 
     public interface IBindingConditionBehaviorSyntax : IBindingBehaviorSyntax
@@ -41,6 +44,15 @@ namespace Ninject.Core.Binding.Syntax
         public IBindingConditionBehaviorSyntax ToSelf()
         {
             return To(binding.Service);
+        }
+
+        public IBindingConditionBehaviorSyntax ToMethod<T>(Func<IContext, T> method)
+        {
+            if (!binding.Service.IsAssignableFrom(typeof(T)))
+                throw new ArgumentException(typeof(T).FullName + " is not assignable to " + binding.Service.FullName + ".");
+            binding.Implementation = typeof(T);
+            binding.Method = context => method(context);
+            return this;
         }
 
         public IBindingBehaviorSyntax Only(ICondition<IContext> condition)

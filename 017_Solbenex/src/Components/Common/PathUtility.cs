@@ -61,6 +61,28 @@ namespace Solbenex.Components.Common
 		}
 
 		/// <summary>
+		/// The media type of a media id made of a file path, then a dot and the file's creation
+		/// ticks (a device file's id): the type the path's extension stands for; MediaType.None for
+		/// a null id or one without a known extension.
+		/// </summary>
+		public static MediaType GetMediaTypeFromMediaId(string mediaId)
+		{
+			if (string.IsNullOrEmpty(mediaId))
+			{
+				return MediaType.None;
+			}
+
+			string path = mediaId;
+			int dot = path.LastIndexOf('.');
+			long ticks;
+			if (dot >= 0 && long.TryParse(path.Substring(dot + 1), out ticks))
+			{
+				path = path.Substring(0, dot);
+			}
+			return MetadataUtil.MediaTypeFromFile(path);
+		}
+
+		/// <summary>
 		/// The file format a file extension (with its dot, case ignored) stands for;
 		/// FileFormat.None for any other extension.
 		/// </summary>
@@ -134,6 +156,14 @@ namespace Solbenex.Components.Common
 				}
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// The path itself when nothing is there, else the first free "name (n).ext" beside it.
+		/// </summary>
+		public static string GetUniqueFilename(string path)
+		{
+			return CommonFunctions.GetNextAvailableFileName(path);
 		}
 
 		private static string Replace(string text, char[] characters, string replacement)

@@ -121,6 +121,17 @@ namespace Solbenex.Components.Common
 		}
 
 		/// <summary>
+		/// Draws the picture scaled into the rectangle.
+		/// </summary>
+		public void Draw(Graphics graphics, Rectangle rectangle)
+		{
+			lock (shared)
+			{
+				graphics.DrawImage(Image, rectangle);
+			}
+		}
+
+		/// <summary>
 		/// Replaces this thumbnail's picture with one drawn at the given size; clones keep theirs.
 		/// </summary>
 		public void Resize(Size size)

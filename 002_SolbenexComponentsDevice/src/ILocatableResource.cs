@@ -1,6 +1,6 @@
 using System;
 
-namespace Solbenex.Repository
+namespace Solbenex.Components.Device
 {
     /// <summary>
     /// A device file or resource that has an address of its own (a file path as a URI), so it can

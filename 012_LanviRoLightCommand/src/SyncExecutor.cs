@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using LanviRo.Desktop.Command;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using Ninject.Core.Parameters;
@@ -10,14 +9,22 @@ using System.Runtime.CompilerServices;
 using Solbenex.Components.Common;
 using Solbenex.SyncEngine;
 using Solbenex.Repository;
-using SyncAgent = Solbenex.SyncEngine.Synchronizer.SyncAgent;
-using SyncPhase = Solbenex.SyncEngine.Synchronizer.SyncPhase;
 using SyncTask = Solbenex.SyncEngine.Synchronizer.SyncTask;
 
-namespace LanviRo.Desktop.Classes
+namespace LanviRo.Model.Implementation
 {
 	public class SyncExecutor
 	{
+		private static readonly SyncExecutor instance = new SyncExecutor();
+
+		/// <summary>
+		/// The executor shared by every device view model of the Light program.
+		/// </summary>
+		public static SyncExecutor Instance
+		{
+			get { return instance; }
+		}
+
 		private readonly List<IExecuteSyncCommand> syncCommands = new List<IExecuteSyncCommand>();
 		private readonly object threadLock = new object();
 		IDevice syncDevice;
@@ -41,9 +48,9 @@ namespace LanviRo.Desktop.Classes
 		[method: MethodImpl( MethodImplOptions.Synchronized )]
 		public event EventHandler<DeviceEventArgs> SyncStart = delegate { };
 		[method: MethodImpl( MethodImplOptions.Synchronized )]
-		public event Solbenex.SyncEngine.Synchronizer.PhaseStartedHandler PhaseStarted = delegate { };
+		public event EventHandler<Solbenex.SyncEngine.Synchronizer.SyncPhaseEventArgs> PhaseStarted = delegate { };
 		[method: MethodImpl( MethodImplOptions.Synchronized )]
-		public event Solbenex.SyncEngine.Synchronizer.AgentChangedHandler AgentChanged = delegate { };
+		public event EventHandler<Solbenex.SyncEngine.Synchronizer.ResolveConflictsEventArgs> ResolvePlaylistConflict = delegate { };
 		[method: MethodImpl( MethodImplOptions.Synchronized )]
 		public event Solbenex.SyncEngine.Synchronizer.TaskStartedHandler<IMedia> MediaTaskStarted = delegate { };
 		[method: MethodImpl( MethodImplOptions.Synchronized )]
@@ -54,7 +61,7 @@ namespace LanviRo.Desktop.Classes
 
 		#region properties
 		/// <summary>
-		/// This is true only while the current command's status is Waiting or InProgress. A
+		/// This is true only while the current command's status is Initialized or Executing. A
 		/// finished command that has not been reset yet counts as not running.
 		/// </summary>
 		public bool Running
@@ -63,7 +70,7 @@ namespace LanviRo.Desktop.Classes
 			{
 				lock ( threadLock )
 				{
-					return executeSyncCommand != null && (executeSyncCommand.Status == ExecutionStatus.Waiting || executeSyncCommand.Status == ExecutionStatus.InProgress);
+					return executeSyncCommand != null && (executeSyncCommand.Status == ExecutionStatus.Initialized || executeSyncCommand.Status == ExecutionStatus.Executing);
 				}
 			}
 		}
@@ -144,7 +151,7 @@ namespace LanviRo.Desktop.Classes
 				syncCommand.CommandError += OnSyncError;
 				syncCommand.Progress += syncCommand_Progress;
 				syncCommand.PhaseStarted += syncCommand_PhaseStarted;
-				syncCommand.AgentChanged += syncCommand_AgentChanged;
+				syncCommand.ResolvePlaylistConflict += syncCommand_ResolvePlaylistConflict;
 				syncCommand.MediaTaskStarted += syncCommand_MediaTaskStarted;
 				syncCommand.PlaylistTaskStarted += syncCommand_PlaylistTaskStarted;
 				syncCommand.PodcastTaskStarted += syncCommand_PodcastTaskStarted;
@@ -178,14 +185,14 @@ namespace LanviRo.Desktop.Classes
 		}
 
 
-		void syncCommand_AgentChanged( SyncAgent agent )
+		void syncCommand_ResolvePlaylistConflict( object sender, Solbenex.SyncEngine.Synchronizer.ResolveConflictsEventArgs e )
 		{
-			AgentChanged( agent );
+			ResolvePlaylistConflict( sender, e );
 		}
 
-		void syncCommand_PhaseStarted( SyncPhase phase )
+		void syncCommand_PhaseStarted( object sender, Solbenex.SyncEngine.Synchronizer.SyncPhaseEventArgs e )
 		{
-			PhaseStarted( phase );
+			PhaseStarted( sender, e );
 		}
 
 		public void RemoveDevice( IDevice deviceToRemove )

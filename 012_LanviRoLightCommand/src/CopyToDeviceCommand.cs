@@ -6,12 +6,12 @@ using LanviRo.Infrastructure;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 
-namespace LanviRo.Desktop.Command
+namespace LanviRo.Model.Implementation
 {
     /// <summary>
     /// Copies media from one repository to another
     /// </summary>
-    internal class CopyToDeviceCommand : CancelableCommandBase, IExecuteSyncCommand
+    public class CopyToDeviceCommand : CancelableCommandBase, IExecuteSyncCommand
     {
         readonly IPlaylist playlist;
         readonly bool disableTranscoding;
@@ -19,16 +19,19 @@ namespace LanviRo.Desktop.Command
         /// <summary>
         /// The media sequence is copied into mediaList at construction, so later changes to the
         /// caller's sequence do not affect what is synced. A null playlist means only the media are
-        /// copied.
+        /// copied; null media means only the playlist is.
         /// </summary>
-        public CopyToDeviceCommand(IDevice device, IEnumerable<IMedia> mediaToCopy, IPlaylist playlist, bool disableTranscoding)
+        public CopyToDeviceCommand(IDevice device, IEnumerable<IMedia> mediaToCopy, IPlaylist playlist = null, bool disableTranscoding = false)
         {
             Device = device;
             this.playlist = playlist;
             this.disableTranscoding = disableTranscoding;
-            foreach (var media in mediaToCopy)
+            if (mediaToCopy != null)
             {
-                mediaList.Add(media);
+                foreach (var media in mediaToCopy)
+                {
+                    mediaList.Add(media);
+                }
             }
         }
 
@@ -89,7 +92,11 @@ namespace LanviRo.Desktop.Command
             if (playlist != null)
                 sources.Add(playlist);
 
-            Synchronizer synchronizer = DtModel.Instance.CreateSynchronizer(Device, sources, disableTranscoding);
+            // Transcoding follows the device's settings unless the caller turned it off.
+            Synchronizer synchronizer = disableTranscoding
+                ? new Synchronizer(new PLRepositoryForSyncing(DtModel.Instance.MediaLibrary), Device.MediaRepository, sources,
+                                   CommonFunctions.GetUserDesktopAppDataPath(), false, false)
+                : DtModel.Instance.CreateSynchronizer(Device, sources);
             
             //Define progress range
             ProgressDelegate planningProgress = new SubProgress(DeviceProgress, 0.0, 0.1).OnProgress;
@@ -127,9 +134,9 @@ namespace LanviRo.Desktop.Command
         /// </summary>
         public event System.EventHandler<SyncProgressEventArgs> Progress = 
             delegate { };
-        public event Solbenex.SyncEngine.Synchronizer.PhaseStartedHandler PhaseStarted = 
+        public event System.EventHandler<Solbenex.SyncEngine.Synchronizer.SyncPhaseEventArgs> PhaseStarted = 
             delegate { };
-        public event Solbenex.SyncEngine.Synchronizer.AgentChangedHandler AgentChanged = 
+        public event System.EventHandler<Solbenex.SyncEngine.Synchronizer.ResolveConflictsEventArgs> ResolvePlaylistConflict = 
             delegate { };
         public event Solbenex.SyncEngine.Synchronizer.TaskStartedHandler<IMedia> MediaTaskStarted = 
             delegate { };

@@ -1,0 +1,306 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Data.SqlServerCe;
+using System.IO;
+using System.Linq;
+using LanviRo.Infrastructure.Data;
+using LanviRo.Model.Implementation.Properties;
+using LanviRo.Model.Interfaces;
+using Ninject.Core;
+using Ninject.Core.Parameters;
+using Solbenex.Components.Common;
+using Solbenex.PersistentMediaLibrary;
+using Solbenex.Repository;
+using Xunit;
+
+namespace LanviRo.Model.Implementation.Tests
+{
+    /// <summary>
+    /// The jobs the model does for both programs, each through the real classes of a kernel and
+    /// model built as Program.Main builds them.
+    /// </summary>
+    [Collection("Model")]
+    public class ModelJobTests
+    {
+        private readonly ModelFixture fixture;
+
+        public ModelJobTests(ModelFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        private IPersistentMediaLibraryModel Library
+        {
+            get { return fixture.Model.MediaLibrary; }
+        }
+
+        private ICollection<IMedia> ImportSongs(params string[] titles)
+        {
+            string folder = fixture.NewFolder("songs");
+            List<string> files = new List<string>();
+            foreach (string title in titles)
+                files.Add(ModelFixture.WriteMp3(folder, title + ".mp3", title, "Artist of " + title, "Album of " + title));
+            return Library.AddFiles(files, new PLProgress((progress, message, index, total) => { }));
+        }
+
+        [Fact]
+        public void LibraryStartsOnAnEmptyDataFolderImportsAFolderAndReportsItsStateAndItems()
+        {
+            List<LoadingState> states = new List<LoadingState>();
+            Library.LoadingStateChange += (sender, e) => { lock (states) states.Add(e.LoadingState); };
+
+            ((PersistentMediaLibraryModel)Library).UpdateDatabase();
+            ICollection<IMedia> imported = ImportSongs("Morning", "Evening");
+
+            Assert.Contains(LoadingState.LoadingDone, states);
+            Assert.Equal(LoadingState.Done, Library.LoadingState);
+            Assert.Equal(2, imported.Count);
+            Assert.True(ModelFixture.WaitFor(() => imported.All(m => Library.GetMediaById(m.Id) != null)));
+            MediaCollection songs = Library.GetFilteredMedia(new Predicate<IMedia>[] { m => m.Type == MediaType.Audio }, null, null);
+            Assert.Contains("Morning", songs.Select(m => m.Title));
+            Assert.Contains("Evening", songs.Select(m => m.Title));
+        }
+
+        [Fact]
+        public void SearchTextFiltersTheLibraryItems()
+        {
+            ICollection<IMedia> imported = ImportSongs("Blue Moon", "Red Sun");
+            Assert.True(ModelFixture.WaitFor(() => imported.All(m => Library.GetMediaById(m.Id) != null)));
+
+            var byName = new SearchTextPredicate("moon", FilterItems.Name);
+            var byArtist = new SearchTextPredicate("of red", FilterItems.Artist);
+            var noText = new SearchTextPredicate("", FilterItems.Artist);
+
+            Assert.Equal(new[] { "Blue Moon" }, Library.GetFilteredMedia(new Predicate<IMedia>[] { byName.Match }, null, null).Select(m => m.Title));
+            Assert.Equal(new[] { "Red Sun" }, Library.GetFilteredMedia(new Predicate<IMedia>[] { byArtist.Match }, null, null).Select(m => m.Title));
+            Assert.True(imported.All(noText.Match));
+        }
+
+        [Fact]
+        public void PlayQueuePlaysInOrderShufflesAndRepeats()
+        {
+            PlayQueue queue = fixture.Model.PlayQueue;
+            List<string> opened = new List<string>();
+            List<FakePlayer> players = new List<FakePlayer>();
+            queue.Player.CreatePlayerDelegate = media =>
+            {
+                lock (opened)
+                {
+                    opened.Add(media.Impl.Title);
+                    players.Add(new FakePlayer(media.Impl.Location));
+                    return players[players.Count - 1];
+                }
+            };
+            string folder = fixture.NewFolder("queue");
+            List<IMedia> media = new List<IMedia>();
+            foreach (string title in new[] { "One", "Two", "Three" })
+                media.Add(new FileMedia(ModelFixture.WriteMp3(folder, title + ".mp3", title, "A", "B")));
+
+            queue.RepeatMode = RepeatMode.NoRepeat;
+            queue.Shuffle = false;
+            queue.PlayNextOnEndOfPresentation = true;
+            queue.Load(media, folder, null);
+            queue.CurrentIndex = 0;
+            Assert.True(ModelFixture.WaitFor(() => queue.Player.IsOpen));
+            // Each item that ends starts the next one, in list order.
+            for (int i = 1; i < 3; i++)
+            {
+                int index = i;
+                lock (opened) players[players.Count - 1].End();
+                Assert.True(ModelFixture.WaitFor(() => opened.Count == index + 1 && queue.Player.IsOpen));
+            }
+            Assert.Equal(new[] { "One", "Two", "Three" }, opened);
+
+            // Repeating the queue goes from the last item back to the first.
+            queue.RepeatMode = RepeatMode.RepeatQueue;
+            queue.Next();
+            Assert.Equal(0, queue.CurrentIndex);
+            // Repeating one item stays on it.
+            queue.RepeatMode = RepeatMode.RepeatSingle;
+            queue.Next();
+            Assert.Equal(0, queue.CurrentIndex);
+
+            // Shuffling keeps the current item current, and the shuffled order still holds every
+            // item once.
+            queue.RepeatMode = RepeatMode.NoRepeat;
+            queue.CurrentIndex = 1;
+            queue.Shuffle = true;
+            Assert.Equal(1, queue.CurrentIndex);
+            queue.Stop();
+            List<int> visited = new List<int>();
+            for (int i = 0; i < 3; i++)
+            {
+                queue.Next();
+                visited.Add(queue.CurrentIndex);
+            }
+            queue.Stop();
+            queue.Shuffle = false;
+            Assert.Equal(new[] { 0, 1, 2 }, visited.OrderBy(index => index));
+        }
+
+        /// <summary>
+        /// Names a new folder as the mass-storage device, lets the device model watch for it and
+        /// makes the folder, with one song on it, appear; returns the device the model reports.
+        /// </summary>
+        private IDevice ConnectStick(string folder, List<IDevice> departed)
+        {
+            Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", folder);
+            IDeviceModel devices = fixture.Kernel.Get<IDeviceModel>();
+            List<IDevice> arrived = new List<IDevice>();
+            devices.DeviceArrived += (sender, e) => { lock (arrived) arrived.Add(e.Device); };
+            devices.DeviceDeparted += (sender, e) => { lock (departed) departed.Add(e.Device); };
+            devices.LoadConnectedDevices();
+
+            Directory.CreateDirectory(Path.Combine(folder, "Music"));
+            ModelFixture.WriteMp3(Path.Combine(folder, "Music"), "onstick.mp3", "On Stick", "Stick Artist", "Stick Album");
+            Assert.True(ModelFixture.WaitFor(() => { lock (arrived) return arrived.Count > 0; }), "the stick did not arrive");
+            return arrived[0];
+        }
+
+        [Fact]
+        public void DeviceModelSeesAMassStorageFolderConnectAndDisconnect()
+        {
+            string folder = Path.Combine(fixture.Root, "stick-" + Guid.NewGuid().ToString("N"));
+            List<IDevice> departed = new List<IDevice>();
+
+            IDevice stick = ConnectStick(folder, departed);
+
+            IDeviceModel devices = fixture.Kernel.Get<IDeviceModel>();
+            Assert.Same(fixture.Model.DeviceManager, devices);
+            Assert.True(devices.IsLoaded);
+            Assert.Contains(stick, devices.ConnectedDevices);
+            Assert.True(stick.Present);
+            Assert.False(stick.ReadOnlyMode);
+            Assert.True(stick.CanInsertAudio());
+
+            Directory.Delete(folder, true);
+            Assert.True(ModelFixture.WaitFor(() => { lock (departed) return departed.Contains(stick); }), "the stick did not depart");
+            Assert.DoesNotContain(stick, devices.ConnectedDevices);
+        }
+
+        [Fact]
+        public void SyncSettingsAreSavedReadBackAndASyncRunsFromThem()
+        {
+            ICollection<IMedia> songs = ImportSongs("Travel");
+            string folder = Path.Combine(fixture.Root, "stick-" + Guid.NewGuid().ToString("N"));
+            IDevice stick = ConnectStick(folder, new List<IDevice>());
+
+            // Sync the songs of one artist.
+            ISyncSettings settings = fixture.Kernel.Get<ISyncSettings>();
+            settings.AudioSetting.Enabled = true;
+            settings.AudioSetting.SyncedArtists.Add(new SyncPlaylist("Artist of Travel"));
+            stick.SyncSettings = settings;
+            ISaveSyncSettingCommand save = fixture.Kernel.Get<ISaveSyncSettingCommand>();
+            save.SyncSettings = settings;
+            save.Device = stick;
+            save.Execute();
+            stick.Refresh();
+
+            Assert.NotSame(settings, stick.SyncSettings);
+            Assert.True(stick.SyncSettings.AudioSetting.Enabled);
+            Assert.Equal("Artist of Travel", stick.SyncSettings.AudioSetting.SyncedArtists.Single().Id);
+
+            IExecuteSyncCommand sync = fixture.Kernel.Get<IExecuteSyncCommand>(
+                With.Parameters.ConstructorArgument("device", stick).ConstructorArgument("syncSettings", stick.SyncSettings));
+            sync.Execute();
+
+            Assert.NotNull(sync.EngineResult);
+            Assert.Equal(1, sync.TotalAudio);
+            Assert.Contains(Directory.GetFiles(folder, "*.mp3", SearchOption.AllDirectories), f => Path.GetFileName(f) != "onstick.mp3");
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void OldSettingsAreMigratedOutOfTheSqlServerCompactDatabaseOnce()
+        {
+            string userId = Settings.Default.LoggedInUserId;
+            string sdfPath = Path.Combine(CommonFunctions.LocalDataFolderPath(userId), LocalDatabase.LocalDatabaseName);
+            Directory.CreateDirectory(Path.GetDirectoryName(sdfPath));
+            File.Create(sdfPath).Dispose();
+            using (SqlCeConnection connection = new SqlCeConnection("Data Source=\"" + sdfPath + "\""))
+            {
+                connection.Open();
+                Execute(connection, "Create Table ApplicationSetting (AS_ID nvarchar(36) primary key, AS_Name nvarchar(100), AS_Value ntext, AS_Description ntext)");
+                Execute(connection, "Create Table dtUserDetail (DUD_DTUserID nvarchar(36), DUD_AudioPath ntext, DUD_VideoPath ntext, DUD_PhotoPath ntext)");
+                Execute(connection, "Insert Into ApplicationSetting (AS_ID, AS_Name, AS_Value) Values (@id, 'YouTubeToken', 'old-token')", "@id", ApplicationSettingModel.YouTubeTokenId);
+                Execute(connection, "Insert Into ApplicationSetting (AS_ID, AS_Name, AS_Value) Values (@id, 'FlickrToken', 'old-flickr')", "@id", ApplicationSettingModel.FlickrTokenId);
+            }
+            IUserPreferencesModel prefs = fixture.Model.UserPreferences;
+            prefs.YouTubeToken = null;
+            prefs.FlickrToken = null;
+            Settings.Default.MigratedFromSQLCE = false;
+
+            SQLCERetirement.Migrate(prefs);
+            prefs.YouTubeToken = null;
+            SQLCERetirement.Migrate(prefs);
+
+            Assert.True(Settings.Default.MigratedFromSQLCE);
+            Assert.Equal("old-flickr", prefs.FlickrToken);
+            // The second run found the migration done and brought nothing back.
+            Assert.Null(prefs.YouTubeToken);
+        }
+
+        private static void Execute(DbConnection connection, string sql, params string[] parameters)
+        {
+            using (DbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                for (int i = 0; i < parameters.Length; i += 2)
+                {
+                    DbParameter parameter = command.CreateParameter();
+                    parameter.ParameterName = parameters[i];
+                    parameter.Value = parameters[i + 1];
+                    command.Parameters.Add(parameter);
+                }
+                command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// A playback engine that plays nothing; End reports the end of the item.
+        /// </summary>
+        private sealed class FakePlayer : IDTMediaPlayer
+        {
+            private PlayState playState = PlayState.Stopped;
+
+            public FakePlayer(Uri mediaUri)
+            {
+                MediaUri = mediaUri;
+            }
+
+            public event EventHandler<PlayStateEventArgs> PlayStateChanged = (sender, e) => { };
+            public event EventHandler<MediaTimeEventArgs> MediaTimeChanged = (sender, e) => { };
+            public event EventHandler EndOfPresentation = (sender, e) => { };
+            public event EventHandler FullScreenLost = (sender, e) => { };
+
+            public Uri MediaUri { get; private set; }
+            public double Duration { get { return 60; } }
+            public double Time { get; private set; }
+            public PlayState PlayState { get { return playState; } }
+
+            public void End()
+            {
+                Time = Duration;
+                EndOfPresentation(this, EventArgs.Empty);
+            }
+
+            public void Play()
+            {
+                playState = PlayState.Playing;
+                PlayStateChanged(this, new PlayStateEventArgs(playState));
+            }
+
+            public void Pause() { playState = PlayState.Paused; }
+            public void Rewind() { }
+            public void FastForward() { }
+            public void Seek(double seekTime) { Time = seekTime; }
+            public void Reset() { }
+            public void SetVolume(int newVolume) { }
+            public void SetFullScreenMode(bool fullScreenMode) { }
+            public bool CanSeek() { return true; }
+            public bool CanSetFullScreen() { return false; }
+            public void Dispose() { playState = PlayState.Stopped; }
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Solbenex.Components.Common;
+using Xunit;
+
+namespace Solbenex.Repository.Tests
+{
+	public class DeviceTests : IDisposable
+	{
+		private readonly TestStick stick = new TestStick();
+		private MediaRepositoryManager manager;
+
+		public void Dispose()
+		{
+			if (manager != null)
+				manager.Dispose();
+			stick.Dispose();
+		}
+
+		/// <summary>
+		/// Announces the connected devices and gives the repository of the stick, as the program
+		/// shows it: through the proxy that keeps the device database.
+		/// </summary>
+		private ProxyMediaRepository OpenStick()
+		{
+			manager = new MediaRepositoryManager(true, false, false, false);
+			List<IMediaRepository> arrived = new List<IMediaRepository>();
+			manager.ArrivedEvent += arrived.Add;
+			manager.AnnounceConnectedRepositories();
+			return arrived.OfType<ProxyMediaRepository>().Single(repository => repository.Name == "Acme Player");
+		}
+
+		[Fact]
+		public void StickOpensAsADeviceRepositoryListingItsMedia()
+		{
+			TestEnvironment.WriteMp3(Path.Combine(stick.Folder, "music", "band", "record", "tune.mp3"), "Tune", "band", "record");
+
+			ProxyMediaRepository repository = OpenStick();
+
+			TestEnvironment.WaitFor(() => repository.Media.Any());
+			IMedia tune = repository.Media.Single();
+			Assert.Equal("tune.mp3", tune.FileName);
+			Assert.Equal(MediaType.Audio, tune.Type);
+			Assert.IsType<DeviceRepository>(repository.RealRepository);
+		}
+
+		[Fact]
+		public void LibrarySongIsCopiedOntoTheStickAndDeletedAgain()
+		{
+			using (TestLibrary library = new TestLibrary())
+			{
+				library.WriteMp3("song.mp3", "Song", "singer", "album");
+				IMedia song = library.Open().Media.Single();
+				ProxyMediaRepository repository = OpenStick();
+
+				IMedia copy = Utilities.InsertMediaSansTranscode(song, repository, null);
+
+				string file = Path.Combine(stick.Folder, "music", "singer", "album", "song.mp3");
+				Assert.True(File.Exists(file));
+				Assert.Same(copy, repository.GetMedia(copy.Id));
+				MediaRecord record = repository.Database.Query(session => repository.Database.GetByMediaId<MediaRecord>(session, copy.Id));
+				Assert.Equal("Song", record.Title);
+				Assert.Equal("singer", record.ArtistRecord.Name);
+
+				Assert.Equal(new[] { copy }, repository.Delete(new List<IMedia> { copy }, null));
+				Assert.False(File.Exists(file));
+				Assert.Null(repository.Database.Query(session => repository.Database.GetByMediaId<MediaRecord>(session, copy.Id)));
+			}
+		}
+	}
+}
