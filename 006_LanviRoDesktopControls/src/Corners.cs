@@ -16,5 +16,9 @@ namespace LanviRo.Desktop.Controls
         AllCorners = LeftTop | RightTop | RightBottom | LeftBottom,
         LeftSide = LeftTop | LeftBottom,
         RightSide = RightTop | RightBottom,
+        TopLeft = LeftTop,
+        TopRight = RightTop,
+        BottomRight = RightBottom,
+        BottomLeft = LeftBottom,
     }
 }

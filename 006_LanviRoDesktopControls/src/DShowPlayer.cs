@@ -238,6 +238,16 @@ namespace LanviRo.Desktop.Controls {
                 }
             }
         }
+        public void Rewind()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void FastForward()
+        {
+            throw new NotSupportedException();
+        }
+
         public void Reset()
         {
             // Pausing first makes the state PS_Paused, so Seek takes its UpdateTime branch and the

@@ -4,7 +4,7 @@ namespace LanviRo.Desktop.Controls
 
     using LanviRo.Model.Interfaces;
 
-    public enum StreamingPlaybackStatus { Stopped, Starting, Playing, Paused, Error };
+    public enum StreamingPlaybackStatus { Stopped, Starting, Playing, Paused, Error, None = Stopped };
 
     /// <summary>
     /// Builds the playback graph for a source and reports streaming status back.

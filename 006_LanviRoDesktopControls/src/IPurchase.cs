@@ -37,6 +37,11 @@ namespace LanviRo.Desktop.Controls
         /// Track has been downloaded
         /// </summary>
         DownloadComplete,
+
+        /// <summary>
+        /// Another name of NotBought.
+        /// </summary>
+        None = NotBought,
     }
 
     /// <summary>

@@ -103,7 +103,7 @@ namespace LanviRo.Model.Implementation.Tests
             Model.User.PrepareModelForShutdown();
             Model.User.ShutdownModel();
             Model.Dispose();
-            CommonFunctions.Try(() => Directory.Delete(Root, true));
+            if (Environment.GetEnvironmentVariable("KEEPTMP") == null) CommonFunctions.Try(() => Directory.Delete(Root, true));
         }
     }
 

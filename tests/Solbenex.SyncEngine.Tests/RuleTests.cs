@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Solbenex.Components.Common;
+using Solbenex.Repository;
 using Xunit;
 
 namespace Solbenex.SyncEngine.Tests

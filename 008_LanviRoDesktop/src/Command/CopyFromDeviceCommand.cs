@@ -6,7 +6,7 @@ using LanviRo.Model.Interfaces;
 using Solbenex.Components.Common;
 using Solbenex.Repository;
 using Solbenex.SyncEngine;
-using Solbenex.SyncEngine.Synchronizer;
+using static Solbenex.SyncEngine.Synchronizer;
 
 namespace LanviRo.Desktop.Command
 {
@@ -21,8 +21,8 @@ namespace LanviRo.Desktop.Command
 		/// with no subscribers.
 		/// </summary>
 		public event EventHandler<SyncProgressEventArgs> Progress = delegate { };
-		public event PhaseStartedHandler PhaseStarted = delegate { };
-		public event AgentChangedHandler AgentChanged = delegate { };
+		public event EventHandler<SyncPhaseEventArgs> PhaseStarted = delegate { };
+		public event EventHandler<ResolveConflictsEventArgs> ResolvePlaylistConflict = delegate { };
 		public event TaskStartedHandler<IMedia> MediaTaskStarted = delegate { };
 		public event TaskStartedHandler<IPlaylist> PlaylistTaskStarted = delegate { };
 		public event TaskStartedHandler<IPlaylist> PodcastTaskStarted = delegate { };

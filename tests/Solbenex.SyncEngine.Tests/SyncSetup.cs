@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Solbenex.Components.Common;
+using Solbenex.Components.DeviceAdapters;
+using Solbenex.PersistentMediaLibrary;
+using Solbenex.Repository;
+using Xunit;
+using AudioEncoding = Solbenex.Components.DeviceAdapters.AudioEncoding;
+using FileFormat = Solbenex.Components.DeviceAdapters.FileFormat;
+
+// The program's data folders and the stick's folder are process-wide, so the tests run one at a
+// time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Solbenex.SyncEngine.Tests
+{
+    /// <summary>
+    /// A library over a music folder and a USB music player (a folder the mass-storage classes find
+    /// as a removable drive, LANVIRO_MSC_FOLDER, with its device profile), all in a temp folder,
+    /// and the folder the sync databases are kept in.
+    /// </summary>
+    internal sealed class SyncSetup : IDisposable, IPLChangeListener, ILoadingStatus
+    {
+        private static readonly string Root = Path.Combine(Path.GetTempPath(), "sync-" + Guid.NewGuid().ToString("N"));
+        private MediaRepositoryManager manager;
+
+        static SyncSetup()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
+            AppDomain.CurrentDomain.ProcessExit += delegate
+            {
+                try
+                {
+                    Directory.Delete(Root, true);
+                }
+                catch (Exception)
+                {
+                    // Files still held by background threads stay behind.
+                }
+            };
+        }
+
+        public SyncSetup()
+        {
+            string folder = Path.Combine(Root, Guid.NewGuid().ToString("N"));
+            MusicFolder = Path.Combine(folder, "music");
+            StickFolder = Path.Combine(folder, "stick");
+            DatabaseFolder = Path.Combine(folder, "sync");
+            Directory.CreateDirectory(MusicFolder);
+            Directory.CreateDirectory(StickFolder);
+            Directory.CreateDirectory(DatabaseFolder);
+
+            Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", StickFolder);
+            Environment.SetEnvironmentVariable("LANVIRO_MSC_VENDOR", "Acme");
+            Environment.SetEnvironmentVariable("LANVIRO_MSC_PRODUCT", "Acme Player");
+            string adapters = CommonFunctions.GetAdaptersPath();
+            Directory.CreateDirectory(adapters);
+            AdapterSerializer.Serialize(Path.Combine(adapters, "acme.xml"), new Adapter
+            {
+                Guid = Guid.NewGuid().ToString(),
+                Name = "Acme Player",
+                Type = DeviceType.MediaPlayer,
+                Identifiers = new[] { new Identifier { Manufacturer = "Acme", Protocol = Protocol.Msc, ProtocolSpecified = true } },
+                MusicFolder = new MusicFolder { Value = "music", MusicSubfolder = MusicSubfolder.ArtistAlbum, MusicSubfolderSpecified = true },
+                SearchWhitelist = new string[0],
+                SearchBlacklist = new string[0],
+                AudioDecoders = new[] { new AudioDecoder { FileFormats = new[] { FileFormat.Mpg }, Audio = new AudioCapabilities { Encodings = new[] { AudioEncoding.Mp3 } } } },
+            });
+
+            Library = new PersistentLibraryRepository("user-" + Guid.NewGuid().ToString("N"), this, this,
+                new PLRepositoryCreateInfo { MusicPath = MusicFolder }, new UpgradeDbController());
+        }
+
+        public string MusicFolder { get; private set; }
+        public string StickFolder { get; private set; }
+        public string DatabaseFolder { get; private set; }
+        public PersistentLibraryRepository Library { get; private set; }
+        public ProxyMediaRepository Device { get; private set; }
+
+        /// <summary>
+        /// Writes a short MP3 (ten silent MPEG-1 layer III frames) with tags into the music folder
+        /// and adds it to the library.
+        /// </summary>
+        public IMedia AddSong(string name, string title)
+        {
+            string path = Path.Combine(MusicFolder, name);
+            byte[] frame = new byte[417];
+            frame[0] = 0xFF;
+            frame[1] = 0xFB;
+            frame[2] = 0x90;
+            using (FileStream stream = File.Create(path))
+            {
+                for (int i = 0; i < 10; i++)
+                    stream.Write(frame, 0, frame.Length);
+            }
+            using (TagLib.File file = TagLib.File.Create(path))
+            {
+                file.Tag.Title = title;
+                file.Tag.Performers = new[] { "band" };
+                file.Tag.Album = "record";
+                file.Save();
+            }
+            return Library.AddFiles(new[] { path }, null).Single();
+        }
+
+        /// <summary>
+        /// Announces the connected devices and keeps the stick's repository, as the program shows
+        /// it: through the proxy that keeps the device database.
+        /// </summary>
+        public ProxyMediaRepository OpenDevice()
+        {
+            manager = new MediaRepositoryManager(true, false, false, false);
+            List<IMediaRepository> arrived = new List<IMediaRepository>();
+            manager.ArrivedEvent += arrived.Add;
+            manager.AnnounceConnectedRepositories();
+            if (!arrived.OfType<ProxyMediaRepository>().Any(repository => repository.Name == "Acme Player"))
+                throw new Exception("DEBUG " + string.Join(",", arrived.Select(r => r.GetType().Name + ":" + r.Name)) + "\n" + File.ReadAllText(ErrorLog.LogFilePath));
+            Device = arrived.OfType<ProxyMediaRepository>().Single(repository => repository.Name == "Acme Player");
+            return Device;
+        }
+
+        /// <summary>
+        /// A synchronizer of the whole library (its media and playlists) with the stick.
+        /// </summary>
+        public Synchronizer CreateSynchronizer()
+        {
+            SyncSourceSet source = new SyncSourceSet { IsEntireLibrary = true };
+            source.Add(Library.Media);
+            foreach (IPlaylist playlist in Library.Playlists)
+                source.Add(playlist);
+            return new Synchronizer(Library, Device, source, DatabaseFolder, false, false);
+        }
+
+        public string[] StickFiles(string pattern)
+        {
+            return Directory.GetFiles(StickFolder, pattern, SearchOption.AllDirectories)
+                .Select(path => path.Substring(StickFolder.Length + 1).Replace('\\', '/'))
+                .OrderBy(path => path)
+                .ToArray();
+        }
+
+        public void Dispose()
+        {
+            if (manager != null)
+                manager.Dispose();
+            Library.Dispose();
+            Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", null);
+            Environment.SetEnvironmentVariable("LANVIRO_MSC_VENDOR", null);
+            Environment.SetEnvironmentVariable("LANVIRO_MSC_PRODUCT", null);
+            File.Delete(Path.Combine(CommonFunctions.GetAdaptersPath(), "acme.xml"));
+        }
+
+        void IPLChangeListener.CreatedMedia(IMedia media) { }
+        void IPLChangeListener.UpdatedMedia(IMedia media) { }
+        void IPLChangeListener.DeletedMedia(IMedia media) { }
+        void IPLChangeListener.CreatedPlaylist(IPlaylist playlist) { }
+        void IPLChangeListener.UpdatedPlaylist(IPlaylist playlist) { }
+        void IPLChangeListener.DeletedPlaylist(IPlaylist playlist) { }
+        void IPLChangeListener.CreatedImportInfo(IImportInfo importInfo) { }
+        void IPLChangeListener.UpdatedImportInfo(IImportInfo importInfo) { }
+        void IPLChangeListener.DeletedImportInfo(IImportInfo importInfo) { }
+        void IPLChangeListener.CreatedAlbum(IAlbum album) { }
+        void IPLChangeListener.DeletedAlbum(IAlbum album) { }
+        void IPLChangeListener.Error(Exception e) { throw e; }
+        void ILoadingStatus.LoadingStatus(LoadingState state, string item, int percent, LibraryStatistics stats) { }
+    }
+}
