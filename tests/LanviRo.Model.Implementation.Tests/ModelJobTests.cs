@@ -10,9 +10,12 @@ using LanviRo.Model.Interfaces;
 using Ninject.Core;
 using Ninject.Core.Parameters;
 using Solbenex.Components.Common;
+using Solbenex.Components.DeviceAdapters;
 using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
 using Xunit;
+using AdapterAudioEncoding = Solbenex.Components.DeviceAdapters.AudioEncoding;
+using AdapterFileFormat = Solbenex.Components.DeviceAdapters.FileFormat;
 
 namespace LanviRo.Model.Implementation.Tests
 {
@@ -146,14 +149,33 @@ namespace LanviRo.Model.Implementation.Tests
         private IDevice ConnectStick(string folder, List<IDevice> departed)
         {
             Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", folder);
+            Environment.SetEnvironmentVariable("LANVIRO_MSC_VENDOR", "Acme");
+            Environment.SetEnvironmentVariable("LANVIRO_MSC_PRODUCT", "Acme Player");
+            // The device profile the program finds for the player in its adapters folder.
+            string adapters = CommonFunctions.GetAdaptersPath();
+            Directory.CreateDirectory(adapters);
+            AdapterSerializer.Serialize(Path.Combine(adapters, "acme.xml"), new Adapter
+            {
+                Guid = "5d0d6c3e-64f4-4a8e-9a3c-2f1b6f0e7c11",
+                Name = "Acme Player",
+                Type = DeviceType.MediaPlayer,
+                Identifiers = new[] { new Identifier { Manufacturer = "Acme", Protocol = Protocol.Msc, ProtocolSpecified = true } },
+                MusicFolder = new MusicFolder { Value = "music", MusicSubfolder = MusicSubfolder.ArtistAlbum, MusicSubfolderSpecified = true },
+                ImageFolder = new ImageFolder { Value = "Pictures" },
+                VideoFolder = new MediaFolder { Value = "Video" },
+                SearchWhitelist = new string[0],
+                SearchBlacklist = new string[0],
+                AudioDecoders = new[] { new AudioDecoder { FileFormats = new[] { AdapterFileFormat.Mpg }, Audio = new AudioCapabilities { Encodings = new[] { AdapterAudioEncoding.Mp3 } } } },
+            });
             IDeviceModel devices = fixture.Kernel.Get<IDeviceModel>();
             List<IDevice> arrived = new List<IDevice>();
             devices.DeviceArrived += (sender, e) => { lock (arrived) arrived.Add(e.Device); };
             devices.DeviceDeparted += (sender, e) => { lock (departed) departed.Add(e.Device); };
             devices.LoadConnectedDevices();
 
-            Directory.CreateDirectory(Path.Combine(folder, "Music"));
-            ModelFixture.WriteMp3(Path.Combine(folder, "Music"), "onstick.mp3", "On Stick", "Stick Artist", "Stick Album");
+            string album = Path.Combine(folder, "music", "stick artist", "stick album");
+            Directory.CreateDirectory(album);
+            ModelFixture.WriteMp3(album, "onstick.mp3", "On Stick", "stick artist", "stick album");
             Assert.True(ModelFixture.WaitFor(() => { lock (arrived) return arrived.Count > 0; }), "the stick did not arrive");
             return arrived[0];
         }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using Solbenex.Components.Common;
 using Solbenex.Components.Device;
+using Solbenex.Components.DeviceUtilities;
 using Xunit;
 
 namespace Solbenex.Components.Device.Tests
@@ -44,7 +45,9 @@ namespace Solbenex.Components.Device.Tests
         [Fact]
         public void ConnectedStickIsFoundAndNamed()
         {
-            MSCDevice stick = FindStick();
+            // The program looks for devices through the aggregate over its device managers.
+            AggregateDeviceManager devices = new AggregateDeviceManager(new IDeviceManager[] { manager });
+            MSCDevice stick = devices.GetDevices().OfType<MSCDevice>().Single(d => d.Drive.TrimEnd('/', '\\') == folder);
 
             // The vendor's name is taken off the front of the product.
             Assert.Equal("Acme Stick 8GB", stick.Name);

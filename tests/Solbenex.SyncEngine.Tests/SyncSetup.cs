@@ -65,6 +65,8 @@ namespace Solbenex.SyncEngine.Tests
                 Type = DeviceType.MediaPlayer,
                 Identifiers = new[] { new Identifier { Manufacturer = "Acme", Protocol = Protocol.Msc, ProtocolSpecified = true } },
                 MusicFolder = new MusicFolder { Value = "music", MusicSubfolder = MusicSubfolder.ArtistAlbum, MusicSubfolderSpecified = true },
+                ImageFolder = new ImageFolder { Value = "Pictures" },
+                VideoFolder = new MediaFolder { Value = "Video" },
                 SearchWhitelist = new string[0],
                 SearchBlacklist = new string[0],
                 AudioDecoders = new[] { new AudioDecoder { FileFormats = new[] { FileFormat.Mpg }, Audio = new AudioCapabilities { Encodings = new[] { AudioEncoding.Mp3 } } } },

@@ -1,0 +1,92 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LanviRo.Desktop.Controls.Tests
+{
+    /// <summary>
+    /// A temporary folder of media files for the library items of a test.
+    /// </summary>
+    internal sealed class TestFiles : IDisposable
+    {
+        public TestFiles()
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "controls-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Folder);
+        }
+
+        public string Folder { get; private set; }
+
+        /// <summary>
+        /// A silent 8 kHz mono 16-bit PCM wave file of the given length.
+        /// </summary>
+        public string Wave(string name, double seconds)
+        {
+            string path = Path.Combine(Folder, name);
+            const int rate = 8000;
+            int dataLength = (int)(rate * seconds) * 2;
+            using (var writer = new BinaryWriter(File.Create(path)))
+            {
+                writer.Write(new[] { 'R', 'I', 'F', 'F' });
+                writer.Write(36 + dataLength);
+                writer.Write(new[] { 'W', 'A', 'V', 'E', 'f', 'm', 't', ' ' });
+                writer.Write(16);
+                writer.Write((short)1);
+                writer.Write((short)1);
+                writer.Write(rate);
+                writer.Write(rate * 2);
+                writer.Write((short)2);
+                writer.Write((short)16);
+                writer.Write(new[] { 'd', 'a', 't', 'a' });
+                writer.Write(dataLength);
+                writer.Write(new byte[dataLength]);
+            }
+            return path;
+        }
+
+        public string Picture(string name, Color color)
+        {
+            string path = Path.Combine(Folder, name);
+            using (var bitmap = new Bitmap(32, 24))
+            {
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                    graphics.Clear(color);
+                bitmap.Save(path, ImageFormat.Png);
+            }
+            return path;
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Directory.Delete(Folder, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Runs the message loop until the condition holds or the time is up.
+        /// </summary>
+        public static bool PumpUntil(Func<bool> condition, int milliseconds)
+        {
+            DateTime end = DateTime.UtcNow.AddMilliseconds(milliseconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end)
+                    return false;
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+    }
+}
