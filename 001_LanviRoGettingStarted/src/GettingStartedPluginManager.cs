@@ -34,7 +34,7 @@ namespace LanviRo.GettingStarted
             }
         }
 
-        public static Type FindPluginType(string guid)
+        private static Type FindPluginType(string guid)
         {
             foreach (Assembly assembly in CandidateAssemblies())
             {

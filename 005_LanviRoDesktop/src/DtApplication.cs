@@ -121,7 +121,7 @@ namespace LanviRo.Desktop
 		protected override void OnActivated(EventArgs e)
 		{
 			base.OnActivated(e);
-			DtModel.Instance.MediaLibrary.UpdateITunesPlaylists();
+			DtModel.Instance.MediaLibrary.AdobtITunesChanges();
 		}
 
 		/// <summary>

@@ -48,7 +48,7 @@ namespace LanviRo.Desktop
         /// map to different actions by modifier. For example, MediaNextTrack alone skips and
         /// Control+MediaNextTrack fast-forwards.
         /// </summary>
-        private readonly Dictionary<Tuple<KeyboardKeys, bool, bool, bool>, MethodDelegate<bool>> keyboardDelegateMap;
+        private readonly Dictionary<Tuple<KeyboardKeys, bool, bool, bool>, Func<bool>> keyboardDelegateMap;
 
         // View Models
         private readonly SliderViewModel playerViewModel;
@@ -85,7 +85,7 @@ namespace LanviRo.Desktop
             RegisterModelEvents();
             RegisterViewEvents();
 
-            keyboardDelegateMap = new Dictionary<Tuple<KeyboardKeys, bool, bool, bool>, MethodDelegate<bool>> {
+            keyboardDelegateMap = new Dictionary<Tuple<KeyboardKeys, bool, bool, bool>, Func<bool>> {
                                                                                                                     {
                                                                                                                         new Tuple
                                                                                                                             <KeyboardKeys, bool, bool, bool>(KeyboardKeys.MediaPlayPause, false, false, false),

@@ -5,7 +5,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using LanviRo.Desktop.Views;
 using LanviRo.Model.Interfaces;
-using LanviRo.Services.MediaSearch;
 using Solbenex.Repository;
 using Application = System.Windows.Application;
 using IWin32Window = System.Windows.Forms.IWin32Window;

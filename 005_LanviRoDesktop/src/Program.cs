@@ -421,7 +421,7 @@ namespace LanviRo.Desktop
                     // command line of the service executable
                     string serviceCmd = string.Format(@"""{0}"" ""{1}""", serviceExe, ErrorLog.LogFilePath);
 
-                    Breakpad.Register(serviceExe, serviceCmd);
+                    LanviRo.Breakpad.Breakpad.Register(serviceExe, serviceCmd);
 
                     breakpadStarted = true;
                 }
@@ -804,7 +804,7 @@ namespace LanviRo.Desktop
 
             if (breakpadStarted && e != null && e.IsTerminating)
             {
-                Breakpad.WriteMinidump(exception);
+                LanviRo.Breakpad.Breakpad.WriteMinidump(exception);
             }
         }
 

@@ -201,7 +201,7 @@ namespace LanviRo.Desktop.Controls {
                     DsError.ThrowExceptionForHR(hr);
                 }
             }
-            SetPlayState(PlayState.PS_Playing);
+            SetPlayState(PlayState.Playing);
         }
         public void Pause()
         {
@@ -213,7 +213,7 @@ namespace LanviRo.Desktop.Controls {
                 DsError.ThrowExceptionForHR(hr);
             }
 
-            SetPlayState(PlayState.PS_Paused);
+            SetPlayState(PlayState.Paused);
         }
         public void Seek(double seekTime)
         {
@@ -232,7 +232,7 @@ namespace LanviRo.Desktop.Controls {
                         dShowDuration, AMSeekingSeekingFlags.AbsolutePositioning
                         );
                     DsError.ThrowExceptionForHR(hr);
-                    if (PlayState != PlayState.PS_Playing) {
+                    if (PlayState != PlayState.Playing) {
                         UpdateTime();
                     }
                 }
@@ -406,7 +406,7 @@ namespace LanviRo.Desktop.Controls {
                         // If the clip is finished playing
                         if (ev == EventCode.Complete) {
                             // Return to the start
-                            SetPlayState(PlayState.PS_Stopped);
+                            SetPlayState(PlayState.Stopped);
                             OnEndOfPresentation();
                             break;
                         }

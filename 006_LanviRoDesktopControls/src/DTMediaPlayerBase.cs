@@ -22,7 +22,7 @@ namespace LanviRo.Desktop.Controls {
     protected DTMediaPlayerBase(Uri mediaUri, IWndProcMessageRelay graphControl) {
       this.mediaUri = mediaUri;
       GraphControl = graphControl;
-      playState = PlayState.ePlayStop;
+      playState = PlayState.Stopped;
     }
 
     public Uri MediaUri {
@@ -40,13 +40,13 @@ namespace LanviRo.Desktop.Controls {
       if (playState != newPlayState) {
         playState = newPlayState;
         switch (playState) {
-          case PlayState.ePlayStop:
+          case PlayState.Stopped:
             StopTimer();
             break;
-          case PlayState.ePlayPlay:
+          case PlayState.Playing:
             StartTimer();
             break;
-          case PlayState.ePlayPause:
+          case PlayState.Paused:
             StopTimer();
             break;
         }
@@ -154,7 +154,7 @@ namespace LanviRo.Desktop.Controls {
         return;
       }
       disposed = true;
-      SetPlayState(PlayState.ePlayStop);
+      SetPlayState(PlayState.Stopped);
       StopTimer();
     }
   }

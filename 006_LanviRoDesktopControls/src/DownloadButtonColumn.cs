@@ -314,12 +314,12 @@ namespace LanviRo.Desktop.Controls
             string buttonText;
 
             // if downloading buttonrect is smaller and a circle on the left is drawn
-            if (ipodcast.Status == MediaStatus.Downloading || ipodcast.Status == MediaStatus.Pending)
+            if (ipodcast.Status == MediaStatus.Downloading || ipodcast.Status == MediaStatus.PendingDownload)
             {
                 Rectangle circle = GetButtonCircle(cellBounds);
 
                 // A pending download shows an empty pie.
-                float percent = (ipodcast.Status == MediaStatus.Pending) ? 0.0f : ipodcast.DownloadPercentage;
+                float percent = (ipodcast.Status == MediaStatus.PendingDownload) ? 0.0f : ipodcast.DownloadPercentage;
                 ProgressPie.Draw(graphics, percent, circle);
 
                 // Leaves 3 px between the pie and the narrower cancel button.

@@ -276,7 +276,7 @@ namespace LanviRo.Desktop.Controls
             if (e.RowIndex < 0 || e.RowIndex >= episodes.Count || dataGridView.Columns[e.ColumnIndex].Name != DownloadColumnName || !DownloadsEnabled)
                 return;
             IPodcastMedia episode = episodes[e.RowIndex];
-            if (episode.Status == MediaStatus.Downloading || episode.Status == MediaStatus.Pending)
+            if (episode.Status == MediaStatus.Downloading || episode.Status == MediaStatus.PendingDownload)
                 CancelDownloadEpisode(this, new MediaEventArgs(episode));
             else if (episode.Status != MediaStatus.Downloaded)
                 DownloadEpisode(this, new MediaEventArgs(episode));

@@ -90,7 +90,7 @@ namespace LanviRo.Desktop.Controls
 			: base(mediaUri, graphControl)
 		{
 			this.fallbackDuration = fallbackDuration;
-			SetPlayState(PlayState.Ready);
+			SetPlayState(PlayState.Stopped);
 			// BuildTopology blocks until the topology is ready, so mfCreateOk is settled before
 			// the check below.
 			BuildTopology();
@@ -473,7 +473,7 @@ namespace LanviRo.Desktop.Controls
 
 		private void OnPresentationEnded()
 		{
-			SetPlayState(PlayState.Ready);
+			SetPlayState(PlayState.Stopped);
 			OnEndOfPresentation();
 		}
 

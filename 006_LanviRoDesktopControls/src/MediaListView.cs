@@ -97,7 +97,7 @@ namespace LanviRo.Desktop.Controls
         {
             // For playlist order the SortIndex of each playlist item is renumbered 0, 1, 2 in the
             // playlist's own order before sorting, since CompareUserOrder reads only SortIndex.
-            if (mediaComparer.Playlist != null && mediaComparer.ColumnID == ColumnId.PlaylistOrder)
+            if (mediaComparer.Playlist != null && mediaComparer.ColumnID == ColumnId.UserOrdering)
             {
                 int i = 0;
                 foreach (var media in mediaComparer.Playlist.Media)
@@ -140,16 +140,16 @@ namespace LanviRo.Desktop.Controls
                 CompareStack.AddLast(new MediaComparerItem(ColumnId.Album, true));
             if ((defaultSortColumnID & ColumnId.TrackNumber) != 0 && columnId != ColumnId.TrackNumber) // Cascade track number
                 CompareStack.AddLast(new MediaComparerItem(ColumnId.TrackNumber, true));
-            if ((defaultSortColumnID & ColumnId.Title) != 0 && columnId != ColumnId.Title) // Cascade title
-                CompareStack.AddLast(new MediaComparerItem(ColumnId.Title, true));
+            if ((defaultSortColumnID & ColumnId.Name) != 0 && columnId != ColumnId.Name) // Cascade title
+                CompareStack.AddLast(new MediaComparerItem(ColumnId.Name, true));
             if ((defaultSortColumnID & ColumnId.Genre) != 0 && columnId != ColumnId.Genre) // Cascade genre
                 CompareStack.AddLast(new MediaComparerItem(ColumnId.Genre, true));
             if ((defaultSortColumnID & ColumnId.AlbumArtist) != 0 && columnId != ColumnId.AlbumArtist) // Cascade album artist
                 CompareStack.AddLast(new MediaComparerItem(ColumnId.AlbumArtist, true));
-            if ((defaultSortColumnID & ColumnId.FileSize) != 0 && columnId != ColumnId.FileSize) // Cascade file size
-                CompareStack.AddLast(new MediaComparerItem(ColumnId.FileSize, true));
-            if ((defaultSortColumnID & ColumnId.PlaylistOrder) != 0 && columnId != ColumnId.PlaylistOrder) // Cascade playlist index
-                CompareStack.AddLast(new MediaComparerItem(ColumnId.PlaylistOrder, true));
+            if ((defaultSortColumnID & ColumnId.Size) != 0 && columnId != ColumnId.Size) // Cascade file size
+                CompareStack.AddLast(new MediaComparerItem(ColumnId.Size, true));
+            if ((defaultSortColumnID & ColumnId.UserOrdering) != 0 && columnId != ColumnId.UserOrdering) // Cascade playlist index
+                CompareStack.AddLast(new MediaComparerItem(ColumnId.UserOrdering, true));
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace LanviRo.Desktop.Controls
 
             switch (columnId)
             {
-                case ColumnId.Title:
+                case ColumnId.Name:
                     result = string.Compare(KeyFor(x.Title), KeyFor(y.Title), true,
                         System.Globalization.CultureInfo.CurrentCulture);
                     break;
@@ -204,7 +204,7 @@ namespace LanviRo.Desktop.Controls
                     result = string.Compare(KeyFor(x.AlbumArtist), KeyFor(y.AlbumArtist), true,
                         System.Globalization.CultureInfo.CurrentCulture);
                     break;
-                case ColumnId.FileSize:
+                case ColumnId.Size:
                     result = (x.Size == y.Size) ? 0 : ((x.Size < y.Size) ? -1 : 1);
                     break;
                 case ColumnId.DateAdded:
@@ -213,18 +213,18 @@ namespace LanviRo.Desktop.Controls
                 case ColumnId.TrackNumber:
                     result = CompareIntAudioMetadata(x, y, Solbenex.Repository.MediaUtil.GetTrackNumber);
                     break;
-                case ColumnId.PlaylistOrder:
+                case ColumnId.UserOrdering:
                     result = CompareUserOrder(x, y);
                     break;
-                case ColumnId.DateChanged:
+                case ColumnId.CreationDate:
                     result = DateTime.Compare(x.AddedDate, y.AddedDate);
                     break;
-                case ColumnId.Format:
+                case ColumnId.FileFormat:
                     result = string.Compare(Solbenex.Repository.MediaUtil.FileFormatString(x),
                                             Solbenex.Repository.MediaUtil.FileFormatString(y), true,
                                             System.Globalization.CultureInfo.CurrentCulture);
                     break;
-                case ColumnId.LastPlayed:
+                case ColumnId.LastPlayedDate:
                     result = DateTime.Compare(x.LastPlayDate, y.LastPlayDate);
                     break;
 
@@ -237,7 +237,7 @@ namespace LanviRo.Desktop.Controls
                 case ColumnId.Rating:
                     result = (x.Rating == y.Rating) ? 0 : ((x.Rating < y.Rating) ? -1 : 1);
                     break;
-                case ColumnId.Length:
+                case ColumnId.Duration:
                     // When either item lacks metadata, the pair counts as equal and later columns
                     // decide.
                     if (x.Metadata == null || y.Metadata == null)
@@ -254,7 +254,7 @@ namespace LanviRo.Desktop.Controls
                 case ColumnId.Year:
                     result = CompareIntAudioMetadata(x, y, Solbenex.Repository.MediaUtil.GetYear);
                     break;
-                case ColumnId.MetadataBPM:
+                case ColumnId.BPM:
                     result = CompareIntAudioMetadata(x, y, Solbenex.Repository.MediaUtil.GetBPM);
                     break;
  

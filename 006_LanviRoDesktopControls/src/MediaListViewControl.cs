@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Security.Permissions;
 using System.Windows.Forms;
 
 namespace LanviRo.Desktop.Controls
@@ -12,6 +13,9 @@ namespace LanviRo.Desktop.Controls
     {
         private const int BadgeSize = 12;
         private const int BadgeMargin = 2;
+        private const int WM_MOUSEMOVE = 0x0200;
+        private const int WM_LBUTTONDOWN = 0x0201;
+        private const int WM_LBUTTONUP = 0x0202;
 
         public MediaListView()
         {
@@ -29,6 +33,36 @@ namespace LanviRo.Desktop.Controls
         /// The item whose download button is under the mouse, passed on to the renderer.
         /// </summary>
         public MediaListViewItem MediaItemMouseOverButton { get; set; }
+
+        /// <summary>
+        /// Sees the left mouse button and mouse moves before the list does; a hook that handles a
+        /// message keeps it from the list (the rating column's star editing).
+        /// </summary>
+        public IMouseHook MouseHook { get; set; }
+
+        [SecurityPermission(SecurityAction.LinkDemand, Flags = SecurityPermissionFlag.UnmanagedCode)]
+        protected override void WndProc(ref Message m)
+        {
+            if (MouseHook != null)
+            {
+                bool handled = false;
+                switch (m.Msg)
+                {
+                    case WM_LBUTTONDOWN:
+                        handled = MouseHook.MouseDownHook(m);
+                        break;
+                    case WM_LBUTTONUP:
+                        handled = MouseHook.MouseUpHook(m);
+                        break;
+                    case WM_MOUSEMOVE:
+                        handled = MouseHook.MouseMoveHook(m);
+                        break;
+                }
+                if (handled)
+                    return;
+            }
+            base.WndProc(ref m);
+        }
 
         /// <summary>
         /// How far the details view is scrolled to the right, in pixels: the rows start that far

@@ -36,7 +36,7 @@ namespace LanviRo.Desktop.Controls
 
             switch (currentMediaItem.Media.Status)
             {
-                case MediaStatus.InCloudOnly:
+                case MediaStatus.None:
                     if (currentMediaItem.Media is IPodcastMedia && EnableDownload)
                     {
                         // The false argument means the download button is drawn rather than
@@ -44,7 +44,7 @@ namespace LanviRo.Desktop.Controls
                         button.Draw(graphics, false, mouseOverButton);
                     }
                     break;
-                case MediaStatus.DownLoadQueued:
+                case MediaStatus.PendingDownload:
                     if (currentMediaItem.Media is IPodcastMedia && EnableDownload)
                     {
                         // The true argument means the cancel button is drawn while a download is
@@ -66,10 +66,10 @@ namespace LanviRo.Desktop.Controls
                         graphics.DrawImage(ThumbnailRenderer.DownloadingIcon.Item, statusIconRectangle);
                     break;
                 case MediaStatus.Uploading:
-                case MediaStatus.UploadQueued:
+                case MediaStatus.PendingUpload:
                     graphics.DrawImage(ThumbnailRenderer.UploadingIcon.Item, statusIconRectangle);
                     break;
-                case MediaStatus.UploadDownloadComplete:
+                case MediaStatus.Uploaded:
                     if (FadeThumbnail)
                     {
                         // The fade is drawn before the completed icon so the icon is not washed
@@ -78,13 +78,13 @@ namespace LanviRo.Desktop.Controls
                         graphics.DrawImage(ThumbnailRenderer.CompletedIcon.Item, statusIconRectangle);
                     }
                     break;
-                case MediaStatus.DownLoadedComplete:
+                case MediaStatus.Downloaded:
                     if (showDownloadedIcon)
                     {
                         graphics.DrawImage(ThumbnailRenderer.CompletedIcon.Item, statusIconRectangle);
                     }
                     break;
-                case MediaStatus.UploadDownloadError:
+                case MediaStatus.Failed:
                     if (currentMediaItem.Media is IPodcastMedia && EnableDownload)
                     {
                         button.Draw(graphics, false, mouseOverButton);
@@ -92,9 +92,9 @@ namespace LanviRo.Desktop.Controls
                     // The error icon is drawn whether or not the retry button is shown.
                     graphics.DrawImage(ThumbnailRenderer.ErrorIcon.Item, statusIconRectangle);
                     break;
-                case MediaStatus.None:
-                    // A podcast with no status draws nothing; any other media type with no status
-                    // shows the error icon.
+                case MediaStatus.Missing:
+                    // A missing podcast draws nothing; any other missing media shows the error
+                    // icon.
                     if (!(currentMediaItem.Media is IPodcastMedia))
                     {
                         graphics.DrawImage(ThumbnailRenderer.ErrorIcon.Item, statusIconRectangle);

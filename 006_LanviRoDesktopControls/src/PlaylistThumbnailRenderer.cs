@@ -63,7 +63,7 @@ namespace LanviRo.Desktop.Controls
             Rectangle statusIconRectangle = GetStatusIconRectangle();
 
             // Add that, if appropriate.
-            if (mlvi.Media.Status == MediaStatus.DownLoadQueued || mlvi.Media.Status == MediaStatus.Downloading)
+            if (mlvi.Media.Status == MediaStatus.PendingDownload || mlvi.Media.Status == MediaStatus.Downloading)
             {
                 {
                     graphics.DrawImage(ThumbnailRenderer.DownloadingIcon.Item, statusIconRectangle);

@@ -154,7 +154,7 @@ namespace LanviRo.Desktop.Controls
         {
             // The item title shows only in Details view and only when the first column is not the
             // Layout column.
-            return ((viewMode == View.Details) && ((long)ColumnLayout[0].ColumnId != (long)ColumnId.Layout));
+            return ((viewMode == View.Details) && ((long)ColumnLayout[0].ColumnId != (long)ColumnId.UserOrdering));
         }
 
         private bool ShowItemTitle()
@@ -170,18 +170,18 @@ namespace LanviRo.Desktop.Controls
             // ahead of it, so the minimum index counts those that are available.
             int minInsertIndex = 1;    
             var available = (int) AvailableColumns;
-            if ((available & (int) ColumnId.Layout) != 0)
+            if ((available & (int) ColumnId.UserOrdering) != 0)
                 ++minInsertIndex;
-            if ((available & (int) ColumnId.Index) != 0)
+            if ((available & (int) ColumnId.Indicator) != 0)
                 ++minInsertIndex;
             columnInsertIndex = Math.Max (insertIndex, minInsertIndex);
 
             // Layout, Index and Title can never be toggled, so they never get menu entries.
-            available &= ~((int) ColumnId.Layout | (int) ColumnId.Index | (int) ColumnId.Title);
+            available &= ~((int) ColumnId.UserOrdering | (int) ColumnId.Indicator | (int) ColumnId.Name);
             var bit = 1;
             var all = (int) ShownColumns;
             // Walks each flag bit up to Index, so columns with higher bits never reach the menu.
-            for (; bit <= (int) ColumnId.Index; bit <<= 1)
+            for (; bit <= (int) ColumnId.Indicator; bit <<= 1)
             {
                 if ((available & bit) == 0)
                     continue;
@@ -229,7 +229,7 @@ namespace LanviRo.Desktop.Controls
             sortColumnID = ColumnLayout[columnIndex].ColumnId;
 
             // The Layout column has only one order, so it is always treated as ascending.
-            if ((long)sortColumnID == (long)ColumnId.Layout)
+            if ((long)sortColumnID == (long)ColumnId.UserOrdering)
                 sortAscending = true;
 
             MediaListView.BeginUpdate();
@@ -287,7 +287,7 @@ namespace LanviRo.Desktop.Controls
 
             // To allow the dates to be drawn, only show
             // if more space left
-            if ((columnID == ColumnId.DateCreated) || ((long)columnID == (long)ColumnId.DateAdded) || ((long)columnID == (long)ColumnId.LastPlayedDate))
+            if ((columnID == ColumnId.CreationDate) || ((long)columnID == (long)ColumnId.DateAdded) || ((long)columnID == (long)ColumnId.LastPlayedDate))
                 return 110;
             return MinimumColumnWidth(columnIndex);
         }
@@ -298,8 +298,8 @@ namespace LanviRo.Desktop.Controls
             // The last column, which fills the remaining space, and the fixed Layout, Index and
             // Rating columns cannot be resized by the user.
             if (e.ColumnIndex == (ColumnLayout.Count - 1) ||
-                (long)columnId == (long)ColumnId.Layout ||
-                (long)columnId == (long)ColumnId.Index ||
+                (long)columnId == (long)ColumnId.UserOrdering ||
+                (long)columnId == (long)ColumnId.Indicator ||
                 (long)columnId == (long)ColumnId.Rating)
             {
                 e.NewWidth = ColumnLayout[e.ColumnIndex].Width;
@@ -349,7 +349,7 @@ namespace LanviRo.Desktop.Controls
 
         void OnColumnClick(object sender, ColumnClickEventArgs e)
         {
-            if ((long)ColumnLayout[e.Column].ColumnId == (long)ColumnId.Index)
+            if ((long)ColumnLayout[e.Column].ColumnId == (long)ColumnId.Indicator)
                 return;
 
             SortOrder newSortOrder;
@@ -404,8 +404,8 @@ namespace LanviRo.Desktop.Controls
             // A leading Index or Layout column gets a fixed 20 pixel width instead of its stored
             // width.
             var layoutOrIndex = ColumnLayout[0].ColumnId;
-            if ((long)layoutOrIndex == (long)ColumnId.Index ||
-                (long)layoutOrIndex == (long)ColumnId.Layout)
+            if ((long)layoutOrIndex == (long)ColumnId.Indicator ||
+                (long)layoutOrIndex == (long)ColumnId.UserOrdering)
             {
                 startIndex = 1;
                 MediaListView.Columns[0].Width = 20;
@@ -435,7 +435,7 @@ namespace LanviRo.Desktop.Controls
 
         private bool IsPlayListUserOrderingColumn(int columnIndex)
         {
-            return ((long)ColumnLayout[columnIndex].ColumnId == (long)ColumnId.Layout);
+            return ((long)ColumnLayout[columnIndex].ColumnId == (long)ColumnId.UserOrdering);
         }
 
         void AddColumns()
@@ -454,7 +454,7 @@ namespace LanviRo.Desktop.Controls
         {
             var columnHeader = new ColumnHeader { Text = ColumnIdToName (columnInfo.ColumnId) };
             if ((columnInfo.ColumnId == ColumnId.Size) ||
-                (long)columnInfo.ColumnId == (long)ColumnId.Time)
+                (long)columnInfo.ColumnId == (long)ColumnId.Duration)
             {
                 // HACK: add some space to make header text align correctly when set to right alignment
                 columnHeader.Text += "   ";
@@ -471,23 +471,23 @@ namespace LanviRo.Desktop.Controls
         {
             switch (columnId)
             {
-                case ColumnId.Title:
+                case ColumnId.Name:
                     return Resources.Name;
                 case ColumnId.Artist:
                     return Resources.Artist;
-                case ColumnId.PerformerAlbum:
+                case ColumnId.Album:
                     return Resources.Album;
                 case ColumnId.Genre:
                     return Resources.Genre;
-                case ColumnId.Performer:
+                case ColumnId.AlbumArtist:
                     return Resources.AlbumArtist;
                 case ColumnId.Size:
                     return Resources.Size;
-                case ColumnId.DateCreated:
+                case ColumnId.CreationDate:
                     return Resources.DateCreated;
                 case ColumnId.TrackNumber:
                     return Resources.TrackNumber;
-                case ColumnId.Layout:
+                case ColumnId.UserOrdering:
                     return String.Empty;
                 case ColumnId.Composer:
                     return Resources.Composer;
@@ -507,11 +507,11 @@ namespace LanviRo.Desktop.Controls
                     return Resources.Rating;
                 case ColumnId.Year:
                     return Resources.Year;
-                case ColumnId.Bpm:
+                case ColumnId.BPM:
                     return Resources.BPM;
-                case ColumnId.Time:
+                case ColumnId.Duration:
                     return Resources.Time;
-                case ColumnId.Index:
+                case ColumnId.Indicator:
                     return String.Empty;
                 default:
                     // Every ColumnId shown in a header or menu must have a case here, or building
@@ -668,13 +668,13 @@ namespace LanviRo.Desktop.Controls
                     mediaListViewItem.Media = media;
 
                     // Item text is a single space when the title is hidden.
-                    mediaListViewItem.Text = (showItemTitle && (long)columnLayout[0].ColumnId != (long)ColumnId.Layout)
+                    mediaListViewItem.Text = (showItemTitle && (long)columnLayout[0].ColumnId != (long)ColumnId.UserOrdering)
                                                  ? media.Title
                                                  : " ";
 
                     mediaListViewItem.Name = media.Id;
 
-                    if (media.Status == MediaStatus.NotCached)
+                    if (media.Status == MediaStatus.Missing)
                     {
                         mediaListViewItem.ImageIndex = 7;
                         mediaListViewItem.ToolTipText = String.Format("{0} ({1})", media.Title, Resources.FileNotFound);
@@ -711,7 +711,7 @@ namespace LanviRo.Desktop.Controls
                 item.SubItems.Clear();
                 // columnLayout[0] is read before the null check below, so a null layout throws
                 // here.
-                item.Text = (long)columnLayout[0].ColumnId != (long)ColumnId.Layout ? item.Media.Title : " ";
+                item.Text = (long)columnLayout[0].ColumnId != (long)ColumnId.UserOrdering ? item.Media.Title : " ";
                 if (columnLayout != null)
                     AddSubItems (item, item.Media, columnLayout);
             }

@@ -303,7 +303,7 @@ namespace LanviRo.Model.Implementation
 				SyncCompleted( sender,
 					new SyncResultEventArgs( 
 						syncDevice, 
-						command.Status == ExecutionStatus.Completed, 
+						command.Status != ExecutionStatus.Completed, 
 						forceScanForDevice,
 						command.TotalAudio,
 						command.TotalVideo,

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Runtime.InteropServices;
 
 using google_breakpad;
@@ -9,6 +10,17 @@ namespace LanviRo.Breakpad{
 		private static unsafe ExceptionHandler* handler;
 
 		private Breakpad () {}
+
+		/// <summary>
+		/// Starts the crash-dump service serviceExe, whose whole command line is serviceCmd (the
+		/// quoted serviceExe, then its arguments), and sets up the handler that WriteMinidump
+		/// writes through. Throws when the service cannot be started; the handler stays unset.
+		/// </summary>
+		public static unsafe void Register (string serviceExe, string serviceCmd) {
+			string arguments = serviceCmd.Substring (serviceCmd.IndexOf (serviceExe) + serviceExe.Length).TrimStart ('"').TrimStart ();
+			Process.Start (new ProcessStartInfo (serviceExe, arguments) { UseShellExecute = false });
+			handler = (ExceptionHandler*) Marshal.AllocHGlobal (sizeof (ExceptionHandler)).ToPointer ();
+		}
 		
 		/// <summary>
 		/// Call only while an exception is being handled; otherwise GetExceptionPointers yields

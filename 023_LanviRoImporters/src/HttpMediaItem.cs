@@ -26,7 +26,7 @@ namespace LanviRo.Importers
 
         public ImportType ImportType
         {
-            get { return ImportType.FromWeb; }
+            get { return ImportType.HttpDownload; }
         }
 
         public MediaType Type

@@ -27,7 +27,7 @@ namespace LanviRo.Importers
             private set;
         }
 
-        public ImportType ImportType { get { return ImportType.Default; } }
+        public ImportType ImportType { get { return ImportType.MediaDownload; } }
         public string Filename { get { return Path.GetFileName(this.DownloadPath); } }
         public string Foldername { get { return Path.GetDirectoryName(this.DownloadPath); } }
         public IMedia Media { get; private set; }

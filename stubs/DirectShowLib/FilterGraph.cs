@@ -309,7 +309,7 @@ namespace DirectShowLib
             if (stopPosition <= 0 || completeQueued)
                 return;
             long remaining = Math.Max(0, stopPosition - CurrentPosition());
-            completionTimer = new System.Threading.Timer(OnCompletionTimer, null, remaining / UnitsPerMillisecond, Timeout.Infinite);
+            completionTimer = new System.Threading.Timer(OnCompletionTimer, null, remaining / UnitsPerMillisecond + 1, Timeout.Infinite);
         }
 
         private void CancelCompletion()
@@ -328,8 +328,14 @@ namespace DirectShowLib
             IntPtr instance;
             lock (sync)
             {
-                if (this.state != GraphState.Running || completeQueued || CurrentPosition() < stopPosition)
+                if (this.state != GraphState.Running || completeQueued)
                     return;
+                if (CurrentPosition() < stopPosition)
+                {
+                    // The timer came a little early.
+                    ScheduleCompletion();
+                    return;
+                }
                 completeQueued = true;
                 events.Enqueue(EventCode.Complete);
                 Monitor.PulseAll(sync);

@@ -140,7 +140,7 @@ namespace MediaFoundation
             if (duration <= 0)
                 return;
             long remaining = Math.Max(0, duration - clock.Position);
-            endTimer = new Timer(OnEnd, null, remaining / 10000, Timeout.Infinite);
+            endTimer = new Timer(OnEnd, null, remaining / 10000 + 1, Timeout.Infinite);
         }
 
         private void CancelEnd()
@@ -156,8 +156,14 @@ namespace MediaFoundation
         {
             lock (sync)
             {
-                if (state != SessionState.Running || clock.Position < duration)
+                if (state != SessionState.Running)
                     return;
+                if (clock.Position < duration)
+                {
+                    // The timer came a little early.
+                    ScheduleEnd();
+                    return;
+                }
                 clock.Set(duration, false);
                 state = SessionState.Stopped;
                 CancelEnd();

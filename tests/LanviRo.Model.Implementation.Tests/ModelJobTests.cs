@@ -154,6 +154,12 @@ namespace LanviRo.Model.Implementation.Tests
             // The device profile the program finds for the player in its adapters folder.
             string adapters = CommonFunctions.GetAdaptersPath();
             Directory.CreateDirectory(adapters);
+            AudioEncodeProfile mp3 = new AudioEncodeProfile
+            {
+                Id = "mp3",
+                FileFormat = AdapterFileFormat.Mpg,
+                AudioSettings = new AudioEncodeSettings { Encoding = AdapterAudioEncoding.Mp3, Bitrate = new Bitrate { Default = 128000 } },
+            };
             AdapterSerializer.Serialize(Path.Combine(adapters, "acme.xml"), new Adapter
             {
                 Guid = "5d0d6c3e-64f4-4a8e-9a3c-2f1b6f0e7c11",
@@ -165,6 +171,8 @@ namespace LanviRo.Model.Implementation.Tests
                 VideoFolder = new MediaFolder { Value = "Video" },
                 SearchWhitelist = new string[0],
                 SearchBlacklist = new string[0],
+                EncodeProfiles = new EncodeProfile[] { mp3 },
+                DefaultAudioEncodeProfile = mp3.Id,
                 AudioDecoders = new[] { new AudioDecoder { FileFormats = new[] { AdapterFileFormat.Mpg }, Audio = new AudioCapabilities { Encodings = new[] { AdapterAudioEncoding.Mp3 } } } },
             });
             IDeviceModel devices = fixture.Kernel.Get<IDeviceModel>();
@@ -192,7 +200,7 @@ namespace LanviRo.Model.Implementation.Tests
             Assert.Same(fixture.Model.DeviceManager, devices);
             Assert.True(devices.IsLoaded);
             Assert.Contains(stick, devices.ConnectedDevices);
-            Assert.True(stick.Present);
+            Assert.True(ModelFixture.WaitFor(() => stick.Present), "the stick was not mounted");
             Assert.False(stick.ReadOnlyMode);
             Assert.True(stick.CanInsertAudio());
 

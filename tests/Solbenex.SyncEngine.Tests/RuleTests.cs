@@ -49,5 +49,20 @@ namespace Solbenex.SyncEngine.Tests
             modifications.MoveElement(2, 0);
             Assert.Equal(new[] { "c", "a", "b" }, modifications.Transform(m => m.SourceId));
         }
+
+        [Fact]
+        public void DisregardedConflictDropsBothChangesAndSkipsThePlaylist()
+        {
+            var plan = new SyncPlan();
+            plan.DesktopPlan.PlaylistChanges.Deletions.Add("desktop list");
+            plan.DevicePlan.PlaylistChanges.Deletions.Add("device list");
+            var conflict = new PlaylistConflict(plan, new PlaylistDeleted("desktop list", false), new PlaylistDeleted("device list", false));
+
+            conflict.DisregardChanges();
+
+            Assert.True(plan.IsEmpty);
+            Assert.Equal(new[] { "desktop list" }, plan.DevicePlan.PlaylistChanges.Skips);
+            Assert.Equal(ConflictResolution.SkipConflict, conflict.Resolution);
+        }
     }
 }

@@ -18,8 +18,9 @@ namespace Solbenex.SyncEngine.Tests
 {
     /// <summary>
     /// A library over a music folder and a USB music player (a folder the mass-storage classes find
-    /// as a removable drive, LANVIRO_MSC_FOLDER, with its device profile), all in a temp folder,
-    /// and the folder the sync databases are kept in.
+    /// as a removable drive, LANVIRO_MSC_FOLDER, with its device profile: music under
+    /// "music/artist/album", no encode profiles, so songs go over as they are), all in a temp
+    /// folder, and the folder the sync databases are kept in.
     /// </summary>
     internal sealed class SyncSetup : IDisposable, IPLChangeListener, ILoadingStatus
     {
@@ -69,6 +70,7 @@ namespace Solbenex.SyncEngine.Tests
                 VideoFolder = new MediaFolder { Value = "Video" },
                 SearchWhitelist = new string[0],
                 SearchBlacklist = new string[0],
+                EncodeProfiles = new EncodeProfile[0],
                 AudioDecoders = new[] { new AudioDecoder { FileFormats = new[] { FileFormat.Mpg }, Audio = new AudioCapabilities { Encodings = new[] { AudioEncoding.Mp3 } } } },
             });
 
@@ -109,6 +111,23 @@ namespace Solbenex.SyncEngine.Tests
         }
 
         /// <summary>
+        /// Writes a new title into a song's file, as a tag editor does, and has the library read it.
+        /// </summary>
+        public void Retag(IMedia song, string title)
+        {
+            string path = Path.Combine(MusicFolder, song.FileName);
+            using (TagLib.File file = TagLib.File.Create(path))
+            {
+                file.Tag.Title = title;
+                file.Save();
+            }
+            // A later write than the one the first sync saw, even within the same second.
+            File.SetLastWriteTime(path, DateTime.Now.AddMinutes(1));
+            song.Metadata.Title = title;
+            Library.Update(song, true);
+        }
+
+        /// <summary>
         /// Announces the connected devices and keeps the stick's repository, as the program shows
         /// it: through the proxy that keeps the device database.
         /// </summary>
@@ -118,8 +137,6 @@ namespace Solbenex.SyncEngine.Tests
             List<IMediaRepository> arrived = new List<IMediaRepository>();
             manager.ArrivedEvent += arrived.Add;
             manager.AnnounceConnectedRepositories();
-            if (!arrived.OfType<ProxyMediaRepository>().Any(repository => repository.Name == "Acme Player"))
-                throw new Exception("DEBUG " + string.Join(",", arrived.Select(r => r.GetType().Name + ":" + r.Name)) + "\n" + File.ReadAllText(ErrorLog.LogFilePath));
             Device = arrived.OfType<ProxyMediaRepository>().Single(repository => repository.Name == "Acme Player");
             return Device;
         }

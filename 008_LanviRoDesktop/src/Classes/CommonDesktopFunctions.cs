@@ -252,7 +252,7 @@ namespace LanviRo.Desktop.Classes
         /// The cast throws when the node does not implement ISidebarLibraryItem. Node types without
         /// a case keep whatever image they had.
         /// </summary>
-        public static void SetLibraryNodeItemIcon(UltraTreeNode item)
+        public static void SetLibraryNodeItemIcon(this UltraTreeNode item)
         {
             ISidebarLibraryItem sidebarLibraryItem = (ISidebarLibraryItem)item;
 

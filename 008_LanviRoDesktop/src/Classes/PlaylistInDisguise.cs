@@ -360,6 +360,17 @@ namespace LanviRo.Desktop.Classes
             get { return this.Playlist.CreatedDate; }
         }
 
+        DateTime IPlaylist.ModifiedDate
+        {
+            get { return this.Playlist.ModifiedDate; }
+        }
+
+        MediaCollectionType IPlaylist.CollectionType
+        {
+            get { return this.Playlist.CollectionType; }
+            set { throw new NotSupportedException(); }
+        }
+
         public IList<IMedia> Media
         {
             get { return this.Playlist.Media; }
@@ -380,5 +391,15 @@ namespace LanviRo.Desktop.Classes
 
         //IMedia object's Save method does not do anything
         public void Save() { }
+
+        public IAlbum AlbumData
+        {
+            get { throw new NotSupportedException(); }
+        }
+
+        public void UpdateAlbum(IAlbum album)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

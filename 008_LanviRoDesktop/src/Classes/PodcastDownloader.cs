@@ -53,7 +53,7 @@ namespace LanviRo.Desktop.Classes
             ErrorLog.Default.WriteMessage(string.Format(CultureInfo.InvariantCulture, "Starting {0} episode download: {1}",
                 isUserInitiated ? "user initiated" : string.Empty, episode.SourceUri));
 
-            var importKind = isUserInitiated ? ImportKind.PodcastUserInitiated : ImportKind.Podcast;
+            var importKind = isUserInitiated ? ImportKind.PodcastEpisodeUserInitiated : ImportKind.PodcastEpisode;
             activityController.CreateDownload(episode, new Uri(episode.SourceUri), GetDownloadPath(episode, podcast),
                                               importKind, false);
         }
@@ -65,8 +65,8 @@ namespace LanviRo.Desktop.Classes
 
         private static bool IsPodcastDownload(IMediaDownload mediaDownload)
         {
-            return mediaDownload.ImportInfo.ImportKind == ImportKind.Podcast ||
-                mediaDownload.ImportInfo.ImportKind == ImportKind.PodcastUserInitiated;
+            return mediaDownload.ImportInfo.ImportKind == ImportKind.PodcastEpisode ||
+                mediaDownload.ImportInfo.ImportKind == ImportKind.PodcastEpisodeUserInitiated;
         }
 
         #region Download Event Handlers

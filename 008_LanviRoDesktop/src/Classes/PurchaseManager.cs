@@ -71,7 +71,7 @@ namespace LanviRo.Desktop.Classes
 		/// </summary>
 		static bool IsPurchaseDownload(IMediaDownload mediaDownload)
 		{
-			return mediaDownload.DownloadItem.Media != null && mediaDownload.ImportInfo.ImportKind == ImportKind.Download;
+			return mediaDownload.DownloadItem.Media != null && mediaDownload.ImportInfo.ImportKind == ImportKind.AmazonMP3;
 		}
 
 		void mediaDownload_Error(object sender, MediaDownloadEventArgs e)

@@ -10,7 +10,6 @@ using LanviRo.Desktop.Views;
 using LanviRo.Infrastructure;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
-using LanviRo.Model.Interfaces.Filters;
 using Solbenex.Components.Common;
 using Solbenex.Repository;
 

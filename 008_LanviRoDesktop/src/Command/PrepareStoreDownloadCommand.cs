@@ -39,7 +39,7 @@ namespace LanviRo.Desktop.Command
 			var media = libraryModel.CreateShallowMedia(TrackId, mediaType, metadata);
 			var targetPath = CreateTrackDownloadPath(track, mediaType);
 			activityController.CreateDownload(media, track.Location, targetPath,
-			                                  Solbenex.PersistentMediaLibrary.ImportKind.ImportWithCopy, false);
+			                                  Solbenex.PersistentMediaLibrary.ImportKind.AmazonMP3, false);
 		}
 		
 		private static IMetadata CreateTrackMetadata(LanviRo.Infrastructure.Themes.XspfTrack track, MediaType mediaType)

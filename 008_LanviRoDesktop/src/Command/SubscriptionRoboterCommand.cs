@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanviRo.Services.Common;
 using LanviRo.Desktop.Classes;
 using LanviRo.Infrastructure;
 using Solbenex.Repository;

@@ -15,6 +15,7 @@ using Ninject.Core;
 using Solbenex.Components.Common;
 using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
+using IContainer = LanviRo.Model.Interfaces.IContainer;
 
 namespace LanviRo.Desktop.Controllers
 {
@@ -225,9 +226,14 @@ namespace LanviRo.Desktop.Controllers
             }
             if (importInfo == null)
             {
-                ImportInfoCollection importInfos = libraryModel.GetImportInfos(null);
-                if (importInfos.ContainsKey(importInfoId))
-                    importInfo = importInfos[importInfoId];
+                foreach (IImportInfo listed in libraryModel.GetImportInfos(null))
+                {
+                    if (listed.Id == importInfoId)
+                    {
+                        importInfo = listed;
+                        break;
+                    }
+                }
             }
             if (importInfo != null)
                 DeleteImportInfo(importInfo);

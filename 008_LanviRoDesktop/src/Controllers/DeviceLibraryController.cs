@@ -101,7 +101,7 @@ namespace LanviRo.Desktop.Controllers
 
         private void Dragging(DragEventArgs e)
         {
-            Globals.LibraryView.SetFocus();
+            LibraryView.SetFocus();
 
             string tip;
 

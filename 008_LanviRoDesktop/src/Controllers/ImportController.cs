@@ -6,15 +6,12 @@ using LanviRo.Desktop.Classes;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Desktop.Command;
 using LanviRo.Desktop.Views;
-using LanviRo.Descriptors;
 using LanviRo.Infrastructure;
 using LanviRo.Model.Interfaces;
 using LanviRo.Publishing.Plugins;
 using LanviRo.Services;
 using LanviRo.Services.Statistics;
 using LanviRo.Importers;
-using LanviRo.Web;
-using LanviRo.Configuration;
 using Solbenex.Components.Common;
 using Solbenex.PersistentMediaLibrary;
 
@@ -133,7 +130,7 @@ namespace LanviRo.Desktop.Controllers
             // it after a failure.
             if (createDownloadCommand.DownloadItem != null)
             {
-                activityController.CreateDownload(createDownloadCommand.DownloadItem, ImportKind.WebImport, true);
+                activityController.CreateDownload(createDownloadCommand.DownloadItem, ImportKind.GenericImport, true);
                 importView.ImportLink = string.Empty;
             }
             else

@@ -49,11 +49,11 @@ namespace LanviRo.Desktop.Controllers
         }
 
         /// <summary>
-        /// Cancel stops a command whose status is Idle; in any other case it closes the dialog.
+        /// Cancel stops a command whose status is Initialized; in any other case it closes the dialog.
         /// </summary>
         private void OnCancel(object sender, EventArgs e)
         {
-            if (importCommand != null && importCommand.Status == ExecutionStatus.Idle)
+            if (importCommand != null && importCommand.Status == ExecutionStatus.Initialized)
             {
                 importCommand.Cancel();
             }

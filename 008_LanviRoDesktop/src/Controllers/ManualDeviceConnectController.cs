@@ -7,7 +7,6 @@ using LanviRo.Infrastructure;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using Solbenex.Components.Common;
-using Solbenex.Components.Common.Logging;
 
 
 namespace LanviRo.Desktop.Controllers

@@ -13,10 +13,7 @@ using LanviRo.Desktop.Views;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using Solbenex.Components.Common;
-using Solbenex.Controls;
 using Solbenex.Repository;
-using Solbenex.Services.Desktop;
-using Solbenex.Transfer;
 using Ninject.Core;
 using Microsoft.VisualBasic;
 
@@ -186,7 +183,7 @@ namespace LanviRo.Desktop.Controllers
 		public void PlayPlaylist(string playlistId)
 		{
 			IList<IMedia> nowPlayingMediaList;
-			if (CurrentItem != null && CurrentItem.NodeType == NodeTypes.PersistentPlaylist &&
+			if (CurrentItem != null && CurrentItem.NodeType == LibraryNodeType.Playlist &&
 				((IPlaylist)CurrentItem.Data).Id == playlistId)
 			{
 				// The persistent playlist is currently selected
@@ -233,7 +230,7 @@ namespace LanviRo.Desktop.Controllers
 
 		public void SortByTrack()
 		{
-			if (CurrentItem.NodeType == NodeTypes.PersistentPlaylist &&
+			if (CurrentItem.NodeType == LibraryNodeType.Playlist &&
 			    LibraryView.ViewMode == ListViewMode.Simple)
 			{
 				LibraryView.SetSorting(ColumnId.TrackNumber, CurrentMediaSort.Ascending);
@@ -714,7 +711,7 @@ namespace LanviRo.Desktop.Controllers
 			// A header-click sort re-sorts the in-memory list and reloads the play queue, so that
 			// queue order follows the new visible order.
 			CurrentMediaSort.AddSort(e.ColumnID, e.Ascending);
-			if (CurrentItem.NodeType == NodeTypes.PersistentPlaylist)
+			if (CurrentItem.NodeType == LibraryNodeType.Playlist)
 				persistentLibraryColumns.SetPlaylist((IPlaylist)CurrentItem.Data);
 			SetAllowRowReorder(LibraryView.ViewMode);
 			MediaComparer.Sort(CurrentMediaSort, mediaList);
@@ -781,7 +778,7 @@ namespace LanviRo.Desktop.Controllers
 					// OnRetrieveVirtualItem indexes mediaList directly.
 					persistentLibraryView.SetVirtualListSize(mediaList.Count);
 					persistentLibraryView.SetCount(mediaList.Count,
-						!IsPlaylist() && LoadingState <= LoadingState.LoadingInProgress);
+						!IsPlaylist() && LoadingState <= LoadingState.ImportingFileSystem);
 					RefreshPlayQueue();
 				}
 				finally

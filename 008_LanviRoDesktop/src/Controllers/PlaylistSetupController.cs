@@ -57,7 +57,7 @@ namespace LanviRo.Desktop.Controllers
 
         void OnLoadingStateChange(object sender, LoadingStateEventArgs e)
         {
-            playlistSetupView.ShowLoading(persistentMediaLibraryModel.LoadingState < LoadingState.Loaded);
+            playlistSetupView.ShowLoading(persistentMediaLibraryModel.LoadingState < LoadingState.Done);
         }
 
         bool registered;
@@ -87,7 +87,7 @@ namespace LanviRo.Desktop.Controllers
                 persistentMediaLibraryModel.LoadingStateChange +=
                     OnLoadingStateChange;
 
-                playlistSetupView.ShowLoading(persistentMediaLibraryModel.LoadingState < LoadingState.Loaded);
+                playlistSetupView.ShowLoading(persistentMediaLibraryModel.LoadingState < LoadingState.Done);
                 playlistSetupView.PlaylistSetupImport += OnPlaylistSetupImport;
                 playlistSetupView.PlaylistSetupCreate += OnPlaylistSetupCreate;
 

@@ -10,7 +10,6 @@ using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using Solbenex.Components.Common;
 using Solbenex.Repository;
-using Solbenex.Utilities.File;
 using Ninject.Core;
 
 namespace LanviRo.Desktop.Controllers
@@ -227,7 +226,7 @@ namespace LanviRo.Desktop.Controllers
                 // The library counts as not ready while still loading or while it has no
                 // playlists; such devices are parked in pendingSyncDevices and synced from
                 // persistentMediaLibraryModel_LoadingStateChange instead of now.
-                if (persistentMediaLibraryModel.LoadingState < LoadingState.LastSessionLoaded || playlistCount == 0)
+                if (persistentMediaLibraryModel.LoadingState < LoadingState.LoadingDone || playlistCount == 0)
                 {
                     // Assume the library is unloaded, we remember 
                     // this sync device request until the model has decided to load
@@ -390,8 +389,8 @@ namespace LanviRo.Desktop.Controllers
             // The required state depends on waitForImportDone; the handler returns early while
             // nothing is pending, so state changes with an empty queue are ignored.
             var loadingState = waitForImportDone ?
-                LoadingState.LastSessionImported :
-                LoadingState.LastSessionLoaded;
+                LoadingState.Done :
+                LoadingState.LoadingDone;
             // Below the required state the pending list is kept untouched and checked again on the
             // next state change.
             if (persistentMediaLibraryModel.LoadingState >= loadingState)
@@ -532,7 +531,7 @@ namespace LanviRo.Desktop.Controllers
                 // with "as".
                 IDevice device = (IDevice)node.Tag;
                 // Holding Shift at drop time is passed as the last flag of the copy command.
-                LanviRo.Desktop.Command.CopyToDeviceCommand syncCommand = new LanviRo.Desktop.Command.CopyToDeviceCommand(device, filteredDraggedMedia, dtClipboard.Playlist, Control.ModifierKeys == Keys.Shift);
+                CopyToDeviceCommand syncCommand = new CopyToDeviceCommand(device, filteredDraggedMedia, dtClipboard.Playlist, Control.ModifierKeys == Keys.Shift);
                 // The copy goes through the executor queue and is not run here.
                 syncExecutor.QueueSyncCommand(syncCommand);
                 sidebarDeviceView.SelectNode(node);

@@ -47,7 +47,7 @@ namespace LanviRo.Desktop.Controllers
             
             // This relies on the LoadingState ordering. Any state at or after PersistedMetadata
             // counts as loaded and enables the three menu items.
-            var isLibraryLoaded = persistentMediaLibraryModel.LoadingState >= LoadingState.PersistedMetadata;
+            var isLibraryLoaded = persistentMediaLibraryModel.LoadingState >= LoadingState.LoadingDone;
             topMenuController.EnableDisableMenuItem(TopMenuItem.RefreshITunesPlaylists, isLibraryLoaded);
             topMenuController.EnableDisableMenuItem(TopMenuItem.RefreshWMPPlaylists, isLibraryLoaded); 
             topMenuController.EnableDisableMenuItem(TopMenuItem.ScanForMissingMedia, isLibraryLoaded); 
@@ -129,7 +129,7 @@ namespace LanviRo.Desktop.Controllers
         }
         private void OnLoadingStateChange(object sender, LoadingStateEventArgs e)
         {
-            var isLibraryLoaded = e.LoadingState >= LoadingState.PersistedMetadata;
+            var isLibraryLoaded = e.LoadingState >= LoadingState.LoadingDone;
             topMenuController.EnableDisableMenuItem(TopMenuItem.RefreshITunesPlaylists, isLibraryLoaded);
             topMenuController.EnableDisableMenuItem(TopMenuItem.RefreshWMPPlaylists, isLibraryLoaded);
             topMenuController.EnableDisableMenuItem(TopMenuItem.ScanForMissingMedia, isLibraryLoaded);
@@ -137,7 +137,7 @@ namespace LanviRo.Desktop.Controllers
 
         public static void RefreshITunesPlaylists()
         {
-            AddRefreshPlaylistCommand(PLImporterID.Itunes);
+            AddRefreshPlaylistCommand(PLImporterID.ITunes);
         }
 
         public static void RefreshWMPPlaylists()
@@ -871,9 +871,9 @@ namespace LanviRo.Desktop.Controllers
                     sideBarLibraryView.AddRange("librarysubscriptionsnodekey", subscriptionsItems, false, false);
 
                     // The new podcast is selected only once loading has reached
-                    // PersistedSmartplaylistData or later. Podcasts reported while the stored
+                    // LoadingDone or later. Podcasts reported while the stored
                     // library is still loading are added without moving the selection.
-                    if (loadingState >= LoadingState.PersistedSmartplaylistData)
+                    if (loadingState >= LoadingState.LoadingDone)
                     {
                         sideBarLibraryView.SelectPodcastNode(playlist.Id);
                     }

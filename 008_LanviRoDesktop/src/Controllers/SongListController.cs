@@ -4,7 +4,7 @@ using LanviRo.Desktop.Classes;
 using LanviRo.Desktop.Controls;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Desktop.Forms.Properties;
-using LanviRo.Infrastructure.Themes.ThemeManager;
+using static LanviRo.Infrastructure.Themes.ThemeManager;
 using LanviRo.Model.Interfaces;
 using LanviRo.Publishing.Plugins;
 using Solbenex.Components.Common;

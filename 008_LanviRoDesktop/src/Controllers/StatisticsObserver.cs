@@ -6,7 +6,6 @@ using LanviRo.Desktop.Classes;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Desktop.Themes;
 using LanviRo.Infrastructure;
-using LanviRo.Infrastructure.UsbAdapter;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using LanviRo.Services.Statistics;
@@ -169,8 +168,8 @@ namespace LanviRo.Desktop.Controllers
 						Occured = DateTime.Now,
 						DeviceName = e.Device.DeviceInformation != null ? string.Format("{0} {1}", e.Device.DeviceInformation.Manufacturer, e.Device.DeviceInformation.Model) : e.Device.Name,
 						AdapterId = e.Device.Adapter != null ? (e.Device.Adapter.Guid != null ? e.Device.Adapter.Guid.ToLower() : "") : "",
-						ProductId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.PID : (int?) null,
-						VenderId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.VID : (int?) null,
+						ProductId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.PID : null,
+						VenderId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.VID : null,
 						AudioFileCount = e.AudioCount,
 						ImageFileCount = e.ImageCount,
 						VideoFileCount = e.VideoCount
@@ -185,8 +184,8 @@ namespace LanviRo.Desktop.Controllers
 					                          		Occured = DateTime.Now,
 					                          		DeviceName = e.Device.DeviceInformation != null ? string.Format("{0} {1}", e.Device.DeviceInformation.Manufacturer, e.Device.DeviceInformation.Model) : e.Device.Name,
 					                          		AdapterId = e.Device.Adapter != null ? (e.Device.Adapter.Guid != null ? e.Device.Adapter.Guid.ToLower() : "") : "",
-					                          		ProductId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.PID : (int?) null,
-					                          		VenderId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.VID : (int?) null,
+					                          		ProductId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.PID : null,
+					                          		VenderId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.VID : null,
 					                          		AudioFileCount = e.AudioCount,
 					                          		ImageFileCount = e.ImageCount,
 					                          		VideoFileCount = e.VideoCount
@@ -210,8 +209,8 @@ namespace LanviRo.Desktop.Controllers
 				                            		Occured = DateTime.Now,
 				                            		DeviceName = e.Device.DeviceInformation != null ? e.Device.DeviceInformation.Manufacturer + " " + e.Device.DeviceInformation.Model : e.Device.Name,
 				                            		AdapterId = e.Device.Adapter != null ? (e.Device.Adapter.Guid != null ? e.Device.Adapter.Guid.ToLower() : "") : "",
-				                            		ProductId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.PID : (int?) null,
-				                            		VenderId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.VID : (int?) null
+				                            		ProductId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.PID : null,
+				                            		VenderId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.VID : null
 				                            	};
 
 				StatisticsManager.PostAction(mount);
@@ -235,8 +234,8 @@ namespace LanviRo.Desktop.Controllers
 					                            		Occured = DateTime.Now,
 					                            		DeviceName = e.Device.DeviceInformation != null ? e.Device.DeviceInformation.Manufacturer + " " + e.Device.DeviceInformation.Model : e.Device.Name,
 					                            		AdapterId = e.Device.Adapter != null ? (e.Device.Adapter.Guid != null ? e.Device.Adapter.Guid.ToLower() : "") : "",
-					                            		ProductId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.PID : (int?) null,
-					                            		VenderId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.VID : (int?) null
+					                            		ProductId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.PID : null,
+					                            		VenderId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.VID : null
 					                            	};
 
 					StatisticsManager.PostAction(mount);
@@ -252,8 +251,8 @@ namespace LanviRo.Desktop.Controllers
 						                                        		Occured = DateTime.Now,
 						                                        		DeviceName = e.Device.DeviceInformation != null ? e.Device.DeviceInformation.Manufacturer + " " + e.Device.DeviceInformation.Model : e.Device.Name,
 						                                        		AdapterId = e.Device.Adapter != null ? (e.Device.Adapter.Guid != null ? e.Device.Adapter.Guid.ToLower() : "") : "",
-						                                        		ProductId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.PID : (int?) null,
-						                                        		VenderId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.VID : (int?) null
+						                                        		ProductId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.PID : null,
+						                                        		VenderId = (e.Device.UsbInfo != null) ? e.Device.UsbInfo.VID : null
 						                                        	};
 
 						StatisticsManager.PostAction(instructions);
@@ -344,7 +343,7 @@ namespace LanviRo.Desktop.Controllers
 		/// </summary>
 		private void OnLoadingStateChange(object sender, LoadingStateEventArgs e)
 		{
-			if (e != null && e.LoadingState == LoadingState.Loaded)
+			if (e != null && e.LoadingState == LoadingState.Done)
 			{
 				ResetLibraryChangedTimer();
 			}
@@ -356,7 +355,7 @@ namespace LanviRo.Desktop.Controllers
 		{
 			// Only changes made while the library is Loaded restart the timer. Changes during
 			// loading are covered by the Loaded state change.
-			if (loadingState == LoadingState.Loaded)
+			if (loadingState == LoadingState.Done)
 			{
 				ResetLibraryChangedTimer();
 			}
@@ -367,7 +366,7 @@ namespace LanviRo.Desktop.Controllers
 		/// </summary>
 		void IMediaChangeListener.UpdatedMedia(IMedia media, LoadingState loadingState)
 		{
-			if (loadingState == LoadingState.Loaded)
+			if (loadingState == LoadingState.Done)
 			{
 				ResetLibraryChangedTimer();
 			}
@@ -378,7 +377,7 @@ namespace LanviRo.Desktop.Controllers
 		/// </summary>
 		void IMediaChangeListener.DeletedMedia(IMedia media, LoadingState loadingState)
 		{
-			if (loadingState == LoadingState.Loaded)
+			if (loadingState == LoadingState.Done)
 			{
 				ResetLibraryChangedTimer();
 			}
@@ -391,7 +390,7 @@ namespace LanviRo.Desktop.Controllers
 		void IMediaChangeListener.CreatedPlaylist(IPlaylist playlist, LoadingState loadingState)
 		{
 			// Nothing is sent for a null playlist or while the library is still loading.
-			if (loadingState == LoadingState.Loaded && playlist != null)
+			if (loadingState == LoadingState.Done && playlist != null)
 			{
 				PlaylistCreatedAction action = new PlaylistCreatedAction {Occured = DateTime.Now, PlaylistId = playlist.Id};
 
@@ -411,7 +410,7 @@ namespace LanviRo.Desktop.Controllers
 		void IMediaChangeListener.DeletedPlaylist(IPlaylist playlist, LoadingState loadingState)
 		{
 			// FileCount falls back to 0 when the playlist has no media list.
-			if (loadingState == LoadingState.Loaded && playlist != null)
+			if (loadingState == LoadingState.Done && playlist != null)
 			{
 				PlaylistDeletedAction action = new PlaylistDeletedAction
 				                               	{

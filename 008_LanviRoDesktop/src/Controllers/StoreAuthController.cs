@@ -236,7 +236,7 @@ namespace LanviRo.Desktop.Controllers
 				// Handlers are removed before Cancel, so a cancelled command reports nothing back.
 				go2StoreAuthCommand.Completed -= OnGo2AuthCompleted;
 				go2StoreAuthCommand.CommandError -= OnGo2StoreAuthError;
-				if (go2StoreAuthCommand.Status == ExecutionStatus.Running)
+				if (go2StoreAuthCommand.Status == ExecutionStatus.Executing)
 					go2StoreAuthCommand.Cancel();
 				go2StoreAuthCommand = null;
 			}

@@ -156,7 +156,7 @@ namespace LanviRo.Desktop.Controllers
 
 			// An empty list while the library is still loading may only mean the subscriptions
 			// have not arrived yet, so a progress wheel shows instead of an empty list.
-			if ( subscriptionsList.Count == 0 && PodcastModel.LoadingState < Solbenex.Repository.LoadingState.InitialLibraryLoadFinished )
+			if ( subscriptionsList.Count == 0 && PodcastModel.LoadingState < Solbenex.Repository.LoadingState.LoadingDone )
 			{
 				PreferencesView.ShowProgressWheel();
 			}

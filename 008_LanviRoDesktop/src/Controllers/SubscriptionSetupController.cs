@@ -31,7 +31,7 @@ namespace LanviRo.Desktop.Controllers
         void OnLoadingStateChange(object sender, LoadingStateEventArgs e)
         {
             // The loading indicator shows until the library reaches the Loaded state.
-            subscriptionSetupView.ShowLoading(persistentMediaLibraryModel.LoadingState < LoadingState.Loaded);
+            subscriptionSetupView.ShowLoading(persistentMediaLibraryModel.LoadingState < LoadingState.Done);
         }
 
         bool registered;
@@ -61,7 +61,7 @@ namespace LanviRo.Desktop.Controllers
                 persistentMediaLibraryModel.LoadingStateChange +=
                     OnLoadingStateChange;
 
-                subscriptionSetupView.ShowLoading(persistentMediaLibraryModel.LoadingState < LoadingState.Loaded);
+                subscriptionSetupView.ShowLoading(persistentMediaLibraryModel.LoadingState < LoadingState.Done);
                 subscriptionSetupView.Search += OnSearch;
                 subscriptionSetupView.Import += OnImport;
 

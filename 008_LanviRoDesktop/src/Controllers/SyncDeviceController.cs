@@ -7,8 +7,7 @@ using System.Threading;
 using Solbenex.Components.Common;
 using Solbenex.Repository;
 using Solbenex.SyncEngine;
-using Solbenex.SyncEngine.Messages;
-using Solbenex.SyncEngine.Synchronizer;
+using static Solbenex.SyncEngine.Synchronizer;
 using LanviRo.Desktop.Classes;
 using LanviRo.Desktop.Command;
 using LanviRo.Desktop.Controls;
@@ -1396,7 +1395,7 @@ namespace LanviRo.Desktop.Controllers
         /// </summary>
         private void DeviceNodeClosing()
         {
-            if (syncDeviceView == null || device == null || persistentMediaLibraryModel.LoadingState == LoadingState.Starting || persistentMediaLibraryModel.LoadingState == LoadingState.Updating)
+            if (syncDeviceView == null || device == null || persistentMediaLibraryModel.LoadingState == LoadingState.Init || persistentMediaLibraryModel.LoadingState == LoadingState.Loading)
             {
                 return;
             }

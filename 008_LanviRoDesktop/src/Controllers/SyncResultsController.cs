@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using LanviRo.Model.Implementation;
 using Solbenex.Components.Common;
-using Solbenex.Components.Common.Logging;
 using Solbenex.Repository;
 using Solbenex.SyncEngine;
 using LanviRo.Desktop.Interfaces;

@@ -121,7 +121,7 @@ namespace LanviRo.Desktop.Controllers
 		public void CheckForUpdate()
 		{
 			// A second request while a check is running is ignored rather than queued.
-			if (checkForUpdateCommand == null || checkForUpdateCommand.Status != Infrastructure.ExecutionStatus.Running)
+			if (checkForUpdateCommand == null || checkForUpdateCommand.Status != Infrastructure.ExecutionStatus.Executing)
 			{
 				// Set before queuing so Completed knows this check came from the menu and must
 				// report its result.

@@ -176,7 +176,7 @@ namespace LanviRo.Desktop.Controllers
         private void CheckForUpdates() {
             // Skips a new request while the current check is completing, so two results are not
             // shown for one click.
-            if (checkForUpdateCommand.Status == ExecutionStatus.Completing) {
+            if (checkForUpdateCommand.Status == ExecutionStatus.Executing) {
                 return;
             }
             checkInvoked = true;

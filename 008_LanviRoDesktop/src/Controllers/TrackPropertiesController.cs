@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LanviRo.Desktop.Classes;
-using LanviRo.Desktop.Commands;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Desktop.Views;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using LanviRo.Services;
 using Solbenex.Components.Common;
-using Solbenex.Metadata;
-using Solbenex.PersistentMediaLibrary.PersistentSearches.ComparerChains;
 using Solbenex.Repository;
 using Wintellect.PowerCollections;
 using System.Windows.Forms;
@@ -60,14 +57,14 @@ namespace LanviRo.Desktop.Controllers
                             };
                 // The results come back in the same order as the requested columns, so the indexes
                 // below must follow the list above.
-                IList <OrderedSet<string>> distinctResult = db.GetDistinctByType(columns, MediaType.Audio);
+                IList<IDictionary<string, int>> distinctResult = db.GetDistinctByType(columns.ToArray(), MediaType.Audio);
 
                 IDictionary<ColumnId,OrderedSet<string>> common = new Dictionary<ColumnId, OrderedSet<string>>(distinctResult.Count);
-                common[ColumnId.CITitleArtist] = distinctResult[0];
-                common[ColumnId.CITTrackDisplayArtist] = distinctResult[1];
-                common[ColumnId.CITAlbum] = distinctResult[2];
-                common[ColumnId.CITGenre] = distinctResult[3];
-                common[ColumnId.CITTrackNumber] = distinctResult[4];
+                common[ColumnId.CITitleArtist] = new OrderedSet<string>(distinctResult[0].Keys);
+                common[ColumnId.CITTrackDisplayArtist] = new OrderedSet<string>(distinctResult[1].Keys);
+                common[ColumnId.CITAlbum] = new OrderedSet<string>(distinctResult[2].Keys);
+                common[ColumnId.CITGenre] = new OrderedSet<string>(distinctResult[3].Keys);
+                common[ColumnId.CITTrackNumber] = new OrderedSet<string>(distinctResult[4].Keys);
 
                 TrackPropertiesDialog trackPropertiesDialog = new TrackPropertiesDialog(SelectedAudioMedia, common);
 

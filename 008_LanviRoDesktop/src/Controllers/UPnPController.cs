@@ -38,14 +38,14 @@ namespace LanviRo.Desktop.Controllers
                     return;
                 }
 
-                // Subscribe before checking the state, so a change to Loaded between the check and
+                // Subscribe before checking the state, so a change to Done between the check and
                 // the subscription still reaches OnLoadingStateChange, which calls Start again.
                 server = UPnPServer.Instance;
                 libraryModel.LoadingStateChange += OnLoadingStateChange;
-                if (libraryModel.LoadingState == LoadingState.Loaded)
+                if (libraryModel.LoadingState == LoadingState.Done)
                 {
                     // The library is already loaded, so the handler is no longer needed; leaving
-                    // it attached would call Start again on a later Loaded event.
+                    // it attached would call Start again on a later Done event.
                     libraryModel.LoadingStateChange -= OnLoadingStateChange;
                     server.Start(userPrefs.FriendlyUpnpName);
                     IsStarted = true;
@@ -73,15 +73,15 @@ namespace LanviRo.Desktop.Controllers
 			{
 				// Start is re-entered from here and takes the lock itself, so this handler must
 				// not hold the lock while calling it.
-				case LoadingState.Loaded:
+				case LoadingState.Done:
 					libraryModel.LoadingStateChange -= OnLoadingStateChange;
 					Start();
 					break;
-				case LoadingState.NotLoaded:
-				case LoadingState.Initializing:
-				case LoadingState.Initialized:
+				case LoadingState.Init:
 				case LoadingState.Loading:
-				case LoadingState.Shutdown:
+				case LoadingState.LoadingDone:
+				case LoadingState.ScanningLibraries:
+				case LoadingState.ImportingFileSystem:
 					break;
 				default:
 					// Any LoadingState value not listed above throws, so a newly added state must
@@ -94,8 +94,8 @@ namespace LanviRo.Desktop.Controllers
 		private void OnPreferencesSaved(object sender, PreferencesSavedEventArgs e)
 		{
 			// DirtyItems is a bit mask of changed preference items; each test isolates one flag.
-			bool friendlyNameChanged = (e.DirtyItems & (long)DtPreferencesItems.FriendlyUpnpName) != 0; ;
-			bool shareOverUpnpChanged = (e.DirtyItems & (long)DtPreferencesItems.ShareOverUpnp) != 0;
+			bool friendlyNameChanged = (e.DirtyItems & (long)UserPreferenceItem.FriendlyUpnpName) != 0; ;
+			bool shareOverUpnpChanged = (e.DirtyItems & (long)UserPreferenceItem.ShareOverUpnp) != 0;
 			if (shareOverUpnpChanged || friendlyNameChanged)
 			{
 				// With sharing on, a change to either the name or the switch restarts the server

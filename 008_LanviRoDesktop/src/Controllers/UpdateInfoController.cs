@@ -6,6 +6,7 @@ using LanviRo.Desktop.Command;
 using LanviRo.Desktop.Forms.Properties;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Model.Implementation.Properties;
+using Settings = LanviRo.Model.Implementation.Properties.Settings;
 using LanviRo.Model.Interfaces;
 using Solbenex.Components.Common;
 using Ninject.Core;

@@ -224,9 +224,9 @@ namespace LanviRo.Desktop.Forms
 		{
 			IPersistentMediaLibraryModel persistentLib =
 					DtModel.Instance.MediaLibrary;
-			// Relies on the enum order: any state before Scanned means loading is still running.
-			// If Scanned is already reached, nothing is subscribed and the indicator stays hidden.
-			if (persistentLib.LoadingState < LoadingState.Scanned)
+			// Relies on the enum order: any state before Done means loading is still running.
+			// If Done is already reached, nothing is subscribed and the indicator stays hidden.
+			if (persistentLib.LoadingState < LoadingState.Done)
 			{
 				loadProgress.Visible = true;
 				loadProgress.ShowProgress();
@@ -238,17 +238,17 @@ namespace LanviRo.Desktop.Forms
 		{
 			switch (e.LoadingState)
 			{
-				case LoadingState.NotLoaded:
+				case LoadingState.Init:
 					break;
 
-				case LoadingState.DataRetrieved:
-				case LoadingState.GettingMastersAndMetadata:
-				case LoadingState.ModelLoaded:
-				case LoadingState.Scanning:
+				case LoadingState.Loading:
+				case LoadingState.LoadingDone:
+				case LoadingState.ScanningLibraries:
+				case LoadingState.ImportingFileSystem:
 					SetProgressText(e);
 					break;
 
-				case LoadingState.Scanned:
+				case LoadingState.Done:
 					HideProgress();
 					break;
 
@@ -281,24 +281,24 @@ namespace LanviRo.Desktop.Forms
 		static readonly IDictionary<LoadingState, string> LoadingStateMap
 				= new Dictionary<LoadingState, string>
 						{
-								{LoadingState.NotLoaded, string.Empty},
+								{LoadingState.Init, string.Empty},
 								{
-										LoadingState.DataRetrieved,
+										LoadingState.Loading,
 										Resources.StartupProgressMessageLoading
 										},
 								{
-										LoadingState.GettingMastersAndMetadata,
+										LoadingState.LoadingDone,
 										Resources.StartupProgressMessageLoadingDone
 										},
 								{
-										LoadingState.ModelLoaded,
+										LoadingState.ScanningLibraries,
 										Resources.StartupProgressMessageScanning
 										},
 								{
-										LoadingState.Scanning,
+										LoadingState.ImportingFileSystem,
 										Resources.StartupProgressMessageScanning
 										},
-								{LoadingState.Scanned, string.Empty}
+								{LoadingState.Done, string.Empty}
 						};
 
 		private void SetProgressText(LoadingStateEventArgs e)

@@ -1,5 +1,4 @@
 using System;
-using LanviRo.Desktop.Forms.Views;
 using Solbenex.Components.Common;
 using Solbenex.Components.DeviceAdapters;
 using Solbenex.Repository;

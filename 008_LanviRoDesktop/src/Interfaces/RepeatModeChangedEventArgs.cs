@@ -1,5 +1,4 @@
 using System;
-using LanviRo.Desktop.Forms.Views;
 using LanviRo.Model.Implementation;
 
 namespace LanviRo.Desktop.Interfaces

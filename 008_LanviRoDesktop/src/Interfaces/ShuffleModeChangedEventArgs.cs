@@ -1,5 +1,4 @@
 using System;
-using LanviRo.Desktop.Forms.Views;
 
 namespace LanviRo.Desktop.Interfaces
 {

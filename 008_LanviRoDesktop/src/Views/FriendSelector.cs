@@ -33,7 +33,7 @@ namespace LanviRo.Desktop.Views
         /// </summary>
         private IList<IFriendSource> friendSourceList = new List<IFriendSource>();
 
-        private IContainer components;
+        private System.ComponentModel.IContainer components;
         private FriendPicker friendPicker;
         private ExtendedTableLayoutPanel topPanel;
         private ComboBox friendSourceCombo;

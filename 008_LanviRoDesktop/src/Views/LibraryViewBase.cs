@@ -7,7 +7,6 @@ using Ninject;
 using Solbenex.Repository;
 using Solbenex.Components.Common;
 using Infragistics.Win.UltraWinEditors;
-using LanviRo.Configuration;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Desktop.Classes;
 using LanviRo.Desktop.Controls;

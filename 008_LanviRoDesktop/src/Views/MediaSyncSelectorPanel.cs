@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Windows.Forms;
 using LanviRo.Desktop.Controls;
-using LanviRo.Desktop.Helpers;
 using LanviRo.Desktop.Interfaces;
 using Solbenex.Components.Common;
 using Infragistics.Win;

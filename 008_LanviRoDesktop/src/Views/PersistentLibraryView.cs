@@ -11,7 +11,6 @@ using LanviRo.Desktop.Controls;
 using LanviRo.Desktop.Forms;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Model.Interfaces;
-using Log = lanviRo.Log<LanviRo.Desktop.Views.PersistentLibraryView>;
 
 namespace LanviRo.Desktop.Views
 {

@@ -12,7 +12,7 @@ namespace LanviRo.Desktop.Views
         /// <summary>
         /// Required designer variable.
         /// </summary>
-        private IContainer components;
+        private System.ComponentModel.IContainer components;
 
         private ExtendedPanel metadataPanel;
         private ThumbnailViewer thumbnailViewer;

@@ -12,11 +12,10 @@ using LanviRo.Desktop.Controls;
 using LanviRo.Desktop.Forms.Properties;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Desktop.Themes;
-using LanviRo.Infrastructure.Common;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using LanviRo.Publishing.Plugins;
-using Solbenex;
+using Solbenex.Repository;
 using Ninject.Core;
 using AppearanceBase = Infragistics.Win.AppearanceBase;
 

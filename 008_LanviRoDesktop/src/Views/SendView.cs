@@ -569,7 +569,7 @@ namespace LanviRo.Desktop.Views
 
 		#endregion
 
-		private IContainer components;
+		private System.ComponentModel.IContainer components;
 		private ExtendedPanel inputControlPanel;
 		private PromptedTextBox descriptionTextEditor;
 		private UltraLabel descriptionLabel;

@@ -490,7 +490,7 @@ namespace LanviRo.Desktop.Views
                 // first 16 px toggles it in MouseUp.
                 if (e.X > 18)
                 {
-                    this.CollapseExpandNode(nodeAtPoint);
+                    CollapseExpandNode(nodeAtPoint);
                 }
             }
         }
@@ -682,7 +682,7 @@ namespace LanviRo.Desktop.Views
 
             // The iTunes and WMP refresh entries appear only once the media library has reached at
             // least the loaded state.
-            if (ls >= LoadingState.LibraryLoaded)
+            if (ls >= LoadingState.LoadingDone)
             {
                 var refreshItunesPLItems =
                     CommonControlsFunctions.CreateMenuItem(Properties.Resources.RefreshITunesPlaylists, null, OnPlaylistContextMenuClick);

@@ -687,7 +687,7 @@ namespace LanviRo.Desktop.Views
 		}
 
         private VideoPane videoPane;
-		private IContainer components;
+		private System.ComponentModel.IContainer components;
 		private ExtendedTableLayoutPanel headerPane;
 		private Label videoNameCaption;
 		private ProgressWheel progressWheel;

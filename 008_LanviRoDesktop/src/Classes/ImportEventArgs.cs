@@ -1,6 +1,6 @@
 using System;
 
-namespace LanviRo.Desktop.Interfaces
+namespace LanviRo.Desktop.Classes
 {
     /// <summary>
     /// The link the user typed or dropped to import, as entered.

@@ -1,0 +1,85 @@
+using System;
+using System.Windows.Forms;
+using LanviRo.Model.Interfaces;
+using Solbenex.Repository;
+using Xunit;
+
+namespace LanviRo.Desktop.Controls.Tests
+{
+    public class PlayerTests
+    {
+        [Fact]
+        public void AudioPlayerPlaysPausesSeeksAndReportsPosition()
+        {
+            using (var files = new TestFiles())
+            using (var form = new Form())
+            {
+                var pane = new VideoPane { Dock = DockStyle.Fill };
+                form.Controls.Add(pane);
+                form.Show();
+                IMedia song = new FileMedia(files.Wave("song.wav", 3.0));
+
+                IDTMediaPlayer player = PlayerUtil.CreateMediaPlayer(song, 0, pane);
+                Assert.IsType<DShowPlayer>(player);
+                Assert.Equal(3.0, player.Duration, 2);
+                Assert.True(player.CanSeek());
+
+                double reported = 0;
+                player.MediaTimeChanged += (sender, e) => reported = e.Time;
+                player.Play();
+                Assert.Equal(PlayState.Playing, player.PlayState);
+                Assert.True(TestFiles.PumpUntil(() => reported >= 0.3, 3000));
+
+                player.Pause();
+                Assert.Equal(PlayState.Paused, player.PlayState);
+                double pausedAt = player.Time;
+                TestFiles.PumpUntil(() => false, 400);
+                Assert.Equal(pausedAt, player.Time, 1);
+
+                player.Seek(2.5);
+                Assert.Equal(2.5, player.Time, 2);
+                Assert.Equal(2.5, reported, 2);
+            }
+        }
+
+        [Fact]
+        public void PlayerReachesTheEndOfTheMedia()
+        {
+            using (var files = new TestFiles())
+            using (var form = new Form())
+            {
+                var pane = new VideoPane { Dock = DockStyle.Fill };
+                form.Controls.Add(pane);
+                form.Show();
+                IDTMediaPlayer player = PlayerUtil.CreateMediaPlayer(new FileMedia(files.Wave("short.wav", 0.4)), 0, pane);
+                bool ended = false;
+                player.EndOfPresentation += (sender, e) => ended = true;
+                player.Play();
+
+                Assert.True(TestFiles.PumpUntil(() => ended, 3000));
+                Assert.Equal(PlayState.Stopped, player.PlayState);
+            }
+        }
+
+        [Fact]
+        public void MissingFileCannotBePlayed()
+        {
+            using (var form = new Form())
+            {
+                var pane = new VideoPane();
+                form.Controls.Add(pane);
+                IMedia missing = new FileMedia(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".mp3"));
+
+                Assert.ThrowsAny<Exception>(() => PlayerUtil.CreateMediaPlayer(missing, 10, pane));
+            }
+        }
+
+        [Fact]
+        public void VolumeIsMappedToDecibelsOfDirectShow()
+        {
+            Assert.Equal(-10000, PlayerUtil.LinearZero100ToDShow(-5));
+            Assert.Equal(0, PlayerUtil.LinearZero100ToDShow(100));
+            Assert.Equal(-603, PlayerUtil.LinearZero100ToDShow(50));
+        }
+    }
+}
