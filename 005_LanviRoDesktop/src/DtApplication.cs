@@ -43,7 +43,7 @@ namespace LanviRo.Desktop
 		public DtApplication()
 		{
 			hiddenWindow = new HiddenWindow();
-			using (Forms.Form dummy = new Forms.Form()) // dummy form forces creation of synchronization context
+			using (System.Windows.Forms.Form dummy = new System.Windows.Forms.Form()) // dummy form forces creation of synchronization context
 			{
 				// Creating a Form installs the Windows Forms synchronization context on this
 				// thread, so Current is non-null here.
@@ -77,7 +77,7 @@ namespace LanviRo.Desktop
 			menuBarController = new MenuBarController(MainWindow, ((MainWindow)MainWindow).TopMenuView);
 
 			// Only Shift alone counts; Shift combined with Ctrl or Alt does not enable debug mode.
-			if (Forms.Control.ModifierKeys == Forms.Keys.Shift)
+			if (System.Windows.Forms.Control.ModifierKeys == System.Windows.Forms.Keys.Shift)
 			{
 				ErrorLog.Default.EnableTracing = true;
 				Synchronizer.LogSyncPlan = true;
@@ -150,7 +150,7 @@ namespace LanviRo.Desktop
 				this.CreateHandle(cp);
 			}
 
-			protected override void WndProc(ref Forms.Message m)
+			protected override void WndProc(ref System.Windows.Forms.Message m)
 			{
 				if (m.Msg == WM_CLOSE)
 				{

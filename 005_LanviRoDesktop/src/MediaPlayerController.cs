@@ -444,18 +444,18 @@ namespace LanviRo.Desktop
         }
 
         /// <summary>
-        /// Any mode other than RepeatAll or RepeatOne is shown as unrepeated.
+        /// Any mode other than RepeatQueue or RepeatSingle is shown as unrepeated.
         /// </summary>
         private void ModelRepeatModeChanged(RepeatMode repeatMode)
         {
             var viewRepeatStyle = RepeatStyle.Unrepeated;
             switch (repeatMode)
             {
-                case RepeatMode.RepeatAll:
+                case RepeatMode.RepeatQueue:
                     viewRepeatStyle = RepeatStyle.RepeatAll;
                     break;
 
-                case RepeatMode.RepeatOne:
+                case RepeatMode.RepeatSingle:
                     viewRepeatStyle = RepeatStyle.RepeatOne;
                     break;
             }

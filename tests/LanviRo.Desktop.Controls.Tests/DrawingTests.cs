@@ -37,6 +37,21 @@ namespace LanviRo.Desktop.Controls.Tests
             }
         }
 
+        [Fact]
+        public void PlayButtonShowsStopWhileItsTrackPlays()
+        {
+            var button = new Rectangle(0, 0, 40, 40);
+            using (Bitmap stopped = Draw(40, 40, g => AudioPlaybackUtil.DrawPlayPauseButton(g, true, StreamingPlaybackStatus.Stopped, ButtonState.Normal, button, null)))
+            using (Bitmap playing = Draw(40, 40, g => AudioPlaybackUtil.DrawPlayPauseButton(g, true, StreamingPlaybackStatus.Playing, ButtonState.Normal, button, null)))
+            using (Bitmap other = Draw(40, 40, g => AudioPlaybackUtil.DrawPlayPauseButton(g, false, StreamingPlaybackStatus.Playing, ButtonState.Normal, button, null)))
+            {
+                // The play triangle covers this point near its left edge; the stop square starts
+                // below it. A button of another track always shows play.
+                Assert.NotEqual(stopped.GetPixel(15, 13).ToArgb(), playing.GetPixel(15, 13).ToArgb());
+                Assert.Equal(stopped.GetPixel(15, 13).ToArgb(), other.GetPixel(15, 13).ToArgb());
+            }
+        }
+
         private sealed class DrawnMediaList : MediaListView
         {
             public Bitmap DrawFirstCell(MediaListViewItem item)
@@ -63,8 +78,8 @@ namespace LanviRo.Desktop.Controls.Tests
                         item.PlaybackBadge = PlaybackBadge.Paused;
                         using (Bitmap paused = list.DrawFirstCell(item))
                         {
-                            // The play triangle covers the left of the badge; the pause bars leave
-                            // a gap between them.
+                            // The play triangle covers the left edge of the badge; the pause
+                            // bars start further right. A stopped item has no badge.
                             Assert.Equal(stopped.GetPixel(3, 9).ToArgb(), list.BackColor.ToArgb());
                             Assert.NotEqual(stopped.GetPixel(3, 9).ToArgb(), playing.GetPixel(3, 9).ToArgb());
                             Assert.NotEqual(playing.GetPixel(3, 9).ToArgb(), paused.GetPixel(3, 9).ToArgb());

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using LanviRo.Desktop.Controls;
 using System;
 using LanviRo.Model.Interfaces;
+using Solbenex.Components.Common;
 
 namespace LanviRo.Desktop.Classes
 {
@@ -140,7 +141,7 @@ namespace LanviRo.Desktop.Classes
         {
             switch (columnId)
             {
-                case ColumnId.Title:
+                case ColumnId.Name:
                     return media.Title;
                 case ColumnId.Artist:
                     return media.Artist;
@@ -150,27 +151,25 @@ namespace LanviRo.Desktop.Classes
                     return media.Genre;
                 case ColumnId.AlbumArtist:
                     return media.AlbumArtist;
-                case ColumnId.FileSize:
+                case ColumnId.Size:
                     return media.Size.ToString();
-                case ColumnId.DateCreated:
+                case ColumnId.CreationDate:
                     return MediaUtil.CreationDateString(media);
-                case ColumnId.TrackNum:
+                case ColumnId.TrackNumber:
                     return media.Type == MediaType.Track && media.Metadata != null ? media.Metadata.AudioMetadata.TrackNumber.ToString() : String.Empty;
-                case ColumnId.HeardTitle:
-                    return media.Title;
                 case ColumnId.DateAdded:
                     return MediaUtil.AddedDateString(media);
                 case ColumnId.FileFormat:
                     return MediaUtil.FileFormatString(media);
-                case ColumnId.LastPlayed:
+                case ColumnId.LastPlayedDate:
                     return MediaUtil.LastPlayedDateString(media);
                 case ColumnId.PlayCount:
                     return media.PlayCount.ToString();
-                case ColumnId.SkippedCount:
+                case ColumnId.SkipCount:
                     return media.SkipCount.ToString();
                 case ColumnId.Rating:
                     return media.Rating.ToString();
-                case ColumnId.Time:
+                case ColumnId.Duration:
                     return MediaUtil.DurationString(media);
                 case ColumnId.Composer:
                     return media.Type == MediaType.Track && media.Metadata != null ? media.Metadata.AudioMetadata.Composer : String.Empty;
@@ -178,7 +177,7 @@ namespace LanviRo.Desktop.Classes
                     return media.Type == MediaType.Track && media.Metadata != null ? media.Metadata.AudioMetadata.DiscNumber.ToString() : String.Empty;
                 case ColumnId.Year: 
                     return media.Type == MediaType.Track && media.Metadata != null ? media.Metadata.AudioMetadata.Year.ToString() : String.Empty; 
-                case ColumnId.BeatsPerMinute:
+                case ColumnId.BPM:
                     return media.Type == MediaType.Track && media.Metadata != null ? media.Metadata.AudioMetadata.BPM.ToString() : String.Empty;
                 default:
                     throw new ArgumentOutOfRangeException("columnId");

@@ -166,12 +166,11 @@ namespace LanviRo.Desktop.Classes
 			IPlaylist plist = GetExistingPurchasePlaylist();
 			if (plist == null)
 			{
-				// A new id is saved in preferences before the playlist is created, so the next
-				// call finds it by that id.
-				string playlistId = Guid.NewGuid().ToString();
-				preferencesModel.PurchasePlaylist = playlistId;
+				// The new playlist's id is saved in preferences, so the next call finds it by that
+				// id.
+				plist = libraryModel.CreatePlaylist(Resources.MusicStorePurchasesPlaylistName, MediaCollectionType.Playlist);
+				preferencesModel.PurchasePlaylist = plist.Id;
 				preferencesModel.SaveAndNotifyIfDirty();
-				plist = libraryModel.CreatePlaylist(playlistId, Resources.MusicStorePurchasesPlaylistName);
 			}
 			return plist;
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using LanviRo.Desktop.Controllers;
+using LanviRo.Desktop.Forms.Views;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Desktop.Themes;
 using LanviRo.Desktop.Views;

@@ -55,7 +55,7 @@ namespace LanviRo.Desktop.Classes
             DTGlobals.Context.Send(d =>
             {
                 timer.Start();
-                _status = RepeatableCommandStatus.Running;
+                _status = RepeatableCommandStatus.Sleep;
             }, null);
         }
 

@@ -7,6 +7,7 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using Solbenex.Components.Common;
+using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
 using LanviRo.Desktop.Classes;
 using LanviRo.Desktop.Controls;
@@ -231,13 +232,13 @@ namespace LanviRo.Desktop.Command
             {
                 // Existing library media are added to the playlist only if not already present, so
                 // repeated adds do not duplicate entries.
-                if (addOperationInfo.IsPLMedia && !playlist.ContainsMedia(addOperationInfo.Media))
+                if (addOperationInfo.IsPLMedia && !MediaUtil.PlaylistContainsMedia(playlist, addOperationInfo.Media))
                     playlist.Media.Add(addOperationInfo.Media);
             }
             //Add from new Media to Playlist
             foreach (var media in addedMedia)
             {
-                if (!playlist.ContainsMedia(media))
+                if (!MediaUtil.PlaylistContainsMedia(playlist, media))
                     playlist.Media.Add(media);
             }
 
@@ -272,7 +273,7 @@ namespace LanviRo.Desktop.Command
 
         private static bool IsIPodMedia(IMedia media)
         {
-            return media.MediaRepository.IsiPodRepository();
+            return iPodRepositoryUtil.IsiPodRepository(media.MediaRepository);
         }
 
         private class AddOperationInfo
@@ -299,7 +300,7 @@ namespace LanviRo.Desktop.Command
             {
                 using (Stream src = media.OpenRead())
                 {
-                    StreamUtility.CopyStream(src, trg, media.Size, null);
+                    StreamUtility.CopyStream(src, trg, (long)media.Size, null);
                 }
             }
             RestoreFileName(tempFilePath, filePath);
@@ -347,7 +348,7 @@ namespace LanviRo.Desktop.Command
                 mediaName = media.Title;
                 if (media.Type == MediaType.Music)
                 {
-                    var artist = media.GetArtist();
+                    var artist = MediaUtil.GetArtist(media);
                     if (!string.IsNullOrEmpty(artist))
                         mediaName = string.Format("{0} - {1}", artist, media.Title);
                 }

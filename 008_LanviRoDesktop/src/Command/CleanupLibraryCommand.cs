@@ -11,6 +11,7 @@ using LanviRo.Infrastructure;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using Solbenex.Components.Common;
+using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
 
 namespace LanviRo.Desktop.Command
@@ -129,7 +130,7 @@ namespace LanviRo.Desktop.Command
                     if (collection.Count > 0)
                     {
                         PLProgress progress = new PLProgress(CleanupLibraryProgressDelegate, collection.Count);
-                        persistentMediaLibraryModel.Delete(collection, DeleteOption.DeleteLocalFile, progress);
+                        persistentMediaLibraryModel.Delete(collection, DeleteOption.CompletelyFromLibrary, progress);
                     }
                 }
             }

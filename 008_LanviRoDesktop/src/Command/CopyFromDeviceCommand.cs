@@ -90,7 +90,7 @@ namespace LanviRo.Desktop.Command
 			var sourceSet = new SyncSourceSet();
 			sourceSet.Add(mediaList);
 
-			Synchronizer engine = DtModel.Instance.CreateSynchronizer(Device, sourceSet, false);
+			Synchronizer engine = DtModel.Instance.CreateSynchronizer(Device, sourceSet);
 
 			// Planning and execution each report into their own slice of the single overall
 			// progress range, so the bar keeps moving forward across both stages.

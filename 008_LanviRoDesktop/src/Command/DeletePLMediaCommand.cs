@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Solbenex.Components.Common;
+using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Infrastructure;
@@ -27,7 +28,7 @@ namespace LanviRo.Desktop.Command
             ICollection<IMedia> media;
             // Deleting from the library alone removes every selected item; any other option first
             // drops media whose CanDelete is false.
-            if (deleteOption == DeleteOption.DeleteFromLibrary)
+            if (deleteOption == DeleteOption.MarkAsDeletedOnly)
                 media = mediaToDelete;
             else
             {
@@ -45,7 +46,7 @@ namespace LanviRo.Desktop.Command
             // Files are deleted only after the library removal, and only for media that still
             // resolve to an existing local or network file. They go to the Recycle Bin, and only
             // error dialogs are shown.
-            if (deleteOption == DeleteOption.DeleteFromLibraryAndFileSystem)
+            if (deleteOption == DeleteOption.RemoveFromDiskAndLibrary)
             {
                 foreach (var iMedia in media)
                 {

@@ -19,7 +19,8 @@ namespace LanviRo.Desktop.Command
 		{
             using (new TimeLogger("Loading connected devices"))
             {
-                Devices = DeviceModel.LoadConnectedDevices();
+                DeviceModel.LoadConnectedDevices();
+                Devices = DeviceModel.ConnectedDevices;
             }
 		}
 		#endregion

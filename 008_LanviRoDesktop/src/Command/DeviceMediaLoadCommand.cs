@@ -35,7 +35,7 @@ namespace LanviRo.Desktop.Command
 			catch ( CancelException ) { }
 			catch ( IOException ex )
 			{
-				Container.Get<IErrorLog>().WriteError(ex, "LanviRo.Desktop.Command.LibraryItemsLoadCommand.LoadMedia()");
+				DTInject.Kernel.Get<IErrorLog>().WriteError(ex, "LanviRo.Desktop.Command.LibraryItemsLoadCommand.LoadMedia()");
 			}
 		}
 	}

@@ -9,6 +9,7 @@ using LanviRo.Infrastructure;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
+using Solbenex.Repository;
 
 namespace LanviRo.Desktop.Command
 {
@@ -34,7 +35,7 @@ namespace LanviRo.Desktop.Command
                 // Each importer gets its own progress object, and cancellation reaches the import
                 // through its Cancel flag.
                 var importProgress = new PLProgress(ImportProgress);
-                persistentMediaLibraryModel.ReimportPlaylists(importerID, OnITunesPlaylistImportConflict, OnWmpPlaylistImportConflict, importProgress);
+                persistentMediaLibraryModel.ReimportPlaylists(importerID, importerID == PLImporterID.ITunes ? (OnPlaylistImportConflictHandler)OnITunesPlaylistImportConflict : OnWmpPlaylistImportConflict, importProgress);
             }
         }
 
@@ -59,7 +60,7 @@ namespace LanviRo.Desktop.Command
                                         playlistSource);
             bool overwrite = CommonDesktopFunctions.ShowTwoButtonDialog(Forms.Properties.Resources.PlaylistImportConflictDialogTitle,
                                                    message, Forms.Properties.Resources.PlaylistImportConflictDialogYes,
-                                                   Forms.Properties.Resources.PlaylistImportConflictDialogNo) == BiState.Button1;
+                                                   Forms.Properties.Resources.PlaylistImportConflictDialogNo) == BiState.Left;
             if (!overwrite)
             {
                 DtModel.Instance.UserPreferences.RefreshITunesPlaylists = false;

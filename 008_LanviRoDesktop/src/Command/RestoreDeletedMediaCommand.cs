@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Solbenex.Components.Common;
+using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
 using LanviRo.Desktop.Classes;
 using LanviRo.Desktop.Controls;

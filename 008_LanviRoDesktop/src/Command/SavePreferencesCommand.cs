@@ -2,6 +2,7 @@ using LanviRo.Desktop.Classes;
 using LanviRo.Desktop.Controllers;
 using LanviRo.Infrastructure;
 using LanviRo.Model.Interfaces;
+using Solbenex.Components.Common;
 
 namespace LanviRo.Desktop.Command
 {

@@ -23,7 +23,7 @@ namespace LanviRo.Desktop.Command
 		/// </summary>
 		public static void SimpleSubscribe(string url)
 		{
-			IPodcastModel podcastModel = DtModel.Instance.MediaLibrary;
+			IPodcastModel podcastModel = (IPodcastModel)DtModel.Instance.MediaLibrary;
 			SubscribePodcastCommand subscribePodcastCommand = new SubscribePodcastCommand(new Uri(url), podcastModel);
 			ThreadPool.QueueUserWorkItem(state => subscribePodcastCommand.Execute());
 		}

@@ -283,7 +283,7 @@ namespace LanviRo.Desktop.Command
 
 		public void CreatedPlaylist(IPlaylist playlist, LoadingState loadingState)
 		{
-			if (this.Status == RepeatableCommandStatus.Stopping ||
+			if (this.Status == RepeatableCommandStatus.Stopped ||
 				this.ShouldStopExecuting() || !(playlist is IPodcast)) return;
 			lock (this.podcastChanges)
 				podcastChanges.Append(new SubscriptionChange((IPodcast)playlist, SubscriptionChangeEvent.New));
@@ -292,7 +292,7 @@ namespace LanviRo.Desktop.Command
 
 		public void UpdatedPlaylist(IPlaylist playlist, LoadingState loadingState)
 		{
-			if (this.Status == RepeatableCommandStatus.Stopping ||
+			if (this.Status == RepeatableCommandStatus.Stopped ||
 				this.ShouldStopExecuting() || !(playlist is IPodcast)) return;
 			IPodcast podcast = (IPodcast)playlist;
 			// Only preference changes are queued; other playlist updates would start needless
@@ -305,11 +305,11 @@ namespace LanviRo.Desktop.Command
 
 		public void DeletedPlaylist(IPlaylist playlist, LoadingState loadingState)
 		{
-			if (this.Status == RepeatableCommandStatus.Stopping ||
+			if (this.Status == RepeatableCommandStatus.Stopped ||
 				this.ShouldStopExecuting() || !(playlist is IPodcast)) return;
 			// Deletions are queued only while a run is in progress, because an idle run reloads
 			// the whole list anyway.
-			if (this.Status == RepeatableCommandStatus.Running)
+			if (this.Status == RepeatableCommandStatus.Executing)
 			{
 				lock (this.podcastChanges)
 					podcastChanges.Append(new SubscriptionChange((IPodcast)playlist, SubscriptionChangeEvent.Deleted));

@@ -12,7 +12,7 @@ namespace LanviRo.Desktop.Command
 	{
 		protected override void ExecuteCommand()
 		{
-			XmlLibrary.XmlLibraryFilePath = iTunesUtility.GetXmlLibraryFilePath();
+			XmlLibrary.XmlLibraryFilePath = DtModel.Instance.UserPreferences.iTunesXmlFilePath;
 			// When the stored library path is missing, asks iTunes for it and tells the user that
 			// iTunes is being launched.
 			if (!File.Exists(XmlLibrary.XmlLibraryFilePath))
@@ -24,7 +24,7 @@ namespace LanviRo.Desktop.Command
 					MessageBox.Show(Resources.LaunchingITunesDialogMessage, Resources.LaunchingITunesDialogTitle);
 				}
 			}
-			PersistentMediaLibraryModel model = DtModel.Instance.MediaLibrary;
+			PersistentMediaLibraryModel model = (PersistentMediaLibraryModel)DtModel.Instance.MediaLibrary;
 			// Conflict handlers must be assigned before UpdateDatabase so import conflicts during
 			// it are handled.
 			model.ITunesPlaylistImportConflictHandler = new OnPlaylistImportConflictHandler(RefreshPlaylistsCommand.OnITunesPlaylistImportConflict);

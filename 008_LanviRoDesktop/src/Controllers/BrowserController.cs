@@ -70,7 +70,7 @@ namespace LanviRo.Desktop.Controllers
                 // Only versions above 7 add the "Trident/4.0;" token; IE 7 gets an empty string in
                 // that slot.
                 var userAgent = String.Format(userAgentTemplate, ieVersion, System.Environment.OSVersion.Version.Major, System.Environment.OSVersion.Version.Minor, ieVersion > 7 ? "Trident/4.0;" : "", theme);
-                SafeNativeMethods.ChangeUserAgent(userAgent);
+                BrowserNativeMethods.ChangeUserAgent(userAgent);
             }
         }
 
@@ -103,7 +103,7 @@ namespace LanviRo.Desktop.Controllers
             {
                 isOldIE = true;   
             }
-            SafeNativeMethods.SetIEConnectionMode(false);
+            BrowserNativeMethods.SetIEConnectionMode(false);
             // Navigation starts here, after the handlers are attached, so the first Navigating
             // event already passes through the offline check.
             GoHome();
@@ -256,7 +256,7 @@ namespace LanviRo.Desktop.Controllers
         {
             DTInject.Kernel.Get<IErrorLog>().WriteMessage("Browser: DocumentComplete (" + e.Url + ")");
             // The connection mode is set again after every page load.
-            SafeNativeMethods.SetIEConnectionMode(false);
+            BrowserNativeMethods.SetIEConnectionMode(false);
             browserView.DocumentComplete();
             if (webBrowser.Document != null)
             {

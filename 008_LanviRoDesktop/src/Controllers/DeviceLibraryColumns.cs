@@ -131,14 +131,14 @@ namespace LanviRo.Desktop.Controllers
         {
             return new List<ColumnInfo>
                        {
-                           new ColumnInfo(ColumnId.Title, 250),
+                           new ColumnInfo(ColumnId.Name, 250),
                            new ColumnInfo(ColumnId.Rating, 100),
                            new ColumnInfo(ColumnId.Artist, 100),
                            new ColumnInfo(ColumnId.Album, 100),
                            new ColumnInfo(ColumnId.Genre, 100),
                            new ColumnInfo(ColumnId.Year, 84),
                            new ColumnInfo(ColumnId.Duration, 100),
-                           new ColumnInfo(ColumnId.DTID, 100)
+                           new ColumnInfo(ColumnId.FileFormat, 100)
                        };
         }
 
@@ -146,12 +146,12 @@ namespace LanviRo.Desktop.Controllers
         {
             return new List<ColumnInfo>
                        {
-                           new ColumnInfo(ColumnId.Title, 250),
+                           new ColumnInfo(ColumnId.Name, 250),
                            new ColumnInfo(ColumnId.Rating, 100),
                            new ColumnInfo(ColumnId.Genre, 100),
                            new ColumnInfo(ColumnId.Year, 84),
                            new ColumnInfo(ColumnId.Duration, 100),
-                           new ColumnInfo(ColumnId.DTID, 100),
+                           new ColumnInfo(ColumnId.FileFormat, 100),
                        };
         }
 
@@ -159,9 +159,9 @@ namespace LanviRo.Desktop.Controllers
         {
             return new List<ColumnInfo>
                        {
-                           new ColumnInfo(ColumnId.Title, 250),
-                           new ColumnInfo(ColumnId.DateTaken, 100),
-                           new ColumnInfo(ColumnId.DTID, 100)
+                           new ColumnInfo(ColumnId.Name, 250),
+                           new ColumnInfo(ColumnId.CreationDate, 100),
+                           new ColumnInfo(ColumnId.FileFormat, 100)
                        };
         }
 

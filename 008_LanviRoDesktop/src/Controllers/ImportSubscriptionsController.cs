@@ -42,7 +42,7 @@ namespace LanviRo.Desktop.Controllers
 
         public ImportSubscriptionsController()
         {
-            podcastModel = DtModel.Instance.MediaLibrary;
+            podcastModel = (IPodcastModel)DtModel.Instance.MediaLibrary;
             dialog.Action += OnAction;
             dialog.Cancel += OnCancel;
             

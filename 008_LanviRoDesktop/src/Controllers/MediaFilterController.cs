@@ -289,7 +289,7 @@ namespace LanviRo.Desktop.Controllers
                     }
                     if (searchCategory < SearchCategory.SubCategory2)
                     {
-                        subCategory2Info = FilterMediaUtil.GroupedMedia(MediaUtil.GetAlbum, MediaList);
+                        subCategory2Info = FilterMediaUtil.GroupedMedia(media => media.Album, MediaList);
                         subCategory2Format = Properties.Resources.AllAlbums;
                     }
                     subCategory3List = new List<string>();
@@ -297,7 +297,7 @@ namespace LanviRo.Desktop.Controllers
                 case AlbumCategoryIndex:
                     if (searchCategory < SearchCategory.SubCategory1)
                     {
-                        subCategory1Info = FilterMediaUtil.GroupedMedia(MediaUtil.GetAlbum, MediaList);
+                        subCategory1Info = FilterMediaUtil.GroupedMedia(media => media.Album, MediaList);
                         subCategory1Format = Properties.Resources.AllAlbums;
                     }
                     subCategory2List = new List<string>();
@@ -316,7 +316,7 @@ namespace LanviRo.Desktop.Controllers
                     }
                     if (searchCategory < SearchCategory.SubCategory3)
                     {
-                        subCategory3Info = FilterMediaUtil.GroupedMedia(MediaUtil.GetAlbum, MediaList);
+                        subCategory3Info = FilterMediaUtil.GroupedMedia(media => media.Album, MediaList);
                         subCategory3Format = Properties.Resources.AllAlbums;
                     }
                     break;
@@ -524,7 +524,7 @@ namespace LanviRo.Desktop.Controllers
                     IPlaylist playlist;
                     if (name != null)
                     {
-                        playlist = new BasicPlaylist(Guid.NewGuid().ToString(), name, MediaList);
+                        playlist = new BasicPlaylist(Guid.NewGuid().ToString(), name, MediaCollectionType.Playlist, MediaList);
                         data = dtClipboard.CopyMediaItems(playlist);
                     }
                     else

@@ -18,12 +18,12 @@ namespace LanviRo.Desktop.Controllers
         /// Tie-break columns handed to each MediaComparer; they are flag values combined with |, so
         /// adding a column means OR-ing in another ColumnId.
         /// </summary>
-        const ColumnId DefaultSortItems = ColumnId.CIMediaName | ColumnId.CITimeTaken | ColumnId.CIFileName;
-        const ColumnId MusicSortItems = ColumnId.CIMediaName | ColumnId.CITitleArtist | ColumnId.CITTrackDisplayArtist | ColumnId.CITAlbum | ColumnId.CITYear;
+        const ColumnId DefaultSortItems = ColumnId.Name | ColumnId.CreationDate | ColumnId.Name;
+        const ColumnId MusicSortItems = ColumnId.Name | ColumnId.Artist | ColumnId.AlbumArtist | ColumnId.Album | ColumnId.Year;
         /// <summary>
         /// Playlists sort like music but may also sort by their own order column.
         /// </summary>
-        const ColumnId PlaylistSortItems = MusicSortItems | ColumnId.CIPlaylistOrder;
+        const ColumnId PlaylistSortItems = MusicSortItems | ColumnId.UserOrdering;
         readonly MediaComparer currentPicturesSort;
         readonly MediaComparer currentVideosSort;
         readonly MediaComparer currentMusicSort;
@@ -53,7 +53,7 @@ namespace LanviRo.Desktop.Controllers
             currentPlaylistSort = new MediaComparer(currentPlaylistSortState.SortColumn, !currentPlaylistSortState.SortDescending, PlaylistSortItems);
             // The catch-all category has no saved state and always starts sorted by name,
             // ascending.
-            currentOtherSort = new MediaComparer(ColumnId.CIMediaName, true, ColumnId.CIMediaName);
+            currentOtherSort = new MediaComparer(ColumnId.Name, true, ColumnId.Name);
 
             picturesColumnLayout = currentPicturesSortState.ColumnLayout;
             // A missing or empty saved layout falls back to the defaults, which already start with
@@ -61,24 +61,24 @@ namespace LanviRo.Desktop.Controllers
             if (picturesColumnLayout == null || picturesColumnLayout.Count == 0)
                 picturesColumnLayout = DefaultPictureColumnInfos();
             //force it to always show
-            else if (picturesColumnLayout[0].ColumnId != ColumnId.SourceType)
-                picturesColumnLayout.Insert(0, new ColumnInfo(ColumnId.SourceType, 20));
+            else if (picturesColumnLayout[0].ColumnId != ColumnId.Indicator)
+                picturesColumnLayout.Insert(0, new ColumnInfo(ColumnId.Indicator, 20));
 
             videosColumnLayout = currentVideosSortState.ColumnLayout;
             // Unlike pictures and music, this check is not an else branch, so it also runs on the
             // default layout; that layout already starts with SourceType, so nothing is inserted.
             if (videosColumnLayout == null || videosColumnLayout.Count == 0)
                 videosColumnLayout = DefaultVideoColumnInfos();
-            if (videosColumnLayout[0].ColumnId != ColumnId.SourceType)
-                videosColumnLayout.Insert(0, new ColumnInfo(ColumnId.SourceType, 20));
+            if (videosColumnLayout[0].ColumnId != ColumnId.Indicator)
+                videosColumnLayout.Insert(0, new ColumnInfo(ColumnId.Indicator, 20));
                  
 
             musicColumnLayout = currentMusicSortState.ColumnLayout;
             if (musicColumnLayout == null || musicColumnLayout.Count == 0)
                 musicColumnLayout = DefaultMusicColumnInfos();
             //force it to always show
-            else if (musicColumnLayout[0].ColumnId != ColumnId.SourceType)
-                musicColumnLayout.Insert(0, new ColumnInfo(ColumnId.SourceType, 20));
+            else if (musicColumnLayout[0].ColumnId != ColumnId.Indicator)
+                musicColumnLayout.Insert(0, new ColumnInfo(ColumnId.Indicator, 20));
 
             playlistColumnLayout = currentPlaylistSortState.ColumnLayout;
             // Playlist layouts get no forced source-type column; their defaults start with the
@@ -130,19 +130,19 @@ namespace LanviRo.Desktop.Controllers
             switch (libraryNodeType)
             {
                 case LibraryNodeType.Playlist:
-                    return ColumnId.CIAllMedia & ~ColumnId.SourceType;
+                    return ColumnId.AllColumns & ~ColumnId.Indicator;
                 
                 case LibraryNodeType.Music:
-                    return ColumnId.CIAllMedia & ~ColumnId.CIPlaylistOrder;
+                    return ColumnId.AllColumns & ~ColumnId.UserOrdering;
                 
                 case LibraryNodeType.Pictures:
-                    return ColumnId.CIAllPicture;
+                    return ColumnId.PicturesColumns;
                 
                 case LibraryNodeType.Videos:
-                    return ColumnId.CIAllVideo;
+                    return ColumnId.VideoColumns;
 
                 default:
-                    return ColumnId.CIAllMedia;
+                    return ColumnId.AllColumns;
             }
         }
 
@@ -180,7 +180,7 @@ namespace LanviRo.Desktop.Controllers
         {
             return currentItem.NodeType == LibraryNodeType.Playlist &&
                    viewMode == ListViewMode.ListView &&
-                   currentPlaylistSort.ColumnID == ColumnId.CIPlaylistOrder;
+                   currentPlaylistSort.ColumnID == ColumnId.UserOrdering;
         }
 
         public void SetPlaylist(IPlaylist playlist)
@@ -196,14 +196,14 @@ namespace LanviRo.Desktop.Controllers
         {
             return new List<ColumnInfo>
                        {
-                           new ColumnInfo(ColumnId.CIPlaylistOrder, 20),
-                           new ColumnInfo(ColumnId.CIMediaName, 250),
-                           new ColumnInfo(ColumnId.CIClipLength, 60),
-                           new ColumnInfo(ColumnId.CITitleArtist, 100),
-                           new ColumnInfo(ColumnId.CITTrackDisplayArtist, 100),
-                           new ColumnInfo(ColumnId.CITAlbum, 100),
-                           new ColumnInfo(ColumnId.CIDateCreatedDateModified, 84),
-                           new ColumnInfo(ColumnId.CIDateAdded, 110)
+                           new ColumnInfo(ColumnId.UserOrdering, 20),
+                           new ColumnInfo(ColumnId.Name, 250),
+                           new ColumnInfo(ColumnId.Duration, 60),
+                           new ColumnInfo(ColumnId.Artist, 100),
+                           new ColumnInfo(ColumnId.AlbumArtist, 100),
+                           new ColumnInfo(ColumnId.Album, 100),
+                           new ColumnInfo(ColumnId.CreationDate, 84),
+                           new ColumnInfo(ColumnId.DateAdded, 110)
                        };
         }
 
@@ -211,14 +211,14 @@ namespace LanviRo.Desktop.Controllers
         {
             return new List<ColumnInfo>
                        {
-                           new ColumnInfo(ColumnId.SourceType, 20),
-                           new ColumnInfo(ColumnId.CIMediaName, 250),
-                           new ColumnInfo(ColumnId.CIClipLength, 60),
-                           new ColumnInfo(ColumnId.CITitleArtist, 100),
-                           new ColumnInfo(ColumnId.CITTrackDisplayArtist, 100),
-                           new ColumnInfo(ColumnId.CITAlbum, 100),
-                           new ColumnInfo(ColumnId.CIDateCreatedDateModified, 84),
-                           new ColumnInfo(ColumnId.CIDateAdded, 110)
+                           new ColumnInfo(ColumnId.Indicator, 20),
+                           new ColumnInfo(ColumnId.Name, 250),
+                           new ColumnInfo(ColumnId.Duration, 60),
+                           new ColumnInfo(ColumnId.Artist, 100),
+                           new ColumnInfo(ColumnId.AlbumArtist, 100),
+                           new ColumnInfo(ColumnId.Album, 100),
+                           new ColumnInfo(ColumnId.CreationDate, 84),
+                           new ColumnInfo(ColumnId.DateAdded, 110)
                        };
         }
 
@@ -226,11 +226,11 @@ namespace LanviRo.Desktop.Controllers
         {
             return new List<ColumnInfo>
                        {
-                           new ColumnInfo(ColumnId.SourceType, 20),
-                           new ColumnInfo(ColumnId.CIMediaName, 250),
-                           new ColumnInfo(ColumnId.CIClipLength, 60),
-                           new ColumnInfo(ColumnId.CIDateCreatedDateModified, 84),
-                           new ColumnInfo(ColumnId.CIDateAdded, 110),
+                           new ColumnInfo(ColumnId.Indicator, 20),
+                           new ColumnInfo(ColumnId.Name, 250),
+                           new ColumnInfo(ColumnId.Duration, 60),
+                           new ColumnInfo(ColumnId.CreationDate, 84),
+                           new ColumnInfo(ColumnId.DateAdded, 110),
                        };
         }
 
@@ -238,10 +238,10 @@ namespace LanviRo.Desktop.Controllers
         {
             return new List<ColumnInfo>
                        {
-                           new ColumnInfo(ColumnId.SourceType, 20),
-                           new ColumnInfo(ColumnId.CIMediaName, 250),
-                           new ColumnInfo(ColumnId.CITimeTaken, 100),
-                           new ColumnInfo(ColumnId.CIDateAdded, 110),
+                           new ColumnInfo(ColumnId.Indicator, 20),
+                           new ColumnInfo(ColumnId.Name, 250),
+                           new ColumnInfo(ColumnId.CreationDate, 100),
+                           new ColumnInfo(ColumnId.DateAdded, 110),
                        };
         }
 
@@ -249,9 +249,9 @@ namespace LanviRo.Desktop.Controllers
         {
             return new List<ColumnInfo>
                        {
-                           new ColumnInfo(ColumnId.CIMediaName, 250),
-                           new ColumnInfo(ColumnId.CITimeTaken, 100),
-                           new ColumnInfo(ColumnId.CIDateAdded, 100),
+                           new ColumnInfo(ColumnId.Name, 250),
+                           new ColumnInfo(ColumnId.CreationDate, 100),
+                           new ColumnInfo(ColumnId.DateAdded, 100),
                        };
         }
 

@@ -16,6 +16,8 @@ using Solbenex.Components.Common;
 using Solbenex.Repository;
 using Ninject.Core;
 using Microsoft.VisualBasic;
+using Solbenex.PersistentMediaLibrary;
+using TriState = LanviRo.Desktop.Controls.TriState;
 
 namespace LanviRo.Desktop.Controllers
 {
@@ -665,7 +667,7 @@ namespace LanviRo.Desktop.Controllers
 			{
 				//just removing the missing file
 				DeletePLMediaCommand deletePlMediaCommand =
-					new DeletePLMediaCommand(new[] { mediaToDelete }, DeleteOption.MissingOnly);
+					new DeletePLMediaCommand(new[] { mediaToDelete }, DeleteOption.MarkAsDeletedOnly);
 				DTInject.Kernel.Get<AsyncExecutor>().AddCommand(deletePlMediaCommand);
 			}
 			else

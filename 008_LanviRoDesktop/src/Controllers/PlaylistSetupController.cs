@@ -9,6 +9,7 @@ using LanviRo.Model.Interfaces;
 using LanviRo.Services;
 using Solbenex.Components.Common;
 using Solbenex.PersistentMediaLibrary;
+using Solbenex.Repository;
 
 
 namespace LanviRo.Desktop.Controllers

@@ -276,7 +276,7 @@ namespace LanviRo.Desktop.Controllers
             {
                 // Only episodes that are downloaded and still exist on disk are dragged. The drag
                 // still starts even when none qualify.
-                if (media.Status == MediaStatus.Downloaded && media.IsExistingFile())
+                if (media.Status == MediaStatus.Downloaded && MediaUtil.IsExistingFile(media))
                 {
                     availableItems.Add(media);
                 }

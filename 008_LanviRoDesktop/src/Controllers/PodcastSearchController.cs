@@ -91,7 +91,7 @@ namespace LanviRo.Desktop.Controllers
             {
                 SubscribeDone = subscribeDone;
 
-                IPodcastModel model = DtModel.Instance.MediaLibrary;
+                IPodcastModel model = (IPodcastModel)DtModel.Instance.MediaLibrary;
                 SubscribePodcastCommand cmd = new SubscribePodcastCommand(new Uri(url), model);
                 cmd.Completed += OnSubscribeDone;
                 cmd.Canceled += OnSubscribeDone;

@@ -17,6 +17,7 @@ using Solbenex.Components.Common;
 using Solbenex.Repository;
 using LanviRo.Desktop.Views;
 using LanviRo.Services.Statistics;
+using LanviRo.Desktop.Controls;
 
 namespace LanviRo.Desktop.Controllers
 {

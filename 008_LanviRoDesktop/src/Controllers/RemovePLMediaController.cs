@@ -10,6 +10,7 @@ using LanviRo.Model.Implementation;
 
 using Solbenex.Components.Common;
 using Solbenex.Repository;
+using Solbenex.PersistentMediaLibrary;
 
 using Properties = LanviRo.Desktop.Forms.Properties;
 
@@ -105,7 +106,7 @@ namespace LanviRo.Desktop.Controllers
 
 		private void MoveToTrash()
 		{
-			DeletePLMediaCommand removeCommand = new DeletePLMediaCommand( media2Delete, DeleteOption.MoveToRecycleBin );
+			DeletePLMediaCommand removeCommand = new DeletePLMediaCommand( media2Delete, DeleteOption.RemoveFromDiskAndLibrary );
 			DTInject.Kernel.Get<AsyncExecutor>().AddCommand( removeCommand );
 		}
 
@@ -125,7 +126,7 @@ namespace LanviRo.Desktop.Controllers
 			}
 			if ( playlist == null )
 			{
-				DeletePLMediaCommand removeCommand = new DeletePLMediaCommand( mediaToRemove, DeleteOption.RemoveFromDataStore );
+				DeletePLMediaCommand removeCommand = new DeletePLMediaCommand( mediaToRemove, DeleteOption.MarkAsDeletedOnly );
 				DTInject.Kernel.Get<AsyncExecutor>().AddCommand( removeCommand );
 			}
 			else

@@ -16,6 +16,7 @@ using Ninject.Core;
 
 using Solbenex.Repository;
 using Solbenex.Components.Common;
+using LanviRo.Desktop.Controls;
 using Properties = LanviRo.Desktop.Forms.Properties;
 
 namespace LanviRo.Desktop.Controllers

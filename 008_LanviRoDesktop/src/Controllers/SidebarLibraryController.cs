@@ -183,7 +183,7 @@ namespace LanviRo.Desktop.Controllers
             // match this name and open the new node for renaming.
             pendingPlaylistEdit = name;
 
-            return persistentMediaLibraryModel.CreatePlaylist(name);
+            return persistentMediaLibraryModel.CreatePlaylist(name, MediaCollectionType.Playlist);
         }
 
         public void DeletePlaylist(IPlaylist playlist)
@@ -510,7 +510,7 @@ namespace LanviRo.Desktop.Controllers
             // The media are sorted in a copy and then written back as a whole, so the model's
             // update sees the complete new order.
             var medias = new List<IMedia>(playlist.Media);
-            var comparer = new MediaComparer(ColumnId.TrackNumber, true, ColumnId.NaturalOrder);
+            var comparer = new MediaComparer(ColumnId.TrackNumber, true, ColumnId.UserOrdering);
             medias.Sort(comparer);
             playlist.Media = medias;
             persistentMediaLibraryModel.UpdatePlaylist(playlist);

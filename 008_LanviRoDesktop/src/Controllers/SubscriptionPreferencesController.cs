@@ -61,7 +61,7 @@ namespace LanviRo.Desktop.Controllers
 		public void Start()
 		{
 			this.PreferencesModel = DtModel.Instance.UserPreferences;
-			this.PodcastModel = DtModel.Instance.MediaLibrary;
+			this.PodcastModel = (IPodcastModel)DtModel.Instance.MediaLibrary;
 
 			// A stored folder that is empty or no longer exists falls back to the default folder,
 			// which gets created if needed.

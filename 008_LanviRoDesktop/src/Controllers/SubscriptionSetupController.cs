@@ -5,6 +5,7 @@ using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using LanviRo.Services;
 using Solbenex.Components.Common;
+using Solbenex.Repository;
 
 namespace LanviRo.Desktop.Controllers
 {

@@ -610,8 +610,9 @@ namespace LanviRo.Desktop.Controllers
             progressMessages = new[] { value, Resources.DoNotDisconnect };
         }
 
-        void syncExecutor_PhaseStarted(SyncPhase phase)
+        void syncExecutor_PhaseStarted(object sender, SyncPhaseEventArgs e)
         {
+            SyncPhase phase = e.Phase;
             currentSyncPhase = phase;
             if (phase == SyncPhase.Planning)
             {
@@ -1598,7 +1599,7 @@ namespace LanviRo.Desktop.Controllers
             if (e.SkippedProtectedMedia)
             {
                 Form owner = container.Get<IMainFormView>() as Form;
-                RemoveDRMDialogController removeDRMDialogController = new RemoveDRMDialogController(owner, e.EngineResult.ProtectedMedia, forceDisplay);
+                RemoveDRMDialogController removeDRMDialogController = new RemoveDRMDialogController(owner, new List<IMedia>(e.EngineResult.GetProtectedMedia()), forceDisplay);
                 removeDRMDialogController.Start();
             }
         }

@@ -77,7 +77,7 @@ namespace LanviRo.Desktop.Controllers
                               SyncDirection.FromDevice);
             }
 
-            if ((SyncResultsShowOption & SyncResultsShowOption.ShowSuccesses) != 0) {
+            if ((SyncResultsShowOption & SyncResultsShowOption.ShowSuccessful) != 0) {
                 AddSyncSuccesses(
                   result.Successes.DeviceSuccesses.CatalogSuccesses,
                     SyncDirection.FromDesktop);
@@ -102,19 +102,19 @@ namespace LanviRo.Desktop.Controllers
         private void AddSyncErrors<T>(SyncResult.ChangeSetErrors<T> errors,
             SyncDirection syncDirection) where T : class
         {
-            foreach (Tuple<T, Exception> item in errors.InsertionErrors) {
+            foreach (DTuple<T, Exception> item in errors.InsertionErrors) {
                 AddSyncErrorResult(item.Value1, syncDirection,
                                    SyncCategory.Copy, item.Value2);
             }
 
-            foreach (Tuple<T, Exception> item in errors.DeletionErrors) {
+            foreach (DTuple<T, Exception> item in errors.DeletionErrors) {
                 AddSyncErrorResult(
                     item.Value1, syncDirection, SyncCategory.Delete, item.Value2);
             }
 
             // A modification pair may have a null first item; the second item is then reported
             // instead. If both are null, AddSyncResult drops the entry.
-            foreach (Tuple<T, T, Exception> item in errors.ModificationErrors) {
+            foreach (DTuple<T, T, Exception> item in errors.ModificationErrors) {
                 T i;
                 if (item.Value1 != null) {
                     i = item.Value1;
@@ -160,14 +160,14 @@ namespace LanviRo.Desktop.Controllers
             SyncDirection syncDirection) where T : class
         {
             // Only the first item of each insertion or modification pair is listed.
-            foreach (Tuple<T, T> item in successes.InsertionSuccesses) {
+            foreach (DTuple<T, T> item in successes.InsertionSuccesses) {
                 AddSyncResult(item.Value1, syncDirection,
                               SyncCategory.Copy, SyncErrorType.NoError);
             }
-            foreach (T item in successes.DeletionSuccesses) {
-                AddSyncResult(item, syncDirection, SyncCategory.Delete, SyncErrorType.NoError);
+            foreach (DTuple<T> item in successes.DeletionSuccesses) {
+                AddSyncResult(item.Value, syncDirection, SyncCategory.Delete, SyncErrorType.NoError);
             }
-            foreach (Tuple<T, T> item in successes.ModificationSuccesses) {
+            foreach (DTuple<T, T> item in successes.ModificationSuccesses) {
                 AddSyncResult(item.Value1, syncDirection,
                               SyncCategory.Copy, SyncErrorType.NoError);
             }

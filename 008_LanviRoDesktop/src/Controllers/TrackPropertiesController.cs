@@ -49,22 +49,22 @@ namespace LanviRo.Desktop.Controllers
 
                 IList<ColumnId> columns = new List<ColumnId>
                             {
-                                ColumnId.CITitleArtist,
-                                ColumnId.CITTrackDisplayArtist,
-                                ColumnId.CITAlbum,
-                                ColumnId.CITGenre,
-                                ColumnId.CITTrackNumber
+                                ColumnId.Artist,
+                                ColumnId.AlbumArtist,
+                                ColumnId.Album,
+                                ColumnId.Genre,
+                                ColumnId.Composer
                             };
                 // The results come back in the same order as the requested columns, so the indexes
                 // below must follow the list above.
                 IList<IDictionary<string, int>> distinctResult = db.GetDistinctByType(columns.ToArray(), MediaType.Audio);
 
                 IDictionary<ColumnId,OrderedSet<string>> common = new Dictionary<ColumnId, OrderedSet<string>>(distinctResult.Count);
-                common[ColumnId.CITitleArtist] = new OrderedSet<string>(distinctResult[0].Keys);
-                common[ColumnId.CITTrackDisplayArtist] = new OrderedSet<string>(distinctResult[1].Keys);
-                common[ColumnId.CITAlbum] = new OrderedSet<string>(distinctResult[2].Keys);
-                common[ColumnId.CITGenre] = new OrderedSet<string>(distinctResult[3].Keys);
-                common[ColumnId.CITTrackNumber] = new OrderedSet<string>(distinctResult[4].Keys);
+                common[ColumnId.Artist] = new OrderedSet<string>(distinctResult[0].Keys);
+                common[ColumnId.AlbumArtist] = new OrderedSet<string>(distinctResult[1].Keys);
+                common[ColumnId.Album] = new OrderedSet<string>(distinctResult[2].Keys);
+                common[ColumnId.Genre] = new OrderedSet<string>(distinctResult[3].Keys);
+                common[ColumnId.Composer] = new OrderedSet<string>(distinctResult[4].Keys);
 
                 TrackPropertiesDialog trackPropertiesDialog = new TrackPropertiesDialog(SelectedAudioMedia, common);
 

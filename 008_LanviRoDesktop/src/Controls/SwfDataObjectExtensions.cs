@@ -16,7 +16,7 @@ namespace LanviRo.Desktop.Controls
         /// Records the effect and the description, the message with the insert put in for "%1".
         /// Data from another program may refuse to be written; it then shows no description.
         /// </summary>
-        public static void SetDropDescription(IDataObject data, DragDropEffects effect, string message, string insert)
+        public static void SetDropDescription(this IDataObject data, DragDropEffects effect, string message, string insert)
         {
             if (data == null)
                 throw new ArgumentNullException("data");

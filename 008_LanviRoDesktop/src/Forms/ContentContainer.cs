@@ -627,11 +627,11 @@ namespace LanviRo.Desktop.Forms
 				
 				if (m.Msg == WM_KEYDOWN || m.Msg == WM_SYSKEYDOWN)
 				{
-					handled = KeyboardKeyDown(ke.TranslateKeyboardEvent());
+					handled = KeyboardKeyDown(CommonControlsFunctions.TranslateKeyboardEvent(ke));
 				}
 				else if (m.Msg == WM_KEYUP || m.Msg == WM_SYSKEYUP)
 				{
-					handled = KeyboardKeyUp(ke.TranslateKeyboardEvent());
+					handled = KeyboardKeyUp(CommonControlsFunctions.TranslateKeyboardEvent(ke));
 				}
 
 				if (handled)

@@ -2,6 +2,7 @@ using LanviRo.Desktop.Classes;
 using LanviRo.Desktop.Command;
 using LanviRo.Desktop.Command.Interfaces;
 using LanviRo.Desktop.Controllers;
+using LanviRo.Desktop.Forms.Views;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Desktop.Themes;
 using LanviRo.Desktop.Views;

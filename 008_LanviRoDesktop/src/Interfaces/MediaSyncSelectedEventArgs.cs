@@ -1,4 +1,5 @@
 using System;
+using LanviRo.Desktop.Forms.Views;
 using Solbenex.Components.Common;
 using Solbenex.Components.DeviceAdapters;
 using Solbenex.Repository;

@@ -1,4 +1,5 @@
 using System;
+using LanviRo.Desktop.Forms.Views;
 using LanviRo.Model.Implementation;
 
 namespace LanviRo.Desktop.Interfaces

@@ -1,4 +1,5 @@
 using System;
+using LanviRo.Desktop.Forms.Views;
 
 namespace LanviRo.Desktop.Interfaces
 {

@@ -166,6 +166,42 @@ namespace Solbenex.Components.Common
 			return CommonFunctions.GetNextAvailableFileName(path);
 		}
 
+		/// <summary>
+		/// The extension, with its dot, of the file a link or a path names: ".mp3" for
+		/// "http://host/show/episode.mp3?id=1". Empty when it names no extension.
+		/// </summary>
+		public static string GetFileExtension(string uriOrPath)
+		{
+			if (string.IsNullOrEmpty(uriOrPath))
+			{
+				return string.Empty;
+			}
+			System.Uri uri;
+			string path = System.Uri.TryCreate(uriOrPath, System.UriKind.Absolute, out uri) && !uri.IsFile
+				? uri.AbsolutePath
+				: uriOrPath;
+			int dot = path.LastIndexOf('.');
+			int separator = path.LastIndexOfAny(new[] {'/', '\\'});
+			return dot > separator && dot < path.Length - 1 ? path.Substring(dot) : string.Empty;
+		}
+
+		/// <summary>
+		/// The size in bytes of all the files in the folder and its subfolders.
+		/// </summary>
+		public static long DirSize(System.IO.DirectoryInfo directory)
+		{
+			long size = 0;
+			foreach (System.IO.FileInfo file in directory.GetFiles())
+			{
+				size += file.Length;
+			}
+			foreach (System.IO.DirectoryInfo subDirectory in directory.GetDirectories())
+			{
+				size += DirSize(subDirectory);
+			}
+			return size;
+		}
+
 		private static string Replace(string text, char[] characters, string replacement)
 		{
 			if (string.IsNullOrEmpty(text))
