@@ -8,10 +8,10 @@ using LanviRo.Light.Command;
 using LanviRo.Light.Controls;
 using LanviRo.Light.ViewModel;
 using Solbenex.Components.Common;
-using Solbenex.Components.Common.ErrorLog;
 using Solbenex.Components.Transcode;
 using GalaSoft.MvvmLight.Threading;
 using DeviceHelperManager = Solbenex.Components.Common.DeviceHelperManager;
+using DispatcherHelper = GalaSoft.MvvmLight.Threading.DispatcherHelper;
 
 namespace LanviRo.Light
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using LanviRo.Light.ViewModel;
-using Microsoft.Windows.Shell;
+using System.Windows.Shell;
 
 namespace LanviRo.Light
 {

@@ -25,8 +25,8 @@ namespace LanviRo.Light.Command
 			ThreadPool.QueueUserWorkItem (delegate {
 				(new UpdateDatabaseCommand()).Execute ();
 				ObserveITunes ();
-				reimportITunes = new ReimportCommand (PLImporterID.iTunesImporter);
-				reimportWmp = new ReimportCommand (PLImporterID.WMPImporter);
+				reimportITunes = new ReimportCommand (PLImporterID.ITunes);
+				reimportWmp = new ReimportCommand (PLImporterID.WMP);
 				DtModel.Instance.UserPreferences.PreferencesSaved += OnUserPreferencesSaved;
 			});
 		}

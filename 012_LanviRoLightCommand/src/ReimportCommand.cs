@@ -27,7 +27,7 @@ namespace LanviRo.Light.Command
 
         public void Execute(object parameter)
         {
-            if (importId == PLImporterID.iTunes)
+            if (importId == PLImporterID.ITunes)
             {
                 // Only when the stored iTunes XML path is missing is iTunes asked for its library
                 // path; a non-null result shows the launching message, null tells the user iTunes

@@ -313,7 +313,7 @@ namespace LanviRo.Model.Implementation
 			}
 			catch ( Exception ex )
 			{
-				ErrorLog.Default.WriteError(ex);
+				ErrorLog.Default.WriteError(ex, "");
 			}
 
 			// The lock is taken only after the events are raised, so subscribers run without
@@ -351,7 +351,7 @@ namespace LanviRo.Model.Implementation
 			}
 			catch( Exception ex )
 			{
-				ErrorLog.Default.WriteError(ex);
+				ErrorLog.Default.WriteError(ex, "");
 			}
 
 			// This is the same reset-then-start order as on completion, so the next queued device

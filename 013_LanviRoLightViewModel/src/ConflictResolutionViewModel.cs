@@ -99,9 +99,9 @@ namespace LanviRo.Light.ViewModel
 		/// </summary>
 		private void SelectResolution()
 		{
-			if (Conflict.DesktopChange.Type == ChangeType.Delete)
+			if (Conflict.DesktopChange.Type == ChangeType.Deleted)
 				Resolution = Resolution.UseDevice;
-			else if (Conflict.DeviceChange.Type == ChangeType.Delete)
+			else if (Conflict.DeviceChange.Type == ChangeType.Deleted)
 				Resolution = Resolution.UseDesktop;
 			else if (Conflict.DesktopPlaylist.CreatedDate > Conflict.DevicePlaylist.CreatedDate)
 				Resolution = Resolution.UseDesktop;
@@ -178,11 +178,11 @@ namespace LanviRo.Light.ViewModel
 				var desktopChangeType = Conflict.DesktopChange.Type;
 				var deviceChangeType = Conflict.DeviceChange.Type;
 
-				if (desktopChangeType == ChangeType.Update && deviceChangeType == ChangeType.Update)
+				if (desktopChangeType == ChangeType.Modified && deviceChangeType == ChangeType.Modified)
 					format = string.Format(CultureInfo.CurrentUICulture, "Playlist \"{0}\" has been modified in iTunes and on {1} since the last sync.", PlaylistName, DeviceName);
-				else if (desktopChangeType == ChangeType.Delete && deviceChangeType == ChangeType.Update)
+				else if (desktopChangeType == ChangeType.Deleted && deviceChangeType == ChangeType.Modified)
 					format = string.Format(CultureInfo.CurrentUICulture, "Playlist \"{0}\" has been removed from iTunes but was changed on {1} since the last sync.", PlaylistName, DeviceName);
-				else if (desktopChangeType == ChangeType.Update && deviceChangeType == ChangeType.Delete)
+				else if (desktopChangeType == ChangeType.Modified && deviceChangeType == ChangeType.Deleted)
 					format = string.Format(CultureInfo.CurrentUICulture, "Playlist \"{0}\" has been changed in iTunes but was deleted from {1} since the last sync.", PlaylistName, DeviceName);
 
 				return format + "\n\nPick the change that you want to keep:";
@@ -201,21 +201,21 @@ namespace LanviRo.Light.ViewModel
 				var desktopChangeType = Conflict.DesktopChange.Type;
 				var deviceChangeType = Conflict.DeviceChange.Type;
 
-				if (desktopChangeType == ChangeType.Update && deviceChangeType == ChangeType.Update)
+				if (desktopChangeType == ChangeType.Modified && deviceChangeType == ChangeType.Modified)
 				{
 					if (Resolution == Resolution.UseDesktop)
 						summary = string.Format(CultureInfo.CurrentUICulture, "Playlist \"{0}\" from iTunes will replace the existing playlist on {1}.", PlaylistName, DeviceName);
 					else if (Resolution == Resolution.UseDevice)
 						summary = string.Format(CultureInfo.CurrentUICulture, "Playlist \"{0}\" from {1} will replace the existing playlist in iTunes.", PlaylistName, DeviceName);
 				}
-				else if (desktopChangeType == ChangeType.Delete && deviceChangeType == ChangeType.Update)
+				else if (desktopChangeType == ChangeType.Deleted && deviceChangeType == ChangeType.Modified)
 				{
 					if (Resolution == Resolution.UseDesktop)
 						summary = string.Format(CultureInfo.CurrentUICulture, "Playlist \"{0}\" will be removed from {1}.", PlaylistName, DeviceName);
 					else if (Resolution == Resolution.UseDevice)
 						summary = string.Format(CultureInfo.CurrentUICulture, "Playlist \"{0}\" will be added to iTunes.", PlaylistName);
 				}
-				else if (desktopChangeType == ChangeType.Update && deviceChangeType == ChangeType.Delete)
+				else if (desktopChangeType == ChangeType.Modified && deviceChangeType == ChangeType.Deleted)
 				{
 					if (Resolution == Resolution.UseDesktop)
 						summary = string.Format(CultureInfo.CurrentUICulture, "Playlist \"{0}\" will be added to {1}.", PlaylistName, DeviceName);
@@ -299,7 +299,7 @@ namespace LanviRo.Light.ViewModel
 		{
 			get
 			{
-				if (Change.Type == ChangeType.Delete)
+				if (Change.Type == ChangeType.Deleted)
 					return string.Empty;
 				
 				if (Playlist.Media.Count == 1)
@@ -313,7 +313,7 @@ namespace LanviRo.Light.ViewModel
 		{
 			get
 			{
-				if (Change.Type == ChangeType.Delete)
+				if (Change.Type == ChangeType.Deleted)
 					return string.Empty;
 
 				// Shows the more recent of the modified and created dates.
@@ -344,7 +344,7 @@ namespace LanviRo.Light.ViewModel
 		{
 			get
 			{
-				if (Change.Type == ChangeType.Delete)
+				if (Change.Type == ChangeType.Deleted)
 				{
 					// A delete that is a PlaylistDeleted with Deselected set is shown as
 					// "Unselected" instead of "Deleted".

@@ -9,7 +9,6 @@ using System.Threading;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using LanviRo.Infrastructure;
 using LanviRo.Light.Command;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
@@ -615,10 +614,10 @@ namespace LanviRo.Light.ViewModel {
 
 		private static void InitSetting(ISettingsViewModel vm, Solbenex.Repository.LibraryStatistics stats) {
 			bool noSync = false, settingsChanged = false, isEjecting = false;
-			if (vm.SettingType == SettingType.Music) noSync = (stats & LibraryStatistics.HasSemantics) == 0;
-			else if (vm.SettingType == SettingType.Videos) noSync = (stats & LibraryStatistics.HasStreamingContent) == 0;
-			isEjecting = (stats & (LibraryStatistics.CommandCenterUploadActive | LibraryStatistics.CommandCenterDownloadActive)) > 0;
-			settingsChanged = (stats & LibraryStatistics.SyncSettingsChanged) > 0;
+			if (vm.SettingType == SettingType.Music) noSync = (stats & LibraryStatistics.MusicFound) == 0;
+			else if (vm.SettingType == SettingType.Videos) noSync = (stats & LibraryStatistics.VideoFound) == 0;
+			isEjecting = (stats & (LibraryStatistics.MediaLoadFailure | LibraryStatistics.PlaylistLoadFailure)) > 0;
+			settingsChanged = (stats & LibraryStatistics.DrmFound) > 0;
 			vm.Init(settingsChanged, noSync, isEjecting);
 		}
 		#endregion

@@ -280,12 +280,12 @@ namespace LanviRo.Light.ViewModel
 
                 // Only these two statuses produce a balloon. Any other status leaves the title
                 // null and nothing is posted.
-                if (e.DeviceStatus == DeviceStatus.AppRequiresUpdate)
+                if (e.DeviceStatus == DeviceStatus.PlayerVersionTooHigh)
                 {
                     title = Resources.BalloonUpgradeWindowsAppTitle;
                     message = Resources.BalloonUpgradeWindowsAppMessage;
                 }
-                else if (e.DeviceStatus == DeviceStatus.FormatNotSupported)
+                else if (e.DeviceStatus == DeviceStatus.PlayerVersionTooLowForMTPSupport)
                 {
                     title = Resources.BalloonMTPNotSupportedTitle;
                     // The device name goes into the message with the current culture's formatting.

@@ -28,8 +28,8 @@ namespace LanviRo.Light.ViewModel
             libraryModel.LoadingStateChange += OnLoadingStateChange;
             // The library may already be loaded before Start runs, so stats are checked right
             // away. In that case the root-folder subscription and LibraryReady only happen through
-            // a later LOADED change event.
-            if (libraryModel.LoadingState >= Solbenex.Repository.LoadingState.LOADED)
+            // a later LoadingDone change event.
+            if (libraryModel.LoadingState >= Solbenex.Repository.LoadingState.LoadingDone)
             {
                 VerifyLibraryStats();
             }
@@ -57,11 +57,11 @@ namespace LanviRo.Light.ViewModel
 
         private void OnLoadingStateChange(object sender, LoadingStateEventArgs e)
         {
-            if (e.LoadingState == Solbenex.Repository.LoadingState.LOADED)
+            if (e.LoadingState == Solbenex.Repository.LoadingState.LoadingDone)
             {
                 VerifyLibraryStats();
                 this.userPrefs = DtModel.Instance.UserPreferences;
-                // Each LOADED event adds another handler, so a repeated load would forward every
+                // Each LoadingDone event adds another handler, so a repeated load would forward every
                 // root-folder change more than once.
                 this.userPrefs.RootFolderChanged += this.OnRootFolderChanged;
                 this.Post(() => LibraryReady(this, EventArgs.Empty));

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using LanviRo.Infrastructure;
 using LanviRo.Light.Command;
 using LanviRo.Light.ViewModel.Properties;
 using LanviRo.Model.Implementation;

@@ -77,11 +77,11 @@ namespace LanviRo.Light.ViewModel
 							{
 								Post(() =>
 								{
-									// Only MissingFolder and MaxPath have messages. Any other
+									// Only PathMissing and PathTooLong have messages. Any other
 									// error leaves the text empty but still sets ImportPathError.
-									WarningMessage = errors == LibrarySourceError.MissingFolder
+									WarningMessage = errors == LibrarySourceError.PathMissing
 													 ? Properties.Resources.FolderErrorPathMissing
-													 : errors == LibrarySourceError.MaxPath
+													 : errors == LibrarySourceError.PathTooLong
 													   ? Properties.Resources.FolderErrorPathTooLong
 													   : string.Empty;
 									ImportPathError = errors;

@@ -10,6 +10,8 @@ using System.Collections.ObjectModel;
 using System.Windows.Media;
 using System.Windows.Interop;
 using Solbenex.Components.Common;
+using Solbenex.Repository;
+using Solbenex.SyncEngine;
 using LanviRo.Light.ViewModel.Properties;
 using LanviRo.Model.Interfaces;
 
@@ -20,7 +22,7 @@ namespace LanviRo.Light.ViewModel
         static readonly string UNKNOWN_ERROR_PAGE = "019";
 
         static IDictionary<Type, int> syncExIds;
-        static Tuple<string, string>[] syncExMessages;
+        static System.Tuple<string, string>[] syncExMessages;
 
         static IDictionary<Type, int> SyncExIds
         {
@@ -54,33 +56,33 @@ namespace LanviRo.Light.ViewModel
             }
         }
 
-        static Tuple<string, string>[] SyncExMessages
+        static System.Tuple<string, string>[] SyncExMessages
         {
             get
             {
                 if (syncExMessages == null)
                 {
-                    syncExMessages = new Tuple<string, string>[]{
-                        new Tuple<string, string>(Resources.SyncExUnknown, UNKNOWN_ERROR_PAGE),
-                        new Tuple<string, string>(Resources.SyncExCannotAccess, "005"),
-                        new Tuple<string, string>(Resources.SyncExMediaNotFound, "013"),
-                        new Tuple<string, string>(Resources.SyncExTranscodeError, "017"),
-                        new Tuple<string, string>(Resources.SyncExOutOfSpace, "015"),
-                        new Tuple<string, string>(Resources.SyncExAlreadyExists, "021"),
-                        new Tuple<string, string>(Resources.SyncExDRM, "009"),
-                        new Tuple<string, string>(Resources.SyncExUnsupportedFormat, "018"),
-                        new Tuple<string, string>(Resources.SyncExDntpErrorCode, "008"),
-                        new Tuple<string, string>(Resources.SyncExDntpConnection, "007"),
-                        new Tuple<string, string>(Resources.SyncExDntp, "006"),
-                        new Tuple<string, string>(Resources.SyncExITunesPlaylistItemsIncompatible, "012"),
-                        new Tuple<string, string>(Resources.SyncExITunesLaunchFailed, "011"),
-                        new Tuple<string, string>(Resources.SyncExITunesClosed, "010"),
-                        new Tuple<string, string>(Resources.SyncExReadWrite, "016"),
-                        new Tuple<string, string>(Resources.SyncExFileNotFound, "016"),
-                        new Tuple<string, string>(Resources.SyncExDriveNotFound, "016"),
-                        new Tuple<string, string>(Resources.SyncExPathTooLong, "016"),
-                        new Tuple<string, string>(Resources.SyncExUnableToWriteFile, "020"),
-                        new Tuple<string, string>(Resources.SyncExUnableToLocateWrittenFile, "020"),
+                    syncExMessages = new System.Tuple<string, string>[]{
+                        new System.Tuple<string, string>(Resources.SyncExUnknown, UNKNOWN_ERROR_PAGE),
+                        new System.Tuple<string, string>(Resources.SyncExCannotAccess, "005"),
+                        new System.Tuple<string, string>(Resources.SyncExMediaNotFound, "013"),
+                        new System.Tuple<string, string>(Resources.SyncExTranscodeError, "017"),
+                        new System.Tuple<string, string>(Resources.SyncExOutOfSpace, "015"),
+                        new System.Tuple<string, string>(Resources.SyncExAlreadyExists, "021"),
+                        new System.Tuple<string, string>(Resources.SyncExDRM, "009"),
+                        new System.Tuple<string, string>(Resources.SyncExUnsupportedFormat, "018"),
+                        new System.Tuple<string, string>(Resources.SyncExDntpErrorCode, "008"),
+                        new System.Tuple<string, string>(Resources.SyncExDntpConnection, "007"),
+                        new System.Tuple<string, string>(Resources.SyncExDntp, "006"),
+                        new System.Tuple<string, string>(Resources.SyncExITunesPlaylistItemsIncompatible, "012"),
+                        new System.Tuple<string, string>(Resources.SyncExITunesLaunchFailed, "011"),
+                        new System.Tuple<string, string>(Resources.SyncExITunesClosed, "010"),
+                        new System.Tuple<string, string>(Resources.SyncExReadWrite, "016"),
+                        new System.Tuple<string, string>(Resources.SyncExFileNotFound, "016"),
+                        new System.Tuple<string, string>(Resources.SyncExDriveNotFound, "016"),
+                        new System.Tuple<string, string>(Resources.SyncExPathTooLong, "016"),
+                        new System.Tuple<string, string>(Resources.SyncExUnableToWriteFile, "020"),
+                        new System.Tuple<string, string>(Resources.SyncExUnableToLocateWrittenFile, "020"),
                     };
                 }
                 return syncExMessages;

@@ -3,6 +3,7 @@
 using System;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using LanviRo.Light.ViewModel;
 
 #endregion
 

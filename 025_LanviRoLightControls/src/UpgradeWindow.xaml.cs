@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Navigation;
-using Microsoft.Windows.Shell;
+using System.Windows.Shell;
 using Standard;
 
 #endregion

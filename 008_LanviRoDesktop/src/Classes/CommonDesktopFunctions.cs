@@ -364,7 +364,7 @@ namespace LanviRo.Desktop.Classes
 
         public static BiState ShowTwoButtonDialog(string title, string message, string leftButtonText, string rightButtonText)
         {
-            TriState lightBoxResult = TriState.Cancel;
+            TriState lightBoxResult = TriState.Middle;
             // Send runs the dialog synchronously on the UI context, so lightBoxResult is set
             // before the switch reads it, even when this is called from a worker thread.
             DTGlobals.Context.Send(delegate
@@ -377,7 +377,7 @@ namespace LanviRo.Desktop.Classes
             {
                 case TriState.Left: return BiState.Left;
                 case TriState.Right: return BiState.Right;
-                // Cancel, the starting value, or any other result is not allowed to pass as a
+                // Middle, the starting value, or any other result is not allowed to pass as a
                 // choice; it throws.
                 default: throw new InvalidOperationException ("unexpected ShowLightBox result");
             }
@@ -385,7 +385,7 @@ namespace LanviRo.Desktop.Classes
 
         public static BiState ShowTwoButtonDialog(string title, string message, string leftButtonText, string rightButtonText, string checkOptionText)
         {
-            TriState lightBoxResult = TriState.Cancel;
+            TriState lightBoxResult = TriState.Middle;
             DTGlobals.Context.Send(delegate
                                         {
                                             TwoButtonDialog dialog = new TwoButtonDialog(title, message, leftButtonText, rightButtonText, checkOptionText);

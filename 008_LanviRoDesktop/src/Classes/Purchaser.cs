@@ -146,13 +146,13 @@ namespace LanviRo.Desktop.Classes
 											 Resources.DoNotShowThisMessageAgainPrompt);
 			dialog.OptionSelected += OnOptionSelected;
 			var lb = new LightBox(DTInject.Kernel.Get<IMainFormView>());
-			// Only Yes and Cancel are expected. Any other result throws.
+			// Only Left (buy) and Right (cancel) are expected. Any other result throws.
 			TriState result = lb.ShowLightBox(dialog, dialog.btnLeft, dialog.btnRight);
 			switch (result)
 			{
-				case TriState.Yes:
+				case TriState.Left:
 					return BiState.Left;
-				case TriState.Cancel:
+				case TriState.Right:
 					return BiState.Right;
 				default:
 					throw new NotSupportedException();

@@ -48,7 +48,7 @@ namespace LanviRo.Desktop.Controllers
 
 
         [Inject]
-        public DeviceLibraryController() : base(new DeviceLibraryView(), ListViewMode.NormalList, ListViewMode.NormalList, ListViewMode.Tile, ListViewMode.Tile)
+        public DeviceLibraryController() : base(new DeviceLibraryView(), ListViewMode.Detail, ListViewMode.Detail, ListViewMode.Thumbnail, ListViewMode.Thumbnail)
         {
             // The base constructor takes this view instance, so the cast always succeeds here.
             deviceLibraryView = (DeviceLibraryView)LibraryView;

@@ -306,7 +306,7 @@ namespace LanviRo.Desktop.Controllers
 
             // A webmail source that is not logged in needs credentials first; every other source
             // fetches at once.
-            if (e.FriendSource.Type == FriendSourceType.Webmail && !e.FriendSource.LoggedIn)
+            if (e.FriendSource.Type == FriendSourceType.WebMail && !e.FriendSource.LoggedIn)
             {
                 this.FriendSelectorView.ShowHideLogOnControls(true);
                 this.FriendSelectorView.Focus(FriendSelectorViewControl.UserName);
@@ -325,7 +325,7 @@ namespace LanviRo.Desktop.Controllers
         private void ExecuteListCommand(IFriendSource friendSource)
         {
             FriendSelectorView.ShowProgress();
-            if (friendSource.Type == FriendSourceType.Webmail)
+            if (friendSource.Type == FriendSourceType.WebMail)
             {
                 // The log-on button stays disabled while a webmail fetch runs; the completed and
                 // canceled handlers enable it again.
@@ -360,7 +360,7 @@ namespace LanviRo.Desktop.Controllers
             FriendSelectorView.HideProgress();
             FriendSelectorView.ShowHideEmailInfoPanel(false);
             // The command field is read here, before ResetListCommand below clears it.
-            if (this.sourceFriendsListCommand.FriendSource.Type == FriendSourceType.Webmail)
+            if (this.sourceFriendsListCommand.FriendSource.Type == FriendSourceType.WebMail)
             {
                 FriendSelectorView.EnableDisableLogOnButton(true);
                 this.AddWebmailContacts();

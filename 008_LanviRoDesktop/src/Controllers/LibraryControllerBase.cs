@@ -53,7 +53,7 @@ namespace LanviRo.Desktop.Controllers
 		protected ListViewMode musicViewMode;
 		protected ListViewMode playlistViewMode;
 		// Is used to determine ViewMode for libraries without userpreferences (like: Retail), so always default is List
-		protected ListViewMode otherViewMode = ListViewMode.List;
+		protected ListViewMode otherViewMode = ListViewMode.Detail;
 		
 		private MediaComparer currentMediaSort;
 		

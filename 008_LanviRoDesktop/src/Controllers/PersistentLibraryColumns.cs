@@ -179,7 +179,7 @@ namespace LanviRo.Desktop.Controllers
         public bool AllowRowReorder(ListViewMode viewMode, ISidebarLibraryItem currentItem)
         {
             return currentItem.NodeType == LibraryNodeType.Playlist &&
-                   viewMode == ListViewMode.ListView &&
+                   viewMode == ListViewMode.Detail &&
                    currentPlaylistSort.ColumnID == ColumnId.UserOrdering;
         }
 

@@ -233,7 +233,7 @@ namespace LanviRo.Desktop.Controllers
 		public void SortByTrack()
 		{
 			if (CurrentItem.NodeType == LibraryNodeType.Playlist &&
-			    LibraryView.ViewMode == ListViewMode.Simple)
+			    LibraryView.ViewMode == ListViewMode.Detail)
 			{
 				LibraryView.SetSorting(ColumnId.TrackNumber, CurrentMediaSort.Ascending);
 			}

@@ -390,7 +390,7 @@ namespace LanviRo.Desktop.Controllers
             // A null currentPodcast means the all-subscriptions view is shown. Handlers such as
             // unsubscribe, update and context menu branch on this.
             currentPodcast = null;
-            podcastView.SetViewMode(ListViewMode.Details);
+            podcastView.SetViewMode(ListViewMode.Detail);
             lock (podcastCollectionLock)
             {
                 foreach (IPodcast podcast in podcastCollection)

@@ -230,7 +230,7 @@ namespace LanviRo.Desktop.Controllers
         private void preferencesView_Loaded(object sender, EventArgs e)
         {
             CheckRestoreDefaultLink(picturesDefaultPath, preferencesView.PicturesPath, RootFolder.Pictures);
-            CheckRestoreDefaultLink(videosDefaultPath, preferencesView.VideosPath, RootFolder.Video);
+            CheckRestoreDefaultLink(videosDefaultPath, preferencesView.VideosPath, RootFolder.Videos);
             CheckRestoreDefaultLink(musicDefaultPath, preferencesView.MusicPath, RootFolder.Music);
             CheckRestoreDefaultLink(subscriptionPrefController.DefaultSubscriptionPath, subscriptionPrefController.SubscriptionPath, RootFolder.Subscriptions);
         }
@@ -240,7 +240,7 @@ namespace LanviRo.Desktop.Controllers
         }
         private void preferencesView_VideosPathTextChanged(object sender, EventArgs e)
         {
-            CheckRestoreDefaultLink(videosDefaultPath, preferencesView.VideosPath, RootFolder.Video);
+            CheckRestoreDefaultLink(videosDefaultPath, preferencesView.VideosPath, RootFolder.Videos);
 
         }
         private void preferencesView_MusicPathTextChanged(object sender, EventArgs eventArgs)
@@ -263,7 +263,7 @@ namespace LanviRo.Desktop.Controllers
         private void preferencesView_VideosInfoLabelClicked(object sender, EventArgs e)
         {
             preferencesView.VideosPath = videosDefaultPath;
-            preferencesView.SetErrorMessage(String.Empty, RootFolder.Video);
+            preferencesView.SetErrorMessage(String.Empty, RootFolder.Videos);
         }
         private void preferencesView_MusicInfoLabelClicked(object sender, EventArgs e)
         {
@@ -277,7 +277,7 @@ namespace LanviRo.Desktop.Controllers
             // The &= operator does not short-circuit, so all three paths are validated, and each
             // gets its own error message and its own create-folder prompt even after an earlier
             // one fails.
-            picValid &= ValidatePath(preferencesView.VideosPath, RootFolder.Video);
+            picValid &= ValidatePath(preferencesView.VideosPath, RootFolder.Videos);
             picValid &= ValidatePath(preferencesView.MusicPath, RootFolder.Music);
 
             var subValid = true;

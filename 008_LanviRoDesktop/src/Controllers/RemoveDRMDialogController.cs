@@ -95,7 +95,7 @@ namespace LanviRo.Desktop.Controllers
 			TriState result = lightBox.ShowLightBox( dialog,
 													 dialog.btnOpenITunes,
 													 dialog.btnCancel );
-			if ( result == TriState.Yes )
+			if ( result == TriState.Left )
 			{
 				if ( !CommonFunctions.OpenBrowser( iTunesSupportUri ) )
 				{

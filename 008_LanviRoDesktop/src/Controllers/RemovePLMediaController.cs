@@ -43,10 +43,10 @@ namespace LanviRo.Desktop.Controllers
 		{
 			TriState result;
 			// With a playlist no question is asked: removal runs on a pool thread and Yes is
-			// reported at once, before it finishes.
+			// reported (Left) at once, before it finishes.
 			if ( playlist != null )
 			{
-				result = TriState.Yes;
+				result = TriState.Left;
 				ThreadPool.QueueUserWorkItem( x => RemoveFromPlaylistOrLibrary() );
 			}
 			else
@@ -54,10 +54,10 @@ namespace LanviRo.Desktop.Controllers
 				result = ShowDialog();
 				switch ( result )
 				{
-					case TriState.Yes:
+					case TriState.Left:
 						RemoveFromPlaylistOrLibrary();
 						break;
-					case TriState.No:
+					case TriState.Middle:
 						MoveToTrash();
 						break;
 					default:

@@ -351,7 +351,7 @@ namespace LanviRo.Desktop.Controllers
                         {
                             // The playlist whose id matches the user's purchase preference gets
                             // its own ordering instead of the alphabetical sort.
-                            var nodeOrder = purchasePlaylistID == playlist.Id ? LibraryNodeOrder.PurchasePlaylist : LibraryNodeOrder.Sorted;
+                            var nodeOrder = purchasePlaylistID == playlist.Id ? LibraryNodeOrder.First : LibraryNodeOrder.Sorted;
                             var item = CreateSidebarLibraryItem(LibraryNodeType.Playlist, playlist.Name, playlist, playlist.Id,
                                                                 nodeOrder);
                             playlistItems.Add(item);
@@ -840,7 +840,7 @@ namespace LanviRo.Desktop.Controllers
                 {
                     playlistCollection.Add(playlist);
                     var purchasePlaylistID = DtModel.Instance.UserPreferences.PurchasePlaylist;
-                    var nodeOrder = purchasePlaylistID == playlist.Id ? LibraryNodeOrder.PurchasePlaylist : LibraryNodeOrder.Sorted;
+                    var nodeOrder = purchasePlaylistID == playlist.Id ? LibraryNodeOrder.First : LibraryNodeOrder.Sorted;
                     var playlistItems = new List<ISidebarLibraryItem>(1);
                     var item = CreateSidebarLibraryItem(LibraryNodeType.Playlist, playlist.Name, playlist, playlist.Id,
                                                         nodeOrder);

@@ -627,7 +627,7 @@ namespace LanviRo.Desktop.Views
             {
                 // Setting the mode from code updates the toggles and the resizer but raises no
                 // ViewModeChange event. Only the button clicks raise it.
-                if (value == ListViewMode.Details)
+                if (value == ListViewMode.Detail)
                 {				// switch to list view
                     if (ListViewModeButton.ToggleState == State.Off)
                     {
@@ -690,7 +690,7 @@ namespace LanviRo.Desktop.Views
             {
                 ThumbnailViewModeButton.ToggleState = State.Off;
                 ListViewModeButton.ToggleState = State.On;
-                ViewModeEventArgs viewModeArg = new ViewModeEventArgs(ListViewMode.Details);
+                ViewModeEventArgs viewModeArg = new ViewModeEventArgs(ListViewMode.Detail);
                 ThumbnailResizerPane.Visible = false;
                 ViewModeChange(sender, viewModeArg);
             }

@@ -367,7 +367,7 @@ namespace LanviRo.Desktop.Views
 
                 switch (this.listViewMode)
                 {
-                    case ListViewMode.List:
+                    case ListViewMode.Detail:
 
                         listViewModeButton.ToggleState = State.Pressed;
                         thumbnailViewModeButton.ToggleState = State.Normal;
@@ -491,7 +491,7 @@ namespace LanviRo.Desktop.Views
         {
             if (listViewModeButton.ToggleState == State.Normal)
             {
-                ViewModeChange(this, new ViewModeEventArgs(ListViewMode.List));
+                ViewModeChange(this, new ViewModeEventArgs(ListViewMode.Detail));
             }
         }
 
@@ -737,7 +737,7 @@ namespace LanviRo.Desktop.Views
         /// </summary>
         private bool IsEpisodeListShowing()
         {
-            return listViewMode == ListViewMode.List && podcastViewMode == PodcastViewMode.ShowOnePodcast;
+            return listViewMode == ListViewMode.Detail && podcastViewMode == PodcastViewMode.ShowOnePodcast;
         }
 
         private void btnUpdate_Click(object sender, System.EventArgs e)
@@ -1210,7 +1210,7 @@ namespace LanviRo.Desktop.Views
         /// Starts as List, while InitializeComponent sets the thumbnail viewer to Thumbnail; the
         /// ViewMode setter brings them into line.
         /// </summary>
-        private ListViewMode listViewMode = ListViewMode.List;
+        private ListViewMode listViewMode = ListViewMode.Detail;
 
         private readonly Size episodeTileImageSize = new Size(115, 145);
 

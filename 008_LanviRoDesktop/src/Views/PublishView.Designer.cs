@@ -89,7 +89,7 @@ namespace LanviRo.Desktop.Views
             mediaThumbnailRenderer1.FadeThumbnail = false;
             mediaThumbnailRenderer1.HideProgressIcon = false;
             thumbnailViewer.ThumbnailRenderer = mediaThumbnailRenderer1;
-            thumbnailViewer.ViewMode = ListViewMode.Thumbnails;
+            thumbnailViewer.ViewMode = ListViewMode.Thumbnail;
             thumbnailViewer.ListViewItemSelectionChanged += thumbnailViewer_ListViewItemSelectionChanged;
             thumbnailViewer.DragOverMedia += thumbnailViewer_DragOver;
             thumbnailViewer.DragEnterMedia += thumbnailViewer_DragEnter;

@@ -7,7 +7,7 @@ using System.Drawing.Imaging;
 using System.Globalization;
 using System.Windows.Forms;
 
-using static LanviRo.Desktop.Controls.FilterBuilder;
+using FilterBuilder = LanviRo.Desktop.Controls.FilterBuilder;
 using LanviRo.Desktop.Forms;
 using LanviRo.Desktop.Forms.Properties;
 
