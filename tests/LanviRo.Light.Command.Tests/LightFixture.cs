@@ -8,9 +8,12 @@ using LanviRo.Model.Implementation.Properties;
 using LanviRo.Model.Interfaces;
 using Ninject.Core;
 using Solbenex.Components.Common;
+using Solbenex.Components.DeviceAdapters;
 using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
 using Xunit;
+using AdapterAudioEncoding = Solbenex.Components.DeviceAdapters.AudioEncoding;
+using AdapterFileFormat = Solbenex.Components.DeviceAdapters.FileFormat;
 
 // The model is one per process (DtModel.Instance), so the tests share it and run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -39,6 +42,7 @@ namespace LanviRo.Light.Command.Tests
             Settings.Default.LoggedInUserId = Guid.NewGuid().ToString();
             Settings.Default.Save();
 
+            WriteStickAdapter();
             DTInject.Kernel = new StandardKernel(new ModelModule(), new CommonModule());
             Model = DtModel.Instance;
             // The library's first load, as the Light program's database updater runs it at launch.
@@ -57,17 +61,50 @@ namespace LanviRo.Light.Command.Tests
         }
 
         /// <summary>
-        /// Makes a new folder, with a Music folder and what fill puts into it, appear as the
+        /// The device profile the program finds, in its adapters folder, for the stick: songs go to
+        /// music/artist/album as MP3.
+        /// </summary>
+        private static void WriteStickAdapter()
+        {
+            string adapters = CommonFunctions.GetAdaptersPath();
+            Directory.CreateDirectory(adapters);
+            AudioEncodeProfile mp3 = new AudioEncodeProfile
+            {
+                Id = "mp3",
+                FileFormat = AdapterFileFormat.Mpg,
+                AudioSettings = new AudioEncodeSettings { Encoding = AdapterAudioEncoding.Mp3, Bitrate = new Bitrate { Default = 128000 } },
+            };
+            AdapterSerializer.Serialize(Path.Combine(adapters, "acme.xml"), new Adapter
+            {
+                Guid = "5d0d6c3e-64f4-4a8e-9a3c-2f1b6f0e7c11",
+                Name = "Acme Player",
+                Type = DeviceType.MediaPlayer,
+                Identifiers = new[] { new Identifier { Manufacturer = "Acme", Protocol = Protocol.Msc, ProtocolSpecified = true } },
+                MusicFolder = new MusicFolder { Value = "music", MusicSubfolder = MusicSubfolder.ArtistAlbum, MusicSubfolderSpecified = true },
+                ImageFolder = new ImageFolder { Value = "Pictures" },
+                VideoFolder = new MediaFolder { Value = "Video" },
+                SearchWhitelist = new string[0],
+                SearchBlacklist = new string[0],
+                EncodeProfiles = new EncodeProfile[] { mp3 },
+                DefaultAudioEncodeProfile = mp3.Id,
+                AudioDecoders = new[] { new AudioDecoder { FileFormats = new[] { AdapterFileFormat.Mpg }, Audio = new AudioCapabilities { Encodings = new[] { AdapterAudioEncoding.Mp3 } } } },
+            });
+        }
+
+        /// <summary>
+        /// Makes a new folder, with a music folder and what fill puts into it, appear as the
         /// connected mass-storage device, and returns the device the model reports for it.
         /// </summary>
         public IDevice ConnectStick(out string folder, Action<string> fill = null)
         {
             folder = Path.Combine(Root, "stick-" + Guid.NewGuid().ToString("N"));
             string staging = NewFolder("staging");
-            Directory.CreateDirectory(Path.Combine(staging, "Music"));
+            Directory.CreateDirectory(Path.Combine(staging, "music"));
             if (fill != null)
                 fill(staging);
             Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", folder);
+            Environment.SetEnvironmentVariable("LANVIRO_MSC_VENDOR", "Acme");
+            Environment.SetEnvironmentVariable("LANVIRO_MSC_PRODUCT", "Acme Player");
             List<IDevice> arrived = new List<IDevice>();
             EventHandler<DeviceEventArgs> onArrived = (sender, e) => { lock (arrived) arrived.Add(e.Device); };
             Model.DeviceManager.DeviceArrived += onArrived;
@@ -129,6 +166,7 @@ namespace LanviRo.Light.Command.Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", null);
+            File.Delete(Path.Combine(CommonFunctions.GetAdaptersPath(), "acme.xml"));
             Model.User.PrepareModelForShutdown();
             Model.User.ShutdownModel();
             Model.Dispose();

@@ -32,7 +32,7 @@ namespace LanviRo.Light.ViewModel.Tests
         {
             string folder;
             IDevice stick = fixture.ConnectStick(out folder,
-                staging => LightFixture.WriteMp3(Path.Combine(staging, "Music"), "on-stick.mp3", "On Stick", "Stick Artist", "Stick Album"));
+                staging => LightFixture.WriteMp3(Path.Combine(staging, "music"), "on-stick.mp3", "On Stick", "Stick Artist", "Stick Album"));
 
             var usage = VMUtilities.ExtractVolumeUsage(stick).ToDictionary(slice => slice.Key, slice => slice.Value);
 

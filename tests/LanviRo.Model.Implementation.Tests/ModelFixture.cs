@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Implementation.Properties;
+using LanviRo.Publishing.Plugins;
 using Ninject.Core;
 using Solbenex.Components.Common;
 using Xunit;
@@ -14,9 +15,9 @@ using Xunit;
 namespace LanviRo.Model.Implementation.Tests
 {
     /// <summary>
-    /// The model as Program.Main builds it: a kernel of CommonModule and ModelModule published as
-    /// DTInject.Kernel, then DtModel, for a new user whose data, settings and media folders lie
-    /// in a fresh temporary folder.
+    /// The model as Program.Main builds it: a kernel of ModelModule, CommonModule and
+    /// PublishingPluginModule published as DTInject.Kernel, then DtModel, for a new user whose
+    /// data, settings and media folders lie in a fresh temporary folder.
     /// </summary>
     public sealed class ModelFixture : IDisposable
     {
@@ -36,7 +37,7 @@ namespace LanviRo.Model.Implementation.Tests
             Settings.Default.LoggedInUserId = Guid.NewGuid().ToString();
             Settings.Default.Save();
 
-            Kernel = new StandardKernel(new ModelModule(), new CommonModule());
+            Kernel = new StandardKernel(new ModelModule(), new CommonModule(), new PublishingPluginModule());
             DTInject.Kernel = Kernel;
             Model = DtModel.Instance;
         }
@@ -103,7 +104,9 @@ namespace LanviRo.Model.Implementation.Tests
             Model.User.PrepareModelForShutdown();
             Model.User.ShutdownModel();
             Model.Dispose();
-            if (Environment.GetEnvironmentVariable("KEEPTMP") == null) CommonFunctions.Try(() => Directory.Delete(Root, true));
+            // Deleted at exit, once the model's background threads have let go of the files.
+            string root = Root;
+            AppDomain.CurrentDomain.ProcessExit += delegate { CommonFunctions.Try(() => Directory.Delete(root, true)); };
         }
     }
 

@@ -4,6 +4,7 @@ using System.Data.Common;
 using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using LanviRo.Infrastructure.Data;
 using LanviRo.Model.Implementation.Properties;
 using LanviRo.Model.Interfaces;
@@ -212,6 +213,9 @@ namespace LanviRo.Model.Implementation.Tests
         [Fact]
         public void SyncSettingsAreSavedReadBackAndASyncRunsFromThem()
         {
+            // Commands keep an open operation on the synchronization context they are made on;
+            // made without one, they do not hold up the end of the test.
+            SynchronizationContext.SetSynchronizationContext(null);
             ICollection<IMedia> songs = ImportSongs("Travel");
             string folder = Path.Combine(fixture.Root, "stick-" + Guid.NewGuid().ToString("N"));
             IDevice stick = ConnectStick(folder, new List<IDevice>());

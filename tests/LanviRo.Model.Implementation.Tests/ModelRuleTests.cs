@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Reflection;
 using LanviRo.Model.Interfaces;
 using LanviRo.Model.Implementation.PersistentMediaLibrary;
@@ -29,6 +30,9 @@ namespace LanviRo.Model.Implementation.Tests
         [Fact]
         public void KernelHandsOutEveryTypeTheModelModuleBinds()
         {
+            // Commands keep an open operation on the synchronization context they are made on;
+            // made without one, they do not hold up the end of the test.
+            SynchronizationContext.SetSynchronizationContext(null);
             IKernel kernel = fixture.Kernel;
 
             Assert.Same(fixture.Model.User, kernel.Get<IUserModel>());
