@@ -23,5 +23,24 @@ namespace LanviRo.Desktop.Controls
 
         Image,
 
+        /// <summary>
+        /// The names the desktop screens give these styles: plain framed buttons with text,
+        /// toggles, image-only buttons and the back button.
+        /// </summary>
+        Standard = Normal,
+        Theme = Normal,
+        Footer = Normal,
+        DialogButton = Normal,
+        Default = Normal,
+        Action = Normal,
+        New = Normal,
+        Button = Normal,
+        Large = Normal,
+        Round = Normal,
+        ROUNDED_UPPER_ONLY = Normal,
+        ToggleCheck = Toggle,
+        OnOff = Toggle,
+        SpecialMenu = Image,
+        BackArrow = Back,
     }
 }

@@ -6,7 +6,13 @@ namespace LanviRo.Desktop.Controls
     public delegate void MsgHandler();
 
     public enum ScrollDirection { Left, Right };
-    public enum State { None, Pressed };
+    /// <summary>
+    /// The other names are the spellings the desktop screens use for the same two states: a
+    /// button at rest (Normal, Unpushed, Off, ...) or held down / switched on (Pushed, On).
+    /// </summary>
+    public enum State { None, Pressed,
+                        Normal = None, Unpushed = None, Off = None, Un = None, Up = None, RESTING = None, Switch1 = None,
+                        Pushed = Pressed, On = Pressed };
     public enum TriState { Left, Middle, Right };
     /// <summary>
     /// Corners combine two edges, so TopLeft equals 0x5 and can be tested with bitwise AND.

@@ -4,7 +4,12 @@ namespace LanviRo.Desktop.Controls
 
     using LanviRo.Model.Interfaces;
 
-    public enum StreamingPlaybackStatus { Stopped, Starting, Playing, Paused, Error, None = Stopped };
+    /// <summary>
+    /// Loading, Finished and ItemNotFound are the store player's names for Starting, Stopped and
+    /// Error.
+    /// </summary>
+    public enum StreamingPlaybackStatus { Stopped, Starting, Playing, Paused, Error, None = Stopped,
+                                          Loading = Starting, Finished = Stopped, ItemNotFound = Error };
 
     /// <summary>
     /// Builds the playback graph for a source and reports streaming status back.

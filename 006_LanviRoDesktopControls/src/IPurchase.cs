@@ -42,6 +42,13 @@ namespace LanviRo.Desktop.Controls
         /// Another name of NotBought.
         /// </summary>
         None = NotBought,
+
+        /// <summary>
+        /// The names the store screens use: not bought, download failed, download complete.
+        /// </summary>
+        NotPurchased = NotBought,
+        ErrorOccurred = DownloadFailed,
+        Completed = DownloadComplete,
     }
 
     /// <summary>

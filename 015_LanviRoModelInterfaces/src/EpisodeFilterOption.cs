@@ -14,6 +14,16 @@ namespace LanviRo.Model.Interfaces
 	    SevenLatest,
 	    NotOlderThanSevenDays,
 	    NotOlderThanThreeWeeks,
-	    NotPlayed 
+	    NotPlayed,
+	    PlayedOnly,
+	    NotDownloaded,
+	    FavoritesOnly,
+	    Latest5,
+	    Latest10,
+
+	    /// <summary>
+	    /// The sync screen's name for NotPlayed.
+	    /// </summary>
+	    UnplayedOnly = NotPlayed
     }
 }

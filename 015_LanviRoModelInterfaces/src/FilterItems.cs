@@ -13,5 +13,12 @@ namespace LanviRo.Model.Interfaces
 		Artist = 1 << 2, 
 		Album = 1 << 3,
 		Genre = 1 << 4,
+
+		/// <summary>
+		/// The library screens' names: every field at once, and the track's own text (its name).
+		/// </summary>
+		All = Name | Artist | Album | Genre,
+		AllCategories = All,
+		AllTracks = Name,
 	}
 }

@@ -8,5 +8,10 @@ namespace LanviRo.Model.Interfaces
         Outlook = 0,
         FaceBook = 1,
         WebMail = 2,
+
+        /// <summary>
+        /// The friend selector's name for a web mail source, the one that asks for a login.
+        /// </summary>
+        SourceList = WebMail,
     }
 }

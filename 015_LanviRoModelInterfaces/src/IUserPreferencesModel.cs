@@ -191,6 +191,8 @@ namespace LanviRo.Model.Interfaces
 		Playing,
 
 		Paused,
+
+		Loading,
 	}
 
 	/// <summary>

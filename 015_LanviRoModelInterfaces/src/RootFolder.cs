@@ -7,6 +7,11 @@ namespace LanviRo.Model.Interfaces
           Pictures,
           Videos,
           Music,
-          Subscriptions
+          Subscriptions,
+
+          /// <summary>
+          /// The preferences screen's name for the subscriptions folder.
+          /// </summary>
+          SyncedPodcasts = Subscriptions
      }
 }

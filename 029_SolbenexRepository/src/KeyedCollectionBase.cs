@@ -36,7 +36,7 @@ namespace Solbenex.Repository {
 		/// The position of the item whose key equals the given item's key, so a new instance of an
 		/// item finds the stored one; -1 when no item has that key.
 		/// </summary>
-		protected int FindItemIndex(TItem item) {
+		public int FindItemIndex(TItem item) {
 			TKey key = GetKeyForItem(item);
 			for (int i = 0; i < Items.Count; i++) {
 				if (Comparer.Equals(GetKeyForItem(Items[i]), key)) {

@@ -167,8 +167,8 @@ namespace LanviRo.Desktop.Command
 
         private void OnStateSelected(object sender, TriStateEventArgs e)
         {
-            // Only the Checked state allows deletion; Unchecked and Indeterminate do not.
-            deleteOrphans = e.State == TriState.Checked;
+            // Only Left, the remove button's side, allows deletion; the other states do not.
+            deleteOrphans = e.State == TriState.Left;
             continueCleanup.Set();
         }
 

@@ -86,9 +86,9 @@ namespace LanviRo.Desktop.Command
 
 		private void OnStateSelected(object sender, TriStateEventArgs e)
 		{
-			// Only State0 counts as consent. Any other choice still releases the waiting worker
-			// without restoring.
-			restoreDeleted = e.State == TriState.State0;
+			// Only Left, the Restore button's side, counts as consent. Any other choice still
+			// releases the waiting worker without restoring.
+			restoreDeleted = e.State == TriState.Left;
 			continueRestore.Set();
 		}
 

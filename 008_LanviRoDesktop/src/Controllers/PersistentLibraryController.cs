@@ -387,19 +387,20 @@ namespace LanviRo.Desktop.Controllers
 		}
 
 		/// <summary>
-		/// Ok and Cancel both tell the picture viewer to move on. Any state outside the three known
-		/// ones throws.
+		/// Left (removed from the library) and Middle (moved to the trash) both tell the picture
+		/// viewer to move on; Right is the dialog's cancel. Any state outside the three known ones
+		/// throws.
 		/// </summary>
 		private static void removeController_PictureViewRemove(object sender, TriStateEventArgs e)
 		{
 			switch (e.State)
 			{
-				case TriState.Ok:
-				case TriState.Cancel:
+				case TriState.Left:
+				case TriState.Middle:
 					// Tell picture viewer
 					Command.PictureViewer.MediaDeleted();
 					break;
-				case TriState.Error:
+				case TriState.Right:
 					break;
 				default:
 					throw new ArgumentOutOfRangeException("e");
@@ -420,12 +421,12 @@ namespace LanviRo.Desktop.Controllers
 		{
 			switch (e.State)
 			{
-				case TriState.Ok:
-				case TriState.Cancel:
+				case TriState.Left:
+				case TriState.Middle:
 					LibraryView.ClearSelection();
 					LibraryView.SetFocus();
 					break;
-				case TriState.Error:
+				case TriState.Right:
 					LibraryView.SetFocus();
 					break;
 				default:

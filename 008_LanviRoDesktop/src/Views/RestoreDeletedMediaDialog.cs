@@ -95,8 +95,8 @@ namespace LanviRo.Desktop.Views {
             if (InvokeRequired) {
                 Invoke((MethodInvoker) RestoreDone);
             } else {
-                // TriState.False tells this outcome apart from the right button's TriState.True.
-                OnStateSelected(TriState.False);
+                // TriState.Left tells this outcome apart from the right button's TriState.Right.
+                OnStateSelected(TriState.Left);
             }
         }
 
@@ -115,9 +115,9 @@ namespace LanviRo.Desktop.Views {
 
         #region Event handlers
         private void btnRight_Click(object sender, EventArgs e) {
-            // Cancel is raised before the TriState.True selection, so listeners see it first.
+            // Cancel is raised before the TriState.Right selection, so listeners see it first.
             Cancel(this, EventArgs.Empty);
-            OnStateSelected(TriState.True);
+            OnStateSelected(TriState.Right);
         }
 
         private void btnLeft_Click(object sender, EventArgs e) {
