@@ -208,6 +208,8 @@ namespace LanviRo.Model.Implementation
                     case EpisodeFilterOption.Latest:
                     case EpisodeFilterOption.ThreeLatest:
                     case EpisodeFilterOption.SevenLatest:
+                    case EpisodeFilterOption.Latest5:
+                    case EpisodeFilterOption.Latest10:
                         // The episodes are copied so GetLatestEpisodes works on its own list and
                         // the sorted podcast list is left unchanged.
                         var mediaListCopy = new List<IMedia>();
@@ -346,6 +348,10 @@ namespace LanviRo.Model.Implementation
                     return 3;
                 case EpisodeFilterOption.SevenLatest:
                     return 7;
+                case EpisodeFilterOption.Latest5:
+                    return 5;
+                case EpisodeFilterOption.Latest10:
+                    return 10;
                 // Unknown options fall back to the single most recent episode.
                 default:
                     return 1;

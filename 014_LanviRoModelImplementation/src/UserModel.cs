@@ -106,6 +106,11 @@ namespace LanviRo.Model.Implementation
 
         public string VideosRootPath { get; private set; }
 
+        public string DownloadFoldername
+        {
+            get { return "Downloads"; }
+        }
+
         /// <summary>
         /// Reads the root folders this user had in the retired local database; the paths stay
         /// unset when the user has no such database or no row in it.

@@ -20,6 +20,7 @@ namespace LanviRo.Model.Interfaces
 	    FavoritesOnly,
 	    Latest5,
 	    Latest10,
+	    All,
 
 	    /// <summary>
 	    /// The sync screen's name for NotPlayed.

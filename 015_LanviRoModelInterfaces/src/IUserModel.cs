@@ -30,5 +30,10 @@ namespace LanviRo.Model.Interfaces
         string PicturesRootPath { get; }
         string MusicRootPath { get; }
         string VideosRootPath { get; }
+
+        /// <summary>
+        /// Name of the subfolder of each media type's folder that web downloads go into.
+        /// </summary>
+        string DownloadFoldername { get; }
     }
 }

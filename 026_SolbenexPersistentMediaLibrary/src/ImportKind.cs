@@ -7,6 +7,7 @@ namespace Solbenex.PersistentMediaLibrary {
     AmazonMP3,
     PodcastEpisode,
     PodcastEpisodeUserInitiated,
-    VideoControllerImport
+    VideoControllerImport,
+    Movie
   }
 }

@@ -27,11 +27,9 @@ namespace LanviRo.Importers.Tests
             foreach (string folder in new[] { "Music", "Pictures", "Videos" })
                 Directory.CreateDirectory(Path.Combine(Root, folder));
             File.WriteAllText(Path.Combine(config, "user-dirs.dirs"),
-                "XDG_MUSIC_DIR=\"" + Path.Combine(Root, "Music") + "\"\nXDG_PICTURES_DIR=\"" + Path.Combine(Root, "Pictures") +
-                "\"\nXDG_VIDEOS_DIR=\"" + Path.Combine(Root, "Videos") + "\"\n");
+                "XDG_MUSIC_DIR=\"" + Path.Combine(Root, "Music") + "\"\nXDG_PICTURES_DIR=\"" + Path.Combine(Root, "Pictures") + "\"\n");
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
-            Environment.SetEnvironmentVariable("HOME", Root);
 
             Settings.Default.LoggedInUserId = Guid.NewGuid().ToString();
             Settings.Default.Save();
@@ -39,6 +37,8 @@ namespace LanviRo.Importers.Tests
             Kernel = new StandardKernel(new ModelModule(), new CommonModule(), new PublishingPluginModule());
             DTInject.Kernel = Kernel;
             Model = DtModel.Instance;
+            // The newest video folder takes new downloads.
+            Model.UserPreferences.SetLibrarySource(MediaType.Video, Path.Combine(Root, "Videos"));
         }
 
         public string Root { get; private set; }

@@ -51,6 +51,7 @@ namespace LanviRo.Importers.Tests
                 Assert.Equal("Tom & Jerry_Part 1.mp4", item.Filename);
                 Assert.Equal(MediaDownloadResult.Succeeded, download.Execute());
                 string file = Path.Combine(item.Foldername, item.Filename);
+                Assert.StartsWith(Path.Combine(fixture.Root, "Videos"), file);
                 Assert.Equal(video, File.ReadAllBytes(file));
                 Assert.False(File.Exists(item.TempFilename));
                 Assert.Equal(file, item.Media.Location.LocalPath);

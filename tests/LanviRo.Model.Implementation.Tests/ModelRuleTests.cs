@@ -159,6 +159,7 @@ namespace LanviRo.Model.Implementation.Tests
             public string PicturesRootPath { get { return null; } }
             public string MusicRootPath { get { return null; } }
             public string VideosRootPath { get { return null; } }
+            public string DownloadFoldername { get { return null; } }
         }
     }
 }

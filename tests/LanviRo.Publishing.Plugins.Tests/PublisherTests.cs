@@ -28,7 +28,7 @@ namespace LanviRo.Publishing.Plugins.Tests
             string file = Path.GetTempFileName();
             File.WriteAllText(file, "video bytes");
             using (HttpListener listener = new HttpListener())
-            using (StandardKernel kernel = new StandardKernel(new CommonModule(), new PublishingPluginModule()))
+            using (StandardKernel kernel = PublishingPluginManagerTests.CreateKernel())
             {
                 listener.Prefixes.Add(root);
                 listener.Start();

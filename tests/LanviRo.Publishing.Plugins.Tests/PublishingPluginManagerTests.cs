@@ -1,3 +1,4 @@
+using LanviRo.Model.Implementation;
 using LanviRo.Publishing.Plugins;
 using LanviRo.Publishing.YouTubePlugin;
 using Ninject.Core;
@@ -8,9 +9,12 @@ namespace LanviRo.Publishing.Plugins.Tests
 {
     public class PublishingPluginManagerTests
     {
-        private static StandardKernel CreateKernel()
+        /// <summary>
+        /// The kernel as Program.Main builds it, less the desktop's presentation module.
+        /// </summary>
+        internal static StandardKernel CreateKernel()
         {
-            return new StandardKernel(new CommonModule(), new PublishingPluginModule());
+            return new StandardKernel(new ModelModule(), new CommonModule(), new PublishingPluginModule());
         }
 
         [Fact]
