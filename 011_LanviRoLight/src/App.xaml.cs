@@ -66,6 +66,10 @@ namespace LanviRo.Light
             // Captured on the UI thread during startup, so this is the dispatcher's context.
             DTGlobals.Context = SynchronizationContext.Current;
 
+            // The shared model classes (the sync executor, the settings migration) take their
+            // services from the kernel, as in the desktop program.
+            DTInject.Kernel = new Ninject.Core.StandardKernel(new LanviRo.Model.Implementation.ModelModule(), new CommonModule());
+
             // False means migration onboarding is still open, and Launch is left to its completion
             // event.
             if (SetupMediaLibrary())

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using Solbenex.Repository;
@@ -58,7 +59,7 @@ namespace LanviRo.Light.Command.Tests
         }
 
         [Fact]
-        public void SongDroppedOnTheStickIsCopiedOntoIt()
+        public async Task SongDroppedOnTheStickIsCopiedOntoIt()
         {
             string dropped = LightFixture.WriteMp3(fixture.NewFolder("dropped"), "drop.mp3", "Dropped", "Drop Artist", "Drop Album");
             string folder;
@@ -68,7 +69,9 @@ namespace LanviRo.Light.Command.Tests
             EventHandler<SyncResultEventArgs> onCompleted = (sender, e) => { result = e; done.Set(); };
             SyncExecutor.Instance.SyncCompleted += onCompleted;
 
-            SyncExecutor.Instance.QueueSyncCommand(new CopyToDeviceCommand(stick, new IMedia[] { new FileMedia(dropped) }));
+            // Queued off the test thread: a command reports back through the synchronization
+            // context it is built on, and xunit's would wait for that report to be withdrawn.
+            await Task.Run(() => SyncExecutor.Instance.QueueSyncCommand(new CopyToDeviceCommand(stick, new IMedia[] { new FileMedia(dropped) })));
             bool completed = done.Wait(60000);
             SyncExecutor.Instance.SyncCompleted -= onCompleted;
 

@@ -40,6 +40,8 @@ namespace LanviRo.Light.ViewModel.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
 
             Settings.Default.LoggedInUserId = Guid.NewGuid().ToString();
+            // The program's first start: the model counts it as start 1.
+            Settings.Default.StartupCount = 0;
             Settings.Default.Save();
 
             WriteStickAdapter();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Threading;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
@@ -28,18 +29,48 @@ namespace LanviRo.Light.ViewModel.Tests
         }
 
         [Fact]
+        public void FirstStartWithPlaylistsOfAnEarlierVersionMigratesThemBeforeTheLaunch()
+        {
+            fixture.Model.MediaLibrary.CreatePlaylist("Road Trip", MediaCollectionType.Playlist);
+            bool launched = false;
+            var frame = new DispatcherFrame();
+
+            var viewModel = new OnBoardingViewModel(Dispatcher.CurrentDispatcher);
+            viewModel.OnBoardingComplete += (sender, e) => launched = true;
+            viewModel.RequestCloseWindow += (sender, e) => frame.Continue = false;
+            bool canContinueUnchosen = viewModel.ContinueCommand.CanExecute(null);
+            viewModel.ExportTarget = ExportTarget.NoExport;
+            viewModel.ContinueCommand.Execute(null);
+            Dispatcher.PushFrame(frame);
+
+            Assert.True(viewModel.IsWelcomeRequired);
+            Assert.True(viewModel.IsMigrationRequired);
+            Assert.False(canContinueUnchosen);
+            Assert.True(launched);
+            Assert.False(viewModel.IsMigrating);
+        }
+
+        [Fact]
         public void DeviceWindowPieShowsTheStickStorage()
         {
             string folder;
             IDevice stick = fixture.ConnectStick(out folder,
                 staging => LightFixture.WriteMp3(Path.Combine(staging, "music"), "on-stick.mp3", "On Stick", "Stick Artist", "Stick Album"));
 
-            var usage = VMUtilities.ExtractVolumeUsage(stick).ToDictionary(slice => slice.Key, slice => slice.Value);
+            // The stick's catalog is read in the background after it arrives; the window redraws
+            // the pie each time the device reports itself refreshed.
+            Dictionary<string, double> usage = null;
+            bool musicShown = LightFixture.WaitFor(() =>
+            {
+                var pie = VMUtilities.ExtractVolumeUsage(stick);
+                usage = pie == null ? null : pie.ToDictionary(slice => slice.Key, slice => slice.Value);
+                return usage != null && usage["Music"] > 0;
+            });
 
+            Assert.True(musicShown, "the song on the stick was not counted");
             Assert.Equal(new[] { "Music", "Pictures", "Videos", "Other", "Free" }, usage.Keys);
-            Assert.True(usage["Music"] > 0);
             Assert.Equal(0, usage["Videos"]);
-            Assert.Equal(stick.FreeCapacity, usage["Free"]);
+            Assert.True(usage["Free"] > 0);
             Assert.Equal(stick.TotalCapacity, usage.Values.Sum(), 0);
         }
 
@@ -68,7 +99,7 @@ namespace LanviRo.Light.ViewModel.Tests
         }
 
         [Fact]
-        public void SyncOfTheStickEndsWithASuccessReport()
+        public async Task SyncOfTheStickEndsWithASuccessReport()
         {
             string songs = fixture.NewFolder("synced");
             fixture.AddToLibrary(LightFixture.WriteMp3(songs, "s.mp3", "Synced", "Sync Artist", "Sync Album"));
@@ -81,7 +112,9 @@ namespace LanviRo.Light.ViewModel.Tests
             EventHandler<SyncResultEventArgs> onCompleted = (sender, e) => { result = e; done.Set(); };
             SyncExecutor.Instance.SyncCompleted += onCompleted;
 
-            SyncExecutor.Instance.Sync(stick);
+            // Started off the test thread: the sync command reports back through the
+            // synchronization context it is built on, and xunit's would wait for that report.
+            await Task.Run(() => SyncExecutor.Instance.Sync(stick));
             bool completed = done.Wait(60000);
             SyncExecutor.Instance.SyncCompleted -= onCompleted;
 

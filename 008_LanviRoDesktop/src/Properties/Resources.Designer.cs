@@ -1463,6 +1463,11 @@ namespace LanviRo.Desktop.Forms.Properties
 			get { return ResourceManager.GetString("OutOfMemoryMessage", resourceCulture); }
 		}
 
+		public static string OverwriteButtonLabel
+		{
+			get { return ResourceManager.GetString("OverwriteButtonLabel", resourceCulture); }
+		}
+
 		public static string OverwriteExistingCaption
 		{
 			get { return ResourceManager.GetString("OverwriteExistingCaption", resourceCulture); }
@@ -1895,6 +1900,11 @@ namespace LanviRo.Desktop.Forms.Properties
 		public static string ShowInWindowsExplorer
 		{
 			get { return ResourceManager.GetString("ShowInWindowsExplorer", resourceCulture); }
+		}
+
+		public static string SkipButtonLabel
+		{
+			get { return ResourceManager.GetString("SkipButtonLabel", resourceCulture); }
 		}
 
 		public static System.Drawing.Bitmap SpeakerThumb

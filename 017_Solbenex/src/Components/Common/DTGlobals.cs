@@ -13,6 +13,16 @@ namespace Solbenex.Components.Common
 		/// </summary>
 		public static SynchronizationContext Context { get; set; }
 
-		public static System.Windows.Application Application { get; set; }
+		/// <summary>
+		/// The WPF application. Held as an object so that reading Context doesn't load WPF, which
+		/// Mono lacks.
+		/// </summary>
+		public static System.Windows.Application Application
+		{
+			get { return (System.Windows.Application)application; }
+			set { application = value; }
+		}
+
+		private static object application;
 	}
 }
