@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using Solbenex.Repository;
+using LanviRo.Light.ViewModel.Tests;
 using Xunit;
 
 namespace LanviRo.Light.Command.Tests
