@@ -13,7 +13,7 @@ namespace LanviRo.Light.Command {
 		protected void Post(Action del)
 		{
 			if(dispatcher.CheckAccess() == false)
-				dispatcher.BeginInvoke(del);
+				dispatcher.BeginInvoke(DispatcherPriority.Normal, del);
 			else
 				del();
 		}

@@ -32,7 +32,7 @@ namespace LanviRo.Light.ViewModel
         {
             if (!dispatcher.CheckAccess())
             {
-                dispatcher.BeginInvoke(del);
+                dispatcher.BeginInvoke(DispatcherPriority.Normal, del);
                 return;
             }
 

@@ -120,6 +120,7 @@ namespace LanviRo.Light.ViewModel {
 			}
 
 			if (settings.ContainsKey(SettingType.Photos)) {
+				Device.SyncSettings.PictureSetting = settings[SettingType.Photos].GetUpdatedSettings();
 				Device.SyncSettings.ImportDevicePictures = settings[SettingType.Photos].ImportEnabled;
 			}
 		}

@@ -65,6 +65,8 @@ namespace LanviRo.Light.ViewModel
             ThreadPool.QueueUserWorkItem(x =>
            {
                DtModel.Instance.DeviceManager.LoadConnectedDevices();
+               // The AirSync devices connected by address in earlier runs, now that arrivals are heard.
+               DtModel.Instance.DeviceManager.ConnectPersistedDntpDevices();
            }, null);
         }
         #endregion

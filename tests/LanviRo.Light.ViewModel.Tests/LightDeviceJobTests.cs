@@ -1,0 +1,303 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Threading;
+using LanviRo.Light.Command;
+using LanviRo.Model.Implementation;
+using LanviRo.Model.Interfaces;
+using Solbenex.Components.Common;
+using Solbenex.Components.Device;
+using Solbenex.Components.DeviceAdapters;
+using Solbenex.Repository;
+using Xunit;
+using AdapterAudioEncoding = Solbenex.Components.DeviceAdapters.AudioEncoding;
+using AdapterFileFormat = Solbenex.Components.DeviceAdapters.FileFormat;
+
+namespace LanviRo.Light.ViewModel.Tests
+{
+    /// <summary>
+    /// The AirSync app of a phone: a listener on 127.0.0.1 at the app's port that answers the DNTP
+    /// requests, signs in the passcode "1234" with the token "secret", and holds one song.
+    /// </summary>
+    public sealed class PhoneApp : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+
+        public PhoneApp()
+        {
+            listener.Prefixes.Add("http://127.0.0.1:" + DntpDeviceManager.DefaultPort + "/");
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+            // The phone's profile in the adapters folder: songs go to Music as MP3.
+            AudioEncodeProfile mp3 = new AudioEncodeProfile
+            {
+                Id = "mp3",
+                FileFormat = AdapterFileFormat.Mpg,
+                AudioSettings = new AudioEncodeSettings { Encoding = AdapterAudioEncoding.Mp3, Bitrate = new Bitrate { Default = 128000 } },
+            };
+            AdapterSerializer.Serialize(AdapterPath, new Adapter
+            {
+                Guid = "0b7c1f7e-2a43-4c55-9d0e-6f3a8e21c4d2",
+                Name = "Pat Phones AirSync",
+                Type = DeviceType.MediaPlayer,
+                Identifiers = new[] { new Identifier { Manufacturer = "Pat Phones" } },
+                MusicFolder = new MusicFolder { Value = "Music" },
+                ImageFolder = new ImageFolder { Value = "Pictures" },
+                VideoFolder = new MediaFolder { Value = "Video" },
+                SearchWhitelist = new string[0],
+                SearchBlacklist = new string[0],
+                EncodeProfiles = new EncodeProfile[] { mp3 },
+                DefaultAudioEncodeProfile = mp3.Id,
+                AudioDecoders = new[] { new AudioDecoder { FileFormats = new[] { AdapterFileFormat.Mpg }, Audio = new AudioCapabilities { Encodings = new[] { AdapterAudioEncoding.Mp3 } } } },
+            });
+        }
+
+        private static string AdapterPath
+        {
+            get { return Path.Combine(CommonFunctions.GetAdaptersPath(), "patphones.xml"); }
+        }
+
+        private void Serve()
+        {
+            string passcode = Convert.ToBase64String(SHA1.Create().ComputeHash(Encoding.ASCII.GetBytes("1234")));
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                string path = context.Request.Url.AbsolutePath;
+                string name = context.Request.QueryString["name"];
+                int status = 200;
+                string body = "";
+                if (path == "/device/getprops")
+                    body = "<Properties><Property Name=\"DeviceName\" Value=\"Pat's Phone\"/><Property Name=\"Manufacturer\" Value=\"Pat Phones\"/><Property Name=\"SerialNumber\" Value=\"P1\"/></Properties>";
+                else if (path == "/auth/login")
+                    body = context.Request.QueryString["password"] == passcode ? "secret" : null;
+                else if (path == "/auth/validate")
+                    body = context.Request.QueryString["token"] == "secret" ? "" : null;
+                else if (path == "/device/getprop")
+                    body = name == "TotalCapacity" ? "1000" : name == "FreeCapacity" ? "400" : "";
+                else if (path == "/fs/list")
+                    body = "<dir name=\"/\"><dir name=\"Music/\"><file name=\"song.mp3\" size=\"4\" mod=\"1262304000\"/></dir></dir>";
+                else if (path == "/device/ping")
+                    body = "<Ping/>";
+                else
+                    body = null;
+                if (body == null)
+                {
+                    status = path.StartsWith("/auth/") ? 403 : 404;
+                    body = "";
+                }
+                byte[] bytes = Encoding.UTF8.GetBytes(body);
+                context.Response.StatusCode = status;
+                context.Response.ContentLength64 = bytes.Length;
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        }
+
+        public void Dispose()
+        {
+            File.Delete(AdapterPath);
+            listener.Close();
+        }
+    }
+
+    /// <summary>
+    /// Light's device jobs (connect, scan, pair, unpair, device options, sync and import pages),
+    /// each through the view model or command the window or tray menu binds, on the real model.
+    /// </summary>
+    [Collection("Light")]
+    public class LightDeviceJobTests : IClassFixture<PhoneApp>
+    {
+        private readonly LightFixture fixture;
+
+        public LightDeviceJobTests(LightFixture fixture, PhoneApp phone)
+        {
+            this.fixture = fixture;
+        }
+
+        /// <summary>
+        /// Runs the test thread's dispatcher, as the window's would, until done holds.
+        /// </summary>
+        private static bool PumpUntil(Func<bool> done)
+        {
+            return LightFixture.WaitFor(() =>
+            {
+                var frame = new DispatcherFrame();
+                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => frame.Continue = false));
+                Dispatcher.PushFrame(frame);
+                return done();
+            });
+        }
+
+        /// <summary>
+        /// The phone as the model reports it, connected by its address as the connect window does.
+        /// </summary>
+        private IDevice ConnectPhone()
+        {
+            Func<IDevice> find = () => fixture.Model.DeviceManager.ConnectedDevices.FirstOrDefault(device => device.Id == "127.0.0.1");
+            fixture.Model.DeviceManager.LoadConnectedDevices();
+            if (find() == null)
+                Assert.True(fixture.Model.DeviceManager.ConnectDntpDevice(IPAddress.Loopback));
+            Assert.True(LightFixture.WaitFor(() => find() != null), "the phone did not arrive");
+            return find();
+        }
+
+        private void Pair(IDevice phone)
+        {
+            var paired = new ManualResetEventSlim();
+            phone.Authenticate("1234", (device, error) => paired.Set());
+            Assert.True(paired.Wait(30000) && phone.IsAuthenticated, "the phone was not paired");
+        }
+
+        [Fact]
+        public void ManualConnectConnectsThePhoneAndIsOfferedItsAddressNextTime()
+        {
+            fixture.Model.DeviceManager.LoadConnectedDevices();
+            var command = new ShowAirSyncConnectCommand(ip => { });
+            bool enabled = command.CanExecute(null);
+
+            // What the connect window's ConnectDeviceCommand runs once the address is typed (its
+            // view model keeps a WPF icon, so Mono can't load it).
+            IDevice phone = ConnectPhone();
+            if (phone.IsAuthenticated)
+                phone.DeAuthenticate();
+            fixture.Model.UserPreferences.LastValidManualConnectIP = "127.0.0.1";
+            fixture.Model.UserPreferences.SaveAndNotifyIfDirty();
+            string offered = null;
+            new ShowAirSyncConnectCommand(ip => offered = ip).Execute(null);
+
+            Assert.True(enabled);
+            // Listed under its profile's name until it is paired.
+            Assert.Equal("Pat Phones AirSync", phone.Name);
+            Assert.False(phone.IsAuthenticated);
+            Assert.Equal("127.0.0.1", offered);
+        }
+
+        [Fact]
+        public void ScanMenuItemIsOffWhileAScanRuns()
+        {
+            fixture.Model.DeviceManager.LoadConnectedDevices();
+            var command = new ScanForDevicesCommand(Dispatcher.CurrentDispatcher);
+            var started = new ManualResetEventSlim();
+            var stopped = new ManualResetEventSlim();
+            fixture.Model.DeviceManager.DntpScanStarted += (sender, e) => started.Set();
+            fixture.Model.DeviceManager.DntpScanStopped += (sender, e) => stopped.Set();
+
+            command.Execute(null);
+            Assert.True(started.Wait(30000), "no scan started");
+            bool offWhileScanning = command.CanExecute(null);
+            fixture.Model.DeviceManager.StopScanForDntpDevices();
+            Assert.True(stopped.Wait(60000), "the scan did not stop");
+
+            Assert.False(offWhileScanning);
+            Assert.True(LightFixture.WaitFor(() => command.CanExecute(null)));
+        }
+
+        [Fact]
+        public void PasscodeEnteredOnThePairingPagePairsThePhone()
+        {
+            IDevice phone = ConnectPhone();
+            if (phone.IsAuthenticated)
+                phone.DeAuthenticate();
+            var viewModel = new AirSyncAuthViewModel(phone, Dispatcher.CurrentDispatcher);
+            bool authorized = false;
+            viewModel.Authorized += (sender, e) => authorized = true;
+
+            viewModel.StartAuthCommand.Execute("1234");
+            Assert.True(PumpUntil(() => !viewModel.IsAuthenticating));
+
+            Assert.True(authorized, viewModel.AuthMessage);
+            Assert.False(viewModel.DisplayError);
+            Assert.True(phone.IsAuthenticated);
+        }
+
+        [Fact]
+        public void WrongPasscodeShowsTheInvalidPasscodeMessage()
+        {
+            IDevice phone = ConnectPhone();
+            if (phone.IsAuthenticated)
+                phone.DeAuthenticate();
+            var viewModel = new AirSyncAuthViewModel(phone, Dispatcher.CurrentDispatcher);
+
+            viewModel.StartAuthCommand.Execute("9999");
+            Assert.True(PumpUntil(() => !viewModel.IsAuthenticating));
+
+            Assert.True(viewModel.DisplayError);
+            Assert.Equal(Properties.Resources.AuthMessageInvalidPasscode, viewModel.AuthMessage);
+            Assert.False(phone.IsAuthenticated);
+        }
+
+        [Fact]
+        public void UnpairOnTheDevicePageForgetsThePhonesToken()
+        {
+            IDevice phone = ConnectPhone();
+            Pair(phone);
+            var viewModel = new DeviceSettingsViewModel(phone);
+            bool couldUnpair = viewModel.CanUnpair;
+
+            viewModel.UnpairCommand.Execute(null);
+
+            Assert.True(couldUnpair);
+            Assert.True(LightFixture.WaitFor(() => !phone.IsAuthenticated), "the phone is still paired");
+            Assert.False(new DeviceSettingsViewModel(phone).UnpairCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void DeviceOptionsAreSavedWithTheDeviceAndReadBackOnTheNextConnect()
+        {
+            string folder;
+            IDevice stick = fixture.ConnectStick(out folder);
+            var viewModel = new DeviceSettingsViewModel(stick);
+            viewModel.ShowOnConnect = !viewModel.ShowOnConnect;
+            viewModel.SyncOnConnect = true;
+            viewModel.OptimizeAudio = false;
+            bool shown = viewModel.ShowOnConnect;
+
+            // As the window's SaveSyncSettingsCommand saves them when it loses focus, off its thread.
+            Task.Run(() => new SaveSyncSettingCommand(stick).Execute()).Wait();
+            // What the next connect reads from the device when the local copy is missing.
+            ISyncSettings onDevice = new RecordStorageSerializer((IRecordStorage)stick.MediaRepository).Get<ISyncSettings>(fixture.Model.User.Id);
+
+            Assert.Equal(shown, onDevice.AutoShow);
+            Assert.True(onDevice.AutoSync);
+            Assert.False(onDevice.TranscodeMusic);
+        }
+
+        [Fact]
+        public void SongsInAnImportFolderPickedForMusicJoinTheLibrary()
+        {
+            string picked = fixture.NewFolder("picked");
+            LightFixture.WriteMp3(picked, "p.mp3", "Picked Song", "Picked Artist", "Picked Album");
+            var observer = new LibraryObserver(Dispatcher.CurrentDispatcher);
+            observer.Start(new BalloonErrorCommand((title, message) => { }));
+            // The launch's library update, after which the observer hands folder changes on.
+            ((PersistentMediaLibraryModel)fixture.Model.MediaLibrary).UpdateDatabase();
+
+            // What the music page's AddPathCommand runs, off the window's thread, for a picked folder.
+            Task.Run(() =>
+            {
+                fixture.Model.UserPreferences.SetLibrarySource(MediaType.Audio, picked);
+                fixture.Model.UserPreferences.SaveAndNotifyIfDirty();
+            }).Wait();
+            bool imported = LightFixture.WaitFor(() => fixture.Model.MediaLibrary.GetFilteredMedia(
+                new Predicate<IMedia>[] { media => media.Title == "Picked Song" }, null, null).Any());
+            observer.Cleanup();
+
+            Assert.Equal(picked, fixture.Model.UserPreferences.GetLibrarySourcesFor(MediaType.Audio)[0].Path);
+            Assert.True(imported, "the song in the picked folder was not imported");
+        }
+    }
+}
