@@ -34,6 +34,7 @@ namespace LanviRo.Desktop
         {
             switch (e.TopMenuItem)
             {
+                case TopMenuItem.SendLogFile:
                 case TopMenuItem.Diagnostics:
                     var diagnosticsDialog = new DiagnosticsDialogController();
                     diagnosticsDialog.ShowDialog();

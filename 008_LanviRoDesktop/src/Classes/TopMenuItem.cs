@@ -8,6 +8,7 @@ namespace LanviRo.Desktop.Classes
         FileHeader,
         ImportLanviRo,
         ShowActivities,
+        AirSync,
         ExitLanviRo,
 
         NewPlaylist,

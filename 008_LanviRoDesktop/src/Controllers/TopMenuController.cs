@@ -107,6 +107,9 @@ namespace LanviRo.Desktop.Controllers
                 case TopMenuItem.ShowActivities:
                     ShowActivities();
                     break;
+                case TopMenuItem.AirSync:
+                    ManualDeviceConnectController.PresentAirSyncDialog();
+                    break;
                 case TopMenuItem.ImportLanviRo:
                     Import();
                     break;

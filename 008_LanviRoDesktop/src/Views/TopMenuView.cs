@@ -103,7 +103,7 @@ namespace LanviRo.Desktop.Views
             // follows this array, not the order in which the items are configured below.
             var filesItems =
                 new ToolStripItem[]
-                {importMenuItem, activitiesMenuItem, new ToolStripSeparator(), exitLanviRoMenuItem};
+                {importMenuItem, activitiesMenuItem, airSyncMenuItem, new ToolStripSeparator(), exitLanviRoMenuItem};
             fileHeaderMenuItem.DropDownItems.AddRange(filesItems);
             fileHeaderMenuItem.Name = @"fileHeaderMenuItem";
             fileHeaderMenuItem.Text = Resources.File;
@@ -115,6 +115,10 @@ namespace LanviRo.Desktop.Views
             importMenuItem.Name = @"importMenuItem";
             importMenuItem.Text = Resources.ImportMenuCaption;
             importMenuItem.Click += importMenuItem_Click;
+
+            airSyncMenuItem.Name = @"airSyncMenuItem";
+            airSyncMenuItem.Text = Resources.AirSyncAddAirSyncDevice;
+            airSyncMenuItem.Click += (sender, e) => TopMenuClicked(this, new TopMenuItemEventArgs(TopMenuItem.AirSync, null));
 
             subscribeMenuItem.Name = @"subscribeMenuItem";
             subscribeMenuItem.Text = Resources.SubscribeMenuCaption;
@@ -231,7 +235,7 @@ namespace LanviRo.Desktop.Views
             // separator.
             var helpItems = new ToolStripItem[]
             {
-                faqMenuItem, followUsMenuItem, new ToolStripSeparator(),
+                faqMenuItem, technicalSupportFeedBackMenuItem, followUsMenuItem, new ToolStripSeparator(),
                 checkForUpdatesMenuItem, new ToolStripSeparator(), aboutUsMenuItem
             };
             helpHeaderMenuItem.DropDownItems.AddRange(helpItems);

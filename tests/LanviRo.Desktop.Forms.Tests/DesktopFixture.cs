@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using LanviRo.Desktop.Command;
+using LanviRo.Desktop.Forms;
+using LanviRo.Model.Interfaces;
+using Solbenex.Repository;
+using LanviRo.Desktop.Themes;
+using LanviRo.Model.Implementation;
+using LanviRo.Model.Implementation.Properties;
+using LanviRo.Publishing.Plugins;
+using Ninject.Core;
+using Solbenex.Components.Common;
+using Xunit;
+
+// The model is one per process (DtModel.Instance), so the tests share it and run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LanviRo.Desktop.Forms.Tests
+{
+    /// <summary>
+    /// The desktop as Program.Main builds it, for a new user whose data, settings and media
+    /// folders lie in a fresh temporary folder: the theme takes 008's resources, the kernel of
+    /// PresentationModule, ModelModule, CommonModule and PublishingPluginModule is published as
+    /// DTInject.Kernel, and a user interface thread runs a message loop whose context is
+    /// DTGlobals.Context (as DtApplication sets it). WinForms work goes through OnUi.
+    /// </summary>
+    public sealed class DesktopFixture : IDisposable
+    {
+        private readonly Thread uiThread;
+        private Form host;
+
+        public DesktopFixture()
+        {
+            Root = Path.Combine(Path.GetTempPath(), "desktop-" + Guid.NewGuid().ToString("N"));
+            string config = Path.Combine(Root, "config");
+            Directory.CreateDirectory(config);
+            Directory.CreateDirectory(Path.Combine(Root, "Music"));
+            Directory.CreateDirectory(Path.Combine(Root, "Pictures"));
+            Directory.CreateDirectory(Path.Combine(Root, "Videos"));
+            // The user's media folders, which become the first library folders.
+            File.WriteAllText(Path.Combine(config, "user-dirs.dirs"),
+                "XDG_MUSIC_DIR=\"" + Path.Combine(Root, "Music") + "\"\nXDG_PICTURES_DIR=\"" + Path.Combine(Root, "Pictures") +
+                "\"\nXDG_VIDEOS_DIR=\"" + Path.Combine(Root, "Videos") + "\"\n");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
+
+            Settings.Default.LoggedInUserId = Guid.NewGuid().ToString();
+            Settings.Default.StartupCount = 0;
+            Settings.Default.Save();
+
+            // The device profiles folder the program ships beside its assemblies.
+            Directory.CreateDirectory(CommonFunctions.GetAdaptersPath());
+
+            // Program.SetupCulture: the theme looks its values up in 008's resources.
+            ThemeManager.Instance.FallbackResourceManager = LanviRo.Desktop.Forms.Properties.Resources.ResourceManager;
+            ThemeManager.Instance.Culture = Thread.CurrentThread.CurrentUICulture;
+
+            Kernel = new StandardKernel(new PresentationModule(), new ModelModule(), new CommonModule(), new PublishingPluginModule());
+            DTInject.Kernel = Kernel;
+            Model = DtModel.Instance;
+
+            using (ManualResetEvent started = new ManualResetEvent(false))
+            {
+                uiThread = new Thread(() =>
+                {
+                    Application.EnableVisualStyles();
+                    host = new Form { Width = 1024, Height = 700, ShowInTaskbar = false };
+                    host.Load += delegate
+                    {
+                        DTGlobals.Context = SynchronizationContext.Current;
+                        started.Set();
+                    };
+                    Application.Run(host);
+                });
+                uiThread.SetApartmentState(ApartmentState.STA);
+                uiThread.IsBackground = true;
+                uiThread.Start();
+                Assert.True(started.WaitOne(30000), "the user interface thread did not start");
+            }
+        }
+
+        public string Root { get; private set; }
+
+        public IKernel Kernel { get; private set; }
+
+        public DtModel Model { get; private set; }
+
+        /// <summary>
+        /// The window the tests place views in (the main window's place).
+        /// </summary>
+        public Form Host
+        {
+            get { return host; }
+        }
+
+        /// <summary>
+        /// The main window's content, once StartDesktop has run.
+        /// </summary>
+        public ContentContainer Desktop { get; private set; }
+
+        /// <summary>
+        /// Starts the desktop once, as DtApplication and MainWindow do: the content container from
+        /// the kernel fills the window and runs its staged start (waited for until its timer stops),
+        /// and UpdateDatabaseCommand loads the library on a thread-pool thread (waited for until
+        /// the library reports Done).
+        /// </summary>
+        public ContentContainer StartDesktop()
+        {
+            lock (uiThread)
+            {
+                if (Desktop != null)
+                    return Desktop;
+                System.Windows.Forms.Timer idleTimer = null;
+                OnUi(() =>
+                {
+                    ContentContainer desktop = (ContentContainer)Kernel.Get<LanviRo.Desktop.Interfaces.IMainFormView>();
+                    desktop.Dock = DockStyle.Fill;
+                    host.Controls.Add(desktop);
+                    // Mono's X11 driver can deadlock when controls are made off this thread: the
+                    // sidebar views the staged start's thread-pool steps resolve are made here first.
+                    Kernel.Get<LanviRo.Desktop.Views.ISidebarLibraryView>();
+                    Kernel.Get<LanviRo.Desktop.Interfaces.ISidebarDeviceView>();
+                    Kernel.Get<LanviRo.Desktop.Interfaces.ISidebarUserProfileView>();
+                    desktop.LoadContent(Kernel.Get<LanviRo.Model.Interfaces.IContainer>());
+                    // The staged start's timer is private; its stop marks the end of the start.
+                    idleTimer = (System.Windows.Forms.Timer)typeof(ContentContainer)
+                        .GetField("idleTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(desktop);
+                    Desktop = desktop;
+                });
+                ThreadPool.QueueUserWorkItem(delegate { new UpdateDatabaseCommand().Execute(); });
+                string[] steps = { "menuLoaded", "sidebarLoaded", "libraryItemsLoaded", "systrayIconLoaded", "sideBarDevicesLoaded", "podcastControllerLoaded", "upnpLoaded", "lastItemsLoaded" };
+                Func<string> reached = () => string.Join(" ", steps.Where(step => (bool)typeof(ContentContainer)
+                    .GetField(step, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Desktop)));
+                Assert.True(WaitFor(() => !idleTimer.Enabled, 60000), "the staged start did not end: " + reached());
+                Assert.True(WaitFor(() => Model.MediaLibrary.LoadingState == LoadingState.Done, 60000), "the library did not load");
+                return Desktop;
+            }
+        }
+
+        /// <summary>
+        /// Runs the work on the user interface thread and waits for it; its exception is rethrown.
+        /// </summary>
+        public void OnUi(Action action)
+        {
+            Exception failure = null;
+            IAsyncResult done = host.BeginInvoke((MethodInvoker)delegate
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            });
+            if (!done.AsyncWaitHandle.WaitOne(120000))
+                throw new TimeoutException("user interface work did not end");
+            if (failure != null)
+                throw new InvalidOperationException("user interface work failed", failure);
+        }
+
+        public T OnUi<T>(Func<T> function)
+        {
+            T result = default(T);
+            OnUi(() => { result = function(); });
+            return result;
+        }
+
+        /// <summary>
+        /// A new empty folder below the fixture's root.
+        /// </summary>
+        public string NewFolder(string name)
+        {
+            string folder = Path.Combine(Root, name + "-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>
+        /// Writes a short MP3 (ten silent MPEG-1 layer III frames) tagged with title, artist and
+        /// album.
+        /// </summary>
+        public static string WriteMp3(string folder, string name, string title, string artist, string album)
+        {
+            string path = Path.Combine(folder, name);
+            byte[] frame = new byte[417];
+            frame[0] = 0xFF;
+            frame[1] = 0xFB;
+            frame[2] = 0x90;
+            using (FileStream stream = File.Create(path))
+            {
+                for (int i = 0; i < 10; i++)
+                    stream.Write(frame, 0, frame.Length);
+            }
+            using (TagLib.File file = TagLib.File.Create(path))
+            {
+                file.Tag.Title = title;
+                file.Tag.Performers = new[] { artist };
+                file.Tag.Album = album;
+                file.Save();
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// Waits up to the timeout for the condition, looking every 100 ms.
+        /// </summary>
+        public static bool WaitFor(Func<bool> condition, int timeoutMilliseconds = 30000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMilliseconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Thread.Sleep(100);
+            }
+            return true;
+        }
+
+        public void Dispose()
+        {
+            CommonFunctions.Try(() => host.Invoke((MethodInvoker)host.Close));
+            Model.User.PrepareModelForShutdown();
+            Model.User.ShutdownModel();
+            Model.Dispose();
+            string root = Root;
+            AppDomain.CurrentDomain.ProcessExit += delegate { CommonFunctions.Try(() => Directory.Delete(root, true)); };
+        }
+    }
+
+    [CollectionDefinition("Desktop")]
+    public class DesktopCollection : ICollectionFixture<DesktopFixture>
+    {
+    }
+}
