@@ -99,50 +99,6 @@ namespace LanviRo.Desktop.Forms.Tests
         }
 
         /// <summary>
-        /// The main window's content, once StartDesktop has run.
-        /// </summary>
-        public ContentContainer Desktop { get; private set; }
-
-        /// <summary>
-        /// Starts the desktop once, as DtApplication and MainWindow do: the content container from
-        /// the kernel fills the window and runs its staged start (waited for until its timer stops),
-        /// and UpdateDatabaseCommand loads the library on a thread-pool thread (waited for until
-        /// the library reports Done).
-        /// </summary>
-        public ContentContainer StartDesktop()
-        {
-            lock (uiThread)
-            {
-                if (Desktop != null)
-                    return Desktop;
-                System.Windows.Forms.Timer idleTimer = null;
-                OnUi(() =>
-                {
-                    ContentContainer desktop = (ContentContainer)Kernel.Get<LanviRo.Desktop.Interfaces.IMainFormView>();
-                    desktop.Dock = DockStyle.Fill;
-                    host.Controls.Add(desktop);
-                    // Mono's X11 driver can deadlock when controls are made off this thread: the
-                    // sidebar views the staged start's thread-pool steps resolve are made here first.
-                    Kernel.Get<LanviRo.Desktop.Views.ISidebarLibraryView>();
-                    Kernel.Get<LanviRo.Desktop.Interfaces.ISidebarDeviceView>();
-                    Kernel.Get<LanviRo.Desktop.Interfaces.ISidebarUserProfileView>();
-                    desktop.LoadContent(Kernel.Get<LanviRo.Model.Interfaces.IContainer>());
-                    // The staged start's timer is private; its stop marks the end of the start.
-                    idleTimer = (System.Windows.Forms.Timer)typeof(ContentContainer)
-                        .GetField("idleTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(desktop);
-                    Desktop = desktop;
-                });
-                ThreadPool.QueueUserWorkItem(delegate { new UpdateDatabaseCommand().Execute(); });
-                string[] steps = { "menuLoaded", "sidebarLoaded", "libraryItemsLoaded", "systrayIconLoaded", "sideBarDevicesLoaded", "podcastControllerLoaded", "upnpLoaded", "lastItemsLoaded" };
-                Func<string> reached = () => string.Join(" ", steps.Where(step => (bool)typeof(ContentContainer)
-                    .GetField(step, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Desktop)));
-                Assert.True(WaitFor(() => !idleTimer.Enabled, 60000), "the staged start did not end: " + reached());
-                Assert.True(WaitFor(() => Model.MediaLibrary.LoadingState == LoadingState.Done, 60000), "the library did not load");
-                return Desktop;
-            }
-        }
-
-        /// <summary>
         /// Runs the work on the user interface thread and waits for it; its exception is rethrown.
         /// </summary>
         public void OnUi(Action action)
