@@ -64,7 +64,8 @@ namespace LanviRo.Light.ViewModel.Tests
 
         /// <summary>
         /// The device profile the program finds, in its adapters folder, for the stick: songs go to
-        /// music/artist/album as MP3.
+        /// music/artist/album as MP3, pictures are found in pictures (folder names in lower case, as
+        /// the device catalog keeps paths: a FAT stick ignores case).
         /// </summary>
         private static void WriteStickAdapter()
         {
@@ -83,7 +84,7 @@ namespace LanviRo.Light.ViewModel.Tests
                 Type = DeviceType.MediaPlayer,
                 Identifiers = new[] { new Identifier { Manufacturer = "Acme", Protocol = Protocol.Msc, ProtocolSpecified = true } },
                 MusicFolder = new MusicFolder { Value = "music", MusicSubfolder = MusicSubfolder.ArtistAlbum, MusicSubfolderSpecified = true },
-                ImageFolder = new ImageFolder { Value = "Pictures" },
+                ImageFolder = new ImageFolder { Value = "pictures" },
                 VideoFolder = new MediaFolder { Value = "Video" },
                 SearchWhitelist = new string[0],
                 SearchBlacklist = new string[0],
