@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.Command;
+using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using Solbenex.Components.Common;
 using Solbenex.Repository;
@@ -55,6 +56,38 @@ namespace LanviRo.Light.ViewModel.Tests
             Assert.Single(Directory.GetFiles(importFolder, "beach*.jpg", SearchOption.AllDirectories));
             Assert.Contains(fixture.Model.MediaLibrary.GetFilteredMedia(new System.Predicate<IMedia>[] { media => media.Type == MediaType.Image }, null, null),
                 media => Path.GetFileName(media.FileName) == "beach.jpg");
+        }
+
+        [Fact]
+        public void VideosPageListsThePlaylistsHoldingVideosWithTheSavedChoiceChecked()
+        {
+            string clips = fixture.NewFolder("clips");
+            string video = Path.Combine(clips, "trip.mp4");
+            // The library takes a file for a video by its extension.
+            File.WriteAllBytes(video, new byte[64]);
+            fixture.AddToLibrary(video, LightFixture.WriteMp3(clips, "v.mp3", "Not A Clip", "Clip Artist", "Clip Album"));
+            var library = fixture.Model.MediaLibrary;
+            IPlaylist withVideo = library.CreatePlaylist("Holiday Clips", MediaCollectionType.Playlist);
+            withVideo.Media = library.GetFilteredMedia(new System.Predicate<IMedia>[] { media => media.Type == MediaType.Video }, null, null).ToList();
+            withVideo.Save();
+            IPlaylist songsOnly = library.CreatePlaylist("Clip Songs", MediaCollectionType.Playlist);
+            songsOnly.Media = library.GetFilteredMedia(new System.Predicate<IMedia>[] { media => media.Title == "Not A Clip" }, null, null).ToList();
+            songsOnly.Save();
+            var saved = new SyncSetting { Enabled = true };
+            saved.SyncedPlayLists.Add(new SyncPlaylist(withVideo.Id));
+
+            // The library view model the Videos page takes its list and count from.
+            var viewModel = new LibraryViewModel(Dispatcher.CurrentDispatcher);
+            var frame = new DispatcherFrame();
+            viewModel.Initialized += (sender, e) => frame.Continue = false;
+            viewModel.Init();
+            Dispatcher.PushFrame(frame);
+            viewModel.VideoPlaylists.ApplySettings(saved.SyncedPlayLists);
+
+            Assert.True(viewModel.VideoCount >= 1);
+            Assert.Contains("Holiday Clips", viewModel.VideoPlaylists.Select(item => item.Name));
+            Assert.DoesNotContain("Clip Songs", viewModel.VideoPlaylists.Select(item => item.Name));
+            Assert.Equal(new[] { withVideo.Id }, viewModel.VideoPlaylists.Where(item => item.IsSelected).Select(item => item.Id));
         }
     }
 }
