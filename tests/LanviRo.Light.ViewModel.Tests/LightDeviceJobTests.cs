@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -26,12 +27,24 @@ namespace LanviRo.Light.ViewModel.Tests
     /// </summary>
     public sealed class PhoneApp : IDisposable
     {
-        private readonly HttpListener listener = new HttpListener();
+        private HttpListener listener;
 
         public PhoneApp()
         {
-            listener.Prefixes.Add("http://127.0.0.1:" + DntpDeviceManager.DefaultPort + "/");
-            listener.Start();
+            // The port is the app's own: another test process may hold it for a while.
+            for (DateTime end = DateTime.Now.AddMinutes(3); listener == null; Thread.Sleep(500))
+            {
+                try
+                {
+                    listener = new HttpListener();
+                    listener.Prefixes.Add("http://127.0.0.1:" + DntpDeviceManager.DefaultPort + "/");
+                    listener.Start();
+                }
+                catch (Exception e) when ((e is SocketException || e is HttpListenerException) && DateTime.Now < end)
+                {
+                    listener = null;
+                }
+            }
             new Thread(Serve) { IsBackground = true }.Start();
             // The phone's profile in the adapters folder: songs go to Music as MP3.
             AudioEncodeProfile mp3 = new AudioEncodeProfile
