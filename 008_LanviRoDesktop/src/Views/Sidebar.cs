@@ -660,6 +660,9 @@ namespace LanviRo.Desktop.Views
                 CommonControlsFunctions.CreateMenuItem(Properties.Resources.AddFolderToLibrary, null, OnLibraryContextMenuClick);
 
             sidebarContextMenu.Items.Add(addFolder);
+
+            sidebarContextMenu.Items.Add(
+                CommonControlsFunctions.CreateMenuItem(Properties.Resources.ScanForMissingMedia, null, OnLibraryContextMenuClick));
             
             sideBarTree.ContextMenuStrip = sidebarContextMenu;
         }

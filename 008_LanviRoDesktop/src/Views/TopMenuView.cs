@@ -157,13 +157,14 @@ namespace LanviRo.Desktop.Views
             preferencesMenuItem.Click += preferencesMenuItem_Click;
 
             // The order of this array sets the Library menu layout, with separators grouping
-            // playlist, add-media, refresh and subscribe entries.
+            // playlist, add-media, refresh and repair, and subscribe entries.
             var libraryItems = new ToolStripItem[]
             {
                 newPlaylistMenuItem, new ToolStripSeparator(),
                 addFileToLibraryMenuItem, addFolderToLibraryMenuItem,
                 new ToolStripSeparator(),
                 refreshITunesPlaylistsMenuItem, refreshWMPPlaylistsMenuItem,
+                scanForMissingMediaMenuItem, restoreDeletedMediaMenuItem,
                 new ToolStripSeparator(), subscribeMenuItem
             };
             libraryHeaderMenuItem.DropDownItems.AddRange(libraryItems);

@@ -1,0 +1,300 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using ExpTreeLib;
+using LanviRo.Desktop.Classes;
+using LanviRo.Desktop.Controllers;
+using LanviRo.Desktop.Controls;
+using LanviRo.Desktop.Interfaces;
+using LanviRo.Desktop.Views;
+using LanviRo.Model.Interfaces;
+using Ninject.Core;
+using Solbenex.Components.Common;
+using Solbenex.PersistentMediaLibrary;
+using Solbenex.Repository;
+using Xunit;
+
+namespace LanviRo.Desktop.Forms.Tests
+{
+    /// <summary>
+    /// Library jobs (J01-J06) from the menu bar, the sidebar and the library view down to the
+    /// library, its views and the files, with the dialogs answered as the user answers them.
+    /// </summary>
+    [Collection("Desktop")]
+    public class LibraryJobTests
+    {
+        private readonly DesktopFixture fixture;
+
+        public LibraryJobTests(DesktopFixture fixture)
+        {
+            this.fixture = fixture;
+            // The main window's dispatcher context (DtApplication's): Mono's WinForms context sends to
+            // a control of the thread that first used it, which need not be the user interface thread.
+            if (!(DTGlobals.Context is WindowContext))
+                DTGlobals.Context = new WindowContext(fixture.Host);
+        }
+
+        private IPersistentMediaLibraryModel Library
+        {
+            get { return fixture.Model.MediaLibrary; }
+        }
+
+        [Fact]
+        public void J01_AddFolderFromTheLibraryMenu_PutsTheFolderAndSubfolderSongsInTheLibrary()
+        {
+            TopMenuView menu = StartLibrary();
+            string folder = fixture.NewFolder("add");
+            DesktopFixture.WriteMp3(folder, "a.mp3", "Added top", "Adder", "Added");
+            DesktopFixture.WriteMp3(Directory.CreateDirectory(Path.Combine(folder, "more")).FullName, "b.mp3", "Added below", "Adder", "Added");
+
+            OpenAndAnswer<AddFolderDialog>(() => JobSteps.Click(menu, "addFolderToLibraryMenuItem"), dialog => true, dialog =>
+            {
+                ((ExpTree)JobSteps.Field(dialog, "explorerTree")).ExpandANode(new CShItem(folder));
+                ((CheckBox)JobSteps.Field(dialog, "addSubfoldersChk")).Checked = true;
+                ((Button)JobSteps.Field(dialog, "add")).PerformClick();
+            });
+
+            Assert.True(DesktopFixture.WaitFor(() => Titles().Contains("Added top") && Titles().Contains("Added below")), "the songs are not in the library");
+        }
+
+        [Fact]
+        public void J02_RefreshITunesAndWmpPlaylists_ShowsProgressAndLeavesThePlaylists()
+        {
+            TopMenuView menu = StartLibrary();
+            IPlaylist own = Library.CreatePlaylist("Kept " + Guid.NewGuid().ToString("N"), MediaCollectionType.Playlist);
+            int before = Playlists().Length;
+            var shown = new List<object>();
+            var closed = new List<object>();
+            EventHandler onShown = (sender, e) => shown.Add(sender);
+            EventHandler onClosed = (sender, e) => closed.Add(sender);
+            ContentContainer main = Main;
+            main.ShowModeless += onShown;
+            main.CloseDialog += onClosed;
+
+            fixture.OnUi(() => JobSteps.Click(menu, "refreshITunesPlaylistsMenuItem"));
+            fixture.OnUi(() => JobSteps.Click(menu, "refreshWMPPlaylistsMenuItem"));
+            WaitForCommands();
+            main.ShowModeless -= onShown;
+            main.CloseDialog -= onClosed;
+
+            // iTunes can't be had and the player's library is empty: each refresh shows its progress and ends.
+            Assert.Equal(2, shown.OfType<AsyncExecutorProgressView>().Count());
+            Assert.Equal(shown, closed);
+            Assert.Equal(before, Playlists().Length);
+            Assert.Contains(own.Id, Playlists());
+        }
+
+        [Fact]
+        public void J03_ScanForMissingMedia_RemovesTheSongsWhoseFilesAreGone()
+        {
+            TopMenuView menu = StartLibrary();
+            string folder = fixture.NewFolder("scan");
+            List<IMedia> media = AddSongs(folder, "Still here", "Gone away");
+            File.Delete(Path.Combine(folder, "Gone away.mp3"));
+
+            OpenAndAnswer<CleanupLibraryDialog>(() => JobSteps.Click(menu, "scanForMissingMediaMenuItem"), ButtonShown("btnLeft"),
+                dialog => ((Button)JobSteps.Field(dialog, "btnLeft")).PerformClick());
+
+            Assert.True(DesktopFixture.WaitFor(() => !Titles().Contains("Gone away")), "the missing song stays");
+            Assert.Contains("Still here", Titles());
+        }
+
+        [Fact]
+        public void J03_RestoreDeletedMedia_BringsRemovedSongsBack()
+        {
+            TopMenuView menu = StartLibrary();
+            List<IMedia> media = AddSongs(fixture.NewFolder("restore"), "Brought back");
+            Library.Delete(media, DeleteOption.MarkAsDeletedOnly, null);
+            Assert.DoesNotContain("Brought back", Titles());
+
+            OpenAndAnswer<RestoreDeletedMediaDialog>(() => JobSteps.Click(menu, "restoreDeletedMediaMenuItem"), ButtonShown("btnLeft"),
+                dialog => ((Button)JobSteps.Field(dialog, "btnLeft")).PerformClick());
+
+            Assert.True(DesktopFixture.WaitFor(() => Titles().Contains("Brought back")), "the song is not back");
+        }
+
+        [Fact]
+        public void J04_MusicNodeAndSearch_ShowTheLibrarySongsThenTheMatches()
+        {
+            List<IMedia> media = AddSongs(fixture.NewFolder("browse"), "Blue river", "Red desert");
+            PersistentLibraryController library = ShowMusic();
+
+            Assert.True(DesktopFixture.WaitFor(() => Shown(library).Contains("Blue river") && Shown(library).Contains("Red desert")), "the songs are not shown");
+            fixture.OnUi(() => ((IPersistentLibraryView)JobSteps.Field(library, "persistentLibraryView")).SearchText = "river");
+
+            Assert.True(DesktopFixture.WaitFor(() => Shown(library).Contains("Blue river") && !Shown(library).Contains("Red desert")), "the search shows other songs");
+        }
+
+        [Fact]
+        public void J05_RemoveFromLibrary_TakesTheSongOutOfTheLibraryAndTheView()
+        {
+            TopMenuView menu = StartLibrary();
+            List<IMedia> media = AddSongs(fixture.NewFolder("remove"), "Short lived");
+            PersistentLibraryController library = ShowMusic();
+            Assert.True(DesktopFixture.WaitFor(() => Shown(library).Contains("Short lived")), "the song is not shown");
+
+            // A click on its row enables Edit > Remove.
+            fixture.OnUi(() =>
+            {
+                var rows = (ListView)JobSteps.Field(JobSteps.Field(JobSteps.Field(library, "persistentLibraryView"), "thumbnailViewer"), "mediaListView");
+                rows.Items[library.MediaList.Select(m => m.Id).ToList().IndexOf(media[0].Id)].Selected = true;
+            });
+            var remove = (ToolStripItem)JobSteps.Field(menu, "deleteMenuItem");
+            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => remove.Enabled), 5000), "Remove is not enabled");
+            OpenAndAnswer<ThreeButtonDialog>(() => JobSteps.Click(menu, "deleteMenuItem"), dialog => true,
+                dialog => dialog.btnLeft.PerformClick());
+
+            Assert.True(DesktopFixture.WaitFor(() => !Titles().Contains("Short lived") && !Shown(library).Contains("Short lived")), "the song stays");
+            Assert.True(File.Exists(MediaUtil.GetFile(media[0])), "the file is gone");
+        }
+
+        [Fact]
+        public void J06_GetInfo_SavesTheEditedTagsInTheFileAndTheLibrary()
+        {
+            StartLibrary();
+            List<IMedia> media = AddSongs(fixture.NewFolder("info"), "Old title");
+            string file = MediaUtil.GetFile(media[0]);
+            object library = fixture.Kernel.Get<IPersistentLibraryController>();
+
+            ShowDialogHandler answer = (sender, e) =>
+            {
+                ((Control)JobSteps.Field(sender, "title")).Text = "New title";
+                ((Control)JobSteps.Field(sender, "year")).Text = "1999";
+                return DialogResult.OK;
+            };
+            ContentContainer main = Main;
+            main.ShowModal += answer;
+            fixture.OnUi(() => JobSteps.Call(library, "OnTrackProperties", new ToolStripMenuItem { Tag = media }, EventArgs.Empty));
+            main.ShowModal -= answer;
+
+            using (TagLib.File tags = TagLib.File.Create(file))
+            {
+                Assert.Equal("New title", tags.Tag.Title);
+                Assert.Equal(1999u, tags.Tag.Year);
+                Assert.Equal("Band", tags.Tag.FirstPerformer);
+            }
+            Assert.Contains("New title", Titles());
+        }
+
+        private ContentContainer Main
+        {
+            get { return fixture.OnUi(() => (ContentContainer)fixture.Kernel.Get<IMainFormView>()); }
+        }
+
+        /// <summary>
+        /// The loaded library, the sidebar's library nodes and the menu bar, as the staged start
+        /// leaves them.
+        /// </summary>
+        private TopMenuView StartLibrary()
+        {
+            JobSteps.WaitForLibrary(fixture);
+            TopMenuView menu = JobSteps.Menu(fixture);
+            fixture.OnUi(() => fixture.Kernel.Get<SidebarLibraryController>().Start());
+            return menu;
+        }
+
+        /// <summary>
+        /// A click on the sidebar's Music node; the library view it shows.
+        /// </summary>
+        private PersistentLibraryController ShowMusic()
+        {
+            StartLibrary();
+            fixture.OnUi(() =>
+            {
+                // The main view in the main window's place, where its views are laid out.
+                var main = (Control)fixture.Kernel.Get<IMainFormView>();
+                if (main.Parent == null)
+                {
+                    main.Dock = DockStyle.Fill;
+                    fixture.Host.Controls.Add(main);
+                }
+                var sidebar = (Sidebar)JobSteps.Field(fixture.Kernel.Get<SidebarLibraryController>(), "sideBarLibraryView");
+                sidebar.SelectNode("libraryvideonodekey");
+                sidebar.SelectNode("librarymusicnodekey");
+            });
+            return (PersistentLibraryController)fixture.Kernel.Get<IPersistentLibraryController>();
+        }
+
+        private List<IMedia> AddSongs(string folder, params string[] titles)
+        {
+            var files = titles.Select(title => DesktopFixture.WriteMp3(folder, title + ".mp3", title, "Band", "Album")).ToList();
+            return Library.AddFiles(files, null).ToList();
+        }
+
+        private string[] Titles()
+        {
+            return Library.GetFilteredMedia(new List<Predicate<IMedia>>(), null, null).Select(m => m.Title).ToArray();
+        }
+
+        private string[] Playlists()
+        {
+            return Library.GetFilteredPlaylists(new List<Predicate<IPlaylist>>(), null).Select(p => p.Id).ToArray();
+        }
+
+        private string[] Shown(PersistentLibraryController library)
+        {
+            return fixture.OnUi(() => library.MediaList.Select(m => m.Title).ToArray());
+        }
+
+        private static Func<Control, bool> ButtonShown(string name)
+        {
+            return dialog => ((Control)JobSteps.Field(dialog, name)).Visible;
+        }
+
+        /// <summary>
+        /// Starts the click that opens a modal window, waits until the dialog of that type is up and
+        /// ready, answers it as the user does and waits for the click to end.
+        /// </summary>
+        private void OpenAndAnswer<T>(Action open, Func<T, bool> ready, Action<T> answer) where T : Control
+        {
+            IAsyncResult click = fixture.Host.BeginInvoke(open);
+            T dialog = null;
+            Assert.True(DesktopFixture.WaitFor(() => (dialog = fixture.OnUi(() => Application.OpenForms.Cast<Form>()
+                .SelectMany(Controls).OfType<T>().FirstOrDefault(d => d.Visible && ready(d)))) != null), typeof(T).Name + " did not open");
+            fixture.OnUi(() => answer(dialog));
+            Assert.True(click.AsyncWaitHandle.WaitOne(60000), "the click did not end");
+            fixture.Host.EndInvoke(click);
+            WaitForCommands();
+        }
+
+        private static IEnumerable<Control> Controls(Control control)
+        {
+            return new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(Controls));
+        }
+
+        private sealed class WindowContext : SynchronizationContext
+        {
+            private readonly Control window;
+
+            public WindowContext(Control window)
+            {
+                this.window = window;
+            }
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (window.InvokeRequired)
+                    window.Invoke(d, state);
+                else
+                    d(state);
+            }
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                window.BeginInvoke(d, state);
+            }
+        }
+
+        /// <summary>
+        /// Waits until the library commands queued on the AsyncExecutor have run.
+        /// </summary>
+        private void WaitForCommands()
+        {
+            AsyncExecutor executor = fixture.Kernel.Get<AsyncExecutor>();
+            Assert.True(DesktopFixture.WaitFor(() => JobSteps.Field(executor, "worker") == null, 60000), "the library commands did not end");
+        }
+    }
+}
