@@ -49,6 +49,7 @@ namespace LanviRo.Desktop.Forms.Tests
             string folder = fixture.NewFolder("add");
             DesktopFixture.WriteMp3(folder, "a.mp3", "Added top", "Adder", "Added");
             DesktopFixture.WriteMp3(Directory.CreateDirectory(Path.Combine(folder, "more")).FullName, "b.mp3", "Added below", "Adder", "Added");
+            File.WriteAllText(Path.Combine(folder, "notes.txt"), "not media");
 
             OpenAndAnswer<AddFolderDialog>(() => JobSteps.Click(menu, "addFolderToLibraryMenuItem"), dialog => true, dialog =>
             {
@@ -58,6 +59,8 @@ namespace LanviRo.Desktop.Forms.Tests
             });
 
             Assert.True(DesktopFixture.WaitFor(() => Titles().Contains("Added top") && Titles().Contains("Added below")), "the songs are not in the library");
+            // A file of no known media type stays out.
+            Assert.DoesNotContain("notes", Titles());
         }
 
         [Fact]
@@ -156,27 +159,55 @@ namespace LanviRo.Desktop.Forms.Tests
         {
             StartLibrary();
             List<IMedia> media = AddSongs(fixture.NewFolder("info"), "Old title");
-            string file = MediaUtil.GetFile(media[0]);
-            object library = fixture.Kernel.Get<IPersistentLibraryController>();
 
-            ShowDialogHandler answer = (sender, e) =>
+            GetInfo(media, dialog =>
             {
-                ((Control)JobSteps.Field(sender, "title")).Text = "New title";
-                ((Control)JobSteps.Field(sender, "year")).Text = "1999";
-                return DialogResult.OK;
-            };
-            ContentContainer main = Main;
-            main.ShowModal += answer;
-            fixture.OnUi(() => JobSteps.Call(library, "OnTrackProperties", new ToolStripMenuItem { Tag = media }, EventArgs.Empty));
-            main.ShowModal -= answer;
+                ((Control)JobSteps.Field(dialog, "title")).Text = "New title";
+                ((Control)JobSteps.Field(dialog, "year")).Text = "1999";
+            });
 
-            using (TagLib.File tags = TagLib.File.Create(file))
+            using (TagLib.File tags = TagLib.File.Create(MediaUtil.GetFile(media[0])))
             {
                 Assert.Equal("New title", tags.Tag.Title);
                 Assert.Equal(1999u, tags.Tag.Year);
                 Assert.Equal("Band", tags.Tag.FirstPerformer);
             }
             Assert.Contains("New title", Titles());
+        }
+
+        [Fact]
+        public void GetInfoOnTwoTracks_WritesTheChangedAlbumToBothAndKeepsEachTitleShownAsVarious()
+        {
+            StartLibrary();
+            List<IMedia> media = AddSongs(fixture.NewFolder("various"), "First of two", "Second of two");
+
+            GetInfo(media, dialog => ((Control)JobSteps.Field(dialog, "album")).Text = "Both");
+
+            string[][] tags = media.Select(m =>
+            {
+                using (TagLib.File file = TagLib.File.Create(MediaUtil.GetFile(m)))
+                    return new[] { file.Tag.Title, file.Tag.Album };
+            }).ToArray();
+            Assert.Equal(new[] { "First of two", "Both" }, tags[0]);
+            Assert.Equal(new[] { "Second of two", "Both" }, tags[1]);
+        }
+
+        /// <summary>
+        /// The library view's Get Info on the tracks; the dialog, shown in the main window's place, is
+        /// edited and closed with OK.
+        /// </summary>
+        private void GetInfo(List<IMedia> media, Action<object> edit)
+        {
+            ShowDialogHandler answer = (sender, e) =>
+            {
+                edit(sender);
+                return DialogResult.OK;
+            };
+            ContentContainer main = Main;
+            main.ShowModal += answer;
+            object library = fixture.Kernel.Get<IPersistentLibraryController>();
+            fixture.OnUi(() => JobSteps.Call(library, "OnTrackProperties", new ToolStripMenuItem { Tag = media }, EventArgs.Empty));
+            main.ShowModal -= answer;
         }
 
         private ContentContainer Main
