@@ -95,8 +95,9 @@ namespace LanviRo.Desktop.Forms.Tests
         {
             TopMenuView menu = StartLibrary();
             string folder = fixture.NewFolder("scan");
-            List<IMedia> media = AddSongs(folder, "Still here", "Gone away");
+            AddSongs(folder, "Still here", "Gone away");
             File.Delete(Path.Combine(folder, "Gone away.mp3"));
+            Assert.Contains("Gone away", Titles());
 
             OpenAndAnswer<CleanupLibraryDialog>(() => JobSteps.Click(menu, "scanForMissingMediaMenuItem"), ButtonShown("btnLeft"),
                 dialog => ((Button)JobSteps.Field(dialog, "btnLeft")).PerformClick());
@@ -122,7 +123,7 @@ namespace LanviRo.Desktop.Forms.Tests
         [Fact]
         public void J04_MusicNodeAndSearch_ShowTheLibrarySongsThenTheMatches()
         {
-            List<IMedia> media = AddSongs(fixture.NewFolder("browse"), "Blue river", "Red desert");
+            AddSongs(fixture.NewFolder("browse"), "Blue river", "Red desert");
             PersistentLibraryController library = ShowMusic();
 
             Assert.True(DesktopFixture.WaitFor(() => Shown(library).Contains("Blue river") && Shown(library).Contains("Red desert")), "the songs are not shown");
