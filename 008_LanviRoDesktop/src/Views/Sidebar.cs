@@ -661,8 +661,10 @@ namespace LanviRo.Desktop.Views
 
             sidebarContextMenu.Items.Add(addFolder);
 
-            sidebarContextMenu.Items.Add(
-                CommonControlsFunctions.CreateMenuItem(Properties.Resources.ScanForMissingMedia, null, OnLibraryContextMenuClick));
+            var scanForMissingMedia =
+                CommonControlsFunctions.CreateMenuItem(Properties.Resources.ScanForMissingMedia, null, OnLibraryContextMenuClick);
+
+            sidebarContextMenu.Items.Add(scanForMissingMedia);
             
             sideBarTree.ContextMenuStrip = sidebarContextMenu;
         }
