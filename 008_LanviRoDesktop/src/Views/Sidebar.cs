@@ -660,6 +660,11 @@ namespace LanviRo.Desktop.Views
                 CommonControlsFunctions.CreateMenuItem(Properties.Resources.AddFolderToLibrary, null, OnLibraryContextMenuClick);
 
             sidebarContextMenu.Items.Add(addFolder);
+
+            var scanForMissingMedia =
+                CommonControlsFunctions.CreateMenuItem(Properties.Resources.ScanForMissingMedia, null, OnLibraryContextMenuClick);
+
+            sidebarContextMenu.Items.Add(scanForMissingMedia);
             
             sideBarTree.ContextMenuStrip = sidebarContextMenu;
         }
