@@ -98,7 +98,7 @@ namespace Ninject.Core
             if (IsKernel(service))
                 return this;
 
-            IContext context = new Context(service, parameters);
+            IContext context = new Context(this, service, parameters);
             Binding.Binding binding = SelectBinding(context);
             if (binding == null)
                 throw new InvalidOperationException("No binding matches " + service.FullName + " and it cannot be bound to itself.");

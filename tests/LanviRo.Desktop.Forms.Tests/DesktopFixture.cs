@@ -60,15 +60,17 @@ namespace LanviRo.Desktop.Forms.Tests
             ThemeManager.Instance.FallbackResourceManager = LanviRo.Desktop.Forms.Properties.Resources.ResourceManager;
             ThemeManager.Instance.Culture = Thread.CurrentThread.CurrentUICulture;
 
-            Kernel = new StandardKernel(new PresentationModule(), new ModelModule(), new CommonModule(), new PublishingPluginModule());
-            DTInject.Kernel = Kernel;
-            Model = DtModel.Instance;
-
             using (ManualResetEvent started = new ManualResetEvent(false))
             {
                 uiThread = new Thread(() =>
                 {
+                    // Program.Main's thread: WinForms' synchronization context sends every post to a
+                    // control made by the first thread that touches it, so the kernel and model are made here.
                     Application.EnableVisualStyles();
+                    SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                    Kernel = new StandardKernel(new PresentationModule(), new ModelModule(), new CommonModule(), new PublishingPluginModule());
+                    DTInject.Kernel = Kernel;
+                    Model = DtModel.Instance;
                     host = new Form { Width = 1024, Height = 700, ShowInTaskbar = false };
                     host.Load += delegate
                     {

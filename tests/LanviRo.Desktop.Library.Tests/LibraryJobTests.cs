@@ -31,10 +31,6 @@ namespace LanviRo.Desktop.Forms.Tests
         public LibraryJobTests(DesktopFixture fixture)
         {
             this.fixture = fixture;
-            // The main window's dispatcher context (DtApplication's): Mono's WinForms context sends to
-            // a control of the thread that first used it, which need not be the user interface thread.
-            if (!(DTGlobals.Context is WindowContext))
-                DTGlobals.Context = new WindowContext(fixture.Host);
         }
 
         private IPersistentMediaLibraryModel Library
@@ -295,29 +291,6 @@ namespace LanviRo.Desktop.Forms.Tests
         private static IEnumerable<Control> Controls(Control control)
         {
             return new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(Controls));
-        }
-
-        private sealed class WindowContext : SynchronizationContext
-        {
-            private readonly Control window;
-
-            public WindowContext(Control window)
-            {
-                this.window = window;
-            }
-
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (window.InvokeRequired)
-                    window.Invoke(d, state);
-                else
-                    d(state);
-            }
-
-            public override void Post(SendOrPostCallback d, object state)
-            {
-                window.BeginInvoke(d, state);
-            }
         }
 
         /// <summary>

@@ -12,12 +12,16 @@ namespace Ninject.Core.Activation
 
         /// <summary>The parameters passed with the request, or null.</summary>
         IParameterCollection Parameters { get; }
+
+        /// <summary>The kernel asked.</summary>
+        IKernel Kernel { get; }
     }
 
     internal sealed class Context : IContext
     {
-        public Context(Type service, IParameterCollection parameters)
+        public Context(IKernel kernel, Type service, IParameterCollection parameters)
         {
+            Kernel = kernel;
             Service = service;
             Parameters = parameters;
         }
@@ -25,5 +29,7 @@ namespace Ninject.Core.Activation
         public Type Service { get; private set; }
 
         public IParameterCollection Parameters { get; private set; }
+
+        public IKernel Kernel { get; private set; }
     }
 }
