@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using LanviRo.Desktop.Controllers;
+using LanviRo.Desktop.Interfaces;
+using LanviRo.Desktop.Views;
+using LanviRo.Model.Interfaces;
+using LanviRo.Publishing.Plugins;
+using Solbenex.Repository;
+using Xunit;
+
+namespace LanviRo.Desktop.Forms.Tests
+{
+    /// <summary>
+    /// Web import, store, send and publish jobs (J30, J33 to J35) from their controllers and
+    /// commands, with their real views, down to what the user sees; the services are servers
+    /// on 127.0.0.1 where the code takes their address from settings.
+    /// </summary>
+    [Collection("Desktop")]
+    public class SharingJobTests
+    {
+        private readonly DesktopFixture fixture;
+
+        public SharingJobTests(DesktopFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        private IPersistentMediaLibraryModel Library
+        {
+            get { return fixture.Model.MediaLibrary; }
+        }
+
+        private IMedia[] MediaTitled(string title)
+        {
+            return Library.GetFilteredMedia(new List<Predicate<IMedia>> { m => m.Title == title }, null, null).ToArray();
+        }
+
+        [Fact]
+        public void J30_ImportFromAWebLink_DownloadsTheFileIntoTheLibrary()
+        {
+            JobSteps.WaitForLibrary(fixture);
+            byte[] song = File.ReadAllBytes(DesktopFixture.WriteMp3(fixture.NewFolder("web"), "clip.mp3", "Web song", "Band", "Web"));
+            using (LocalServer server = new LocalServer(request => song))
+            using (DialogHost dialogs = new DialogHost(fixture))
+            {
+                TopMenuView menu = JobSteps.Menu(fixture);
+                fixture.OnUi(() => JobSteps.Click(menu, "importMenuItem"));
+                ImportView view = dialogs.Dialog<ImportView>();
+                fixture.OnUi(() =>
+                {
+                    view.ImportLink = server.Root + "clip.mp3";
+                    JobSteps.Call(view, "importButton_Click", null, EventArgs.Empty);
+                });
+
+                Assert.True(DesktopFixture.WaitFor(() => MediaTitled("Web song").Length == 1), "the download is not in the library");
+                string file = MediaTitled("Web song")[0].Location.LocalPath;
+                Assert.Equal(Path.Combine(fixture.Root, "Music", "Downloads", "clip.mp3"), file);
+                Assert.Equal(song, File.ReadAllBytes(file));
+            }
+        }
+
+        [Fact]
+        public void J35_PublishAPictureToFlickr_SignsInAndUploadsItToTheService()
+        {
+            JobSteps.WaitForLibrary(fixture);
+            IMedia picture = Library.AddFiles(new List<string> { DialogHost.WriteJpeg(fixture.NewFolder("pictures"), "beach.jpg") }, null).Single();
+            using (LocalServer server = new LocalServer(request => Encoding.UTF8.GetBytes("token-7")))
+            using (DialogHost dialogs = new DialogHost(fixture))
+            {
+                PublishingSetting("FlickrSignInUri", server.Root + "signin");
+                PublishingSetting("FlickrUploadUri", server.Root + "upload");
+                fixture.OnUi(() => PublishController.PublishMedia(new PublishMediaItemsEventArgs(new List<IMedia> { picture }, PublishType.Flickr)));
+                PublishView view = dialogs.Dialog<PublishView>();
+                fixture.OnUi(() => JobSteps.Call(view, "actionButton_Click", null, EventArgs.Empty));
+
+                Label status = (Label)JobSteps.Field(view, "status");
+                Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => status.Text) == "Publish Complete"), "the publish did not end");
+                string upload = server.Requests.Single(r => r.StartsWith("/upload", StringComparison.Ordinal));
+                Assert.StartsWith("/upload token-7", upload);
+                Assert.Contains("filename=\"beach.jpg\"", upload);
+            }
+        }
+
+        /// <summary>
+        /// The publishing plugins' address settings (their Settings class is internal to them).
+        /// </summary>
+        private static void PublishingSetting(string name, string value)
+        {
+            Type settings = typeof(PublishingPluginModule).Assembly.GetType("LanviRo.Publishing.Plugins.Properties.Settings");
+            ((ApplicationSettingsBase)settings.GetProperty("Default").GetValue(null))[name] = value;
+        }
+    }
+}

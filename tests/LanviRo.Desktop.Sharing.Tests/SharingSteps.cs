@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using LanviRo.Desktop.Forms;
+using LanviRo.Desktop.Interfaces;
+using LanviRo.Desktop.Views;
+using Ninject.Core;
+
+namespace LanviRo.Desktop.Forms.Tests
+{
+    /// <summary>
+    /// A web server on 127.0.0.1 that answers each request with the handler's reply and keeps
+    /// the requests' paths, Authorization headers and bodies.
+    /// </summary>
+    internal sealed class LocalServer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+
+        public LocalServer(Func<HttpListenerRequest, byte[]> reply)
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            listener.Prefixes.Add(Root);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try
+                    {
+                        context = listener.GetContext();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    lock (Requests)
+                        Requests.Add(context.Request.Url.AbsolutePath + " " + context.Request.Headers["Authorization"] + "\n" + body);
+                    byte[] answer = reply(context.Request);
+                    context.Response.ContentLength64 = answer.Length;
+                    context.Response.OutputStream.Write(answer, 0, answer.Length);
+                    context.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        public string Root { get; private set; }
+
+        public List<string> Requests { get; } = new List<string>();
+
+        public void Dispose()
+        {
+            listener.Close();
+        }
+    }
+
+    /// <summary>
+    /// Shows the dialogs the main view is asked to show in windows of their own, as the main
+    /// window's DialogManager does, and keeps the last one of each type.
+    /// </summary>
+    internal sealed class DialogHost : IDisposable
+    {
+        private readonly ContentContainer main;
+        private readonly Dictionary<Type, DTDialogBase> shown = new Dictionary<Type, DTDialogBase>();
+
+        public DialogHost(DesktopFixture fixture)
+        {
+            main = fixture.OnUi(() => (ContentContainer)fixture.Kernel.Get<IMainFormView>());
+            main.ShowModeless += OnShowModeless;
+            PostToUserInterfaceThread(fixture);
+        }
+
+        /// <summary>
+        /// Mono's WindowsFormsSynchronizationContext posts through one control, made on the thread
+        /// that made the process's first control. The fixture makes one on the test thread before
+        /// its user interface thread starts, so what commands (CancelableCommandBase) post to the
+        /// user interface thread would wait there forever. The control is made again on the user
+        /// interface thread, where the program makes its first control.
+        /// </summary>
+        public static void PostToUserInterfaceThread(DesktopFixture fixture)
+        {
+            FieldInfo field = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic);
+            fixture.OnUi(() =>
+            {
+                if (field != null && ((Control)field.GetValue(null)).InvokeRequired)
+                {
+                    Control control = new Control();
+                    control.CreateControl();
+                    field.SetValue(null, control);
+                }
+            });
+        }
+
+        public T Dialog<T>() where T : DTDialogBase
+        {
+            lock (shown)
+                return shown.ContainsKey(typeof(T)) ? (T)shown[typeof(T)] : null;
+        }
+
+        private void OnShowModeless(object sender, EventArgs e)
+        {
+            DTDialogBase dialog = (DTDialogBase)sender;
+            if (dialog.Parent == null)
+            {
+                Form window = new Form { ClientSize = dialog.Size, ShowInTaskbar = false, Text = dialog.Title };
+                dialog.Dock = DockStyle.Fill;
+                window.Controls.Add(dialog);
+                window.Show();
+            }
+            lock (shown)
+                shown[dialog.GetType()] = dialog;
+        }
+
+        public void Dispose()
+        {
+            main.ShowModeless -= OnShowModeless;
+        }
+
+        /// <summary>
+        /// A small JPEG picture.
+        /// </summary>
+        public static string WriteJpeg(string folder, string name)
+        {
+            string path = Path.Combine(folder, name);
+            using (Bitmap bitmap = new Bitmap(32, 24))
+            {
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                    graphics.Clear(Color.SteelBlue);
+                bitmap.Save(path, ImageFormat.Jpeg);
+            }
+            return path;
+        }
+    }
+}
