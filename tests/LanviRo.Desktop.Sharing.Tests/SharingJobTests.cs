@@ -5,11 +5,13 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using LanviRo.Desktop.Command;
 using LanviRo.Desktop.Controllers;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Desktop.Views;
 using LanviRo.Model.Interfaces;
 using LanviRo.Publishing.Plugins;
+using Ninject.Core;
 using Solbenex.Repository;
 using Xunit;
 
@@ -35,9 +37,9 @@ namespace LanviRo.Desktop.Forms.Tests
             get { return fixture.Model.MediaLibrary; }
         }
 
-        private IMedia[] MediaTitled(string title)
+        private IMedia[] MediaAt(string file)
         {
-            return Library.GetFilteredMedia(new List<Predicate<IMedia>> { m => m.Title == title }, null, null).ToArray();
+            return Library.GetFilteredMedia(new List<Predicate<IMedia>> { m => m.CanLocate && m.Location.LocalPath == file }, null, null).ToArray();
         }
 
         [Fact]
@@ -46,7 +48,7 @@ namespace LanviRo.Desktop.Forms.Tests
             JobSteps.WaitForLibrary(fixture);
             byte[] song = File.ReadAllBytes(DesktopFixture.WriteMp3(fixture.NewFolder("web"), "clip.mp3", "Web song", "Band", "Web"));
             using (LocalServer server = new LocalServer(request => song))
-            using (DialogHost dialogs = new DialogHost(fixture))
+            using (DialogHost dialogs = new DialogHost(fixture, typeof(ImportView)))
             {
                 TopMenuView menu = JobSteps.Menu(fixture);
                 fixture.OnUi(() => JobSteps.Click(menu, "importMenuItem"));
@@ -57,10 +59,55 @@ namespace LanviRo.Desktop.Forms.Tests
                     JobSteps.Call(view, "importButton_Click", null, EventArgs.Empty);
                 });
 
-                Assert.True(DesktopFixture.WaitFor(() => MediaTitled("Web song").Length == 1), "the download is not in the library");
-                string file = MediaTitled("Web song")[0].Location.LocalPath;
-                Assert.Equal(Path.Combine(fixture.Root, "Music", "Downloads", "clip.mp3"), file);
+                string file = Path.Combine(fixture.Root, "Music", "Downloads", "clip.mp3");
+                Assert.True(DesktopFixture.WaitFor(() => MediaAt(file).Length == 1), "the download is not in the library");
                 Assert.Equal(song, File.ReadAllBytes(file));
+            }
+        }
+
+        [Fact]
+        public void J34_SendAPicture_ListsTheGmailFriendsAndAddressesTheChosenOne()
+        {
+            JobSteps.WaitForLibrary(fixture);
+            IMedia picture = Library.AddFiles(new List<string> { DialogHost.WriteJpeg(fixture.NewFolder("send"), "party.jpg") }, null).Single();
+            using (LocalServer server = new LocalServer(request => Encoding.UTF8.GetBytes("Ann Lee <ann@example.com>\nbob@example.com\n")))
+            using (DialogHost dialogs = new DialogHost(fixture, typeof(SendView)))
+            {
+                LanviRo.Model.Implementation.Properties.Settings.Default.GmailContactsAddress = server.Root + "contacts";
+                fixture.OnUi(() =>
+                {
+                    ISendMediaCommand send = fixture.Kernel.Get<ISendMediaCommand>();
+                    send.MediaItems = new List<IMedia> { picture };
+                    send.Execute();
+                });
+                SendView view = dialogs.Dialog<SendView>();
+                FriendSelector selector = fixture.OnUi(() =>
+                {
+                    JobSteps.Call(view, "selectFriendButton_Click", JobSteps.Field(view, "selectFriendButton"), EventArgs.Empty);
+                    return Application.OpenForms.OfType<FriendSelector>().Single();
+                });
+                fixture.OnUi(() =>
+                {
+                    JobSteps.Call(selector, "pnlGoogleLogo_Click", null, EventArgs.Empty);
+                    ((TextBox)JobSteps.Field(selector, "userName")).Text = "me@example.com";
+                    ((TextBox)JobSteps.Field(selector, "password")).Text = "secret";
+                    JobSteps.Call(selector, "loginButton_Click", null, EventArgs.Empty);
+                });
+
+                object picker = JobSteps.Field(selector, "friendPicker");
+                Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => JobSteps.Field(picker, "sourceFriendsList")) != null), "no friends were listed");
+                IList<ISourceFriend> friends = (IList<ISourceFriend>)JobSteps.Field(picker, "sourceFriendsList");
+                Assert.Equal(new[] { "Ann Lee", "bob@example.com" }, friends.Select(f => f.DisplayName));
+                fixture.OnUi(() => JobSteps.Call(picker, "friendSelectorTable_MouseUp", null, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)));
+                Assert.Contains("ann@example.com", fixture.OnUi(() => view.SendTo));
+
+                // The dialog hands the friends and the picture to SendCommand, which (as written)
+                // only tells the user that sending does not work yet.
+                fixture.OnUi(() => JobSteps.Call(view, "sendButton_Click", null, EventArgs.Empty));
+                Form message = null;
+                Assert.True(DesktopFixture.WaitFor(() => (message = fixture.OnUi(() => Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm"))) != null), "nothing was sent");
+                Assert.Equal("Send command not currently working", JobSteps.Field(message, "msgbox_text"));
+                message.BeginInvoke((MethodInvoker)message.Close);
             }
         }
 
@@ -70,7 +117,7 @@ namespace LanviRo.Desktop.Forms.Tests
             JobSteps.WaitForLibrary(fixture);
             IMedia picture = Library.AddFiles(new List<string> { DialogHost.WriteJpeg(fixture.NewFolder("pictures"), "beach.jpg") }, null).Single();
             using (LocalServer server = new LocalServer(request => Encoding.UTF8.GetBytes("token-7")))
-            using (DialogHost dialogs = new DialogHost(fixture))
+            using (DialogHost dialogs = new DialogHost(fixture, typeof(PublishView)))
             {
                 PublishingSetting("FlickrSignInUri", server.Root + "signin");
                 PublishingSetting("FlickrUploadUri", server.Root + "upload");

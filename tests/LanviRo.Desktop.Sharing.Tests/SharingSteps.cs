@@ -12,6 +12,7 @@ using LanviRo.Desktop.Forms;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Desktop.Views;
 using Ninject.Core;
+using Solbenex.Components.Common;
 
 namespace LanviRo.Desktop.Forms.Tests
 {
@@ -66,19 +67,30 @@ namespace LanviRo.Desktop.Forms.Tests
     }
 
     /// <summary>
-    /// Shows the dialogs the main view is asked to show in windows of their own, as the main
-    /// window's DialogManager does, and keeps the last one of each type.
+    /// Keeps the last dialog of each type the main view is asked to show, and shows those of the
+    /// given types in windows of their own, as the main window's DialogManager does.
     /// </summary>
     internal sealed class DialogHost : IDisposable
     {
         private readonly ContentContainer main;
         private readonly Dictionary<Type, DTDialogBase> shown = new Dictionary<Type, DTDialogBase>();
+        private readonly Type[] windowed;
+        private static bool logsThreadExceptions;
 
-        public DialogHost(DesktopFixture fixture)
+        public DialogHost(DesktopFixture fixture, params Type[] windowed)
         {
+            this.windowed = windowed;
             main = fixture.OnUi(() => (ContentContainer)fixture.Kernel.Get<IMainFormView>());
             main.ShowModeless += OnShowModeless;
             PostToUserInterfaceThread(fixture);
+            fixture.OnUi(() =>
+            {
+                // As Program.Main's ThreadExceptionDidOccur: an exception on the user interface
+                // thread is logged and the program goes on.
+                if (!logsThreadExceptions)
+                    Application.ThreadException += (sender, e) => ErrorLog.Default.WriteFatalError(e.Exception, "Thread crashed");
+                logsThreadExceptions = true;
+            });
         }
 
         /// <summary>
@@ -111,7 +123,7 @@ namespace LanviRo.Desktop.Forms.Tests
         private void OnShowModeless(object sender, EventArgs e)
         {
             DTDialogBase dialog = (DTDialogBase)sender;
-            if (dialog.Parent == null)
+            if (dialog.Parent == null && Array.IndexOf(windowed, dialog.GetType()) >= 0)
             {
                 Form window = new Form { ClientSize = dialog.Size, ShowInTaskbar = false, Text = dialog.Title };
                 dialog.Dock = DockStyle.Fill;

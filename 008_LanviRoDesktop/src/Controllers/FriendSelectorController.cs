@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Threading;
 
+using Ninject.Core.Parameters;
 using Solbenex.Components.Common;
 
 using LanviRo.Desktop.Classes;
@@ -118,9 +119,13 @@ namespace LanviRo.Desktop.Controllers
         private void FriendSources()
         {
             IList<IFriendSource> friendSources = new List<IFriendSource>();
+            // The address books the model binds by the "FriendSource" context variable.
+            foreach (string source in new[] { "Yahoo", "Hotmail", "Gmail" })
+            {
+                friendSources.Add(DTInject.Kernel.Get<IFriendSource>(With.Parameters.ContextVariable("FriendSource", source)));
+            }
+
             bool addLogoEntry = true;
-            // The list is freshly created and empty here, so this loop does not run and the logo
-            // entry is always added.
             for (int i = 0; i < friendSources.Count; i++)
             {
                 // A source that is logged in, or an Outlook source, suppresses the logo entry.
