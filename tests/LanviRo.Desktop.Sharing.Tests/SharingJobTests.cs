@@ -60,8 +60,36 @@ namespace LanviRo.Desktop.Forms.Tests
                 });
 
                 string file = Path.Combine(fixture.Root, "Music", "Downloads", "clip.mp3");
-                Assert.True(DesktopFixture.WaitFor(() => MediaAt(file).Length == 1), "the download is not in the library");
+                Assert.True(DesktopFixture.WaitFor(() => MediaAt(file).Length == 1 && File.Exists(file)), "the download is not in the library");
                 Assert.Equal(song, File.ReadAllBytes(file));
+            }
+        }
+
+        /// <summary>
+        /// The store's search, sign-in and purchase services are at addresses fixed in the code, so
+        /// only what runs before them is tested: a buy while signed out asks to sign in first.
+        /// </summary>
+        [Fact]
+        public void J33_BuyWhileSignedOut_AsksToSignInAndCancelLeavesTheStoreSignedOut()
+        {
+            using (DialogHost dialogs = new DialogHost(fixture, typeof(StoreAuthDialog)))
+            {
+                Type type = typeof(StoreAuthDialog).Assembly.GetType("LanviRo.Desktop.Controllers.StoreAuthController");
+                object auth = fixture.OnUi(() => Activator.CreateInstance(type, true));
+                bool ended = false;
+                type.GetEvent("AuthEnd").AddEventHandler(auth, (EventHandler)((sender, e) => ended = true));
+                // StoreController.OnBuyTrack, signed out: Start with the track's ASIN.
+                fixture.OnUi(() =>
+                {
+                    JobSteps.Call(auth, "Init");
+                    type.GetMethod("Start", new[] { typeof(string) }).Invoke(auth, new object[] { "B000TRACK1" });
+                });
+                StoreAuthDialog dialog = dialogs.Dialog<StoreAuthDialog>();
+                Assert.NotNull(dialog);
+
+                fixture.OnUi(() => JobSteps.Call(dialog, "btnCancel_Click", null, EventArgs.Empty));
+                Assert.True(ended);
+                Assert.False((bool)type.GetProperty("IsAuthenticated").GetValue(auth));
             }
         }
 
