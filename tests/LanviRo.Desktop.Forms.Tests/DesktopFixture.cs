@@ -67,6 +67,8 @@ namespace LanviRo.Desktop.Forms.Tests
                     // Program.Main's thread: WinForms' synchronization context sends every post to a
                     // control made by the first thread that touches it, so the kernel and model are made here.
                     Application.EnableVisualStyles();
+                    // As Program.Main's ThreadExceptionDidOccur: logged, and the program goes on.
+                    Application.ThreadException += (sender, e) => ErrorLog.Default.WriteFatalError(e.Exception, "Thread crashed");
                     SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                     Kernel = new StandardKernel(new PresentationModule(), new ModelModule(), new CommonModule(), new PublishingPluginModule());
                     DTInject.Kernel = Kernel;
