@@ -43,7 +43,10 @@ namespace Solbenex.Components.Common
 
 		Album = 8,
 
-		Folder = 9,
+		/// <summary>
+		/// The pictures view, which is browsed by folder.
+		/// </summary>
+		Folder = Image,
 
 		/// <summary>
 		/// Matches every kind in filters.

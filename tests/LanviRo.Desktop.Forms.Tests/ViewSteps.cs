@@ -1,0 +1,101 @@
+using System;
+using System.Threading;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinTree;
+using LanviRo.Desktop.Controllers;
+using LanviRo.Desktop.Interfaces;
+using Ninject.Core;
+
+namespace LanviRo.Desktop.Forms.Tests
+{
+    /// <summary>
+    /// Steps the playback, picture and preference job tests share: the main view in the main
+    /// window's place, a sidebar node selected as a click does, and user interface work whose
+    /// commands post their events back to it.
+    /// </summary>
+    internal static class ViewSteps
+    {
+        /// <summary>
+        /// Selects the sidebar node of that key, as a click on it does, with the main view shown
+        /// in the host window as MainWindow hosts it, the menu bar and the sidebar started as
+        /// ContentContainer starts them. Returns the sidebar's controller.
+        /// </summary>
+        public static SidebarLibraryController SelectNode(DesktopFixture fixture, string key)
+        {
+            JobSteps.WaitForLibrary(fixture);
+            JobSteps.Menu(fixture);
+            return fixture.OnUi(() =>
+            {
+                Control main = (Control)fixture.Kernel.Get<IMainFormView>();
+                if (main.Parent == null)
+                {
+                    main.Dock = DockStyle.Fill;
+                    fixture.Host.Controls.Add(main);
+                }
+                SidebarLibraryController controller = fixture.Kernel.Get<SidebarLibraryController>();
+                controller.Start();
+                UltraTree tree = Tree(controller);
+                tree.ActiveNode = null;
+                tree.ActiveNode = tree.GetNodeByKey(key);
+                return controller;
+            });
+        }
+
+        public static UltraTree Tree(SidebarLibraryController controller)
+        {
+            return (UltraTree)JobSteps.Field(JobSteps.Field(controller, "sideBarLibraryView"), "sideBarTree");
+        }
+
+        /// <summary>
+        /// Runs the work on the user interface thread under a context that posts to the host
+        /// window. Mono's WindowsFormsSynchronizationContext posts through one control made on the
+        /// thread that first touched it, here the test's thread, so the events that commands post
+        /// back through it would never arrive.
+        /// </summary>
+        public static void OnUiWithPosts(DesktopFixture fixture, Action action)
+        {
+            fixture.OnUi(() =>
+            {
+                SynchronizationContext previous = SynchronizationContext.Current;
+                bool autoInstall = WindowsFormsSynchronizationContext.AutoInstall;
+                SynchronizationContext.SetSynchronizationContext(new HostContext(fixture.Host));
+                // Else each new control puts Mono's context back.
+                WindowsFormsSynchronizationContext.AutoInstall = false;
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
+                    SynchronizationContext.SetSynchronizationContext(previous);
+                }
+            });
+        }
+
+        private sealed class HostContext : SynchronizationContext
+        {
+            private readonly Control host;
+
+            public HostContext(Control host)
+            {
+                this.host = host;
+            }
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                host.BeginInvoke(d, state);
+            }
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                host.Invoke(d, state);
+            }
+
+            public override SynchronizationContext CreateCopy()
+            {
+                return this;
+            }
+        }
+    }
+}
