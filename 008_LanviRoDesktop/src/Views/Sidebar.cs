@@ -707,6 +707,8 @@ namespace LanviRo.Desktop.Views
 
             sidebarContextMenu.Items.Clear();
 
+            sidebarContextMenu.Items.Add(CommonControlsFunctions.CreateMenuItem(Properties.Resources.PlayCaption, nodeAtPoint, OnPlaylistItemContextMenuClick));
+
             var renameItem =
                 CommonControlsFunctions.CreateMenuItem(Properties.Resources.PlaylistRename, nodeAtPoint, OnPlaylistItemContextMenuClick);
 
@@ -787,7 +789,11 @@ namespace LanviRo.Desktop.Views
 
             SidebarPlayListItemAction action;
 
-            if (curItem.Name == Properties.Resources.PlaylistRename)
+            if (curItem.Name == Properties.Resources.PlayCaption)
+            {
+                action = SidebarPlayListItemAction.Play;
+            }
+            else if (curItem.Name == Properties.Resources.PlaylistRename)
             {
                 action = SidebarPlayListItemAction.Rename;
             }
@@ -797,7 +803,7 @@ namespace LanviRo.Desktop.Views
             }
             else
             {
-                // Any item other than the three created in ShowPlaylistItemNodeContextMenu is
+                // Any item other than the four created in ShowPlaylistItemNodeContextMenu is
                 // rejected.
                 throw new InvalidOperationException("Unexpected contect menu item");
             }
