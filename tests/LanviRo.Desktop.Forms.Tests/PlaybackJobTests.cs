@@ -61,7 +61,7 @@ namespace LanviRo.Desktop.Forms.Tests
             fixture.OnUi(() =>
             {
                 JobSteps.Call(JobSteps.Field(controller, "sideBarLibraryView"), "ShowPlaylistItemNodeContextMenu", tree.GetNodeByKey(playlist.Id));
-                tree.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "Play").PerformClick();
+                tree.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == LanviRo.Desktop.Forms.Properties.Resources.PlayCaption).PerformClick();
             });
 
             // Each song plays to its end, then the next one; after the last nothing plays.
