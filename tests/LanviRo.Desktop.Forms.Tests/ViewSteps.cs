@@ -17,8 +17,8 @@ namespace LanviRo.Desktop.Forms.Tests
 {
     /// <summary>
     /// Steps the playback, picture and preference job tests share: the main view in the main
-    /// window's place, a sidebar node selected as a click does, and user interface work whose
-    /// commands post their events back to it.
+    /// window's place, a sidebar node selected as a click does, the play queue's player, and user
+    /// interface work whose commands post their events back to it.
     /// </summary>
     internal static class ViewSteps
     {
