@@ -9,11 +9,12 @@ namespace LanviRo.Desktop.Controls
     public static class CommonControlsFunctions
     {
         /// <summary>
-        /// A menu item with the text, carrying the tag for its click handler (none when null).
+        /// A menu item with the text, named by it (the click handlers tell items apart by name),
+        /// carrying the tag for its click handler (none when null).
         /// </summary>
         public static ToolStripMenuItem CreateMenuItem(string text, object tag, EventHandler onClick)
         {
-            var menuItem = new ToolStripMenuItem(text) { Tag = tag };
+            var menuItem = new ToolStripMenuItem(text) { Name = text, Tag = tag };
             if (onClick != null)
                 menuItem.Click += onClick;
             return menuItem;

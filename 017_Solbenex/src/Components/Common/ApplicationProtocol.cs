@@ -27,7 +27,8 @@ namespace Solbenex.Components.Common
 		Nokia = 6,
 		Cona = Nokia,
 
-		SDTv2 = 7,
+		// The desktop's name for the Wi-Fi phone app's protocol, which DntpDevice reports.
+		SDTv2 = LanviRoNetworkTransfer,
 
 		Airsync = 8,
 		AirSync = Airsync,

@@ -1,0 +1,230 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinTree;
+using LanviRo.Desktop.Classes;
+using LanviRo.Desktop.Forms.Views;
+using LanviRo.Desktop.Interfaces;
+using LanviRo.Desktop.Views;
+using LanviRo.Model.Interfaces;
+using Ninject.Core;
+using Solbenex.Components.Common;
+using Xunit;
+using Resources = LanviRo.Desktop.Forms.Properties.Resources;
+
+namespace LanviRo.Desktop.Forms.Tests
+{
+    /// <summary>
+    /// Wi-Fi device jobs (J20, J21, J22) from the File menu, the sidebar's device group and the
+    /// device pages down to the phone app listening on 127.0.0.1.
+    /// </summary>
+    [Collection("Desktop")]
+    public class WiFiJobTests : IClassFixture<PhoneApp>
+    {
+        private const string PhoneId = "127.0.0.1";
+
+        private static bool devicesStarted;
+
+        private readonly DesktopFixture fixture;
+
+        public WiFiJobTests(DesktopFixture fixture, PhoneApp phone)
+        {
+            this.fixture = fixture;
+        }
+
+        private ContentContainer Main
+        {
+            get { return fixture.OnUi(() => (ContentContainer)fixture.Kernel.Get<IMainFormView>()); }
+        }
+
+        private object CurrentView
+        {
+            get { return fixture.OnUi(() => JobSteps.Field(fixture.Kernel.Get<IViewManager>(), "lastVisibleView")); }
+        }
+
+        /// <summary>
+        /// The main view in the window, with its device group started by the kernel's
+        /// SideBarDeviceController as ContentContainer.LoadDeviceSideBar does (once); returns the
+        /// sidebar tree the controller fills.
+        /// </summary>
+        private UltraTree StartDevices()
+        {
+            UltraTree tree = fixture.OnUi(() =>
+            {
+                UseWindowContext();
+                ContentContainer main = (ContentContainer)fixture.Kernel.Get<IMainFormView>();
+                Type type = typeof(Sidebar).Assembly.GetType("LanviRo.Desktop.Controllers.SideBarDeviceController");
+                object controller = typeof(IKernel).GetMethod("Get", Type.EmptyTypes).MakeGenericMethod(type).Invoke(fixture.Kernel, null);
+                if (!devicesStarted)
+                {
+                    main.Dock = DockStyle.Fill;
+                    fixture.Host.Controls.Add(main);
+                    JobSteps.Call(controller, "Start");
+                    devicesStarted = true;
+                }
+                return (UltraTree)JobSteps.Field(JobSteps.Field(controller, "sidebarDeviceView"), "sideBarTree");
+            });
+            Assert.True(DesktopFixture.WaitFor(() => fixture.Model.DeviceManager.IsLoaded), "the devices did not load");
+            return tree;
+        }
+
+        /// <summary>
+        /// The phone as the sidebar lists it, connected by its address as the connect dialog does.
+        /// </summary>
+        private IDevice ConnectPhone(UltraTree tree)
+        {
+            if (fixture.Model.DeviceManager.ConnectedDevices.All(device => device.Id != PhoneId))
+                Assert.True(fixture.Model.DeviceManager.ConnectDntpDevice(IPAddress.Loopback));
+            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => tree.GetNodeByKey(PhoneId)) != null), "the phone is not listed");
+            return fixture.Model.DeviceManager.ConnectedDevices.Single(device => device.Id == PhoneId);
+        }
+
+        /// <summary>
+        /// Shows a dialog the main view is asked to show modally in a window of its own, as
+        /// DialogManager does, and lets the user act once it is shown; the window closes when the
+        /// main view is asked to close the dialog.
+        /// </summary>
+        private DialogResult ShowModal(DTDialogBase dialog, Action act)
+        {
+            ContentContainer main = (ContentContainer)fixture.Kernel.Get<IMainFormView>();
+            using (Form window = new Form { Text = dialog.Title, ClientSize = dialog.Size, ShowInTaskbar = false })
+            using (System.Windows.Forms.Timer giveUp = new System.Windows.Forms.Timer { Interval = 60000 })
+            {
+                EventHandler close = (sender, e) =>
+                {
+                    if (sender == dialog)
+                        window.BeginInvoke((MethodInvoker)window.Close);
+                };
+                main.CloseDialog += close;
+                window.Controls.Add(dialog);
+                window.Shown += delegate
+                {
+                    UseWindowContext();
+                    act();
+                };
+                giveUp.Tick += delegate { window.Close(); };
+                giveUp.Start();
+                try
+                {
+                    return window.ShowDialog();
+                }
+                finally
+                {
+                    main.CloseDialog -= close;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Makes the window's context the one the user interface work in hand (and DTGlobals) posts
+        /// to; call on the user interface thread, in each piece of work that makes commands.
+        /// </summary>
+        private void UseWindowContext()
+        {
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            SynchronizationContext.SetSynchronizationContext(new WindowContext(fixture.Host));
+            DTGlobals.Context = SynchronizationContext.Current;
+        }
+
+        /// <summary>
+        /// Posts to the user interface thread through the window. Mono's
+        /// WindowsFormsSynchronizationContext posts through one control made on the first thread
+        /// that made a control, which here is not the fixture's user interface thread, so the
+        /// commands' results (CancelableCommandBase posts them to the context they were made on)
+        /// would never arrive; every new control puts that context back unless AutoInstall is off.
+        /// </summary>
+        private sealed class WindowContext : SynchronizationContext
+        {
+            private readonly Control window;
+
+            public WindowContext(Control window)
+            {
+                this.window = window;
+            }
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                window.BeginInvoke(d, state);
+            }
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                window.Invoke(d, state);
+            }
+
+            public override SynchronizationContext CreateCopy()
+            {
+                return this;
+            }
+        }
+
+        [Fact]
+        public void J20_AddAirSyncDeviceFromTheFileMenu_ConnectsThePhoneByItsAddressAndListsIt()
+        {
+            UltraTree tree = StartDevices();
+            TopMenuView menu = JobSteps.Menu(fixture);
+            AirSyncDialog shown = null;
+            ShowDialogHandler user = (sender, e) => ShowModal((DTDialogBase)sender, () =>
+            {
+                shown = (AirSyncDialog)sender;
+                string[] parts = PhoneId.Split('.');
+                for (int i = 0; i < parts.Length; i++)
+                    ((TextBox)JobSteps.Field(shown, "ip" + (i + 1))).Text = parts[i];
+                ((Button)JobSteps.Field(shown, "connectButton")).PerformClick();
+            });
+            ContentContainer main = Main;
+            main.ShowModal += user;
+            try
+            {
+                fixture.OnUi(() => JobSteps.Click(menu, "airSyncMenuItem"));
+            }
+            finally
+            {
+                main.ShowModal -= user;
+            }
+
+            Assert.NotNull(shown);
+            Assert.Equal(PhoneId, fixture.Model.UserPreferences.LastValidManualConnectIP);
+            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => tree.GetNodeByKey(PhoneId)) != null), "the phone is not listed");
+        }
+
+        [Fact]
+        public void J21_PasscodeOnThePhonesPage_PairsItAndLogOutInTheSidebarUnpairsIt()
+        {
+            UltraTree tree = StartDevices();
+            IDevice phone = ConnectPhone(tree);
+            if (phone.IsAuthenticated)
+                phone.DeAuthenticate();
+            Sidebar sidebar = fixture.OnUi(() => (Sidebar)tree.Parent);
+
+            // The user picks the unpaired phone in the sidebar, types its passcode and logs in.
+            fixture.OnUi(() =>
+            {
+                tree.ActiveNode = null;
+                sidebar.SelectNode(tree.GetNodeByKey(PhoneId));
+            });
+            DeviceAuthenticationView page = Assert.IsType<DeviceAuthenticationView>(CurrentView);
+            fixture.OnUi(() =>
+            {
+                ((TextBox)JobSteps.Field(page, "txtPasscode")).Text = "1234";
+                ((Button)JobSteps.Field(page, "btnAuthenticate")).PerformClick();
+            });
+            Assert.True(DesktopFixture.WaitFor(() => CurrentView is ISyncDeviceView), "the phone's sync page did not follow");
+            bool paired = phone.IsAuthenticated;
+            string status = fixture.OnUi(() => ((Label)JobSteps.Field(page, "lblStatus")).Text);
+
+            // Log out, the phone node's context menu item.
+            fixture.OnUi(() =>
+            {
+                JobSteps.Call(sidebar, "ShowDeviceNodeContextMenu", tree.GetNodeByKey(PhoneId));
+                tree.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(item => item.Text == Resources.WifiDeviceLogout).PerformClick();
+            });
+
+            Assert.True(paired);
+            Assert.Equal(Resources.AirSyncAuthScreenSuccess, status);
+            Assert.False(phone.IsAuthenticated);
+        }
+    }
+}
