@@ -1,10 +1,12 @@
 using System;
 using System.Linq;
+using System.IO;
 using System.Net;
 using System.Threading;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinTree;
 using LanviRo.Desktop.Classes;
+using LanviRo.Desktop.Controllers;
 using LanviRo.Desktop.Forms.Views;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Desktop.Views;
@@ -79,6 +81,37 @@ namespace LanviRo.Desktop.Forms.Tests
                 Assert.True(fixture.Model.DeviceManager.ConnectDntpDevice(IPAddress.Loopback));
             Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => tree.GetNodeByKey(PhoneId)) != null), "the phone is not listed");
             return fixture.Model.DeviceManager.ConnectedDevices.Single(device => device.Id == PhoneId);
+        }
+
+        /// <summary>
+        /// Makes a new folder appear as a USB phone of a model no profile names (maker "Acme",
+        /// product "K1") and returns it once the sidebar lists it.
+        /// </summary>
+        private IDevice ConnectUnknownPhone(UltraTree tree)
+        {
+            string folder = Path.Combine(fixture.Root, "phone-" + Guid.NewGuid().ToString("N"));
+            string staging = fixture.NewFolder("staging");
+            Directory.CreateDirectory(Path.Combine(staging, "Music"));
+            Environment.SetEnvironmentVariable("LANVIRO_MSC_VENDOR", "Acme");
+            Environment.SetEnvironmentVariable("LANVIRO_MSC_PRODUCT", "K1");
+            Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", folder);
+            Directory.Move(staging, folder);
+            IDevice phone = null;
+            Assert.True(DesktopFixture.WaitFor(() => (phone = fixture.Model.DeviceManager.ConnectedDevices.FirstOrDefault(device => device.Id != PhoneId)) != null
+                && fixture.OnUi(() => tree.GetNodeByKey(phone.Id)) != null), "the USB phone is not listed");
+            return phone;
+        }
+
+        /// <summary>
+        /// The user picks the device's node in the sidebar.
+        /// </summary>
+        private void Select(UltraTree tree, IDevice device)
+        {
+            fixture.OnUi(() =>
+            {
+                tree.ActiveNode = null;
+                ((Sidebar)tree.Parent).SelectNode(tree.GetNodeByKey(device.Id));
+            });
         }
 
         /// <summary>
@@ -200,11 +233,7 @@ namespace LanviRo.Desktop.Forms.Tests
             Sidebar sidebar = fixture.OnUi(() => (Sidebar)tree.Parent);
 
             // The user picks the unpaired phone in the sidebar, types its passcode and logs in.
-            fixture.OnUi(() =>
-            {
-                tree.ActiveNode = null;
-                sidebar.SelectNode(tree.GetNodeByKey(PhoneId));
-            });
+            Select(tree, phone);
             DeviceAuthenticationView page = Assert.IsType<DeviceAuthenticationView>(CurrentView);
             fixture.OnUi(() =>
             {
@@ -225,6 +254,32 @@ namespace LanviRo.Desktop.Forms.Tests
             Assert.True(paired);
             Assert.Equal(Resources.AirSyncAuthScreenSuccess, status);
             Assert.False(phone.IsAuthenticated);
+        }
+
+        [Fact]
+        public void J22_UnknownPhoneNamedByItsBrandOnItsPage_IsIdentified()
+        {
+            UltraTree tree = StartDevices();
+            IDevice phone = ConnectUnknownPhone(tree);
+            bool knownBefore = phone.DeviceInformation.Identifiable;
+            Select(tree, phone);
+            ISyncDeviceView page = Assert.IsAssignableFrom<ISyncDeviceView>(CurrentView);
+            Control panel = (Control)page.DeviceConfirmationView;
+
+            // The page's question for a device it can't identify (what the controller shows in
+            // the Japanese setting), answered with the phone's brand.
+            fixture.OnUi(() =>
+            {
+                JobSteps.Call(fixture.Kernel.Get<SyncDeviceController>(), "ShowUnknownDeviceOptions");
+                ((ComboBox)JobSteps.Field(panel, "cmbBrand")).SelectedItem = "Acme";
+                ((Button)JobSteps.Field(panel, "btnSelectPhone")).PerformClick();
+            });
+
+            Assert.False(knownBefore);
+            Assert.True(phone.DeviceInformation.Identifiable);
+            Assert.Equal("Acme", phone.DeviceInformation.Adapter.Brand);
+            Assert.Equal("Acme phone", fixture.OnUi(() => page.ConnectedDeviceName));
+            Assert.False(fixture.OnUi(() => panel.Visible));
         }
     }
 }
