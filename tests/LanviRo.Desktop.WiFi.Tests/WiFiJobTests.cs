@@ -1,6 +1,6 @@
 using System;
-using System.Linq;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Windows.Forms;
@@ -123,7 +123,7 @@ namespace LanviRo.Desktop.Forms.Tests
         {
             ContentContainer main = (ContentContainer)fixture.Kernel.Get<IMainFormView>();
             using (Form window = new Form { Text = dialog.Title, ClientSize = dialog.Size, ShowInTaskbar = false })
-            using (System.Windows.Forms.Timer giveUp = new System.Windows.Forms.Timer { Interval = 60000 })
+            using (System.Windows.Forms.Timer giveUp = new System.Windows.Forms.Timer { Interval = 30000 })
             {
                 EventHandler close = (sender, e) =>
                 {
