@@ -638,6 +638,7 @@ namespace LanviRo.Desktop.Views
                 CommonControlsFunctions.CreateMenuItem(Properties.Resources.ImportGRMenuCaption, null, OnImportFromGRContextMenuClick);
 
             sidebarContextMenu.Items.Add(refreshSubscriptionItems);
+            sidebarContextMenu.Items.Add(CommonControlsFunctions.CreateMenuItem(Properties.Resources.SearchAny, null, OnSearchPodcastsContextMenuClick));
 
             sideBarTree.ContextMenuStrip = sidebarContextMenu;
         }

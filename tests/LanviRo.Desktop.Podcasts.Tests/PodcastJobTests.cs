@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using LanviRo.Desktop.Classes;
+using LanviRo.Desktop.Controllers;
+using LanviRo.Desktop.Controls;
+using LanviRo.Desktop.Forms;
+using LanviRo.Desktop.Forms.Tests;
+using LanviRo.Desktop.Interfaces;
+using LanviRo.Desktop.Views;
+using LanviRo.Model.Interfaces;
+using Solbenex.Components.Common;
+using Solbenex.Repository;
+using Xunit;
+
+namespace LanviRo.Desktop.Podcasts.Tests
+{
+    /// <summary>
+    /// The podcast jobs through PodcastController with its PodcastView and SubscriptionDialog,
+    /// shown as the sidebar shows it (ViewManager.ShowPodcast), the PodcastDownloader and the
+    /// ActivityController, on feeds served from 127.0.0.1.
+    /// </summary>
+    [Collection("Desktop")]
+    public sealed class PodcastJobTests : IDisposable
+    {
+        private static bool started;
+        private readonly DesktopFixture fixture;
+        private readonly LocalWebSite site = new LocalWebSite();
+
+        public PodcastJobTests(DesktopFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        public void Dispose()
+        {
+            site.Dispose();
+        }
+
+        private IPodcastModel Model
+        {
+            get { return (IPodcastModel)fixture.Model.MediaLibrary; }
+        }
+
+        /// <summary>
+        /// The loaded library and the staged start's podcast step (ContentContainer.
+        /// LoadPodcastController: the podcast controller started and the download hub initialised
+        /// on a thread-pool thread), once.
+        /// </summary>
+        private void Start()
+        {
+            JobSteps.WaitForLibrary(fixture);
+            lock (typeof(PodcastJobTests))
+            {
+                if (started)
+                    return;
+                started = true;
+                // The fixture reaches DtModel.Instance on the test thread before its user interface
+                // thread runs, and the model's first start makes a form there (the database upgrade
+                // dialog); Mono then makes the control that every WindowsFormsSynchronizationContext
+                // marshals Send and Post through on the test thread, which pumps no messages. It is
+                // made again on the user interface thread, as in the program, whose model starts there.
+                FieldInfo marshaling = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic);
+                fixture.OnUi(() =>
+                {
+                    var control = new Control();
+                    control.CreateControl();
+                    marshaling.SetValue(null, control);
+                });
+                ContentContainer desktop = fixture.OnUi(() => (ContentContainer)fixture.Kernel.Get<IMainFormView>());
+                // The step as the staged start (LoadContent) runs it, with the kernel's container.
+                typeof(ContentContainer).GetField("container", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(desktop, fixture.Kernel.Get<LanviRo.Model.Interfaces.IContainer>());
+                JobSteps.Call(desktop, "LoadPodcastController");
+                // 005's DialogManager (WPF) shows modeless dialogs in a window over the main window.
+                desktop.ShowModeless += (dialog, e) => fixture.Host.Controls.Add((Control)dialog);
+                ActivityController activities = fixture.Kernel.Get<ActivityController>();
+                Assert.True(DesktopFixture.WaitFor(() => (bool)JobSteps.Field(activities, "initialized")));
+            }
+        }
+
+        /// <summary>
+        /// Clicks a podcast's node (or, for null, the Subscriptions node) in the sidebar; returns
+        /// the podcast controller.
+        /// </summary>
+        private object Show(IPodcast podcast)
+        {
+            Start();
+            var node = podcast == null
+                ? new SidebarLibraryItem { Key = "librarysubscriptionsnodekey", NodeType = LibraryNodeType.Subscriptions }
+                : new SidebarLibraryItem { NodeType = LibraryNodeType.Podcast, Data = podcast };
+            IViewManager viewManager = fixture.Kernel.Get<IViewManager>();
+            fixture.OnUi(() => viewManager.ShowPodcast(new LibraryItemEventArgs(node)));
+            return JobSteps.Field(viewManager, "podcastController");
+        }
+
+        private IPodcast Subscribe(string name, params string[] episodes)
+        {
+            Uri feed = new Uri(site.AddFeed(name + ".rss", name, episodes));
+            Assert.Equal(SubscriptionStatus.Successful, Model.Subscribe(feed));
+            return Model.GetPodcastByUri(feed);
+        }
+
+        /// <summary>
+        /// Whether the podcast view comes to list just these titles (tiles or episodes).
+        /// </summary>
+        private bool Shows(object controller, params string[] titles)
+        {
+            var viewer = (ThumbnailViewer)JobSteps.Field(JobSteps.Field(controller, "podcastView"), "thumbnailViewer");
+            return DesktopFixture.WaitFor(() => fixture.OnUi(() => viewer.GetMediaList().Select(m => m.Title).OrderBy(t => t).SequenceEqual(titles)));
+        }
+
+        /// <summary>
+        /// Clicks the left button of the confirmation the light box shows; call off the user
+        /// interface thread while it is up.
+        /// </summary>
+        private void Confirm()
+        {
+            TwoButtonDialog dialog = null;
+            Assert.True(DesktopFixture.WaitFor(() => (dialog = fixture.OnUi(() => Application.OpenForms.Cast<Form>()
+                .SelectMany(f => f.Controls.OfType<TwoButtonDialog>()).FirstOrDefault())) != null), "no confirmation");
+            fixture.OnUi(() => dialog.btnLeft.PerformClick());
+        }
+
+        [Fact]
+        public void J24_SubscribeByUrlInTheDialog_ListsThePodcastAndRefusesItTwice()
+        {
+            object controller = Show(null);
+            string feed = site.AddFeed("news.rss", "Local News", "Morning", "Evening");
+            var dialog = (SubscriptionDialog)JobSteps.Field(controller, "subscriptionDialog");
+            Action subscribe = () => fixture.OnUi(() =>
+            {
+                JobSteps.Call(controller, "ShowSubscriptionDialog");
+                ((TextBox)JobSteps.Field(dialog, "txtLink")).Text = feed;
+                ((Button)JobSteps.Field(dialog, "btnSubscribe")).PerformClick();
+            });
+            subscribe();
+
+            Assert.True(DesktopFixture.WaitFor(() => Model.GetPodcastByUri(new Uri(feed)) != null));
+            Assert.Equal(2, Model.GetPodcastByUri(new Uri(feed)).Media.Count);
+            Assert.True(Shows(Show(null), Model.GetAllSubscriptions(null).Cast<IPlaylist>().Select(p => p.Name).OrderBy(n => n).ToArray()));
+
+            subscribe();
+            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => ((Label)JobSteps.Field(dialog, "lblError")).Text) == " Already subscribed"));
+        }
+
+        [Fact]
+        public void J27_OpenAPodcastAndPlayAnEpisode_ListsItsEpisodesAndLoadsThePlayQueue()
+        {
+            IPodcast podcast = Subscribe("Talks", "First talk", "Second talk");
+            object controller = Show(podcast);
+            Assert.True(Shows(controller, "First talk", "Second talk"));
+
+            IMedia second = podcast.Media.First(m => m.Title == "Second talk");
+            JobSteps.Call(controller, "podcastView_PlayEpisodeAt", null, new MediaEventArgs(second));
+            Assert.True(DesktopFixture.WaitFor(() => Equals(fixture.Model.PlayQueue.SourceKey, podcast.Id) &&
+                fixture.Model.PlayQueue.CurrentIndex == podcast.Media.IndexOf(second)));
+        }
+
+        [Fact]
+        public void J28_DownloadAnEpisodeThenDeleteIt_StoresTheFileThenRemovesIt()
+        {
+            IPodcast podcast = Subscribe("Music", "Song");
+            IPodcastMedia episode = podcast.First();
+            object controller = Show(podcast);
+            JobSteps.Call(controller, "podcastView_Download", null, new MediaListEventArgs(new List<IMedia> { episode }));
+            Assert.True(DesktopFixture.WaitFor(() => episode.Status == MediaStatus.Downloaded));
+            string file = episode.Location.LocalPath;
+            Assert.Equal(LocalWebSite.Mp3().Length, new FileInfo(file).Length);
+
+            MethodInfo delete = controller.GetType().GetMethod("UndownloadPodcasts", BindingFlags.Static | BindingFlags.NonPublic);
+            fixture.Host.BeginInvoke((MethodInvoker)(() => delete.Invoke(null, new object[] { new List<IMedia> { episode } })));
+            Confirm();
+            Assert.True(DesktopFixture.WaitFor(() => !File.Exists(file) && episode.Status == MediaStatus.Undownloaded));
+        }
+
+        [Fact]
+        public void J29_RefreshThenUnsubscribe_ShowsTheNewEpisodeThenDropsThePodcast()
+        {
+            IPodcast podcast = Subscribe("Daily", "Monday");
+            object controller = Show(podcast);
+            site.AddFeed("Daily.rss", "Daily", "Monday", "Tuesday");
+            JobSteps.Call(controller, "podcastView_UpdatePodcast", null, EventArgs.Empty);
+            Assert.True(Shows(controller, "Monday", "Tuesday"), "refresh");
+
+            fixture.Host.BeginInvoke((MethodInvoker)(() => JobSteps.Call(controller, "podcastView_UnsubscribePodcast", null, EventArgs.Empty)));
+            Confirm();
+            Assert.True(DesktopFixture.WaitFor(() => Model.GetPodcastByUri(new Uri(podcast.Url)) == null), "unsubscribe");
+        }
+
+        [Fact]
+        public void J31_FileActivities_ListsTheFinishedEpisodeDownload()
+        {
+            IPodcast podcast = Subscribe("Radio", "News");
+            IPodcastMedia episode = podcast.First();
+            JobSteps.Call(Show(podcast), "podcastView_Download", null, new MediaListEventArgs(new List<IMedia> { episode }));
+            Assert.True(DesktopFixture.WaitFor(() => episode.Status == MediaStatus.Downloaded));
+
+            TopMenuView menu = JobSteps.Menu(fixture);
+            fixture.OnUi(() => JobSteps.Click(menu, "activitiesMenuItem"));
+            var grid = (DataGridView)JobSteps.Field(JobSteps.Field(fixture.Kernel.Get<ActivityController>(), "activityView"), "dataGridView");
+            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => grid.Visible && grid.Rows.Cast<DataGridViewRow>()
+                .Any(r => ((IImportInfo)r.DataBoundItem).Uri == episode.SourceUri && ((IImportInfo)r.DataBoundItem).DownloadPercent == 100))));
+        }
+    }
+}
