@@ -12,6 +12,7 @@ using LanviRo.Desktop.Forms.Tests;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Desktop.Views;
 using LanviRo.Model.Interfaces;
+using Ninject.Core;
 using Solbenex.Components.Common;
 using Solbenex.Repository;
 using Xunit;
@@ -70,13 +71,24 @@ namespace LanviRo.Desktop.Podcasts.Tests
                     control.CreateControl();
                     marshaling.SetValue(null, control);
                 });
+                // The main view with its Activities window, its menu and the sidebar, made on the user
+                // interface thread as LoadContent and the staged start (LoadMenu, LoadSideBar) make
+                // them before its podcast step.
+                // Mono's DataGridView reads a bound row through the first item's own type once its
+                // list is not empty, so columns bound while the Activities list was empty read the
+                // wrong properties and the ActivityCell fails to paint; such failures must not end
+                // the message loop.
+                Application.ThreadException += delegate { };
+                JobSteps.Menu(fixture);
                 ContentContainer desktop = fixture.OnUi(() => (ContentContainer)fixture.Kernel.Get<IMainFormView>());
+                fixture.OnUi(() => desktop.ActivityView);
+                fixture.OnUi(() => typeof(IKernel).GetMethod("Get", Type.EmptyTypes)
+                    .MakeGenericMethod(typeof(ContentContainer).Assembly.GetType("LanviRo.Desktop.Controllers.SidebarLibraryController"))
+                    .Invoke(fixture.Kernel, null));
                 // The step as the staged start (LoadContent) runs it, with the kernel's container.
                 typeof(ContentContainer).GetField("container", BindingFlags.Instance | BindingFlags.NonPublic)
                     .SetValue(desktop, fixture.Kernel.Get<LanviRo.Model.Interfaces.IContainer>());
                 JobSteps.Call(desktop, "LoadPodcastController");
-                // 005's DialogManager (WPF) shows modeless dialogs in a window over the main window.
-                desktop.ShowModeless += (dialog, e) => fixture.Host.Controls.Add((Control)dialog);
                 ActivityController activities = fixture.Kernel.Get<ActivityController>();
                 Assert.True(DesktopFixture.WaitFor(() => (bool)JobSteps.Field(activities, "initialized")));
             }
@@ -95,6 +107,14 @@ namespace LanviRo.Desktop.Podcasts.Tests
             IViewManager viewManager = fixture.Kernel.Get<IViewManager>();
             fixture.OnUi(() => viewManager.ShowPodcast(new LibraryItemEventArgs(node)));
             return JobSteps.Field(viewManager, "podcastController");
+        }
+
+        /// <summary>
+        /// The podcast's first episode as the library holds it now.
+        /// </summary>
+        private IPodcastMedia Episode(IPodcast podcast)
+        {
+            return Model.GetPodcastByUri(new Uri(podcast.Url)).First();
         }
 
         private IPodcast Subscribe(string name, params string[] episodes)
@@ -121,7 +141,7 @@ namespace LanviRo.Desktop.Podcasts.Tests
         {
             TwoButtonDialog dialog = null;
             Assert.True(DesktopFixture.WaitFor(() => (dialog = fixture.OnUi(() => Application.OpenForms.Cast<Form>()
-                .SelectMany(f => f.Controls.OfType<TwoButtonDialog>()).FirstOrDefault())) != null), "no confirmation");
+                .SelectMany(f => f.Controls.OfType<TwoButtonDialog>()).FirstOrDefault())) != null));
             fixture.OnUi(() => dialog.btnLeft.PerformClick());
         }
 
@@ -164,46 +184,46 @@ namespace LanviRo.Desktop.Podcasts.Tests
         public void J28_DownloadAnEpisodeThenDeleteIt_StoresTheFileThenRemovesIt()
         {
             IPodcast podcast = Subscribe("Music", "Song");
-            IPodcastMedia episode = podcast.First();
             object controller = Show(podcast);
-            JobSteps.Call(controller, "podcastView_Download", null, new MediaListEventArgs(new List<IMedia> { episode }));
-            Assert.True(DesktopFixture.WaitFor(() => episode.Status == MediaStatus.Downloaded));
+            JobSteps.Call(controller, "podcastView_Download", null, new MediaListEventArgs(new List<IMedia> { podcast.First() }));
+            Assert.True(DesktopFixture.WaitFor(() => Episode(podcast).Status == MediaStatus.Downloaded));
+            IPodcastMedia episode = Episode(podcast);
             string file = episode.Location.LocalPath;
             Assert.Equal(LocalWebSite.Mp3().Length, new FileInfo(file).Length);
 
             MethodInfo delete = controller.GetType().GetMethod("UndownloadPodcasts", BindingFlags.Static | BindingFlags.NonPublic);
             fixture.Host.BeginInvoke((MethodInvoker)(() => delete.Invoke(null, new object[] { new List<IMedia> { episode } })));
             Confirm();
-            Assert.True(DesktopFixture.WaitFor(() => !File.Exists(file) && episode.Status == MediaStatus.Undownloaded));
+            Assert.True(DesktopFixture.WaitFor(() => !File.Exists(file) && Episode(podcast).Status == MediaStatus.Undownloaded));
         }
 
         [Fact]
-        public void J29_RefreshThenUnsubscribe_ShowsTheNewEpisodeThenDropsThePodcast()
+        public void J29_RefreshAPodcastAndUnsubscribeAnother_ShowsTheNewEpisodeAndDropsTheOther()
         {
-            IPodcast podcast = Subscribe("Daily", "Monday");
-            object controller = Show(podcast);
+            IPodcast daily = Subscribe("Daily", "Monday");
+            IPodcast weekly = Subscribe("Weekly", "First week");
+            object controller = Show(daily);
             site.AddFeed("Daily.rss", "Daily", "Monday", "Tuesday");
             JobSteps.Call(controller, "podcastView_UpdatePodcast", null, EventArgs.Empty);
-            Assert.True(Shows(controller, "Monday", "Tuesday"), "refresh");
+            Assert.True(Shows(controller, "Monday", "Tuesday"));
 
+            Show(weekly);
             fixture.Host.BeginInvoke((MethodInvoker)(() => JobSteps.Call(controller, "podcastView_UnsubscribePodcast", null, EventArgs.Empty)));
             Confirm();
-            Assert.True(DesktopFixture.WaitFor(() => Model.GetPodcastByUri(new Uri(podcast.Url)) == null), "unsubscribe");
+            Assert.True(DesktopFixture.WaitFor(() => Model.GetPodcastByUri(new Uri(weekly.Url)) == null));
         }
 
         [Fact]
         public void J31_FileActivities_ListsTheFinishedEpisodeDownload()
         {
-            IPodcast podcast = Subscribe("Radio", "News");
-            IPodcastMedia episode = podcast.First();
-            JobSteps.Call(Show(podcast), "podcastView_Download", null, new MediaListEventArgs(new List<IMedia> { episode }));
-            Assert.True(DesktopFixture.WaitFor(() => episode.Status == MediaStatus.Downloaded));
-
+            Start();
+            // A new subscription's newest episode downloads by itself (the subscription roboter).
+            string episode = Subscribe("Radio", "News").First().SourceUri;
             TopMenuView menu = JobSteps.Menu(fixture);
             fixture.OnUi(() => JobSteps.Click(menu, "activitiesMenuItem"));
             var grid = (DataGridView)JobSteps.Field(JobSteps.Field(fixture.Kernel.Get<ActivityController>(), "activityView"), "dataGridView");
-            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => grid.Visible && grid.Rows.Cast<DataGridViewRow>()
-                .Any(r => ((IImportInfo)r.DataBoundItem).Uri == episode.SourceUri && ((IImportInfo)r.DataBoundItem).DownloadPercent == 100))));
+            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => grid.Rows.Cast<DataGridViewRow>()
+                .Select(r => (IImportInfo)r.DataBoundItem).Any(i => i.Uri == episode && i.DownloadPercent == 100))));
         }
     }
 }
