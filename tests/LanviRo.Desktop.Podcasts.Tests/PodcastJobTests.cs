@@ -71,14 +71,15 @@ namespace LanviRo.Desktop.Podcasts.Tests
                     control.CreateControl();
                     marshaling.SetValue(null, control);
                 });
+                // Mono's DataGridView finds a bound column's property among the item type's (here the
+                // interface's) properties while its list is empty, and later reads it by that index
+                // among the first item's own type's properties, so the Activities rows bound while
+                // empty read the wrong properties and the ActivityCell fails to paint; such failures
+                // must not end the message loop.
+                Application.ThreadException += delegate { };
                 // The main view with its Activities window, its menu and the sidebar, made on the user
                 // interface thread as LoadContent and the staged start (LoadMenu, LoadSideBar) make
                 // them before its podcast step.
-                // Mono's DataGridView reads a bound row through the first item's own type once its
-                // list is not empty, so columns bound while the Activities list was empty read the
-                // wrong properties and the ActivityCell fails to paint; such failures must not end
-                // the message loop.
-                Application.ThreadException += delegate { };
                 JobSteps.Menu(fixture);
                 ContentContainer desktop = fixture.OnUi(() => (ContentContainer)fixture.Kernel.Get<IMainFormView>());
                 fixture.OnUi(() => desktop.ActivityView);
@@ -146,14 +147,15 @@ namespace LanviRo.Desktop.Podcasts.Tests
         }
 
         [Fact]
-        public void J24_SubscribeByUrlInTheDialog_ListsThePodcastAndRefusesItTwice()
+        public void J24_LibrarySubscribeWithAFeedUrl_ListsThePodcastAndRefusesItTwice()
         {
             object controller = Show(null);
             string feed = site.AddFeed("news.rss", "Local News", "Morning", "Evening");
             var dialog = (SubscriptionDialog)JobSteps.Field(controller, "subscriptionDialog");
+            TopMenuView menu = JobSteps.Menu(fixture);
             Action subscribe = () => fixture.OnUi(() =>
             {
-                JobSteps.Call(controller, "ShowSubscriptionDialog");
+                JobSteps.Click(menu, "subscribeMenuItem");
                 ((TextBox)JobSteps.Field(dialog, "txtLink")).Text = feed;
                 ((Button)JobSteps.Field(dialog, "btnSubscribe")).PerformClick();
             });
@@ -207,6 +209,8 @@ namespace LanviRo.Desktop.Podcasts.Tests
             JobSteps.Call(controller, "podcastView_UpdatePodcast", null, EventArgs.Empty);
             Assert.True(Shows(controller, "Monday", "Tuesday"));
 
+            // The podcast unsubscribed holds one downloaded episode: once a second episode of one
+            // podcast is downloaded, MediaFolderTree.Remove fails for them (see the report).
             Show(weekly);
             fixture.Host.BeginInvoke((MethodInvoker)(() => JobSteps.Call(controller, "podcastView_UnsubscribePodcast", null, EventArgs.Empty)));
             Confirm();
