@@ -17,6 +17,8 @@ namespace LanviRo.Model.Implementation
         private readonly Dictionary<string, IMedia> mediaById = new Dictionary<string, IMedia>();
         private readonly Dictionary<string, MediaCollection> mediaByFolder =
             new Dictionary<string, MediaCollection>(StringComparer.OrdinalIgnoreCase);
+        // The folder each media was filed under: a download moves the media's file afterwards.
+        private readonly Dictionary<string, string> folderById = new Dictionary<string, string>();
 
         public int MediaCount
         {
@@ -49,6 +51,7 @@ namespace LanviRo.Model.Implementation
             string folder = FolderOf(media);
             if (folder != null)
             {
+                folderById.Add(media.Id, folder);
                 MediaCollection folderMedia;
                 if (!mediaByFolder.TryGetValue(folder, out folderMedia))
                 {
@@ -167,9 +170,9 @@ namespace LanviRo.Model.Implementation
                 return null;
 
             mediaById.Remove(media.Id);
-            string folder = FolderOf(held);
+            string folder;
             MediaCollection folderMedia;
-            if (folder != null && mediaByFolder.TryGetValue(folder, out folderMedia))
+            if (folderById.TryGetValue(media.Id, out folder) && folderById.Remove(media.Id) && mediaByFolder.TryGetValue(folder, out folderMedia))
             {
                 folderMedia.Remove(held);
                 if (folderMedia.Count == 0)

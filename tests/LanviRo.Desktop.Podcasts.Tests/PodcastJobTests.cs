@@ -182,21 +182,17 @@ namespace LanviRo.Desktop.Podcasts.Tests
         }
 
         [Fact]
-        public void J29_RefreshAPodcastAndUnsubscribeAnother_ShowsTheNewEpisodeAndDropsTheOther()
+        public void J29_RefreshAPodcastAndUnsubscribeIt_ShowsTheNewEpisodeThenDropsThePodcast()
         {
             IPodcast daily = Subscribe("Daily", "Monday");
-            IPodcast weekly = Subscribe("Weekly", "First week");
             object controller = Show(daily);
             site.AddFeed("Daily.rss", "Daily", "Monday", "Tuesday");
             JobSteps.Call(controller, "podcastView_UpdatePodcast", null, EventArgs.Empty);
             Assert.True(Shows(controller, "Monday", "Tuesday"));
 
-            // The podcast unsubscribed holds one downloaded episode: once a second episode of one
-            // podcast is downloaded, MediaFolderTree.Remove fails for them (see the report).
-            Show(weekly);
             fixture.Host.BeginInvoke((MethodInvoker)(() => JobSteps.Call(controller, "podcastView_UnsubscribePodcast", null, EventArgs.Empty)));
             Confirm();
-            Assert.True(DesktopFixture.WaitFor(() => Model.GetPodcastByUri(new Uri(weekly.Url)) == null));
+            Assert.True(DesktopFixture.WaitFor(() => Model.GetPodcastByUri(new Uri(daily.Url)) == null));
         }
 
         [Fact]
