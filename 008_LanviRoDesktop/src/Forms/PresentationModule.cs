@@ -31,8 +31,8 @@ namespace LanviRo.Desktop.Forms
         {
             Bind<IMainFormView>().To<ContentContainer>().Using<SingletonBehavior>();
             // Sidebar is a singleton bound to itself and also serves ISidebarLibraryView,
-            // ISidebarUserProfileView and ISidebarDeviceView. Since each binding is a singleton,
-            // each interface resolves to the Sidebar built for that binding.
+            // ISidebarUserProfileView and ISidebarDeviceView: each interface resolves to that one
+            // Sidebar, the one the main view shows.
             Bind<Sidebar>().ToSelf().Using<SingletonBehavior>();
             Bind<IDTClipboard>().To<DTClipboard>().Using<SingletonBehavior>();
             Bind<IViewManager>().To<ViewManager>().Using<SingletonBehavior>();
@@ -54,7 +54,7 @@ namespace LanviRo.Desktop.Forms
             // These sidebar controllers are singletons, so every resolve shares one controller and
             // its state.
             Bind<SidebarLibraryController>().ToSelf().Using<SingletonBehavior>();
-            Bind<ISidebarLibraryView>().To<Sidebar>().Using<SingletonBehavior>();
+            Bind<ISidebarLibraryView>().ToMethod(context => DTInject.Kernel.Get<Sidebar>()).Using<SingletonBehavior>();
             Bind<ISidebarLibraryItem>().To<SidebarLibraryItem>();
 
             // Library views are transient while their controllers are singletons, so one
@@ -73,12 +73,12 @@ namespace LanviRo.Desktop.Forms
             
             Bind<ControllerManager>().ToSelf().Using<SingletonBehavior>();
             Bind<SidebarUserProfileController>().ToSelf().Using<SingletonBehavior>();
-            Bind<ISidebarUserProfileView>().To<Sidebar>().Using<SingletonBehavior>();
+            Bind<ISidebarUserProfileView>().ToMethod(context => DTInject.Kernel.Get<Sidebar>()).Using<SingletonBehavior>();
 
             Bind<IDeviceListCommand>().To<DeviceListCommand>();
             Bind<ITopMenuEditCommand>().To<TopMenuEditCommand>();
             Bind<SideBarDeviceController>().ToSelf().Using<SingletonBehavior>();
-            Bind<ISidebarDeviceView>().To<Sidebar>().Using<SingletonBehavior>();
+            Bind<ISidebarDeviceView>().ToMethod(context => DTInject.Kernel.Get<Sidebar>()).Using<SingletonBehavior>();
 
             Bind<IPictureView>().To<PictureView>().Using<SingletonBehavior>();
             Bind<PictureViewController>().ToSelf().Using<SingletonBehavior>();

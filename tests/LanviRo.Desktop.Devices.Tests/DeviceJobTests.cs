@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinTree;
+using LanviRo.Desktop.Forms.Properties;
+using LanviRo.Desktop.Views;
+using LanviRo.Desktop.Interfaces;
+using LanviRo.Model.Interfaces;
+using Solbenex.Repository;
+using Xunit;
+
+namespace LanviRo.Desktop.Forms.Tests
+{
+    /// <summary>
+    /// The device jobs (J14-J19, J23) from the sidebar's device nodes, the device's sync page and
+    /// drops on the sidebar, on a folder that stands for a USB player.
+    /// </summary>
+    [Collection("Desktop")]
+    public class DeviceJobTests : IDisposable
+    {
+        private readonly DesktopFixture fixture;
+        private IDevice stick;
+
+        public DeviceJobTests(DesktopFixture fixture)
+        {
+            this.fixture = fixture;
+            // Commands keep an open operation on the context they are made on.
+            SynchronizationContext.SetSynchronizationContext(null);
+            DeviceSteps.Start(fixture);
+        }
+
+        /// <summary>
+        /// Each test's stick is pulled out at its end.
+        /// </summary>
+        public void Dispose()
+        {
+            if (stick != null)
+                DeviceSteps.Unplug(fixture, stick);
+        }
+
+        private IDevice Connect(out string folder, Action<string> fill = null)
+        {
+            stick = DeviceSteps.ConnectStick(fixture, out folder, fill);
+            return stick;
+        }
+
+        private SyncDeviceView SyncPage
+        {
+            get { return Assert.IsType<SyncDeviceView>(DeviceSteps.CurrentView(fixture)); }
+        }
+
+        /// <summary>
+        /// Presses the sync page's Sync button and waits until the page shows a result.
+        /// </summary>
+        private string PressSync()
+        {
+            SyncDeviceView page = SyncPage;
+            Button sync = (Button)JobSteps.Field(page, "syncButton");
+            LinkLabel result = (LinkLabel)JobSteps.Field(page, "showSyncResultsLink");
+            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => sync.Enabled)), "the Sync button is off");
+            DeviceSteps.Ui(fixture, () => sync.PerformClick());
+            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => result.Visible && sync.Enabled)), "the sync did not end");
+            return fixture.OnUi(() => result.Text);
+        }
+
+        [Fact]
+        public void J14_ConnectedStickIsListedWithItsSyncPageAndGettingStartedStaysInTheSidebar()
+        {
+            string folder;
+            Connect(out folder);
+
+            UltraTreeNode node = DeviceSteps.DeviceNode(fixture, stick);
+            Assert.Equal(new[] { Resources.MusicCaption, Resources.PicturesCaption, Resources.VideosCaption },
+                fixture.OnUi(() => node.Nodes.Cast<UltraTreeNode>().Select(n => n.Text).ToArray()));
+            Assert.True(DesktopFixture.WaitFor(() => DeviceSteps.CurrentView(fixture) is SyncDeviceView), "the stick's sync page is not shown");
+
+            UltraTree tree = DeviceSteps.Tree(fixture);
+            DeviceSteps.Select(fixture, fixture.OnUi(() => tree.GetNodeByKey("gettingstarteddevicesnodekey")));
+            Assert.IsAssignableFrom<LanviRo.GettingStarted.GettingStartedControl>(DeviceSteps.CurrentView(fixture));
+        }
+
+        /// <summary>
+        /// The stick's sync page with music on and only the playlists given ticked.
+        /// </summary>
+        private SyncDeviceView ShowSyncPageWithPlaylists(params IPlaylist[] ticked)
+        {
+            DeviceSteps.Select(fixture, DeviceSteps.DeviceNode(fixture, stick));
+            SyncDeviceView page = SyncPage;
+            ISyncDeviceView view = page;
+            UltraTree music = (UltraTree)JobSteps.Field(page, "musicContentTree");
+            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => ticked.All(p => music.Nodes.Exists(p.Id)))), "the page does not list the playlists");
+            DeviceSteps.Ui(fixture, () =>
+            {
+                page.MusicSettingEnabled = true;
+                page.SyncAllMusic = false;
+                view.CheckMusicPlaylists(ticked.Select(p => p.Id).ToList());
+            });
+            return page;
+        }
+
+        private static string[] SongsOn(string folder)
+        {
+            return Directory.GetFiles(Path.Combine(folder, "music"), "*.mp3", SearchOption.AllDirectories).Select(Path.GetFileName).ToArray();
+        }
+
+        [Fact]
+        public void J15_SyncButtonCopiesTheChosenPlaylistToTheStickAndItsDatabase()
+        {
+            string songs = fixture.NewFolder("j15");
+            IList<IMedia> added = DeviceSteps.AddToLibrary(fixture, DesktopFixture.WriteMp3(songs, "a.mp3", "Synced Song", "Sync Artist", "Sync Album"));
+            IPlaylist playlist = DeviceSteps.NewPlaylist(fixture, "J15 list", added);
+            string folder;
+            Connect(out folder);
+            ShowSyncPageWithPlaylists(playlist);
+
+            string result = PressSync();
+            Assert.Equal(new[] { "a.mp3" }, SongsOn(folder));
+            Assert.Equal(Resources.SuccessfullySynced, result);
+            Assert.Contains(stick.MediaRepository.Media, media => media.Title == "Synced Song");
+        }
+
+        [Fact]
+        public void J16_OnlyTheTickedPlaylistSyncs()
+        {
+            string songs = fixture.NewFolder("j16");
+            IList<IMedia> added = DeviceSteps.AddToLibrary(fixture,
+                DesktopFixture.WriteMp3(songs, "in.mp3", "Chosen", "Choice Artist", "Choice Album"),
+                DesktopFixture.WriteMp3(songs, "out.mp3", "Left Out", "Other Artist", "Other Album"));
+            IPlaylist chosen = DeviceSteps.NewPlaylist(fixture, "Chosen list", added.Where(m => m.Title == "Chosen").ToList());
+            DeviceSteps.NewPlaylist(fixture, "Other list", added.Where(m => m.Title == "Left Out").ToList());
+            string folder;
+            Connect(out folder);
+            ShowSyncPageWithPlaylists(chosen);
+
+            PressSync();
+            Assert.Equal(new[] { "in.mp3" }, SongsOn(folder));
+            Assert.Equal(new[] { chosen.Id }, stick.SyncSettings.AudioSetting.SyncedPlayLists.Select(p => p.Id));
+        }
+    }
+}
