@@ -139,5 +139,44 @@ namespace LanviRo.Desktop.Forms.Tests
             Assert.Equal(new[] { "in.mp3" }, SongsOn(folder));
             Assert.Equal(new[] { chosen.Id }, stick.SyncSettings.AudioSetting.SyncedPlayLists.Select(p => p.Id));
         }
+    
+        [Fact]
+        public void J17_SongsDroppedOnTheSticksNodeAreCopiedToIt()
+        {
+            string songs = fixture.NewFolder("j17");
+            IList<IMedia> added = DeviceSteps.AddToLibrary(fixture, DesktopFixture.WriteMp3(songs, "dragged.mp3", "Dragged", "Drag Artist", "Drag Album"));
+            string folder;
+            Connect(out folder);
+            // The library view's drag puts the dragged songs on the program's clipboard.
+            string key = fixture.Kernel.Get<IDTClipboard>().CopyMediaItems(added);
+
+            DeviceSteps.Drop(fixture, DeviceSteps.DeviceNode(fixture, stick), key);
+
+            Assert.True(DesktopFixture.WaitFor(() => SongsOn(folder).Contains("dragged.mp3")), "the song was not copied");
+            Assert.True(DesktopFixture.WaitFor(() => stick.MediaRepository.Media.Any(media => media.Title == "Dragged")), "the stick's database does not list it");
+        }
+
+        [Fact]
+        public void J23_ResultsLinkListsTheSongThatCouldNotBeSynced()
+        {
+            string songs = fixture.NewFolder("j23");
+            string gone = DesktopFixture.WriteMp3(songs, "gone.mp3", "Gone Song", "Gone Artist", "Gone Album");
+            IPlaylist playlist = DeviceSteps.NewPlaylist(fixture, "J23 list", DeviceSteps.AddToLibrary(fixture, gone));
+            File.Delete(gone);
+            string folder;
+            Connect(out folder);
+            SyncDeviceView page = ShowSyncPageWithPlaylists(playlist);
+            Assert.Equal(Resources.SyncErrors, PressSync());
+
+            DTDialogBase shown = null;
+            EventHandler onShown = (sender, e) => shown = (DTDialogBase)sender;
+            ContentContainer main = DeviceSteps.Main(fixture);
+            main.ShowModeless += onShown;
+            DeviceSteps.Ui(fixture, () => JobSteps.Call(page, "showSyncResultsLink_LinkClicked", null, null));
+            main.ShowModeless -= onShown;
+
+            ListView results = (ListView)JobSteps.Field(Assert.IsType<SyncResultsView>(shown), "resultsList");
+            Assert.Equal(new[] { "Gone Song" }, fixture.OnUi(() => results.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray()));
+        }
     }
 }
