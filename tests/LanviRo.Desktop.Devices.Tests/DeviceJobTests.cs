@@ -15,7 +15,7 @@ using Xunit;
 namespace LanviRo.Desktop.Forms.Tests
 {
     /// <summary>
-    /// The device jobs (J14-J19, J23) from the sidebar's device nodes, the device's sync page and
+    /// The device jobs (J14-J17, J23) from the sidebar's device nodes, the device's sync page and
     /// drops on the sidebar, on a folder that stands for a USB player.
     /// </summary>
     [Collection("Desktop")]
