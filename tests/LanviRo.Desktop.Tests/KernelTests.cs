@@ -26,14 +26,13 @@ namespace LanviRo.Desktop.Tests
         public KernelTests(DesktopFixture fixture)
         {
             this.fixture = fixture;
-            UiContext.Bind(fixture);
         }
 
         [Fact]
         public void Kernel_ResolvesEveryBindingOfItsModules()
         {
-            // ContentContainer starts the menu first: the library sidebar's controller sets its items.
-            JobSteps.Menu(fixture);
+            // After the start (its menu first: the library sidebar's controller sets its items).
+            StartSteps.Started(fixture);
             MethodInfo get = typeof(IKernel).GetMethod("Get", new[] { typeof(IParameterCollection) });
             object[] bindings = new StandardModule[] { new PresentationModule(), new ModelModule(), new CommonModule(), new PublishingPluginModule() }
                 .SelectMany(module => { module.Load(); return ((IEnumerable)JobSteps.Field(module, "bindings")).Cast<object>(); }).ToArray();
