@@ -660,6 +660,11 @@ namespace LanviRo.Desktop.Views
                 CommonControlsFunctions.CreateMenuItem(Properties.Resources.AddFolderToLibrary, null, OnLibraryContextMenuClick);
 
             sidebarContextMenu.Items.Add(addFolder);
+
+            var scanForMissingMedia =
+                CommonControlsFunctions.CreateMenuItem(Properties.Resources.ScanForMissingMedia, null, OnLibraryContextMenuClick);
+
+            sidebarContextMenu.Items.Add(scanForMissingMedia);
             
             sideBarTree.ContextMenuStrip = sidebarContextMenu;
         }
@@ -706,6 +711,8 @@ namespace LanviRo.Desktop.Views
             }
 
             sidebarContextMenu.Items.Clear();
+
+            sidebarContextMenu.Items.Add(CommonControlsFunctions.CreateMenuItem(Properties.Resources.PlayCaption, nodeAtPoint, OnPlaylistItemContextMenuClick));
 
             var renameItem =
                 CommonControlsFunctions.CreateMenuItem(Properties.Resources.PlaylistRename, nodeAtPoint, OnPlaylistItemContextMenuClick);
@@ -787,7 +794,11 @@ namespace LanviRo.Desktop.Views
 
             SidebarPlayListItemAction action;
 
-            if (curItem.Name == Properties.Resources.PlaylistRename)
+            if (curItem.Name == Properties.Resources.PlayCaption)
+            {
+                action = SidebarPlayListItemAction.Play;
+            }
+            else if (curItem.Name == Properties.Resources.PlaylistRename)
             {
                 action = SidebarPlayListItemAction.Rename;
             }
@@ -797,7 +808,7 @@ namespace LanviRo.Desktop.Views
             }
             else
             {
-                // Any item other than the three created in ShowPlaylistItemNodeContextMenu is
+                // Any item other than the four created in ShowPlaylistItemNodeContextMenu is
                 // rejected.
                 throw new InvalidOperationException("Unexpected contect menu item");
             }
