@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using LanviRo.Desktop.Forms;
 using LanviRo.Desktop.Forms.Tests;
 using LanviRo.Desktop.Interfaces;
-using LanviRo.Desktop.Views;
 using LanviRo.Model.Interfaces;
 using Ninject.Core;
 using Xunit;
@@ -20,14 +19,12 @@ namespace LanviRo.Desktop.Tests
 
         public static ContentContainer Started(DesktopFixture fixture)
         {
-            UiContext.Bind(fixture);
             lock (typeof(StartSteps))
             {
                 if (main == null)
                 {
                     main = fixture.OnUi(() =>
                     {
-                        CreateHandles(fixture.Kernel.Get<Sidebar>());
                         ContentContainer content = (ContentContainer)fixture.Kernel.Get<IMainFormView>();
                         content.Dock = DockStyle.Fill;
                         fixture.Host.Controls.Add(content);
@@ -40,20 +37,6 @@ namespace LanviRo.Desktop.Tests
             }
             JobSteps.WaitForLibrary(fixture);
             return main;
-        }
-
-        /// <summary>
-        /// LoadSidebarLibraryItems starts the library sidebar on a pool thread; its view posts to
-        /// the user interface thread when its tree's InvokeRequired says so. On .NET that looks up
-        /// the parents for a handle; Mono only asks the tree's own handle, which it makes once the
-        /// tree is shown. Without it the pool thread drives the tree and deadlocks Mono's X11
-        /// driver, so the sidebar's handles are made first on the user interface thread.
-        /// </summary>
-        private static void CreateHandles(Control control)
-        {
-            control.Handle.ToString();
-            foreach (Control child in control.Controls)
-                CreateHandles(child);
         }
     }
 }

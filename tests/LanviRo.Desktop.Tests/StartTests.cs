@@ -5,6 +5,7 @@ using LanviRo.Desktop.Forms;
 using LanviRo.Desktop.Forms.Tests;
 using LanviRo.Desktop.Views;
 using LanviRo.GettingStarted;
+using Infragistics.Win.UltraWinTree;
 using Ninject.Core;
 using Xunit;
 
@@ -27,12 +28,15 @@ namespace LanviRo.Desktop.Tests
         public void StagedStart_ShowsMenuSidebarAndFirstView()
         {
             ContentContainer main = StartSteps.Started(fixture);
+            Sidebar sidebar = fixture.OnUi(() => fixture.Kernel.Get<Sidebar>());
+            UltraTree tree = (UltraTree)JobSteps.Field(sidebar, "sideBarTree");
 
+            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => tree.GetNodeByKey("librarymusicnodekey") != null)), "the library has no Music node");
             fixture.OnUi(() =>
             {
                 Assert.NotEmpty(main.TopMenuView.Items);
                 SplitContainer split = (SplitContainer)JobSteps.Field(main, "mainSplitContainer");
-                Assert.Same(fixture.Kernel.Get<Sidebar>(), split.Panel1.Controls.OfType<Sidebar>().Single());
+                Assert.Same(sidebar, split.Panel1.Controls.OfType<Sidebar>().Single());
                 // The first view: getting started, as the theme has it at launch.
                 Assert.IsAssignableFrom<GettingStartedControl>(split.Panel2.Controls[0].Controls.Cast<Control>().Single(c => c.Visible));
                 Assert.False(((LoadProgress)JobSteps.Field(main, "loadProgress")).Visible);
