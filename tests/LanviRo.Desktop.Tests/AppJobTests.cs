@@ -1,0 +1,118 @@
+using System;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using LanviRo.Desktop.Command;
+using LanviRo.Desktop.Controllers;
+using LanviRo.Desktop.Forms;
+using LanviRo.Desktop.Forms.Tests;
+using LanviRo.Desktop.Views;
+using LanviRo.Infrastructure;
+using LanviRo.Services;
+using Ninject.Core;
+using Xunit;
+using Resources = LanviRo.Desktop.Forms.Properties.Resources;
+
+namespace LanviRo.Desktop.Tests
+{
+    /// <summary>
+    /// Application jobs of the started desktop: updates (J37) and the apps page (J36).
+    /// </summary>
+    [Collection("Desktop")]
+    public class AppJobTests
+    {
+        private readonly DesktopFixture fixture;
+
+        public AppJobTests(DesktopFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void J37_CheckForUpdates_OffersTheServersVersionAndReportsAFailedDownload()
+        {
+            ContentContainer main = StartSteps.Started(fixture);
+            using (Server server = new Server())
+            {
+                server.Answer("/client/update_check.xml", "<update><upgrade_available>true</upgrade_available><upgrade_required>false</upgrade_required>" +
+                    "<update_notes_url>" + server.Url + "notes.html</update_notes_url><updater_url>" + server.Url + "setup.exe</updater_url>" +
+                    "<update_version>99.1.0.0</update_version></update>");
+                // The web service's address, read from the WebServiceEndPoint app setting.
+                LanviRoClient.EndPoint = server.Url;
+                ICheckForUpdateCommand check = fixture.OnUi(() => fixture.Kernel.Get<ICheckForUpdateCommand>());
+                Assert.True(DesktopFixture.WaitFor(() => check.Status != ExecutionStatus.Executing), "the start's update check did not end");
+
+                fixture.OnUi(() => main.TopMenuView.UpdatesMenuItem.PerformClick());
+
+                // The update is offered to the update view. (Its Show then reads the entry
+                // assembly's version: the program's exe, which the test host's domain lacks.)
+                UpdateInfoView offered = (UpdateInfoView)JobSteps.Field(fixture.OnUi(() => fixture.Kernel.Get<UpdateInfoController>()), "updateInfoView");
+                Assert.True(DesktopFixture.WaitFor(() => offered.UpdateVersion == "99.1.0.0"), "no update was offered");
+                // Install: the installer isn't on the server, so the view says so and offers it again.
+                fixture.OnUi(() => ((Button)JobSteps.Field(offered, "InstallButton")).PerformClick());
+                Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => Label(offered, "ErrorLabel").Text) == Resources.LanviRoUpdateDownloadFailure));
+                Assert.True(fixture.OnUi(() => ((Button)JobSteps.Field(offered, "InstallButton")).Enabled));
+            }
+        }
+
+        private static Label Label(Control view, string name)
+        {
+            return (Label)JobSteps.Field(view, name);
+        }
+
+        /// <summary>
+        /// A web server on 127.0.0.1 that answers the paths given to it, and 404 to the rest.
+        /// </summary>
+        private sealed class Server : IDisposable
+        {
+            private readonly HttpListener listener = new HttpListener();
+            private readonly System.Collections.Generic.Dictionary<string, string> answers = new System.Collections.Generic.Dictionary<string, string>();
+
+            public Server()
+            {
+                int port = new Random().Next(20000, 60000);
+                Url = "http://127.0.0.1:" + port + "/";
+                listener.Prefixes.Add(Url);
+                listener.Start();
+                new Thread(Serve) { IsBackground = true }.Start();
+            }
+
+            public string Url { get; private set; }
+
+            public void Answer(string path, string body)
+            {
+                lock (answers)
+                    answers[path] = body;
+            }
+
+            private void Serve()
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try
+                    {
+                        context = listener.GetContext();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    string body;
+                    lock (answers)
+                        answers.TryGetValue(context.Request.Url.AbsolutePath, out body);
+                    context.Response.StatusCode = body == null ? 404 : 200;
+                    byte[] bytes = Encoding.UTF8.GetBytes(body ?? string.Empty);
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            }
+
+            public void Dispose()
+            {
+                listener.Close();
+            }
+        }
+    }
+}
