@@ -3,6 +3,10 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using System.Configuration;
+using System.Reflection;
+using Infragistics.Win.UltraWinTree;
+using LanviRo.Desktop.Classes;
 using LanviRo.Desktop.Command;
 using LanviRo.Desktop.Controllers;
 using LanviRo.Desktop.Forms;
@@ -53,6 +57,23 @@ namespace LanviRo.Desktop.Tests
                 fixture.OnUi(() => ((Button)JobSteps.Field(offered, "InstallButton")).PerformClick());
                 Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => Label(offered, "ErrorLabel").Text) == Resources.LanviRoUpdateDownloadFailure));
                 Assert.True(fixture.OnUi(() => ((Button)JobSteps.Field(offered, "InstallButton")).Enabled));
+                LanviRoClient.EndPoint = null;
+            }
+        }
+
+        [Fact]
+        public void J36_AppsNode_ShowsTheAppsPageOfItsServer()
+        {
+            ContentContainer main = StartSteps.Started(fixture);
+            {
+                UltraTree tree = (UltraTree)JobSteps.Field(fixture.OnUi(() => fixture.Kernel.Get<Sidebar>()), "sideBarTree");
+
+                fixture.OnUi(() => tree.ActiveNode = tree.GetNodeByKey("appsnodekey"));
+
+                BrowserController apps = (BrowserController)JobSteps.Field(fixture.OnUi(() => fixture.Kernel.Get<IViewManager>()), "appsController");
+                // Its home is the AppsServer app setting (the browser has no engine under Mono to load it).
+                Assert.Equal(ConfigurationManager.AppSettings["AppsServer"], apps.GetType().GetProperty("HomeUrl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(apps, null));
+                fixture.OnUi(() => Assert.True(apps.ViewControl.Visible && apps.ViewControl.Parent.Visible));
             }
         }
 

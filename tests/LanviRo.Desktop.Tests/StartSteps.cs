@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using LanviRo.Desktop.Forms;
 using LanviRo.Desktop.Forms.Tests;
@@ -17,6 +18,11 @@ namespace LanviRo.Desktop.Tests
     {
         private static ContentContainer main;
 
+        /// <summary>
+        /// The right pane's view when the start ended.
+        /// </summary>
+        public static Control FirstView { get; private set; }
+
         public static ContentContainer Started(DesktopFixture fixture)
         {
             lock (typeof(StartSteps))
@@ -33,6 +39,8 @@ namespace LanviRo.Desktop.Tests
                     });
                     Timer idleTimer = (Timer)JobSteps.Field(main, "idleTimer");
                     Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => !idleTimer.Enabled)), "the staged start did not end");
+                    SplitContainer split = (SplitContainer)JobSteps.Field(main, "mainSplitContainer");
+                    FirstView = fixture.OnUi(() => split.Panel2.Controls[0].Controls.Cast<Control>().Single(c => c.Visible));
                 }
             }
             JobSteps.WaitForLibrary(fixture);

@@ -38,7 +38,7 @@ namespace LanviRo.Desktop.Tests
                 SplitContainer split = (SplitContainer)JobSteps.Field(main, "mainSplitContainer");
                 Assert.Same(sidebar, split.Panel1.Controls.OfType<Sidebar>().Single());
                 // The first view: getting started, as the theme has it at launch.
-                Assert.IsAssignableFrom<GettingStartedControl>(split.Panel2.Controls[0].Controls.Cast<Control>().Single(c => c.Visible));
+                Assert.IsAssignableFrom<GettingStartedControl>(StartSteps.FirstView);
                 Assert.False(((LoadProgress)JobSteps.Field(main, "loadProgress")).Visible);
             });
         }
