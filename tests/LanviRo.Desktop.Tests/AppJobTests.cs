@@ -64,17 +64,15 @@ namespace LanviRo.Desktop.Tests
         [Fact]
         public void J36_AppsNode_ShowsTheAppsPageOfItsServer()
         {
-            ContentContainer main = StartSteps.Started(fixture);
-            {
-                UltraTree tree = (UltraTree)JobSteps.Field(fixture.OnUi(() => fixture.Kernel.Get<Sidebar>()), "sideBarTree");
+            StartSteps.Started(fixture);
+            UltraTree tree = (UltraTree)JobSteps.Field(fixture.OnUi(() => fixture.Kernel.Get<Sidebar>()), "sideBarTree");
 
-                fixture.OnUi(() => tree.ActiveNode = tree.GetNodeByKey("appsnodekey"));
+            fixture.OnUi(() => tree.ActiveNode = tree.GetNodeByKey("appsnodekey"));
 
-                BrowserController apps = (BrowserController)JobSteps.Field(fixture.OnUi(() => fixture.Kernel.Get<IViewManager>()), "appsController");
-                // Its home is the AppsServer app setting (the browser has no engine under Mono to load it).
-                Assert.Equal(ConfigurationManager.AppSettings["AppsServer"], apps.GetType().GetProperty("HomeUrl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(apps, null));
-                fixture.OnUi(() => Assert.True(apps.ViewControl.Visible && apps.ViewControl.Parent.Visible));
-            }
+            BrowserController apps = (BrowserController)JobSteps.Field(fixture.OnUi(() => fixture.Kernel.Get<IViewManager>()), "appsController");
+            // Its home is the AppsServer app setting (the browser has no engine under Mono to load it).
+            Assert.Equal(ConfigurationManager.AppSettings["AppsServer"], apps.GetType().GetProperty("HomeUrl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(apps, null));
+            fixture.OnUi(() => Assert.True(apps.ViewControl.Visible && apps.ViewControl.Parent.Visible));
         }
 
         private static Label Label(Control view, string name)
