@@ -185,6 +185,10 @@ namespace LanviRo.Desktop.Forms.Tests
 
         public void Dispose()
         {
+            // The getting-started page scans the subnets for phones when Bonjour can't start (here);
+            // its threads would keep the test host from ending.
+            Model.DeviceManager.StopScanForDntpDevices();
+            WaitFor(() => !Model.DeviceManager.IsScanInProgress);
             CommonFunctions.Try(() => host.Invoke((MethodInvoker)host.Close));
             Model.User.PrepareModelForShutdown();
             Model.User.ShutdownModel();

@@ -116,10 +116,6 @@ namespace LanviRo.Desktop.Forms.Tests
 
         public void Dispose()
         {
-            // The getting-started page scans the subnets when Bonjour is missing; its threads
-            // would keep the test domain from unloading.
-            DtModel.Instance.DeviceManager.StopScanForDntpDevices();
-            DesktopFixture.WaitFor(() => !DtModel.Instance.DeviceManager.IsScanInProgress);
             foreach (string profile in Profiles)
                 File.Delete(Path.Combine(CommonFunctions.GetAdaptersPath(), profile));
             listener.Close();

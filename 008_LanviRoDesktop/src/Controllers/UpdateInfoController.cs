@@ -124,8 +124,10 @@ namespace LanviRo.Desktop.Controllers
           try
           {
 
-            ConfigurationManager.AppSettings["NewPLThumbnailsCache"] = "true";
-            ConfigurationManager.AppSettings["NewThumbnailsCache"] = "true";
+            Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            config.AppSettings.Settings["NewPLThumbnailsCache"].Value = "true";
+            config.AppSettings.Settings["NewThumbnailsCache"].Value = "true";
+            config.Save();
             Process.Start(downloadUpgraderCommand.DestinationPath);
 
             Application.Exit();
