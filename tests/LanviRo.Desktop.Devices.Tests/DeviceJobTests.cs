@@ -15,7 +15,7 @@ using Xunit;
 namespace LanviRo.Desktop.Forms.Tests
 {
     /// <summary>
-    /// The device jobs (J14-J17, J23) from the sidebar's device nodes, the device's sync page and
+    /// The device jobs (J14-J18, J23) from the sidebar's device nodes, the device's sync page and
     /// drops on the sidebar, on a folder that stands for a USB player.
     /// </summary>
     [Collection("Desktop")]
@@ -154,6 +154,35 @@ namespace LanviRo.Desktop.Forms.Tests
 
             Assert.True(DesktopFixture.WaitFor(() => SongsOn(folder).Contains("dragged.mp3")), "the song was not copied");
             Assert.True(DesktopFixture.WaitFor(() => stick.MediaRepository.Media.Any(media => media.Title == "Dragged")), "the stick's database does not list it");
+        }
+
+        /// <summary>
+        /// A stick that holds one song in its music folder, once its database lists the song.
+        /// </summary>
+        private IMedia ConnectWithSong(out string folder, string file, string title)
+        {
+            Connect(out folder, staging => DesktopFixture.WriteMp3(Path.Combine(staging, "music"), file, title, "Stick Artist", "Stick Album"));
+            Assert.True(DesktopFixture.WaitFor(() => stick.MediaRepository.Media.Any(media => media.Title == title)), "the stick's database does not list its song");
+            return stick.MediaRepository.Media.First(media => media.Title == title);
+        }
+
+        [Fact]
+        public void J18_SongDraggedFromTheStickOntoTheLibraryIsCopiedIntoIt()
+        {
+            string folder;
+            IMedia song = ConnectWithSong(out folder, "fromstick.mp3", "From Stick");
+            // The device view's drag puts the song on the program's clipboard with its device.
+            string key = fixture.Kernel.Get<IDTClipboard>().CopyMediaItems(new[] { song }, stick);
+
+            UltraTree tree = DeviceSteps.Tree(fixture);
+            UltraTreeNode target = fixture.OnUi(() => tree.GetNodeByKey("librarymusicnodekey"));
+            // The sidebar has scrolled to the stick; the user scrolls back to the library.
+            fixture.OnUi(() => target.BringIntoView());
+            DeviceSteps.Drop(fixture, target, key);
+
+            Func<IMedia> copied = () => fixture.Model.MediaLibrary.GetFilteredMedia(new Predicate<IMedia>[] { media => media.Title == "From Stick" }, null, null).FirstOrDefault();
+            Assert.True(DesktopFixture.WaitFor(() => copied() != null), "the library does not list the song");
+            Assert.True(File.Exists(copied().Location.LocalPath) && !copied().Location.LocalPath.StartsWith(folder), "the song's file was not copied: " + copied().Location);
         }
 
         [Fact]
