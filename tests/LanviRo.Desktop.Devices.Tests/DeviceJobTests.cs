@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinTree;
@@ -15,7 +16,7 @@ using Xunit;
 namespace LanviRo.Desktop.Forms.Tests
 {
     /// <summary>
-    /// The device jobs (J14-J18, J23) from the sidebar's device nodes, the device's sync page and
+    /// The device jobs (J14-J19, J23) from the sidebar's device nodes, the device's sync page and
     /// drops on the sidebar, on a folder that stands for a USB player.
     /// </summary>
     [Collection("Desktop")]
@@ -183,6 +184,30 @@ namespace LanviRo.Desktop.Forms.Tests
             Func<IMedia> copied = () => fixture.Model.MediaLibrary.GetFilteredMedia(new Predicate<IMedia>[] { media => media.Title == "From Stick" }, null, null).FirstOrDefault();
             Assert.True(DesktopFixture.WaitFor(() => copied() != null), "the library does not list the song");
             Assert.True(File.Exists(copied().Location.LocalPath) && !copied().Location.LocalPath.StartsWith(folder), "the song's file was not copied: " + copied().Location);
+        }
+
+        [Fact]
+        public void J19_TheSticksSongIsListedAndDeletedFromIt()
+        {
+            string folder;
+            ConnectWithSong(out folder, "onstick.mp3", "On Stick");
+            IDeviceLibraryController controller = fixture.Kernel.Get<IDeviceLibraryController>();
+
+            UltraTreeNode deviceNode = DeviceSteps.DeviceNode(fixture, stick);
+            DeviceSteps.Select(fixture, fixture.OnUi(() => deviceNode.Nodes[0]));
+            Assert.True(DesktopFixture.WaitFor(() => DeviceSteps.CurrentView(fixture) == controller.ViewControl), "the stick's music is not shown");
+            Func<IEnumerable<IMedia>> listed = () => (IEnumerable<IMedia>)JobSteps.Field(controller, "libraryItemsCollection");
+            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => listed().Any(media => media.Title == "On Stick"))), "the stick's song is not listed");
+
+            LibraryViewBase view = (LibraryViewBase)JobSteps.Field(controller, "deviceLibraryView");
+            // Select all, the Del key in the list, and Delete in the light box that asks.
+            fixture.OnUi(() => view.SelectAllMedia());
+            MethodInfo keyDown = typeof(LibraryViewBase).GetMethod("thumbnailViewer_KeyDownMedia", BindingFlags.Instance | BindingFlags.NonPublic);
+            fixture.Host.BeginInvoke((MethodInvoker)(() => keyDown.Invoke(view, new object[] { view, new KeyEventArgs(Keys.Delete) })));
+            DeviceSteps.ConfirmLightBox(fixture);
+
+            Assert.True(DesktopFixture.WaitFor(() => SongsOn(folder).Length == 0), "the song is still on the stick");
+            Assert.True(DesktopFixture.WaitFor(() => !stick.MediaRepository.Media.Any()), "the stick's database still lists it");
         }
 
         [Fact]
