@@ -171,10 +171,14 @@ namespace LanviRo.Model.Implementation
         /// </summary>
         public void LoadConnectedDevices()
         {
-            // Registration happens only on the first call; later calls only re-announce connected
-            // repositories through the existing manager.
-            if (!eventsRegistered)
-                RegisterEvents();
+            // Registration happens only on the first call, also when device lists are loaded on two
+            // threads at once; later calls only re-announce connected repositories through the
+            // existing manager.
+            lock (this)
+            {
+                if (!eventsRegistered)
+                    RegisterEvents();
+            }
 
             try
             {
