@@ -249,7 +249,10 @@ namespace LanviRo.Desktop.Forms.Tests
         private List<IMedia> AddSongs(string folder, params string[] titles)
         {
             var files = titles.Select(title => DesktopFixture.WriteMp3(folder, title + ".mp3", title, "Band", "Album")).ToList();
-            return Library.AddFiles(files, null).ToList();
+            List<IMedia> added = Library.AddFiles(files, null).ToList();
+            // Their tags are read in the background; Get Info leaves out songs not read yet.
+            Assert.True(DesktopFixture.WaitFor(() => added.All(media => media.Metadata != null)), "the songs' tags were not read");
+            return added;
         }
 
         private string[] Titles()
