@@ -193,8 +193,8 @@ namespace LanviRo.Light.ViewModel.Tests
             new ShowAirSyncConnectCommand(ip => offered = ip).Execute(null);
 
             Assert.True(enabled);
-            // Listed under the name the phone app gives.
-            Assert.Equal("Pat's Phone", phone.Name);
+            // Listed under its profile's name until it is paired.
+            Assert.Equal("Pat Phones AirSync", phone.Name);
             Assert.False(phone.IsAuthenticated);
             Assert.Equal("127.0.0.1", offered);
         }

@@ -27,11 +27,10 @@ namespace Solbenex.Components.Common
 		Nokia = 6,
 		Cona = Nokia,
 
-		// The names the desktop, the repository and Light give the Wi-Fi phone app's protocol,
-		// which DntpDevice reports.
+		// The desktop's name for the Wi-Fi phone app's protocol, which DntpDevice reports.
 		SDTv2 = LanviRoNetworkTransfer,
 
-		Airsync = LanviRoNetworkTransfer,
+		Airsync = 8,
 		AirSync = Airsync,
 
 		Ftp = 9,
