@@ -189,10 +189,11 @@ namespace LanviRo.Desktop.Forms.Tests
             // its threads would keep the test host from ending.
             Model.DeviceManager.StopScanForDntpDevices();
             WaitFor(() => !Model.DeviceManager.IsScanInProgress);
-            CommonFunctions.Try(() => host.Invoke((MethodInvoker)host.Close));
+            // The program's quit order (ExitCommand): model, shutdown events, then the window.
+            Model.Dispose();
             Model.User.PrepareModelForShutdown();
             Model.User.ShutdownModel();
-            Model.Dispose();
+            CommonFunctions.Try(() => host.Invoke((MethodInvoker)host.Close));
             string root = Root;
             AppDomain.CurrentDomain.ProcessExit += delegate { CommonFunctions.Try(() => Directory.Delete(root, true)); };
         }

@@ -4,16 +4,12 @@ namespace Solbenex.Components.Common
 {
 	/// <summary>
 	/// Base of classes that hold resources: subclasses override Dispose(bool) only. Dispose runs
-	/// it once with true; the finalizer runs it with false if Dispose was never called.
+	/// it once with true. It has no finalizer: subclasses flush to controls and write files in
+	/// Dispose(bool), which must not run on the finalizer thread after those are gone.
 	/// </summary>
 	public abstract class DisposableBase : IDisposable
 	{
 		private bool disposed;
-
-		~DisposableBase()
-		{
-			DisposeOnce(false);
-		}
 
 		public void Dispose()
 		{
