@@ -36,7 +36,7 @@ namespace LanviRo.Desktop.Controls
 
             switch (currentMediaItem.Media.Status)
             {
-                case MediaStatus.None:
+                case MediaStatus.InCloudOnly:
                     if (currentMediaItem.Media is IPodcastMedia && EnableDownload)
                     {
                         // The false argument means the download button is drawn rather than
@@ -92,9 +92,9 @@ namespace LanviRo.Desktop.Controls
                     // The error icon is drawn whether or not the retry button is shown.
                     graphics.DrawImage(ThumbnailRenderer.ErrorIcon.Item, statusIconRectangle);
                     break;
-                case MediaStatus.Missing:
-                    // A missing podcast draws nothing; any other missing media shows the error
-                    // icon.
+                case MediaStatus.None:
+                    // A podcast with no status draws nothing; any other media type with no status
+                    // shows the error icon.
                     if (!(currentMediaItem.Media is IPodcastMedia))
                     {
                         graphics.DrawImage(ThumbnailRenderer.ErrorIcon.Item, statusIconRectangle);

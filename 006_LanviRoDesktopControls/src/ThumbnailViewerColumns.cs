@@ -153,7 +153,7 @@ namespace LanviRo.Desktop.Controls
         public bool ShowItemTitle(View viewMode)
         {
             // The item title shows only in Details view and only when the first column is not the
-            // Layout column.
+            // UserOrdering column.
             return ((viewMode == View.Details) && ((long)ColumnLayout[0].ColumnId != (long)ColumnId.UserOrdering));
         }
 
@@ -176,11 +176,11 @@ namespace LanviRo.Desktop.Controls
                 ++minInsertIndex;
             columnInsertIndex = Math.Max (insertIndex, minInsertIndex);
 
-            // Layout, Index and Title can never be toggled, so they never get menu entries.
+            // UserOrdering, Indicator and Name can never be toggled, so they never get menu entries.
             available &= ~((int) ColumnId.UserOrdering | (int) ColumnId.Indicator | (int) ColumnId.Name);
             var bit = 1;
             var all = (int) ShownColumns;
-            // Walks each flag bit up to Index, so columns with higher bits never reach the menu.
+            // Walks each flag bit up to Indicator, so columns with higher bits never reach the menu.
             for (; bit <= (int) ColumnId.Indicator; bit <<= 1)
             {
                 if ((available & bit) == 0)
@@ -228,7 +228,7 @@ namespace LanviRo.Desktop.Controls
             var sortAscending = (newSortOrder == SortOrder.Ascending);
             sortColumnID = ColumnLayout[columnIndex].ColumnId;
 
-            // The Layout column has only one order, so it is always treated as ascending.
+            // The UserOrdering column has only one order, so it is always treated as ascending.
             if ((long)sortColumnID == (long)ColumnId.UserOrdering)
                 sortAscending = true;
 
@@ -295,8 +295,8 @@ namespace LanviRo.Desktop.Controls
         void OnColumnWidthChanging(object sender, ColumnWidthChangingEventArgs e)
         {
             var columnId = ColumnLayout[e.ColumnIndex].ColumnId;
-            // The last column, which fills the remaining space, and the fixed Layout, Index and
-            // Rating columns cannot be resized by the user.
+            // The last column, which fills the remaining space, and the fixed UserOrdering,
+            // Indicator and Rating columns cannot be resized by the user.
             if (e.ColumnIndex == (ColumnLayout.Count - 1) ||
                 (long)columnId == (long)ColumnId.UserOrdering ||
                 (long)columnId == (long)ColumnId.Indicator ||
@@ -401,8 +401,8 @@ namespace LanviRo.Desktop.Controls
         {
             int startIndex = 0;
 
-            // A leading Index or Layout column gets a fixed 20 pixel width instead of its stored
-            // width.
+            // A leading Indicator or UserOrdering column gets a fixed 20 pixel width instead of its
+            // stored width.
             var layoutOrIndex = ColumnLayout[0].ColumnId;
             if ((long)layoutOrIndex == (long)ColumnId.Indicator ||
                 (long)layoutOrIndex == (long)ColumnId.UserOrdering)

@@ -1444,7 +1444,7 @@ namespace LanviRo.Model.Implementation
 
             if (!Directory.Exists(path))
             {
-                err = LibrarySourceError.PathMissing;
+                err = LibrarySourceError.AccessError;
             }
             else if (path.Length > 240)  // keep some room for <newfoldername> in //?/ path
             {

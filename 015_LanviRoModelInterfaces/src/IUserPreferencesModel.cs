@@ -170,6 +170,11 @@ namespace LanviRo.Model.Interfaces
 		PathTooLong,
 
 		PathMissing,
+
+		/// <summary>
+		/// The folder can't be read, which the model's check reports for a folder that isn't there.
+		/// </summary>
+		AccessError,
 	}
 
 	/// <summary>

@@ -24,6 +24,10 @@ namespace Solbenex.Repository
 		/// </summary>
 		Synced = Missing + 1,
 		/// <summary>
+		/// Another version's status of an item held only online; a status of its own.
+		/// </summary>
+		InCloudOnly,
+		/// <summary>
 		/// The names the desktop screens use: a present file (Normal), an episode to fetch
 		/// (Undownloaded), a queued download (Updating, Queueing), a fetched item (Loaded,
 		/// Complete), a failure (Error), a file gone (FileMissing), and a publishing upload being

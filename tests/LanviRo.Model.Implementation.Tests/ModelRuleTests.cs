@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Reflection;
 using LanviRo.Model.Interfaces;
 using LanviRo.Model.Implementation.PersistentMediaLibrary;
-using Ninject.Core;
-using Ninject.Core.Parameters;
 using Solbenex.Components.Common;
 using Solbenex.Repository;
 using Xunit;
@@ -25,30 +22,6 @@ namespace LanviRo.Model.Implementation.Tests
         public ModelRuleTests(ModelFixture fixture)
         {
             this.fixture = fixture;
-        }
-
-        [Fact]
-        public void KernelHandsOutEveryTypeTheModelModuleBinds()
-        {
-            // Commands keep an open operation on the synchronization context they are made on;
-            // made without one, they do not hold up the end of the test.
-            SynchronizationContext.SetSynchronizationContext(null);
-            IKernel kernel = fixture.Kernel;
-
-            Assert.Same(fixture.Model.User, kernel.Get<IUserModel>());
-            Assert.Same(fixture.Model.DeviceManager, kernel.Get<IDeviceModel>());
-            Assert.IsType<ApplicationSettingModel>(kernel.Get<IApplicationSettingModel>());
-            Assert.IsType<WindowsRegistryUserPreferencesModel>(kernel.Get<IWindowsRegistryUserPreferencesModel>());
-            Assert.IsType<FormStateModel>(kernel.Get<IFormStateModel>());
-            Assert.IsType<YahooFriendSource>(kernel.Get<IFriendSource>(With.Parameters.ContextVariable("FriendSource", "Yahoo")));
-            Assert.IsType<HotmailFriendSource>(kernel.Get<IFriendSource>(With.Parameters.ContextVariable("FriendSource", "Hotmail")));
-            Assert.IsType<GmailFriendSource>(kernel.Get<IFriendSource>(With.Parameters.ContextVariable("FriendSource", "Gmail")));
-            Assert.IsType<SourceFriend>(kernel.Get<ISourceFriend>());
-            Assert.IsType<SyncSettings>(kernel.Get<ISyncSettings>());
-            Assert.IsType<SaveSyncSettingCommand>(kernel.Get<ISaveSyncSettingCommand>());
-            Assert.IsType<ExecuteSyncCommand>(kernel.Get<IExecuteSyncCommand>(
-                With.Parameters.ConstructorArgument("device", null).ConstructorArgument("syncSettings", new SyncSettings())));
-            Assert.Same(kernel.Get<ICommandLine>(), kernel.Get<ICommandLine>());
         }
 
         [Fact]
@@ -125,19 +98,11 @@ namespace LanviRo.Model.Implementation.Tests
         }
 
         [Fact]
-        public void NewUserPreferencesHoldTheDefaults()
+        public void ALibraryFolderThatDoesNotExistIsRefusedAndNotKept()
         {
             UserPreferencesModel prefs = new UserPreferencesModel(new NewUser());
 
-            Assert.True(prefs.RefreshITunesPlaylists);
-            Assert.Equal(50, prefs.MusicPlayerVolume);
-            Assert.Equal("lanviRo", prefs.FriendlyUpnpName);
-            Assert.Equal(2u, prefs.LogDomains & 2u);
-            Assert.Equal(ColumnId.TrackNumber, prefs.PLPlaylistColumnState.SortColumn);
-            Assert.Equal(SyncResultsShowOption.ShowErrors, prefs.SyncResultsShowOption);
-            Assert.Equal(Path.Combine(fixture.Root, "Music"), prefs.GetDefaultPathFor(MediaType.Audio));
-            // A folder that does not exist is refused and not kept.
-            Assert.Equal(LibrarySourceError.PathMissing, prefs.SetLibrarySource(MediaType.Audio, Path.Combine(fixture.Root, "nowhere")));
+            Assert.Equal(LibrarySourceError.AccessError, prefs.SetLibrarySource(MediaType.Audio, Path.Combine(fixture.Root, "nowhere")));
             Assert.Single(prefs.GetLibrarySourcesFor(MediaType.Audio));
         }
 

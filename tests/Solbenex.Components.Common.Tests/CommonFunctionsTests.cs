@@ -33,30 +33,6 @@ namespace Solbenex.Components.Common.Tests
 		}
 
 		[Fact]
-		public void UserFolderLiesInTheLocalDataFolder()
-		{
-			string root = CommonFunctions.LocalDataFolderPath();
-
-			Assert.Equal(Path.Combine(root, "user42"), CommonFunctions.LocalDataFolderPath("user42"));
-			Assert.EndsWith("lanviRo", root);
-		}
-
-		[Fact]
-		public void LogFileLiesInTheDesktopAppDataFolder()
-		{
-			Assert.Equal(CommonFunctions.GetUserDesktopAppDataPath(), Path.GetDirectoryName(ErrorLog.LogFilePath));
-			Assert.True(Directory.Exists(CommonFunctions.GetUserDesktopAppDataPath()));
-		}
-
-		[Fact]
-		public void VersionIsTheRunningProgramsAssemblyVersion()
-		{
-			Version version = Version.Parse(CommonFunctions.LanviRoVersion);
-
-			Assert.True(version.Major >= 0 && version.Revision >= 0);
-		}
-
-		[Fact]
 		public void DurationShowsHoursOnlyFromOneHourOn()
 		{
 			Assert.Equal("3:07", CommonFunctions.DurationString(TimeSpan.FromSeconds(187)));

@@ -62,13 +62,13 @@ namespace LanviRo.Desktop.Views
             // filled. Callers may invoke it from any thread.
             BeginInvoke(new MethodInvoker(() =>
                                               {
-                                                  dataGridView.DataSource = activities;
                                                   SetDataPropertyName(IdColumn, IdColumn);
                                                   // Column names and bound property names differ. For
                                                   // example, the NameColumn column shows DisplayName.
                                                   SetDataPropertyName(NameColumn, "DisplayName");
                                                   SetDataPropertyName(ProgressColumn, "DownloadPercent");
                                                   SetDataPropertyName(ProgressInfoColumn, ProgressInfoColumn);
+                                                  dataGridView.DataSource = activities;
 
                                                   dataGridView.ClearSelection();
                                                   // Until this flag is set, Show keeps the progress
