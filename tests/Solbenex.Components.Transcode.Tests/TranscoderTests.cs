@@ -60,6 +60,31 @@ namespace Solbenex.Components.Transcode.Tests
 			return path;
 		}
 
+		/// <summary>A mono 16-bit PCM WAV of a 440 Hz tone.</summary>
+		string WriteWav(string name, int seconds)
+		{
+			const int rate = 22050;
+			var path = Path.Combine(server.Folder, name);
+			using (var writer = new BinaryWriter(File.Create(path)))
+			{
+				writer.Write("RIFF".ToCharArray());
+				writer.Write(36 + seconds * rate * 2);
+				writer.Write("WAVEfmt ".ToCharArray());
+				writer.Write(16);
+				writer.Write((short)1);
+				writer.Write((short)1);
+				writer.Write(rate);
+				writer.Write(rate * 2);
+				writer.Write((short)2);
+				writer.Write((short)16);
+				writer.Write("data".ToCharArray());
+				writer.Write(seconds * rate * 2);
+				for (var i = 0; i < seconds * rate; i++)
+					writer.Write((short)(8000 * Math.Sin(2 * Math.PI * 440 * i / rate)));
+			}
+			return path;
+		}
+
 		static Profile Mp3Profile()
 		{
 			var profile = new Profile();
@@ -77,32 +102,35 @@ namespace Solbenex.Components.Transcode.Tests
 		}
 
 		[Fact]
-		public void StreamIsTranscodedOnTheServerWithProgressToItsEnd()
+		public void WavStreamIsTranscodedToMp3OnTheServerWithProgressToItsEnd()
 		{
-			var source = WriteSource("song.mp3", 300000);
+			var source = WriteWav("song.wav", 3);
 			var sink = Path.Combine(server.Folder, "song-out.mp3");
 			var transcoder = new Transcoder();
 			var progress = new List<float>();
 
 			using (var stream = File.OpenRead(source))
 			{
-				var metadata = transcoder.GetMetadata(stream, "song.mp3");
+				var metadata = transcoder.GetMetadata(stream, "song.wav");
 				Assert.Equal(MediaType.Audio, metadata.Type);
-				Assert.True(metadata.HasAudio);
+				Assert.Equal(AudioEncoding.Pcm, metadata.AudioMetadata.Encoding);
+				Assert.Equal(3.0, metadata.Duration.Seconds, 1);
 
 				transcoder.Transcode(metadata, stream, sink, Mp3Profile(), p => { progress.Add(p); return true; });
 			}
 
-			Assert.True(progress.Count > 2);
 			Assert.Equal(progress.OrderBy(p => p), progress);
 			Assert.Equal(1.0f, progress.Last());
-			Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(sink));
+			var output = TagLib.File.Create(sink);
+			Assert.Equal(TagLib.MediaTypes.Audio, output.Properties.MediaTypes);
+			Assert.IsType<TagLib.Mpeg.AudioHeader>(output.Properties.Codecs.Single());
+			Assert.InRange(output.Properties.Duration.TotalSeconds, 2.8, 3.3);
 		}
 
 		[Fact]
 		public void ProgressAnsweringFalseStopsTheTranscode()
 		{
-			var source = WriteSource("stop.mp3", 300000);
+			var source = WriteWav("stop.wav", 3);
 			var transcoder = new Transcoder();
 			var metadata = transcoder.GetMetadata(source);
 
@@ -114,7 +142,7 @@ namespace Solbenex.Components.Transcode.Tests
 		[Fact]
 		public void AudioProfileGivesQualityOverBitrateAndTheDurationLimit()
 		{
-			var source = WriteSource("limit.mp3", 1000);
+			var source = WriteWav("limit.wav", 1);
 			var sink = Path.Combine(server.Folder, "limit-out.mp3");
 			var profile = Mp3Profile();
 			profile.AudioSettings.Quality = 4;
@@ -139,7 +167,8 @@ namespace Solbenex.Components.Transcode.Tests
 			metadata.VideoMetadata.Width = 1280;
 			metadata.VideoMetadata.Height = 720;
 
-			new Transcoder().Transcode(metadata, source, sink, profile, null);
+			// The 1000 bytes are no video: ffmpeg refuses them after the engine has logged the arguments.
+			Assert.Throws<InvalidOperationException>(() => new Transcoder().Transcode(metadata, source, sink, profile, null));
 
 			Assert.Contains(" -f mp4 -vcodec mpeg4 -s 320x180 -padtop 34 -padbottom 36 -padleft 0 -padright 0 -aspect 1.28 " + sink, EngineArgs(sink));
 		}
