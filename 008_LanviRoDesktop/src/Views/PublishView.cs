@@ -42,7 +42,7 @@ namespace LanviRo.Desktop.Views
         private const int LabelXOffset = 12;
         private const int LabelYIncrement = 31;
         private const int LabelWidth = 150;
-        private const int LabelHeight = 13;
+        private const int LabelHeight = 14;
 
         private const int ComboBoxWidth = 355;
         private const int ComboBoxHeight = 21;
