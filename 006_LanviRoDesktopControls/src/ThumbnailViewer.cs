@@ -198,11 +198,13 @@ namespace LanviRo.Desktop.Controls
         }
 
         /// <summary>
-        /// Sets the size of the thumbnails (at most 256 pixels a side).
+        /// Sets the size of the thumbnails (at most 256 pixels a side), which the list's owner drawing
+        /// reads as its tile size.
         /// </summary>
         public void TileImageListSize(Size size)
         {
             tileImageList.ImageSize = new Size(Math.Min(size.Width, MaxImageSize), Math.Min(size.Height, MaxImageSize));
+            mediaListView.TileSize = tileImageList.ImageSize;
             ApplySpacing();
             mediaListView.Invalidate();
         }
