@@ -289,6 +289,10 @@ namespace LanviRo.Desktop.Controls
 
 		void IMFAsyncCallback.Invoke(IMFAsyncResult asyncResult)
 		{
+			// A change of play state and the end are reported with objLock released, since their
+			// handlers take the play queue's lock, which the queue holds while it calls this player.
+			MediaEventType mediaEventType;
+			Action reportEvent = null;
 			lock (objLock)
 			{
 				// Once CloseSession has cleared mediaSession, events are dropped and no further
@@ -302,7 +306,6 @@ namespace LanviRo.Desktop.Controls
 					using (var com = new COMWrapper(pEvent))
 					{
 						// Get the event type.
-						MediaEventType mediaEventType;
 						pEvent.GetType(out mediaEventType);
                         Console.WriteLine("IMFAsyncCallback.Invoke: " + Enum.GetName(typeof(MediaEventType), mediaEventType));
 						// Get the event status. If the operation that triggered the event did
@@ -336,13 +339,13 @@ namespace LanviRo.Desktop.Controls
 								}
 								break;
 							case MediaEventType.MESessionStarted:
-								OnSessionStarted();
+								reportEvent = OnSessionStarted;
 								break;
 							case MediaEventType.MESessionStopped:
-								OnSessionStopped();
+								reportEvent = OnSessionStopped;
 								break;
 							case MediaEventType.MESessionPaused:
-								OnSessionPaused();
+								reportEvent = OnSessionPaused;
 								break;
 							case MediaEventType.MESessionClosed:
 								OnSessionClosed();
@@ -354,18 +357,25 @@ namespace LanviRo.Desktop.Controls
 								capabilities = (MFSessionCapabilities)sessionCaps;
 								break;
 							case MediaEventType.MEEndOfPresentation:
-								OnPresentationEnded();
+								reportEvent = OnPresentationEnded;
 								break;
 							case MediaEventType.MESessionTopologiesCleared:
 							default:
 								break;
 						}
-						// Unless we are shutting down, request another event.
-						if (mediaEventType != MediaEventType.MESessionClosed)
-						{
-							mediaSession.BeginGetEvent(this, null);
-						}
 					}
+				}
+				else
+					return;
+			}
+			if (reportEvent != null)
+				reportEvent();
+			lock (objLock)
+			{
+				// Unless we are shutting down, request another event; it is reported after this one.
+				if (mediaSession != null && mediaEventType != MediaEventType.MESessionClosed)
+				{
+					mediaSession.BeginGetEvent(this, null);
 				}
 			}
 		}
@@ -461,8 +471,7 @@ namespace LanviRo.Desktop.Controls
 
 		private void OnSessionPaused()
 		{
-			// Pause reports Stopped, the same as stop.
-			SetPlayState(PlayState.Stopped);
+			SetPlayState(PlayState.Paused);
 			UpdatePendingCommands(PlayerCommand.Pause);
 		}
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -18,8 +19,9 @@ using Xunit;
 namespace LanviRo.Desktop.Forms.Tests
 {
     /// <summary>
-    /// Playback jobs (J07, J08): a playlist played from the sidebar, a song played from the Music
-    /// view and the play queue and player the player bar and the media keys work on.
+    /// Playback jobs (J07, J08): a playlist played from the sidebar, songs played from the Music
+    /// view and the play queue and player the player bar and the media keys work on, through the
+    /// program's Media Foundation player (the tests' App.config sets UseMFOnly).
     /// </summary>
     [Collection("Desktop")]
     public class PlaybackJobTests
@@ -95,7 +97,7 @@ namespace LanviRo.Desktop.Forms.Tests
         }
 
         [Fact]
-        public void J08_SongDoubleClickedInTheMusicView_PausesResumesAndSkipsAsThePlayerBarAsks()
+        public void J08_SongsDoubleClickedInTheMusicView_PlayPauseSeekAndSkipOneSongAPressAsThePlayerBarAsks()
         {
             JobSteps.WaitForLibrary(fixture);
             string folder = fixture.NewFolder("long");
@@ -103,6 +105,7 @@ namespace LanviRo.Desktop.Forms.Tests
             {
                 WriteLongMp3(folder, "x.mp3", "Xylophone"),
                 WriteLongMp3(folder, "y.mp3", "Yodel"),
+                WriteLongMp3(folder, "z.mp3", "Zither"),
             }, null).ToList();
             Assert.True(MediaUtil.GetDuration(songs[0]).TotalSeconds > 15);
 
@@ -117,22 +120,77 @@ namespace LanviRo.Desktop.Forms.Tests
             }), "the Music view does not list the songs");
             int index = listed.IndexOf(listed.First(m => songs.Any(song => song.Id == m.Id)));
 
-            // A double click on the song in the Music view.
+            // A double click on a song in the Music view, then on the next one while the first
+            // plays: the queue and the player are on the second song at once.
             object libraryView = JobSteps.Field(library, "persistentLibraryView");
-            ViewMediaEventArgs click = new ViewMediaEventArgs(listed, new List<IMedia>(), index);
-            fixture.OnUi(() => typeof(LibraryViewBase).GetMethod("thumbnailViewer_OnViewMedia", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(libraryView, new object[] { libraryView, click }));
+            Action<int> doubleClick = i => fixture.OnUi(() => typeof(LibraryViewBase).GetMethod("thumbnailViewer_OnViewMedia", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(libraryView, new object[] { libraryView, new ViewMediaEventArgs(listed, new List<IMedia>(), i) }));
+            doubleClick(index);
             Assert.True(DesktopFixture.WaitFor(() => IsPlaying(queue, listed[index])), "the song does not play");
+            doubleClick(index + 1);
+            Assert.True(DesktopFixture.WaitFor(() => queue.CurrentIndex == index + 1), "the queue did not move to the second song");
+            Assert.Equal(listed[index + 1].Id, queue.Player.Media.Impl.Id);
+            Assert.True(DesktopFixture.WaitFor(() => IsPlaying(queue, listed[index + 1])), "the second song does not play");
 
             // Play/pause on the player bar (MediaPlayerController.TogglePlay), twice.
             queue.Player.TogglePlayPause();
-            Assert.Equal(PlayState.Paused, queue.Player.PlayState);
+            Assert.True(DesktopFixture.WaitFor(() => queue.Player.PlayState == PlayState.Paused), "the song does not pause");
             queue.Player.TogglePlayPause();
-            Assert.Equal(PlayState.Playing, queue.Player.PlayState);
+            Assert.True(DesktopFixture.WaitFor(() => queue.Player.PlayState == PlayState.Playing), "the song does not resume");
 
-            // Next released on the player bar (MediaPlayerController.OnNextUp).
+            // The slider dragged to the middle (MediaPlayerController.OnSeek).
+            double middle = queue.Player.Duration / 2;
+            queue.Player.Seek(middle);
+            Assert.True(DesktopFixture.WaitFor(() => queue.Player.Time >= middle, 2000), "the song does not go on from the middle");
+
+            // Next, then Previous, released on the player bar (MediaPlayerController.OnNextUp,
+            // OnPreviousUp): one song each.
             queue.Next();
-            Assert.True(DesktopFixture.WaitFor(() => IsPlaying(queue, listed[index + 1])), "the next song does not play");
+            Assert.Equal(index + 2, queue.CurrentIndex);
+            Assert.True(DesktopFixture.WaitFor(() => IsPlaying(queue, listed[index + 2])), "the next song does not play");
+            queue.Previous();
+            Assert.Equal(index + 1, queue.CurrentIndex);
+            Assert.True(DesktopFixture.WaitFor(() => IsPlaying(queue, listed[index + 1])), "the previous song does not play");
+        }
+
+        /// <summary>
+        /// Next on a queue that repeats goes from the last song to the first, or stays on the one
+        /// song repeated; a shuffled queue keeps the current song and plays every song once.
+        /// </summary>
+        [Fact]
+        public void NextRepeatsTheQueueOrTheSong_AndAShuffledQueuePlaysEachSongOnce()
+        {
+            ViewSteps.SelectNode(fixture, "librarymusicnodekey");
+            PlayQueue queue = ViewSteps.Queue(fixture);
+            string folder = fixture.NewFolder("queue");
+            List<IMedia> media = new[] { "One", "Two", "Three" }
+                .Select(title => (IMedia)new FileMedia(DesktopFixture.WriteMp3(folder, title + ".mp3", title, "A", "B"))).ToList();
+            queue.Shuffle = false;
+            queue.PlayNextOnEndOfPresentation = false;
+            queue.Load(media, folder, null);
+
+            queue.RepeatMode = RepeatMode.RepeatQueue;
+            queue.CurrentIndex = 2;
+            queue.Next();
+            Assert.Equal(0, queue.CurrentIndex);
+            queue.RepeatMode = RepeatMode.RepeatSingle;
+            queue.Next();
+            Assert.Equal(0, queue.CurrentIndex);
+
+            queue.RepeatMode = RepeatMode.NoRepeat;
+            queue.CurrentIndex = 1;
+            queue.Shuffle = true;
+            Assert.Equal(1, queue.CurrentIndex);
+            queue.Stop();
+            List<int> visited = new List<int>();
+            for (int i = 0; i < 3; i++)
+            {
+                queue.Next();
+                visited.Add(queue.CurrentIndex);
+            }
+            queue.Stop();
+            queue.Shuffle = false;
+            Assert.Equal(new[] { 0, 1, 2 }, visited.OrderBy(index => index));
         }
     }
 }

@@ -1,7 +1,4 @@
 using System;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinTree;
@@ -57,40 +54,9 @@ namespace LanviRo.Desktop.Forms.Tests
         {
             IWndProcMessageRelay main = (IWndProcMessageRelay)fixture.Kernel.Get<IMainFormView>();
             PlayQueue queue = fixture.Model.PlayQueue;
-            queue.Player.CreatePlayerDelegate = media => (IDTMediaPlayer)new MonoPlayer(
-                PlayerUtil.CreateMediaPlayer(media.Impl, MediaUtil.GetDuration(media.Impl).TotalSeconds, main)).GetTransparentProxy();
+            queue.Player.CreatePlayerDelegate = media =>
+                PlayerUtil.CreateMediaPlayer(media.Impl, MediaUtil.GetDuration(media.Impl).TotalSeconds, main);
             return queue;
-        }
-
-        /// <summary>
-        /// Passes every call on to the player. Mono's Marshal.ReleaseComObject refuses the managed
-        /// DirectShow stand-in, so the player's Dispose fails there once the graph is stopped; that
-        /// failure is let go, as Windows releases the graph.
-        /// </summary>
-        private sealed class MonoPlayer : RealProxy
-        {
-            private readonly IDTMediaPlayer player;
-
-            public MonoPlayer(IDTMediaPlayer player)
-                : base(typeof(IDTMediaPlayer))
-            {
-                this.player = player;
-            }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                IMethodCallMessage call = (IMethodCallMessage)message;
-                try
-                {
-                    return new ReturnMessage(call.MethodBase.Invoke(player, call.InArgs), null, 0, call.LogicalCallContext, call);
-                }
-                catch (TargetInvocationException e)
-                {
-                    if (call.MethodName == "Dispose" && e.InnerException is ArgumentException)
-                        return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
-                    return new ReturnMessage(e.InnerException, call);
-                }
-            }
         }
 
         public static UltraTree Tree(SidebarLibraryController controller)

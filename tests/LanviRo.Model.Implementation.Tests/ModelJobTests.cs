@@ -81,68 +81,6 @@ namespace LanviRo.Model.Implementation.Tests
             Assert.True(imported.All(noText.Match));
         }
 
-        [Fact]
-        public void PlayQueuePlaysInOrderShufflesAndRepeats()
-        {
-            PlayQueue queue = fixture.Model.PlayQueue;
-            List<string> opened = new List<string>();
-            List<FakePlayer> players = new List<FakePlayer>();
-            queue.Player.CreatePlayerDelegate = media =>
-            {
-                lock (opened)
-                {
-                    opened.Add(media.Impl.Title);
-                    players.Add(new FakePlayer(media.Impl.Location));
-                    return players[players.Count - 1];
-                }
-            };
-            string folder = fixture.NewFolder("queue");
-            List<IMedia> media = new List<IMedia>();
-            foreach (string title in new[] { "One", "Two", "Three" })
-                media.Add(new FileMedia(ModelFixture.WriteMp3(folder, title + ".mp3", title, "A", "B")));
-
-            queue.RepeatMode = RepeatMode.NoRepeat;
-            queue.Shuffle = false;
-            queue.PlayNextOnEndOfPresentation = true;
-            queue.Load(media, folder, null);
-            queue.CurrentIndex = 0;
-            Assert.True(ModelFixture.WaitFor(() => queue.Player.IsOpen));
-            // Each item that ends starts the next one, in list order.
-            for (int i = 1; i < 3; i++)
-            {
-                int index = i;
-                lock (opened) players[players.Count - 1].End();
-                Assert.True(ModelFixture.WaitFor(() => opened.Count == index + 1 && queue.Player.IsOpen));
-            }
-            Assert.Equal(new[] { "One", "Two", "Three" }, opened);
-
-            // Repeating the queue goes from the last item back to the first.
-            queue.RepeatMode = RepeatMode.RepeatQueue;
-            queue.Next();
-            Assert.Equal(0, queue.CurrentIndex);
-            // Repeating one item stays on it.
-            queue.RepeatMode = RepeatMode.RepeatSingle;
-            queue.Next();
-            Assert.Equal(0, queue.CurrentIndex);
-
-            // Shuffling keeps the current item current, and the shuffled order still holds every
-            // item once.
-            queue.RepeatMode = RepeatMode.NoRepeat;
-            queue.CurrentIndex = 1;
-            queue.Shuffle = true;
-            Assert.Equal(1, queue.CurrentIndex);
-            queue.Stop();
-            List<int> visited = new List<int>();
-            for (int i = 0; i < 3; i++)
-            {
-                queue.Next();
-                visited.Add(queue.CurrentIndex);
-            }
-            queue.Stop();
-            queue.Shuffle = false;
-            Assert.Equal(new[] { 0, 1, 2 }, visited.OrderBy(index => index));
-        }
-
         /// <summary>
         /// Names a new folder as the mass-storage device, lets the device model watch for it and
         /// makes the folder, with one song on it, appear; returns the device the model reports.
@@ -289,52 +227,6 @@ namespace LanviRo.Model.Implementation.Tests
                 }
                 command.ExecuteNonQuery();
             }
-        }
-
-        /// <summary>
-        /// A playback engine that plays nothing; End reports the end of the item.
-        /// </summary>
-        private sealed class FakePlayer : IDTMediaPlayer
-        {
-            private PlayState playState = PlayState.Stopped;
-
-            public FakePlayer(Uri mediaUri)
-            {
-                MediaUri = mediaUri;
-            }
-
-            public event EventHandler<PlayStateEventArgs> PlayStateChanged = (sender, e) => { };
-            public event EventHandler<MediaTimeEventArgs> MediaTimeChanged = (sender, e) => { };
-            public event EventHandler EndOfPresentation = (sender, e) => { };
-            public event EventHandler FullScreenLost = (sender, e) => { };
-
-            public Uri MediaUri { get; private set; }
-            public double Duration { get { return 60; } }
-            public double Time { get; private set; }
-            public PlayState PlayState { get { return playState; } }
-
-            public void End()
-            {
-                Time = Duration;
-                EndOfPresentation(this, EventArgs.Empty);
-            }
-
-            public void Play()
-            {
-                playState = PlayState.Playing;
-                PlayStateChanged(this, new PlayStateEventArgs(playState));
-            }
-
-            public void Pause() { playState = PlayState.Paused; }
-            public void Rewind() { }
-            public void FastForward() { }
-            public void Seek(double seekTime) { Time = seekTime; }
-            public void Reset() { }
-            public void SetVolume(int newVolume) { }
-            public void SetFullScreenMode(bool fullScreenMode) { }
-            public bool CanSeek() { return true; }
-            public bool CanSetFullScreen() { return false; }
-            public void Dispose() { playState = PlayState.Stopped; }
         }
     }
 }
