@@ -15,6 +15,7 @@ using LanviRo.Model.Implementation.Properties;
 using LanviRo.Publishing.Plugins;
 using Ninject.Core;
 using Solbenex.Components.Common;
+using LanviRo.Tests;
 using Xunit;
 
 // The model is one per process (DtModel.Instance), so the tests share it and run one at a time.
@@ -29,27 +30,14 @@ namespace LanviRo.Desktop.Forms.Tests
     /// DTInject.Kernel, and a user interface thread runs a message loop whose context is
     /// DTGlobals.Context (as DtApplication sets it). WinForms work goes through OnUi.
     /// </summary>
-    public sealed class DesktopFixture : IDisposable
+    public sealed class DesktopFixture : NewUserFixture, IDisposable
     {
         private readonly Thread uiThread;
         private Form host;
 
         public DesktopFixture()
+            : base("desktop", "Music", "Pictures", "Videos")
         {
-            Root = Path.Combine(Path.GetTempPath(), "desktop-" + Guid.NewGuid().ToString("N"));
-            string config = Path.Combine(Root, "config");
-            Directory.CreateDirectory(config);
-            Directory.CreateDirectory(Path.Combine(Root, "Music"));
-            Directory.CreateDirectory(Path.Combine(Root, "Pictures"));
-            Directory.CreateDirectory(Path.Combine(Root, "Videos"));
-            // The user's media folders, which become the first library folders.
-            File.WriteAllText(Path.Combine(config, "user-dirs.dirs"),
-                "XDG_MUSIC_DIR=\"" + Path.Combine(Root, "Music") + "\"\nXDG_PICTURES_DIR=\"" + Path.Combine(Root, "Pictures") +
-                "\"\nXDG_VIDEOS_DIR=\"" + Path.Combine(Root, "Videos") + "\"\n");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
-
-            Settings.Default.LoggedInUserId = Guid.NewGuid().ToString();
             Settings.Default.StartupCount = 0;
             Settings.Default.Save();
 
@@ -88,12 +76,6 @@ namespace LanviRo.Desktop.Forms.Tests
             }
         }
 
-        public string Root { get; private set; }
-
-        public IKernel Kernel { get; private set; }
-
-        public DtModel Model { get; private set; }
-
         /// <summary>
         /// The window the tests place views in (the main window's place).
         /// </summary>
@@ -130,57 +112,6 @@ namespace LanviRo.Desktop.Forms.Tests
             T result = default(T);
             OnUi(() => { result = function(); });
             return result;
-        }
-
-        /// <summary>
-        /// A new empty folder below the fixture's root.
-        /// </summary>
-        public string NewFolder(string name)
-        {
-            string folder = Path.Combine(Root, name + "-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            return folder;
-        }
-
-        /// <summary>
-        /// Writes a short MP3 (ten silent MPEG-1 layer III frames) tagged with title, artist and
-        /// album.
-        /// </summary>
-        public static string WriteMp3(string folder, string name, string title, string artist, string album)
-        {
-            string path = Path.Combine(folder, name);
-            byte[] frame = new byte[417];
-            frame[0] = 0xFF;
-            frame[1] = 0xFB;
-            frame[2] = 0x90;
-            using (FileStream stream = File.Create(path))
-            {
-                for (int i = 0; i < 10; i++)
-                    stream.Write(frame, 0, frame.Length);
-            }
-            using (TagLib.File file = TagLib.File.Create(path))
-            {
-                file.Tag.Title = title;
-                file.Tag.Performers = new[] { artist };
-                file.Tag.Album = album;
-                file.Save();
-            }
-            return path;
-        }
-
-        /// <summary>
-        /// Waits up to the timeout for the condition, looking every 100 ms.
-        /// </summary>
-        public static bool WaitFor(Func<bool> condition, int timeoutMilliseconds = 30000)
-        {
-            DateTime end = DateTime.Now.AddMilliseconds(timeoutMilliseconds);
-            while (!condition())
-            {
-                if (DateTime.Now > end)
-                    return false;
-                Thread.Sleep(100);
-            }
-            return true;
         }
 
         public void Dispose()

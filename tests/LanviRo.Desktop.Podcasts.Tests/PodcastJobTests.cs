@@ -173,7 +173,7 @@ namespace LanviRo.Desktop.Podcasts.Tests
             Assert.True(DesktopFixture.WaitFor(() => Episode(podcast).Status == MediaStatus.Downloaded));
             IPodcastMedia episode = Episode(podcast);
             string file = episode.Location.LocalPath;
-            Assert.Equal(LocalWebSite.Mp3().Length, new FileInfo(file).Length);
+            Assert.Equal(DesktopFixture.Mp3().Length, new FileInfo(file).Length);
 
             MethodInfo delete = controller.GetType().GetMethod("UndownloadPodcasts", BindingFlags.Static | BindingFlags.NonPublic);
             fixture.Host.BeginInvoke((MethodInvoker)(() => delete.Invoke(null, new object[] { new List<IMedia> { episode } })));

@@ -13,6 +13,7 @@ using LanviRo.Model.Interfaces;
 using LanviRo.Publishing.Plugins;
 using Ninject.Core;
 using Solbenex.Repository;
+using LanviRo.Tests;
 using Xunit;
 
 namespace LanviRo.Desktop.Forms.Tests
@@ -47,7 +48,7 @@ namespace LanviRo.Desktop.Forms.Tests
         {
             JobSteps.WaitForLibrary(fixture);
             byte[] song = File.ReadAllBytes(DesktopFixture.WriteMp3(fixture.NewFolder("web"), "clip.mp3", "Web song", "Band", "Web"));
-            using (LocalServer server = new LocalServer(request => song))
+            using (WebServer server = new WebServer(request => song))
             using (DialogHost dialogs = new DialogHost(fixture, typeof(ImportView)))
             {
                 TopMenuView menu = JobSteps.Menu(fixture);
@@ -55,7 +56,7 @@ namespace LanviRo.Desktop.Forms.Tests
                 ImportView view = dialogs.Dialog<ImportView>();
                 fixture.OnUi(() =>
                 {
-                    view.ImportLink = server.Root + "clip.mp3";
+                    view.ImportLink = server.BaseUri + "clip.mp3";
                     JobSteps.Call(view, "importButton_Click", null, EventArgs.Empty);
                 });
 
@@ -98,10 +99,10 @@ namespace LanviRo.Desktop.Forms.Tests
         {
             JobSteps.WaitForLibrary(fixture);
             IMedia picture = Library.AddFiles(new List<string> { DialogHost.WriteJpeg(fixture.NewFolder("send"), "party.jpg") }, null).Single();
-            using (LocalServer server = new LocalServer(request => Encoding.UTF8.GetBytes("Ann Lee <ann@example.com>\nbob@example.com\n")))
+            using (WebServer server = new WebServer(request => Encoding.UTF8.GetBytes("Ann Lee <ann@example.com>\nbob@example.com\n")))
             using (DialogHost dialogs = new DialogHost(fixture, typeof(SendView)))
             {
-                LanviRo.Model.Implementation.Properties.Settings.Default.GmailContactsAddress = server.Root + "contacts";
+                LanviRo.Model.Implementation.Properties.Settings.Default.GmailContactsAddress = server.BaseUri + "contacts";
                 fixture.OnUi(() =>
                 {
                     ISendMediaCommand send = fixture.Kernel.Get<ISendMediaCommand>();
@@ -144,11 +145,11 @@ namespace LanviRo.Desktop.Forms.Tests
         {
             JobSteps.WaitForLibrary(fixture);
             IMedia picture = Library.AddFiles(new List<string> { DialogHost.WriteJpeg(fixture.NewFolder("pictures"), "beach.jpg") }, null).Single();
-            using (LocalServer server = new LocalServer(request => Encoding.UTF8.GetBytes("token-7")))
+            using (WebServer server = new WebServer(request => Encoding.UTF8.GetBytes("token-7")))
             using (DialogHost dialogs = new DialogHost(fixture, typeof(PublishView)))
             {
-                PublishingSetting("FlickrSignInUri", server.Root + "signin");
-                PublishingSetting("FlickrUploadUri", server.Root + "upload");
+                PublishingSetting("FlickrSignInUri", server.BaseUri + "signin");
+                PublishingSetting("FlickrUploadUri", server.BaseUri + "upload");
                 fixture.OnUi(() => PublishController.PublishMedia(new PublishMediaItemsEventArgs(new List<IMedia> { picture }, PublishType.Flickr)));
                 PublishView view = dialogs.Dialog<PublishView>();
                 fixture.OnUi(() => JobSteps.Call(view, "actionButton_Click", null, EventArgs.Empty));

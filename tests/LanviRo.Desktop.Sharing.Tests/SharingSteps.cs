@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using LanviRo.Desktop.Forms;
 using LanviRo.Desktop.Interfaces;
@@ -16,56 +13,6 @@ using Solbenex.Components.Common;
 
 namespace LanviRo.Desktop.Forms.Tests
 {
-    /// <summary>
-    /// A web server on 127.0.0.1 that answers each request with the handler's reply and keeps
-    /// the requests' paths, Authorization headers and bodies.
-    /// </summary>
-    internal sealed class LocalServer : IDisposable
-    {
-        private readonly HttpListener listener = new HttpListener();
-
-        public LocalServer(Func<HttpListenerRequest, byte[]> reply)
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            listener.Prefixes.Add(Root);
-            listener.Start();
-            new Thread(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = listener.GetContext();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    lock (Requests)
-                        Requests.Add(context.Request.Url.AbsolutePath + " " + context.Request.Headers["Authorization"] + "\n" + body);
-                    byte[] answer = reply(context.Request);
-                    context.Response.ContentLength64 = answer.Length;
-                    context.Response.OutputStream.Write(answer, 0, answer.Length);
-                    context.Response.Close();
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public string Root { get; private set; }
-
-        public List<string> Requests { get; } = new List<string>();
-
-        public void Dispose()
-        {
-            listener.Close();
-        }
-    }
-
     /// <summary>
     /// Keeps the last dialog of each type the main view is asked to show, and shows those of the
     /// given types in windows of their own, as the main window's DialogManager does.

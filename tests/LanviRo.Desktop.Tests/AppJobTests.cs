@@ -1,7 +1,4 @@
 using System;
-using System.Net;
-using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 using System.Configuration;
 using System.Reflection;
@@ -14,6 +11,7 @@ using LanviRo.Desktop.Forms.Tests;
 using LanviRo.Desktop.Views;
 using LanviRo.Infrastructure;
 using LanviRo.Services;
+using LanviRo.Tests;
 using Ninject.Core;
 using Xunit;
 using Resources = LanviRo.Desktop.Forms.Properties.Resources;
@@ -37,13 +35,13 @@ namespace LanviRo.Desktop.Tests
         public void J37_CheckForUpdates_OffersTheServersVersionAndReportsAFailedDownload()
         {
             ContentContainer main = StartSteps.Started(fixture);
-            using (Server server = new Server())
+            using (WebServer server = new WebServer())
             {
-                server.Answer("/client/update_check.xml", "<update><upgrade_available>true</upgrade_available><upgrade_required>false</upgrade_required>" +
-                    "<update_notes_url>" + server.Url + "notes.html</update_notes_url><updater_url>" + server.Url + "setup.exe</updater_url>" +
+                server.Add("client/update_check.xml", "<update><upgrade_available>true</upgrade_available><upgrade_required>false</upgrade_required>" +
+                    "<update_notes_url>" + server.BaseUri + "notes.html</update_notes_url><updater_url>" + server.BaseUri + "setup.exe</updater_url>" +
                     "<update_version>99.1.0.0</update_version></update>");
                 // The web service's address, read from the WebServiceEndPoint app setting.
-                LanviRoClient.EndPoint = server.Url;
+                LanviRoClient.EndPoint = server.BaseUri;
                 ICheckForUpdateCommand check = fixture.OnUi(() => fixture.Kernel.Get<ICheckForUpdateCommand>());
                 Assert.True(DesktopFixture.WaitFor(() => check.Status != ExecutionStatus.Executing), "the start's update check did not end");
 
@@ -78,60 +76,6 @@ namespace LanviRo.Desktop.Tests
         private static Label Label(Control view, string name)
         {
             return (Label)JobSteps.Field(view, name);
-        }
-
-        /// <summary>
-        /// A web server on 127.0.0.1 that answers the paths given to it, and 404 to the rest.
-        /// </summary>
-        private sealed class Server : IDisposable
-        {
-            private readonly HttpListener listener = new HttpListener();
-            private readonly System.Collections.Generic.Dictionary<string, string> answers = new System.Collections.Generic.Dictionary<string, string>();
-
-            public Server()
-            {
-                int port = new Random().Next(20000, 60000);
-                Url = "http://127.0.0.1:" + port + "/";
-                listener.Prefixes.Add(Url);
-                listener.Start();
-                new Thread(Serve) { IsBackground = true }.Start();
-            }
-
-            public string Url { get; private set; }
-
-            public void Answer(string path, string body)
-            {
-                lock (answers)
-                    answers[path] = body;
-            }
-
-            private void Serve()
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = listener.GetContext();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-                    string body;
-                    lock (answers)
-                        answers.TryGetValue(context.Request.Url.AbsolutePath, out body);
-                    context.Response.StatusCode = body == null ? 404 : 200;
-                    byte[] bytes = Encoding.UTF8.GetBytes(body ?? string.Empty);
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    context.Response.Close();
-                }
-            }
-
-            public void Dispose()
-            {
-                listener.Close();
-            }
         }
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using Solbenex.Components.Common;
 using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
+using LanviRo.Tests;
 using Xunit;
 
 namespace LanviRo.Importers.Tests
@@ -41,13 +42,13 @@ namespace LanviRo.Importers.Tests
             new Random(1).NextBytes(video);
             using (WebServer server = new WebServer())
             {
-                server.Add("watch", "text/html; charset=utf-8", VideoPage(server.Root, "5", "18"));
+                server.Add("watch", "text/html; charset=utf-8", VideoPage(server.BaseUri, "5", "18"));
                 server.Add("video/18", "video/mp4", video);
 
-                IDownloadItem item = new YouTubeImporter().CreateDownloadItem(new Uri(server.Root + "watch"));
+                IDownloadItem item = new YouTubeImporter().CreateDownloadItem(new Uri(server.BaseUri + "watch"));
                 MediaDownload download = new MediaDownload(item, new PLImportInfo { ImportKind = ImportKind.GenericImport });
 
-                Assert.Equal(new Uri(server.Root + "video/18?x=1&y=2"), item.SourceUri);
+                Assert.Equal(new Uri(server.BaseUri + "video/18?x=1&y=2"), item.SourceUri);
                 Assert.Equal("Tom & Jerry_Part 1.mp4", item.Filename);
                 Assert.Equal(MediaDownloadResult.Succeeded, download.Execute());
                 string file = Path.Combine(item.Foldername, item.Filename);
@@ -64,9 +65,9 @@ namespace LanviRo.Importers.Tests
         {
             using (WebServer server = new WebServer())
             {
-                server.Add("watch", "text/html", VideoPage(server.Root, "43", "45"));
+                server.Add("watch", "text/html", VideoPage(server.BaseUri, "43", "45"));
 
-                Assert.Null(new YouTubeImporter().CreateDownloadItem(new Uri(server.Root + "watch")));
+                Assert.Null(new YouTubeImporter().CreateDownloadItem(new Uri(server.BaseUri + "watch")));
             }
         }
 
@@ -75,7 +76,7 @@ namespace LanviRo.Importers.Tests
         {
             using (WebServer server = new WebServer())
             {
-                HttpMediaItem item = new HttpMediaItem(new Uri(server.Root + "missing.mp3"), "missing.mp3", MediaType.Audio);
+                HttpMediaItem item = new HttpMediaItem(new Uri(server.BaseUri + "missing.mp3"), "missing.mp3", MediaType.Audio);
                 MediaDownload download = new MediaDownload(item, new PLImportInfo { ImportKind = ImportKind.GenericImport });
 
                 Assert.Equal(MediaDownloadResult.Failed, download.Execute());

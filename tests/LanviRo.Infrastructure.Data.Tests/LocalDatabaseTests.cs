@@ -1,8 +1,8 @@
 using System;
-using System.Data.Common;
 using System.Data.SqlServerCe;
 using System.IO;
 using LanviRo.Infrastructure.Data;
+using LanviRo.Tests;
 using Xunit;
 
 namespace LanviRo.Infrastructure.Data.Tests
@@ -25,33 +25,17 @@ namespace LanviRo.Infrastructure.Data.Tests
 			using (SqlCeConnection connection = new SqlCeConnection("Data Source=\"" + sdfPath + "\""))
 			{
 				connection.Open();
-				Execute(connection, "Create Table ApplicationSetting (AS_ID nvarchar(36) primary key, AS_Name nvarchar(100), AS_Value ntext, AS_Description ntext)");
-				Execute(connection, "Create Table dtUserDetail (DUD_DTUserID nvarchar(36), DUD_UserName nvarchar(100), DUD_Email nvarchar(100), DUD_Gender nchar(1), " +
+				Sql.Execute(connection, "Create Table ApplicationSetting (AS_ID nvarchar(36) primary key, AS_Name nvarchar(100), AS_Value ntext, AS_Description ntext)");
+				Sql.Execute(connection, "Create Table dtUserDetail (DUD_DTUserID nvarchar(36), DUD_UserName nvarchar(100), DUD_Email nvarchar(100), DUD_Gender nchar(1), " +
 					"DUD_Password nvarchar(100), DUD_Thumbnail image, DUD_ThumbnailUpdatedOn datetime, DUD_ThumbnailSourceID nvarchar(36), DUD_AudioPath ntext, " +
 					"DUD_VideoPath ntext, DUD_PhotoPath ntext, DUD_IsAutoDownloadContent bit, DUD_LanguageID nvarchar(36), DUD_ContentEmailNoticeInterval int)");
 				for (int i = 0; i < settings.Length; i += 2)
 				{
-					Execute(connection, "Insert Into ApplicationSetting (AS_ID, AS_Name, AS_Value) Values (@id, @id, @value)", "@id", settings[i], "@value", settings[i + 1]);
+					Sql.Execute(connection, "Insert Into ApplicationSetting (AS_ID, AS_Name, AS_Value) Values (@id, @id, @value)", "@id", settings[i], "@value", settings[i + 1]);
 				}
-				Execute(connection, "Insert Into dtUserDetail (DUD_DTUserID, DUD_AudioPath) Values (@user, @audio)", "@user", Guid.NewGuid().ToString(), "@audio", audioPath);
+				Sql.Execute(connection, "Insert Into dtUserDetail (DUD_DTUserID, DUD_AudioPath) Values (@user, @audio)", "@user", Guid.NewGuid().ToString(), "@audio", audioPath);
 			}
 			return folder;
-		}
-
-		private static void Execute(SqlCeConnection connection, string sql, params string[] parameters)
-		{
-			using (DbCommand command = connection.CreateCommand())
-			{
-				command.CommandText = sql;
-				for (int i = 0; i < parameters.Length; i += 2)
-				{
-					DbParameter parameter = command.CreateParameter();
-					parameter.ParameterName = parameters[i];
-					parameter.Value = parameters[i + 1];
-					command.Parameters.Add(parameter);
-				}
-				command.ExecuteNonQuery();
-			}
 		}
 
 		[Fact]

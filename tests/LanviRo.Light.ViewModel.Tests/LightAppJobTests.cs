@@ -1,14 +1,12 @@
 using System;
 using System.Configuration;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.Command;
 using LanviRo.Light.Command;
 using LanviRo.Model.Implementation;
 using Solbenex.Components.Common;
+using LanviRo.Tests;
 using Xunit;
 
 namespace LanviRo.Light.ViewModel.Tests
@@ -30,19 +28,10 @@ namespace LanviRo.Light.ViewModel.Tests
         [Fact]
         public void CheckForUpdatesOffersTheVersionTheUpdateServerAnnounces()
         {
-            int port = FreePort();
-            string site = "http://127.0.0.1:" + port + "/";
-            var listener = new HttpListener();
-            listener.Prefixes.Add(site);
-            listener.Start();
-            Task.Run(() =>
-            {
-                HttpListenerContext context = listener.GetContext();
-                byte[] body = Encoding.UTF8.GetBytes("<update><version>99.1.0.0</version><installer>" + site + "setup.exe</installer>"
-                    + "<release_notes>" + site + "notes.html</release_notes></update>");
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            });
+            var server = new WebServer();
+            string site = server.BaseUri;
+            server.Add("light.xml", null, "<update><version>99.1.0.0</version><installer>" + site + "setup.exe</installer>"
+                + "<release_notes>" + site + "notes.html</release_notes></update>");
             // The update server's address is the command assembly's user setting.
             var settings = (ApplicationSettingsBase)typeof(CheckForUpdateCommand).Assembly
                 .GetType("LanviRo.Light.Command.Properties.Settings").GetProperty("Default").GetValue(null, null);
@@ -55,7 +44,7 @@ namespace LanviRo.Light.ViewModel.Tests
             // The tray menu item runs a forced check (no parameter).
             viewModel.CheckUpgradeCommand.Execute(null);
             bool offered = LightSyncJobTests.PumpUntil(() => windowShown, 30000);
-            listener.Close();
+            server.Dispose();
 
             Assert.True(offered, "no upgrade window");
             Assert.Equal(string.Format(Properties.Resources.UpgradeDescription, "99.1.0.0"), viewModel.Description);
@@ -98,15 +87,6 @@ namespace LanviRo.Light.ViewModel.Tests
 
             Assert.True(reported, "the library was never reported ready");
             Assert.Null(error);
-        }
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
     }
 }

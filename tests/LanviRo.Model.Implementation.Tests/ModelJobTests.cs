@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
@@ -14,6 +13,7 @@ using Solbenex.Components.Common;
 using Solbenex.Components.DeviceAdapters;
 using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
+using LanviRo.Tests;
 using Xunit;
 using AdapterAudioEncoding = Solbenex.Components.DeviceAdapters.AudioEncoding;
 using AdapterFileFormat = Solbenex.Components.DeviceAdapters.FileFormat;
@@ -193,10 +193,10 @@ namespace LanviRo.Model.Implementation.Tests
             using (SqlCeConnection connection = new SqlCeConnection("Data Source=\"" + sdfPath + "\""))
             {
                 connection.Open();
-                Execute(connection, "Create Table ApplicationSetting (AS_ID nvarchar(36) primary key, AS_Name nvarchar(100), AS_Value ntext, AS_Description ntext)");
-                Execute(connection, "Create Table dtUserDetail (DUD_DTUserID nvarchar(36), DUD_AudioPath ntext, DUD_VideoPath ntext, DUD_PhotoPath ntext)");
-                Execute(connection, "Insert Into ApplicationSetting (AS_ID, AS_Name, AS_Value) Values (@id, 'YouTubeToken', 'old-token')", "@id", ApplicationSettingModel.YouTubeTokenId);
-                Execute(connection, "Insert Into ApplicationSetting (AS_ID, AS_Name, AS_Value) Values (@id, 'FlickrToken', 'old-flickr')", "@id", ApplicationSettingModel.FlickrTokenId);
+                Sql.Execute(connection, "Create Table ApplicationSetting (AS_ID nvarchar(36) primary key, AS_Name nvarchar(100), AS_Value ntext, AS_Description ntext)");
+                Sql.Execute(connection, "Create Table dtUserDetail (DUD_DTUserID nvarchar(36), DUD_AudioPath ntext, DUD_VideoPath ntext, DUD_PhotoPath ntext)");
+                Sql.Execute(connection, "Insert Into ApplicationSetting (AS_ID, AS_Name, AS_Value) Values (@id, 'YouTubeToken', 'old-token')", "@id", ApplicationSettingModel.YouTubeTokenId);
+                Sql.Execute(connection, "Insert Into ApplicationSetting (AS_ID, AS_Name, AS_Value) Values (@id, 'FlickrToken', 'old-flickr')", "@id", ApplicationSettingModel.FlickrTokenId);
             }
             IUserPreferencesModel prefs = fixture.Model.UserPreferences;
             prefs.YouTubeToken = null;
@@ -211,22 +211,6 @@ namespace LanviRo.Model.Implementation.Tests
             Assert.Equal("old-flickr", prefs.FlickrToken);
             // The second run found the migration done and brought nothing back.
             Assert.Null(prefs.YouTubeToken);
-        }
-
-        private static void Execute(DbConnection connection, string sql, params string[] parameters)
-        {
-            using (DbCommand command = connection.CreateCommand())
-            {
-                command.CommandText = sql;
-                for (int i = 0; i < parameters.Length; i += 2)
-                {
-                    DbParameter parameter = command.CreateParameter();
-                    parameter.ParameterName = parameters[i];
-                    parameter.Value = parameters[i + 1];
-                    command.Parameters.Add(parameter);
-                }
-                command.ExecuteNonQuery();
-            }
         }
     }
 }

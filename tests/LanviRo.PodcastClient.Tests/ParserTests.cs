@@ -5,6 +5,7 @@ using System.Text;
 using LanviRo.PodcastClient.Parser;
 using Solbenex.Components.Common;
 using Solbenex.PersistentMediaLibrary;
+using LanviRo.Tests;
 using Xunit;
 
 namespace LanviRo.PodcastClient.Tests
@@ -24,7 +25,7 @@ namespace LanviRo.PodcastClient.Tests
 		[Fact]
 		public void AtomFeedBecomesAPodcastWithItsMediaEntries()
 		{
-			using (FeedServer server = new FeedServer())
+			using (WebServer server = new WebServer())
 			{
 				DateTime before = ParserUtilities.Now();
 				IPodcastData podcast = PodcastDownloadService.DownloadPodcast(server.Add("talks.atom", Feeds.Atom(server.BaseUri)));
@@ -43,7 +44,7 @@ namespace LanviRo.PodcastClient.Tests
 		[Fact]
 		public void DocumentThatIsNoFeedIsNotSupported()
 		{
-			using (FeedServer server = new FeedServer())
+			using (WebServer server = new WebServer())
 			{
 				string page = server.Add("page.html", "<html><body>Not a feed</body></html>");
 

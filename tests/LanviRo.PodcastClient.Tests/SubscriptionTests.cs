@@ -5,6 +5,7 @@ using System.Linq;
 using LanviRo.PodcastClient.Parser;
 using Solbenex.Components.Common;
 using Solbenex.PersistentMediaLibrary;
+using LanviRo.Tests;
 using Xunit;
 
 namespace LanviRo.PodcastClient.Tests
@@ -18,7 +19,7 @@ namespace LanviRo.PodcastClient.Tests
 		private readonly string dbFolder = Path.Combine(Path.GetTempPath(), "podcastclient-" + Guid.NewGuid().ToString("N"));
 		private readonly PLSessionFactory sessionFactory;
 		private readonly SubscriptionManager manager;
-		private readonly FeedServer server = new FeedServer();
+		private readonly WebServer server = new WebServer();
 
 		public SubscriptionTests()
 		{

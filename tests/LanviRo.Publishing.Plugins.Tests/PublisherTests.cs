@@ -2,12 +2,12 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using LanviRo.Publishing.Plugins.Properties;
 using Ninject.Core;
 using Solbenex.Components.Common;
+using LanviRo.Tests;
 using Xunit;
 
 namespace LanviRo.Publishing.Plugins.Tests
@@ -17,11 +17,7 @@ namespace LanviRo.Publishing.Plugins.Tests
         [Fact]
         public async Task SignsInThenUploadsToTheSettingsAddressAndSkipsOtherMediaTypes()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string root = "http://127.0.0.1:" + port + "/";
+            string root = "http://127.0.0.1:" + WebServer.FreePort() + "/";
             Settings.Default.YouTubeSignInUri = root + "signin";
             Settings.Default.YouTubeUploadUri = root + "upload";
 

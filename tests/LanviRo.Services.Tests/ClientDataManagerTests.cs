@@ -1,9 +1,9 @@
 using System;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using LanviRo.Services.ClientData;
+using LanviRo.Tests;
 using Xunit;
 
 namespace LanviRo.Services.Tests
@@ -17,12 +17,7 @@ namespace LanviRo.Services.Tests
 		[Fact]
 		public void UpdateCheckGivesNullOnServerError()
 		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-
-			string prefix = "http://127.0.0.1:" + port + "/v1/";
+			string prefix = "http://127.0.0.1:" + WebServer.FreePort() + "/v1/";
 			using (HttpListener listener = new HttpListener())
 			{
 				listener.Prefixes.Add(prefix);

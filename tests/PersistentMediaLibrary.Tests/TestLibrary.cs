@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Solbenex.Components.Common;
 using Solbenex.PersistentMediaLibrary;
+using LanviRo.Tests;
 using Xunit;
 
 // The library serialises writers through one static lock and the iTunes XML path is static, so the
@@ -31,30 +32,9 @@ namespace PersistentMediaLibrary.Tests
 		public string DbFolder { get; private set; }
 		public PLSessionFactory SessionFactory { get; set; }
 
-		/// <summary>
-		/// Writes a short MP3 (ten silent MPEG-1 layer III frames, 128 kbit/s, 44.1 kHz) with
-		/// ID3v2 tags.
-		/// </summary>
 		public string WriteMp3(string name, string title, string artist, string album)
 		{
-			string path = Path.Combine(MediaFolder, name);
-			var frame = new byte[417];
-			frame[0] = 0xFF;
-			frame[1] = 0xFB;
-			frame[2] = 0x90;
-			using (var stream = File.Create(path))
-			{
-				for (int i = 0; i < 10; i++)
-					stream.Write(frame, 0, frame.Length);
-			}
-			using (TagLib.File file = TagLib.File.Create(path))
-			{
-				file.Tag.Title = title;
-				file.Tag.Performers = new[] { artist };
-				file.Tag.Album = album;
-				file.Save();
-			}
-			return path;
+			return TestHelpers.WriteMp3(MediaFolder, name, title, artist, album);
 		}
 
 		/// <summary>

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using Solbenex.Components.Common;
+using LanviRo.Tests;
 using Xunit;
 
 namespace Solbenex.Components.DeviceAdapters.Tests

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Solbenex.Components.Device;
+using LanviRo.Tests;
 using Xunit;
 
 namespace Solbenex.Components.DeviceUtilities.Tests

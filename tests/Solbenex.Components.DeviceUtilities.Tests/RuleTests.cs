@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using Solbenex.Components.Common;
 using Solbenex.Components.Device;
+using LanviRo.Tests;
 using Xunit;
 
 namespace Solbenex.Components.DeviceUtilities.Tests

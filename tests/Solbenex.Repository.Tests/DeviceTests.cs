@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Solbenex.Components.Common;
+using LanviRo.Tests;
 using Xunit;
 
 namespace Solbenex.Repository.Tests
@@ -35,11 +36,11 @@ namespace Solbenex.Repository.Tests
 		[Fact]
 		public void StickOpensAsADeviceRepositoryListingItsMedia()
 		{
-			TestEnvironment.WriteMp3(Path.Combine(stick.Folder, "music", "band", "record", "tune.mp3"), "Tune", "band", "record");
+			TestHelpers.WriteMp3(Path.Combine(stick.Folder, "music", "band", "record"), "tune.mp3", "Tune", "band", "record");
 
 			ProxyMediaRepository repository = OpenStick();
 
-			TestEnvironment.WaitFor(() => repository.Media.Any());
+			Assert.True(TestHelpers.WaitFor(() => repository.Media.Any()), "timed out");
 			IMedia tune = repository.Media.Single();
 			Assert.Equal("tune.mp3", tune.FileName);
 			Assert.Equal(MediaType.Audio, tune.Type);

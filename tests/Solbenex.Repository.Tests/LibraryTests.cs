@@ -1,12 +1,30 @@
 using System;
 using System.Linq;
+using System.Text;
 using Solbenex.Components.Common;
+using LanviRo.Tests;
 using Xunit;
 
 namespace Solbenex.Repository.Tests
 {
 	public class LibraryTests
 	{
+		/// <summary>
+		/// An RSS feed with one audio episode per title, each enclosure on the serving host.
+		/// </summary>
+		private static string Rss(string host, params string[] titles)
+		{
+			StringBuilder items = new StringBuilder();
+			foreach (string title in titles)
+			{
+				items.Append("<item><title>" + title + "</title><pubDate>Mon, 09 Jun 2003 04:00:00 GMT</pubDate>" +
+					"<enclosure url=\"" + host + title + ".mp3\" length=\"1000\" type=\"audio/mpeg\"/></item>");
+			}
+			return "<?xml version=\"1.0\" encoding=\"utf-8\"?><rss version=\"2.0\"><channel>" +
+				"<title>Local Show</title><link>" + host + "show</link><description>A local show</description>" +
+				items + "</channel></rss>";
+		}
+
 		[Fact]
 		public void MediaImportedFromTheMusicFolderCarryTheirTags()
 		{
@@ -28,16 +46,16 @@ namespace Solbenex.Repository.Tests
 		[Fact]
 		public void PodcastUpdateAddsTheFeedsNewEpisodes()
 		{
-			using (FeedServer server = new FeedServer())
+			using (WebServer server = new WebServer())
 			using (TestLibrary library = new TestLibrary())
 			{
 				PersistentLibraryRepository repository = library.Open();
-				Uri feed = new Uri(server.Add("show.rss", FeedServer.Rss(server.BaseUri, "first")));
+				Uri feed = new Uri(server.Add("show.rss", Rss(server.BaseUri, "first")));
 				Assert.Equal(SubscriptionStatus.Successful, repository.Subscribe(feed));
 				IPodcast podcast = library.CreatedPlaylists.OfType<IPodcast>().Single();
 				Assert.Equal(new[] { "first" }, podcast.Select(episode => episode.Title).ToArray());
 
-				server.Add("show.rss", FeedServer.Rss(server.BaseUri, "first", "second"));
+				server.Add("show.rss", Rss(server.BaseUri, "first", "second"));
 				Assert.True(repository.UpdateSubscription(podcast, true));
 
 				IPodcast updated = repository.GetSubscriptionByEpisode(podcast.First());

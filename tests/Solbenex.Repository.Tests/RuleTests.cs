@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Solbenex.Components.Common;
 using Solbenex.Components.Device;
+using LanviRo.Tests;
 using Xunit;
 
 namespace Solbenex.Repository.Tests
@@ -14,7 +15,7 @@ namespace Solbenex.Repository.Tests
 
 		private FileMedia Song(string name, uint track, uint trackCount)
 		{
-			string path = TestEnvironment.WriteMp3(Path.Combine(folder, name), "Song", "Band", "Record");
+			string path = TestHelpers.WriteMp3(folder, name, "Song", "Band", "Record");
 			using (TagLib.File file = TagLib.File.Create(path))
 			{
 				file.Tag.Track = track;
@@ -69,7 +70,7 @@ namespace Solbenex.Repository.Tests
 		{
 			using (TestStick stick = new TestStick())
 			{
-				TestEnvironment.WriteMp3(Path.Combine(stick.Folder, "music", "a.mp3"), "A", "Band", "Record");
+				TestHelpers.WriteMp3(Path.Combine(stick.Folder, "music"), "a.mp3", "A", "Band", "Record");
 				IFolder root = MSCDevice.GetReadyDevices().Single(device => device.Drive.TrimEnd('/') == stick.Folder).GetStorages().Single().RootFolder;
 				DeviceMedia song = new DeviceMedia(root.GetFolder("music").GetFile("a.mp3"), null);
 

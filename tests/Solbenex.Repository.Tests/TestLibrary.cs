@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Solbenex.PersistentMediaLibrary;
+using LanviRo.Tests;
 
 namespace Solbenex.Repository.Tests
 {
@@ -37,7 +38,7 @@ namespace Solbenex.Repository.Tests
 
 		public string WriteMp3(string name, string title, string artist, string album)
 		{
-			return TestEnvironment.WriteMp3(Path.Combine(MusicFolder, name), title, artist, album);
+			return TestHelpers.WriteMp3(MusicFolder, name, title, artist, album);
 		}
 
 		public void Dispose()

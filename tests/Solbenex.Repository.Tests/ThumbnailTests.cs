@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using Solbenex.Components.Common;
 using Solbenex.PersistentMediaLibrary;
+using LanviRo.Tests;
 using Xunit;
 
 namespace Solbenex.Repository.Tests
@@ -45,7 +46,7 @@ namespace Solbenex.Repository.Tests
 		[Fact]
 		public void SongWithoutArtworkShowsTheDefaultPicture()
 		{
-			FileMedia song = new FileMedia(TestEnvironment.WriteMp3(Path.Combine(folder, "song.mp3"), "Song", "Band", "Record"));
+			FileMedia song = new FileMedia(TestHelpers.WriteMp3(folder, "song.mp3", "Song", "Band", "Record"));
 
 			Thumbnail thumbnail = Thumbnailer.Instance.GetThumbnail(song, null);
 

@@ -6,6 +6,7 @@ using Solbenex.Components.Common;
 using Solbenex.Components.DeviceAdapters;
 using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
+using LanviRo.Tests;
 using Xunit;
 using AudioEncoding = Solbenex.Components.DeviceAdapters.AudioEncoding;
 using FileFormat = Solbenex.Components.DeviceAdapters.FileFormat;
@@ -85,28 +86,11 @@ namespace Solbenex.SyncEngine.Tests
         public ProxyMediaRepository Device { get; private set; }
 
         /// <summary>
-        /// Writes a short MP3 (ten silent MPEG-1 layer III frames) with tags into the music folder
-        /// and adds it to the library.
+        /// Writes a short MP3 with tags into the music folder and adds it to the library.
         /// </summary>
         public IMedia AddSong(string name, string title)
         {
-            string path = Path.Combine(MusicFolder, name);
-            byte[] frame = new byte[417];
-            frame[0] = 0xFF;
-            frame[1] = 0xFB;
-            frame[2] = 0x90;
-            using (FileStream stream = File.Create(path))
-            {
-                for (int i = 0; i < 10; i++)
-                    stream.Write(frame, 0, frame.Length);
-            }
-            using (TagLib.File file = TagLib.File.Create(path))
-            {
-                file.Tag.Title = title;
-                file.Tag.Performers = new[] { "band" };
-                file.Tag.Album = "record";
-                file.Save();
-            }
+            string path = TestHelpers.WriteMp3(MusicFolder, name, title, "band", "record");
             return Library.AddFiles(new[] { path }, null).Single();
         }
 

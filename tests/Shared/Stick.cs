@@ -7,7 +7,7 @@ using Xunit;
 // The stick is named by a process-wide environment variable, so the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace Solbenex.Components.DeviceAdapters.Tests
+namespace LanviRo.Tests
 {
     /// <summary>
     /// A USB stick made by "Acme": a temporary folder that the mass-storage classes find as a
@@ -25,6 +25,11 @@ namespace Solbenex.Components.DeviceAdapters.Tests
             Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", Folder);
             Environment.SetEnvironmentVariable("LANVIRO_MSC_VENDOR", "Acme");
             Device = MSCDevice.GetReadyDevices().Single(d => d.Drive.TrimEnd('/', '\\') == Folder);
+        }
+
+        public IFolder Root
+        {
+            get { return Device.GetStorages().Single().RootFolder; }
         }
 
         public void Dispose()
