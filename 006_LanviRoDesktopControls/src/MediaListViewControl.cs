@@ -112,7 +112,19 @@ namespace LanviRo.Desktop.Controls
             {
                 var item = e.Item as MediaListViewItem;
                 if (ThumbnailRenderer != null && item != null && item.Media != null)
+                {
+                    // The item shows its media's default picture until the thumbnail made in the
+                    // background replaces it.
+                    if (item.Thumbnail == null)
+                        item.Thumbnail = item.Media.GetThumbnail((thumbnail, media) => BeginInvoke((MethodInvoker)delegate
+                        {
+                            if (item.Thumbnail != null)
+                                item.Thumbnail.Dispose();
+                            item.Thumbnail = thumbnail;
+                            Invalidate();
+                        }));
                     ThumbnailRenderer.Draw(e, MediaItemMouseOverButton, TileSize, false);
+                }
                 else
                     e.DrawDefault = true;
             }

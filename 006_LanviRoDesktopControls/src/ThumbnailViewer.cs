@@ -82,6 +82,8 @@ namespace LanviRo.Desktop.Controls
 
             TileImageListSize(new Size(100, 100));
             ViewMode = ListViewMode.Thumbnail;
+            // The library views draw their tiles with it; the other views set their own.
+            ThumbnailRenderer = new MediaThumbnailRenderer();
         }
 
         public event EventHandler<ListViewSortingChangedEventArgs> ListViewSortingChanged

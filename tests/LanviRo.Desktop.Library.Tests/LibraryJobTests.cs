@@ -123,6 +123,9 @@ namespace LanviRo.Desktop.Forms.Tests
             PersistentLibraryController library = ShowMusic();
 
             Assert.True(DesktopFixture.WaitFor(() => Shown(library).Contains("Blue river") && Shown(library).Contains("Red desert")), "the songs are not shown");
+            // The thumbnail view draws each tile with its media's picture.
+            var rows = (ListView)JobSteps.Field(JobSteps.Field(JobSteps.Field(library, "persistentLibraryView"), "thumbnailViewer"), "mediaListView");
+            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => ((MediaListViewItem)rows.Items[0]).Thumbnail != null)), "the tiles are not drawn");
             fixture.OnUi(() => ((IPersistentLibraryView)JobSteps.Field(library, "persistentLibraryView")).SearchText = "river");
 
             Assert.True(DesktopFixture.WaitFor(() => Shown(library).Contains("Blue river") && !Shown(library).Contains("Red desert")), "the search shows other songs");
