@@ -19,6 +19,9 @@ namespace Solbenex.Repository
         string Filename { get; set; }
         MediaType Type { get; set; }
         IMedia Media { get; set; }
+        // In PLImportInfo's order: Mono binds a grid to an empty list by these properties and to a
+        // filled one by its first item's.
+        string DisplayName { get; }
         /// <summary>
         /// CurrentDownload and TotalDownload hold the transferred and expected amounts of the
         /// download.
@@ -27,6 +30,5 @@ namespace Solbenex.Repository
         long TotalDownload { get; set; }
 
         string ProgressInfo { get; }
-        string DisplayName { get; }
     }
 }

@@ -205,7 +205,8 @@ namespace LanviRo.Desktop.Podcasts.Tests
             fixture.OnUi(() => JobSteps.Click(menu, "activitiesMenuItem"));
             var grid = (DataGridView)JobSteps.Field(JobSteps.Field(fixture.Kernel.Get<ActivityController>(), "activityView"), "dataGridView");
             Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => grid.Rows.Cast<DataGridViewRow>()
-                .Any(r => ((IImportInfo)r.DataBoundItem).Uri == episode && Equals(r.Cells["ProgressPercentage"].Value, 100)))));
+                .Any(r => ((IImportInfo)r.DataBoundItem).Uri == episode && Equals(r.Cells["ProgressPercentage"].Value, 100) &&
+                    Equals(r.Cells["ActivityName"].Value, "News.mp3")))));
         }
     }
 }
