@@ -72,16 +72,17 @@ namespace LanviRo.Model.Implementation
         {
             PlaylistCollection playlists = mediaLibrary.GetPlaylists();
 
-            // For video, an empty playlist selection means the whole library: every non-podcast
-            // video plus the video items of every user playlist, with the source marked as the
-            // entire library.
-            if (mediaType == MediaType.Video && syncSetting.SyncedPlayLists.Count <= 0)
+            // An empty selection (for music: no playlist, artist, genre or album) means the whole
+            // library: every non-podcast item of the type plus its items of every user playlist,
+            // with the source marked as the entire library.
+            if (syncSetting.SyncedPlayLists.Count <= 0 && (mediaType != MediaType.Audio ||
+                syncSetting.SyncedArtists.Count + syncSetting.SyncedGenres.Count + syncSetting.SyncedAlbums.Count <= 0))
             {
-                // All videos.
+                // All media of the type.
                 var filters = new List<Predicate<IMedia>>
                                   {media => (mediaType == MediaType.Asset || media.Type == mediaType) && !(media is IPodcastMedia)};
-                IList<IMedia> allVideos = mediaLibrary.GetFilteredMedia(filters, null, null);
-                syncSource.AddIfExists(allVideos);
+                IList<IMedia> allMedia = mediaLibrary.GetFilteredMedia(filters, null, null);
+                syncSource.AddIfExists(allMedia);
 
                 // All user playlists.
                 foreach(IPlaylist playlist in playlists)

@@ -20,10 +20,11 @@ namespace Solbenex.Repository
         
         public override string Id
         {
-	        // The id is the lower-cased full path, a dot, then the creation ticks, so the same
-	        // path with a different creation date gives a different id. A file at /DCIM/A.JPG
-	        // created at 5 ticks gives "/dcim/a.jpg.5".
-	        get { return ProxyDatabase.ToLowerASCII(mDeviceFile.FullPath) + "." + CreationDate.Ticks; }
+	        // The id is the full path as the device names it (DeviceRepository.GetMedia finds the
+	        // file again by it), a dot, then the creation ticks, so the same path with a different
+	        // creation date gives a different id. A file at /DCIM/A.JPG created at 5 ticks gives
+	        // "/DCIM/A.JPG.5".
+	        get { return mDeviceFile.FullPath + "." + CreationDate.Ticks; }
         }
 
         /// <summary>

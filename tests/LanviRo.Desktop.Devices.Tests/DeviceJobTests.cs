@@ -10,6 +10,7 @@ using LanviRo.Desktop.Forms.Properties;
 using LanviRo.Desktop.Views;
 using LanviRo.Desktop.Interfaces;
 using LanviRo.Model.Interfaces;
+using Solbenex.Components.Common;
 using Solbenex.Repository;
 using Xunit;
 
@@ -84,7 +85,8 @@ namespace LanviRo.Desktop.Forms.Tests
         }
 
         /// <summary>
-        /// The stick's sync page with music on and only the playlists given ticked.
+        /// The stick's sync page with music on and only the playlists given ticked, or "All music"
+        /// when none is given.
         /// </summary>
         private SyncDeviceView ShowSyncPageWithPlaylists(params IPlaylist[] ticked)
         {
@@ -96,7 +98,7 @@ namespace LanviRo.Desktop.Forms.Tests
             fixture.OnUi(() =>
             {
                 page.MusicSettingEnabled = true;
-                page.SyncAllMusic = false;
+                page.SyncAllMusic = ticked.Length == 0;
                 view.CheckMusicPlaylists(ticked.Select(p => p.Id).ToList());
             });
             return page;
@@ -124,6 +126,26 @@ namespace LanviRo.Desktop.Forms.Tests
         }
 
         [Fact]
+        public void J15_SecondSyncRemovesTheSongThatLeftThePlaylist()
+        {
+            string songs = fixture.NewFolder("trip");
+            IList<IMedia> added = DeviceSteps.AddToLibrary(fixture, DesktopFixture.WriteMp3(songs, "alpha.mp3", "Alpha", "Artist One", "First Album"),
+                DesktopFixture.WriteMp3(songs, "bravo.mp3", "Bravo", "Artist One", "First Album"),
+                DesktopFixture.WriteMp3(songs, "charlie.mp3", "Charlie", "Artist One", "First Album"));
+            IPlaylist playlist = DeviceSteps.NewPlaylist(fixture, "Road trip", added.Where(media => media.Title != "Charlie").ToList());
+            string folder;
+            Connect(out folder);
+            ShowSyncPageWithPlaylists(playlist);
+            PressSync();
+            DeviceSteps.Fill(fixture, playlist, added.Where(media => media.Title != "Alpha").ToList());
+
+            string result = PressSync();
+            Assert.Equal(new[] { "bravo.mp3", "charlie.mp3" }, SongsOn(folder).OrderBy(name => name));
+            Assert.DoesNotContain(stick.MediaRepository.Media, media => media.Title == "Alpha");
+            Assert.Equal(Resources.SuccessfullySynced, result);
+        }
+
+        [Fact]
         public void J16_OnlyTheTickedPlaylistSyncs()
         {
             string songs = fixture.NewFolder("j16");
@@ -141,6 +163,21 @@ namespace LanviRo.Desktop.Forms.Tests
             Assert.Equal(new[] { chosen.Id }, stick.SyncSettings.AudioSetting.SyncedPlayLists.Select(p => p.Id));
         }
     
+        [Fact]
+        public void J16_AllMusicCopiesEverySongOfTheLibrary()
+        {
+            string songs = fixture.NewFolder("all");
+            DeviceSteps.AddToLibrary(fixture, DesktopFixture.WriteMp3(songs, "first.mp3", "First", "All Artist", "All Album"),
+                DesktopFixture.WriteMp3(songs, "second.mp3", "Second", "All Artist", "All Album"));
+            string folder;
+            Connect(out folder);
+            ShowSyncPageWithPlaylists();
+
+            PressSync();
+            IEnumerable<IMedia> library = fixture.Model.MediaLibrary.GetFilteredMedia(new Predicate<IMedia>[] { media => media.Type == MediaType.Audio && File.Exists(media.Location.LocalPath) }, null, null);
+            Assert.Equal(library.Select(media => Path.GetFileName(media.Location.LocalPath)).OrderBy(name => name), SongsOn(folder).OrderBy(name => name));
+        }
+
         [Fact]
         public void J17_SongsDroppedOnTheSticksNodeAreCopiedToIt()
         {

@@ -194,10 +194,18 @@ namespace LanviRo.Desktop.Forms.Tests
         public static IPlaylist NewPlaylist(DesktopFixture fixture, string name, IList<IMedia> songs)
         {
             IPlaylist playlist = fixture.Model.MediaLibrary.CreatePlaylist(name, MediaCollectionType.Playlist);
+            Fill(fixture, playlist, songs);
+            return playlist;
+        }
+
+        /// <summary>
+        /// The playlist holds the songs in place of its own.
+        /// </summary>
+        public static void Fill(DesktopFixture fixture, IPlaylist playlist, IList<IMedia> songs)
+        {
             playlist.Media = new List<IMedia>(songs);
             fixture.Model.MediaLibrary.UpdatePlaylist(playlist);
-            Assert.True(DesktopFixture.WaitFor(() => fixture.Model.MediaLibrary.GetPlaylist(playlist.Id).Media.Count == songs.Count), "the playlist was not filled");
-            return playlist;
+            Assert.True(DesktopFixture.WaitFor(() => fixture.Model.MediaLibrary.GetPlaylist(playlist.Id).Media.Select(media => media.Id).SequenceEqual(songs.Select(media => media.Id))), "the playlist was not filled");
         }
 
         /// <summary>
