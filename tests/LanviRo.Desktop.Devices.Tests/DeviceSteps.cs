@@ -15,19 +15,16 @@ using LanviRo.Desktop.Views;
 using LanviRo.Model.Interfaces;
 using Ninject.Core;
 using Solbenex.Components.Common;
-using Solbenex.Components.DeviceAdapters;
 using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
 using Xunit;
-using AdapterAudioEncoding = Solbenex.Components.DeviceAdapters.AudioEncoding;
-using AdapterFileFormat = Solbenex.Components.DeviceAdapters.FileFormat;
 
 namespace LanviRo.Desktop.Forms.Tests
 {
     /// <summary>
     /// Steps the device job tests share: the main view with its sidebar, library sidebar and
     /// device sidebar loaded as ContentContainer's staged start loads them (once), a folder that
-    /// appears as a USB player (LANVIRO_MSC_FOLDER) with its device profile, songs in the library,
+    /// appears as a USB stick (LANVIRO_MSC_FOLDER) that the shipped generic profile takes, songs in the library,
     /// and a drop on a sidebar node.
     /// </summary>
     internal static class DeviceSteps
@@ -65,7 +62,6 @@ namespace LanviRo.Desktop.Forms.Tests
             {
                 if (started)
                     return;
-                WriteAdapter();
                 JobSteps.WaitForLibrary(fixture);
                 fixture.Model.UserPreferences.DontSyncOnAppStart = true;
                 fixture.Model.UserPreferences.SaveAndNotifyIfDirty();
@@ -92,34 +88,6 @@ namespace LanviRo.Desktop.Forms.Tests
                 fixture.Kernel.Get<IDeviceModel>().LoadConnectedDevices();
                 started = true;
             }
-        }
-
-        /// <summary>
-        /// The device profile in the adapters folder: songs go to music/artist/album as MP3.
-        /// </summary>
-        private static void WriteAdapter()
-        {
-            AudioEncodeProfile mp3 = new AudioEncodeProfile
-            {
-                Id = "mp3",
-                FileFormat = AdapterFileFormat.Mpg,
-                AudioSettings = new AudioEncodeSettings { Encoding = AdapterAudioEncoding.Mp3, Bitrate = new Bitrate { Default = 128000 } },
-            };
-            AdapterSerializer.Serialize(Path.Combine(CommonFunctions.GetAdaptersPath(), "acme.xml"), new Adapter
-            {
-                Guid = "5d0d6c3e-64f4-4a8e-9a3c-2f1b6f0e7c11",
-                Name = "Acme Player",
-                Type = DeviceType.MediaPlayer,
-                Identifiers = new[] { new Identifier { Manufacturer = "Acme", Protocol = Protocol.Msc, ProtocolSpecified = true } },
-                MusicFolder = new MusicFolder { Value = "music", MusicSubfolder = MusicSubfolder.ArtistAlbum, MusicSubfolderSpecified = true },
-                ImageFolder = new ImageFolder { Value = "Pictures" },
-                VideoFolder = new MediaFolder { Value = "Video" },
-                SearchWhitelist = new string[0],
-                SearchBlacklist = new string[0],
-                EncodeProfiles = new EncodeProfile[] { mp3 },
-                DefaultAudioEncodeProfile = mp3.Id,
-                AudioDecoders = new[] { new AudioDecoder { FileFormats = new[] { AdapterFileFormat.Mpg }, Audio = new AudioCapabilities { Encodings = new[] { AdapterAudioEncoding.Mp3 } } } },
-            });
         }
 
         /// <summary>

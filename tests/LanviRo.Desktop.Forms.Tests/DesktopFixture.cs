@@ -53,9 +53,6 @@ namespace LanviRo.Desktop.Forms.Tests
             Settings.Default.StartupCount = 0;
             Settings.Default.Save();
 
-            // The device profiles folder the program ships beside its assemblies.
-            Directory.CreateDirectory(CommonFunctions.GetAdaptersPath());
-
             // Program.SetupCulture: the theme looks its values up in 008's resources.
             ThemeManager.Instance.FallbackResourceManager = LanviRo.Desktop.Forms.Properties.Resources.ResourceManager;
             ThemeManager.Instance.Culture = Thread.CurrentThread.CurrentUICulture;

@@ -16,21 +16,16 @@ namespace LanviRo.Desktop.Forms.Tests
 {
     /// <summary>
     /// The AirSync app of a phone: a listener on 127.0.0.1 at the app's port that answers the DNTP
-    /// requests and signs in the passcode "1234" with the token "secret". The adapters folder holds
-    /// the phone's profile, the generic profile and a brand-wide profile for "Acme" phones.
+    /// requests and signs in the passcode "1234" with the token "secret"; the shipped Wi-Fi phone
+    /// profile takes it. The adapters folder also holds a brand-wide profile for "Acme" phones.
     /// </summary>
     public sealed class PhoneApp : IDisposable
     {
-        private static readonly string[] Profiles = { "patphones.xml", "generic.xml", "acmephones.xml" };
-
         private readonly HttpListener listener = new HttpListener();
 
         public PhoneApp()
         {
-            WriteAdapter("patphones.xml", "0b7c1f7e-2a43-4c55-9d0e-6f3a8e21c4d2", "Pat Phones AirSync", null, false, DeviceType.MediaPlayer,
-                new Identifier { Manufacturer = "Pat Phones" });
-            WriteAdapter("generic.xml", "abe6aa53-1e79-480c-9e75-335ea590239d", "Generic device", null, true, DeviceType.Generic);
-            WriteAdapter("acmephones.xml", "7c1d2e3f-4a5b-4c6d-8e9f-0a1b2c3d4e5f", "Acme phone", "Acme", true, DeviceType.Phone);
+            WriteBrandAdapter();
             // The port is the app's own; another test process may hold it for a while.
             listener.Prefixes.Add("http://127.0.0.1:" + DntpDeviceManager.DefaultPort + "/");
             Assert.True(DesktopFixture.WaitFor(() =>
@@ -48,7 +43,10 @@ namespace LanviRo.Desktop.Forms.Tests
             new Thread(Serve) { IsBackground = true }.Start();
         }
 
-        private static void WriteAdapter(string file, string guid, string name, string brand, bool isClass, DeviceType type, params Identifier[] identifiers)
+        /// <summary>
+        /// A brand-wide phone profile (no identifiers, so only a user's choice binds it).
+        /// </summary>
+        private static void WriteBrandAdapter()
         {
             AudioEncodeProfile mp3 = new AudioEncodeProfile
             {
@@ -56,14 +54,14 @@ namespace LanviRo.Desktop.Forms.Tests
                 FileFormat = AdapterFileFormat.Mpg,
                 AudioSettings = new AudioEncodeSettings { Encoding = AdapterAudioEncoding.Mp3, Bitrate = new Bitrate { Default = 128000 } },
             };
-            AdapterSerializer.Serialize(Path.Combine(CommonFunctions.GetAdaptersPath(), file), new Adapter
+            AdapterSerializer.Serialize(Path.Combine(CommonFunctions.GetAdaptersPath(), "acmephones.xml"), new Adapter
             {
-                Guid = guid,
-                Name = name,
-                Brand = brand,
-                IsClass = isClass,
-                Type = type,
-                Identifiers = identifiers,
+                Guid = "7c1d2e3f-4a5b-4c6d-8e9f-0a1b2c3d4e5f",
+                Name = "Acme phone",
+                Brand = "Acme",
+                IsClass = true,
+                Type = DeviceType.Phone,
+                Identifiers = new Identifier[0],
                 MusicFolder = new MusicFolder { Value = "Music" },
                 ImageFolder = new ImageFolder { Value = "Pictures" },
                 VideoFolder = new MediaFolder { Value = "Video" },
@@ -116,8 +114,7 @@ namespace LanviRo.Desktop.Forms.Tests
 
         public void Dispose()
         {
-            foreach (string profile in Profiles)
-                File.Delete(Path.Combine(CommonFunctions.GetAdaptersPath(), profile));
+            File.Delete(Path.Combine(CommonFunctions.GetAdaptersPath(), "acmephones.xml"));
             listener.Close();
         }
     }

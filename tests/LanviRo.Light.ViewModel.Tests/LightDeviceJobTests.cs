@@ -13,11 +13,8 @@ using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using Solbenex.Components.Common;
 using Solbenex.Components.Device;
-using Solbenex.Components.DeviceAdapters;
 using Solbenex.Repository;
 using Xunit;
-using AdapterAudioEncoding = Solbenex.Components.DeviceAdapters.AudioEncoding;
-using AdapterFileFormat = Solbenex.Components.DeviceAdapters.FileFormat;
 
 namespace LanviRo.Light.ViewModel.Tests
 {
@@ -46,33 +43,6 @@ namespace LanviRo.Light.ViewModel.Tests
                 }
             }
             new Thread(Serve) { IsBackground = true }.Start();
-            // The phone's profile in the adapters folder: songs go to Music as MP3.
-            AudioEncodeProfile mp3 = new AudioEncodeProfile
-            {
-                Id = "mp3",
-                FileFormat = AdapterFileFormat.Mpg,
-                AudioSettings = new AudioEncodeSettings { Encoding = AdapterAudioEncoding.Mp3, Bitrate = new Bitrate { Default = 128000 } },
-            };
-            AdapterSerializer.Serialize(AdapterPath, new Adapter
-            {
-                Guid = "0b7c1f7e-2a43-4c55-9d0e-6f3a8e21c4d2",
-                Name = "Pat Phones AirSync",
-                Type = DeviceType.MediaPlayer,
-                Identifiers = new[] { new Identifier { Manufacturer = "Pat Phones" } },
-                MusicFolder = new MusicFolder { Value = "Music" },
-                ImageFolder = new ImageFolder { Value = "Pictures" },
-                VideoFolder = new MediaFolder { Value = "Video" },
-                SearchWhitelist = new string[0],
-                SearchBlacklist = new string[0],
-                EncodeProfiles = new EncodeProfile[] { mp3 },
-                DefaultAudioEncodeProfile = mp3.Id,
-                AudioDecoders = new[] { new AudioDecoder { FileFormats = new[] { AdapterFileFormat.Mpg }, Audio = new AudioCapabilities { Encodings = new[] { AdapterAudioEncoding.Mp3 } } } },
-            });
-        }
-
-        private static string AdapterPath
-        {
-            get { return Path.Combine(CommonFunctions.GetAdaptersPath(), "patphones.xml"); }
         }
 
         private void Serve()
@@ -122,7 +92,6 @@ namespace LanviRo.Light.ViewModel.Tests
 
         public void Dispose()
         {
-            File.Delete(AdapterPath);
             listener.Close();
         }
     }
@@ -193,8 +162,8 @@ namespace LanviRo.Light.ViewModel.Tests
             new ShowAirSyncConnectCommand(ip => offered = ip).Execute(null);
 
             Assert.True(enabled);
-            // Listed under its profile's name until it is paired.
-            Assert.Equal("Pat Phones AirSync", phone.Name);
+            // Listed under the name of the shipped Wi-Fi phone profile until it is paired.
+            Assert.Equal("Wi-Fi phone", phone.Name);
             Assert.False(phone.IsAuthenticated);
             Assert.Equal("127.0.0.1", offered);
         }

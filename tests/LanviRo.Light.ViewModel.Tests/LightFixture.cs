@@ -8,12 +8,9 @@ using LanviRo.Model.Implementation.Properties;
 using LanviRo.Model.Interfaces;
 using Ninject.Core;
 using Solbenex.Components.Common;
-using Solbenex.Components.DeviceAdapters;
 using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
 using Xunit;
-using AdapterAudioEncoding = Solbenex.Components.DeviceAdapters.AudioEncoding;
-using AdapterFileFormat = Solbenex.Components.DeviceAdapters.FileFormat;
 
 // The model is one per process (DtModel.Instance), so the tests share it and run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -44,7 +41,6 @@ namespace LanviRo.Light.ViewModel.Tests
             Settings.Default.StartupCount = 0;
             Settings.Default.Save();
 
-            WriteStickAdapter();
             DTInject.Kernel = new StandardKernel(new ModelModule(), new CommonModule());
             Model = DtModel.Instance;
             // The library's first load, as the Light program's database updater runs it at launch.
@@ -60,38 +56,6 @@ namespace LanviRo.Light.ViewModel.Tests
             string folder = Path.Combine(Root, name + "-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
-        }
-
-        /// <summary>
-        /// The device profile the program finds, in its adapters folder, for the stick: songs go to
-        /// music/artist/album as MP3, pictures are found in pictures (folder names in lower case, as
-        /// the device catalog keeps paths: a FAT stick ignores case).
-        /// </summary>
-        private static void WriteStickAdapter()
-        {
-            string adapters = CommonFunctions.GetAdaptersPath();
-            Directory.CreateDirectory(adapters);
-            AudioEncodeProfile mp3 = new AudioEncodeProfile
-            {
-                Id = "mp3",
-                FileFormat = AdapterFileFormat.Mpg,
-                AudioSettings = new AudioEncodeSettings { Encoding = AdapterAudioEncoding.Mp3, Bitrate = new Bitrate { Default = 128000 } },
-            };
-            AdapterSerializer.Serialize(Path.Combine(adapters, "acme.xml"), new Adapter
-            {
-                Guid = "5d0d6c3e-64f4-4a8e-9a3c-2f1b6f0e7c11",
-                Name = "Acme Player",
-                Type = DeviceType.MediaPlayer,
-                Identifiers = new[] { new Identifier { Manufacturer = "Acme", Protocol = Protocol.Msc, ProtocolSpecified = true } },
-                MusicFolder = new MusicFolder { Value = "music", MusicSubfolder = MusicSubfolder.ArtistAlbum, MusicSubfolderSpecified = true },
-                ImageFolder = new ImageFolder { Value = "pictures" },
-                VideoFolder = new MediaFolder { Value = "Video" },
-                SearchWhitelist = new string[0],
-                SearchBlacklist = new string[0],
-                EncodeProfiles = new EncodeProfile[] { mp3 },
-                DefaultAudioEncodeProfile = mp3.Id,
-                AudioDecoders = new[] { new AudioDecoder { FileFormats = new[] { AdapterFileFormat.Mpg }, Audio = new AudioCapabilities { Encodings = new[] { AdapterAudioEncoding.Mp3 } } } },
-            });
         }
 
         /// <summary>
@@ -169,7 +133,6 @@ namespace LanviRo.Light.ViewModel.Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", null);
-            File.Delete(Path.Combine(CommonFunctions.GetAdaptersPath(), "acme.xml"));
             Model.User.PrepareModelForShutdown();
             Model.User.ShutdownModel();
             Model.Dispose();

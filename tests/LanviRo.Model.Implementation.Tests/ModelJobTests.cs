@@ -11,12 +11,9 @@ using LanviRo.Model.Interfaces;
 using Ninject.Core;
 using Ninject.Core.Parameters;
 using Solbenex.Components.Common;
-using Solbenex.Components.DeviceAdapters;
 using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
 using Xunit;
-using AdapterAudioEncoding = Solbenex.Components.DeviceAdapters.AudioEncoding;
-using AdapterFileFormat = Solbenex.Components.DeviceAdapters.FileFormat;
 
 namespace LanviRo.Model.Implementation.Tests
 {
@@ -152,30 +149,6 @@ namespace LanviRo.Model.Implementation.Tests
             Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", folder);
             Environment.SetEnvironmentVariable("LANVIRO_MSC_VENDOR", "Acme");
             Environment.SetEnvironmentVariable("LANVIRO_MSC_PRODUCT", "Acme Player");
-            // The device profile the program finds for the player in its adapters folder.
-            string adapters = CommonFunctions.GetAdaptersPath();
-            Directory.CreateDirectory(adapters);
-            AudioEncodeProfile mp3 = new AudioEncodeProfile
-            {
-                Id = "mp3",
-                FileFormat = AdapterFileFormat.Mpg,
-                AudioSettings = new AudioEncodeSettings { Encoding = AdapterAudioEncoding.Mp3, Bitrate = new Bitrate { Default = 128000 } },
-            };
-            AdapterSerializer.Serialize(Path.Combine(adapters, "acme.xml"), new Adapter
-            {
-                Guid = "5d0d6c3e-64f4-4a8e-9a3c-2f1b6f0e7c11",
-                Name = "Acme Player",
-                Type = DeviceType.MediaPlayer,
-                Identifiers = new[] { new Identifier { Manufacturer = "Acme", Protocol = Protocol.Msc, ProtocolSpecified = true } },
-                MusicFolder = new MusicFolder { Value = "music", MusicSubfolder = MusicSubfolder.ArtistAlbum, MusicSubfolderSpecified = true },
-                ImageFolder = new ImageFolder { Value = "Pictures" },
-                VideoFolder = new MediaFolder { Value = "Video" },
-                SearchWhitelist = new string[0],
-                SearchBlacklist = new string[0],
-                EncodeProfiles = new EncodeProfile[] { mp3 },
-                DefaultAudioEncodeProfile = mp3.Id,
-                AudioDecoders = new[] { new AudioDecoder { FileFormats = new[] { AdapterFileFormat.Mpg }, Audio = new AudioCapabilities { Encodings = new[] { AdapterAudioEncoding.Mp3 } } } },
-            });
             IDeviceModel devices = fixture.Kernel.Get<IDeviceModel>();
             List<IDevice> arrived = new List<IDevice>();
             devices.DeviceArrived += (sender, e) => { lock (arrived) arrived.Add(e.Device); };

@@ -29,7 +29,7 @@ namespace Solbenex.Repository.Tests
 			List<IMediaRepository> arrived = new List<IMediaRepository>();
 			manager.ArrivedEvent += arrived.Add;
 			manager.AnnounceConnectedRepositories();
-			return arrived.OfType<ProxyMediaRepository>().Single(repository => repository.Name == "Acme Player");
+			return arrived.OfType<ProxyMediaRepository>().Single(repository => repository.Name == "Generic device");
 		}
 
 		[Fact]

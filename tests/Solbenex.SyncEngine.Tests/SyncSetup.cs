@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Solbenex.Components.Common;
-using Solbenex.Components.DeviceAdapters;
 using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
 using Xunit;
-using AudioEncoding = Solbenex.Components.DeviceAdapters.AudioEncoding;
-using FileFormat = Solbenex.Components.DeviceAdapters.FileFormat;
 
 // The program's data folders and the stick's folder are process-wide, so the tests run one at a
 // time.
@@ -18,9 +15,9 @@ namespace Solbenex.SyncEngine.Tests
 {
     /// <summary>
     /// A library over a music folder and a USB music player (a folder the mass-storage classes find
-    /// as a removable drive, LANVIRO_MSC_FOLDER, with its device profile: music under
-    /// "music/artist/album", no encode profiles, so songs go over as they are), all in a temp
-    /// folder, and the folder the sync databases are kept in.
+    /// as a removable drive, LANVIRO_MSC_FOLDER, which takes the shipped generic device profile:
+    /// music under "music/artist/album"), all in a temp folder, and the folder the sync databases
+    /// are kept in.
     /// </summary>
     internal sealed class SyncSetup : IDisposable, IPLChangeListener, ILoadingStatus
     {
@@ -57,22 +54,6 @@ namespace Solbenex.SyncEngine.Tests
             Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", StickFolder);
             Environment.SetEnvironmentVariable("LANVIRO_MSC_VENDOR", "Acme");
             Environment.SetEnvironmentVariable("LANVIRO_MSC_PRODUCT", "Acme Player");
-            string adapters = CommonFunctions.GetAdaptersPath();
-            Directory.CreateDirectory(adapters);
-            AdapterSerializer.Serialize(Path.Combine(adapters, "acme.xml"), new Adapter
-            {
-                Guid = Guid.NewGuid().ToString(),
-                Name = "Acme Player",
-                Type = DeviceType.MediaPlayer,
-                Identifiers = new[] { new Identifier { Manufacturer = "Acme", Protocol = Protocol.Msc, ProtocolSpecified = true } },
-                MusicFolder = new MusicFolder { Value = "music", MusicSubfolder = MusicSubfolder.ArtistAlbum, MusicSubfolderSpecified = true },
-                ImageFolder = new ImageFolder { Value = "Pictures" },
-                VideoFolder = new MediaFolder { Value = "Video" },
-                SearchWhitelist = new string[0],
-                SearchBlacklist = new string[0],
-                EncodeProfiles = new EncodeProfile[0],
-                AudioDecoders = new[] { new AudioDecoder { FileFormats = new[] { FileFormat.Mpg }, Audio = new AudioCapabilities { Encodings = new[] { AudioEncoding.Mp3 } } } },
-            });
 
             Library = new PersistentLibraryRepository("user-" + Guid.NewGuid().ToString("N"), this, this,
                 new PLRepositoryCreateInfo { MusicPath = MusicFolder }, new UpgradeDbController());
@@ -137,7 +118,7 @@ namespace Solbenex.SyncEngine.Tests
             List<IMediaRepository> arrived = new List<IMediaRepository>();
             manager.ArrivedEvent += arrived.Add;
             manager.AnnounceConnectedRepositories();
-            Device = arrived.OfType<ProxyMediaRepository>().Single(repository => repository.Name == "Acme Player");
+            Device = arrived.OfType<ProxyMediaRepository>().Single(repository => repository.Name == "Generic device");
             return Device;
         }
 
@@ -169,7 +150,6 @@ namespace Solbenex.SyncEngine.Tests
             Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", null);
             Environment.SetEnvironmentVariable("LANVIRO_MSC_VENDOR", null);
             Environment.SetEnvironmentVariable("LANVIRO_MSC_PRODUCT", null);
-            File.Delete(Path.Combine(CommonFunctions.GetAdaptersPath(), "acme.xml"));
         }
 
         void IPLChangeListener.CreatedMedia(IMedia media) { }
