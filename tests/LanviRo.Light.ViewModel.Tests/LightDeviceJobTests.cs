@@ -142,14 +142,15 @@ namespace LanviRo.Light.ViewModel.Tests
         }
 
         /// <summary>
-        /// Runs the test thread's dispatcher, as the window's would, until done holds.
+        /// Runs the test thread's dispatcher, as the window's would, until done holds (posting at the
+        /// view models' priority, as LightSyncJobTests.PumpUntil does).
         /// </summary>
         private static bool PumpUntil(Func<bool> done)
         {
             return LightFixture.WaitFor(() =>
             {
                 var frame = new DispatcherFrame();
-                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => frame.Continue = false));
+                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => frame.Continue = false));
                 Dispatcher.PushFrame(frame);
                 return done();
             });

@@ -30,7 +30,10 @@ namespace LanviRo.Light.ViewModel.Tests
         /// <summary>
         /// Runs the test thread's dispatcher, where the view models post what the engine threads
         /// report, until the condition holds. It runs without pause, as an idle window's dispatcher
-        /// does: the steps take the engine's results only from when their post has run.
+        /// does: the steps take the engine's results only from when their post has run. Its own
+        /// post has the view models' priority: Mono's dispatcher marks which priorities hold posts
+        /// under a lock per priority, so a post of another thread at another priority can go unmarked
+        /// and never run.
         /// </summary>
         internal static bool PumpUntil(Func<bool> condition, int timeoutMilliseconds = 60000)
         {
@@ -40,7 +43,7 @@ namespace LanviRo.Light.ViewModel.Tests
                 if (DateTime.Now > end)
                     return false;
                 var frame = new DispatcherFrame();
-                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => frame.Continue = false));
+                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => frame.Continue = false));
                 Dispatcher.PushFrame(frame);
             }
             return true;
