@@ -194,8 +194,8 @@ namespace LanviRo.Light.ViewModel.Tests
             new ShowAirSyncConnectCommand(ip => offered = ip).Execute(null);
 
             Assert.True(enabled);
-            // Listed under its profile's name until it is paired.
-            Assert.Equal("Pat Phones AirSync", phone.Name);
+            // Listed under the name the phone app gives.
+            Assert.Equal("Pat's Phone", phone.Name);
             Assert.False(phone.IsAuthenticated);
             Assert.Equal("127.0.0.1", offered);
         }
@@ -239,16 +239,21 @@ namespace LanviRo.Light.ViewModel.Tests
         }
 
         [Fact]
-        public void WrongPasscodeShowsTheInvalidPasscodeMessage()
+        public void PhoneConnectedByAddressIsAskedForItsPasscodeAndAWrongOneShowsTheInvalidPasscodeMessage()
         {
             IDevice phone = ConnectPhone();
             if (phone.IsAuthenticated)
                 phone.DeAuthenticate();
+            // The device window's check for its passcode page (DeviceViewModel.IsDntp and
+            // RequiresAuth; that view model keeps WPF images, so Mono can't load it).
+            bool passcodePageDue = phone.Application == ApplicationProtocol.Airsync && !phone.IsAuthenticated;
             var viewModel = new AirSyncAuthViewModel(phone, Dispatcher.CurrentDispatcher);
 
             viewModel.StartAuthCommand.Execute("9999");
             Assert.True(PumpUntil(() => !viewModel.IsAuthenticating));
 
+            Assert.Equal("Pat's Phone", phone.Name);
+            Assert.True(passcodePageDue);
             Assert.True(viewModel.DisplayError);
             Assert.Equal(Properties.Resources.AuthMessageInvalidPasscode, viewModel.AuthMessage);
             Assert.False(phone.IsAuthenticated);

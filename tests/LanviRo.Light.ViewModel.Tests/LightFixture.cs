@@ -109,7 +109,8 @@ namespace LanviRo.Light.ViewModel.Tests
             Environment.SetEnvironmentVariable("LANVIRO_MSC_VENDOR", "Acme");
             Environment.SetEnvironmentVariable("LANVIRO_MSC_PRODUCT", "Acme Player");
             List<IDevice> arrived = new List<IDevice>();
-            EventHandler<DeviceEventArgs> onArrived = (sender, e) => { lock (arrived) arrived.Add(e.Device); };
+            // Only the stick's arrival: the phone of the Wi-Fi tests may be announced again meanwhile.
+            EventHandler<DeviceEventArgs> onArrived = (sender, e) => { if (e.Device.Application == ApplicationProtocol.Msc) lock (arrived) arrived.Add(e.Device); };
             Model.DeviceManager.DeviceArrived += onArrived;
             Model.DeviceManager.LoadConnectedDevices();
             Directory.Move(staging, folder);

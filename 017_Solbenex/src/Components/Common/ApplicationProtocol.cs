@@ -27,10 +27,11 @@ namespace Solbenex.Components.Common
 		Nokia = 6,
 		Cona = Nokia,
 
-		// The desktop's name for the Wi-Fi phone app's protocol, which DntpDevice reports.
+		// The names the desktop, the repository and Light give the Wi-Fi phone app's protocol,
+		// which DntpDevice reports.
 		SDTv2 = LanviRoNetworkTransfer,
 
-		Airsync = 8,
+		Airsync = LanviRoNetworkTransfer,
 		AirSync = Airsync,
 
 		Ftp = 9,
