@@ -111,14 +111,15 @@ namespace LanviRo.Light.ViewModel.Tests
         }
 
         /// <summary>
-        /// Runs the test thread's dispatcher, as the window's would, until done holds.
+        /// Runs the test thread's dispatcher, as the window's would, until done holds (posting at the
+        /// view models' priority, as LightSyncJobTests.PumpUntil does).
         /// </summary>
         private static bool PumpUntil(Func<bool> done)
         {
             return LightFixture.WaitFor(() =>
             {
                 var frame = new DispatcherFrame();
-                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => frame.Continue = false));
+                Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => frame.Continue = false));
                 Dispatcher.PushFrame(frame);
                 return done();
             });
@@ -162,8 +163,8 @@ namespace LanviRo.Light.ViewModel.Tests
             new ShowAirSyncConnectCommand(ip => offered = ip).Execute(null);
 
             Assert.True(enabled);
-            // Listed under the name of the shipped Wi-Fi phone profile until it is paired.
-            Assert.Equal("Wi-Fi phone", phone.Name);
+            // Listed under the name the phone app gives.
+            Assert.Equal("Pat's Phone", phone.Name);
             Assert.False(phone.IsAuthenticated);
             Assert.Equal("127.0.0.1", offered);
         }
@@ -207,16 +208,21 @@ namespace LanviRo.Light.ViewModel.Tests
         }
 
         [Fact]
-        public void WrongPasscodeShowsTheInvalidPasscodeMessage()
+        public void PhoneConnectedByAddressIsAskedForItsPasscodeAndAWrongOneShowsTheInvalidPasscodeMessage()
         {
             IDevice phone = ConnectPhone();
             if (phone.IsAuthenticated)
                 phone.DeAuthenticate();
+            // The device window's check for its passcode page (DeviceViewModel.IsDntp and
+            // RequiresAuth; that view model keeps WPF images, so Mono can't load it).
+            bool passcodePageDue = phone.Application == ApplicationProtocol.Airsync && !phone.IsAuthenticated;
             var viewModel = new AirSyncAuthViewModel(phone, Dispatcher.CurrentDispatcher);
 
             viewModel.StartAuthCommand.Execute("9999");
             Assert.True(PumpUntil(() => !viewModel.IsAuthenticating));
 
+            Assert.Equal("Pat's Phone", phone.Name);
+            Assert.True(passcodePageDue);
             Assert.True(viewModel.DisplayError);
             Assert.Equal(Properties.Resources.AuthMessageInvalidPasscode, viewModel.AuthMessage);
             Assert.False(phone.IsAuthenticated);
