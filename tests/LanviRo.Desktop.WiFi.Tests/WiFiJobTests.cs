@@ -13,6 +13,7 @@ using LanviRo.Desktop.Views;
 using LanviRo.Model.Interfaces;
 using Ninject.Core;
 using Solbenex.Components.Common;
+using LanviRo.Tests;
 using Xunit;
 using Resources = LanviRo.Desktop.Forms.Properties.Resources;
 
@@ -23,7 +24,7 @@ namespace LanviRo.Desktop.Forms.Tests
     /// device pages down to the phone app listening on 127.0.0.1.
     /// </summary>
     [Collection("Desktop")]
-    public class WiFiJobTests : IClassFixture<PhoneApp>
+    public class WiFiJobTests : IClassFixture<BrandProfile>, IClassFixture<PhoneApp>
     {
         private const string PhoneId = "127.0.0.1";
 
@@ -31,7 +32,7 @@ namespace LanviRo.Desktop.Forms.Tests
 
         private readonly DesktopFixture fixture;
 
-        public WiFiJobTests(DesktopFixture fixture, PhoneApp phone)
+        public WiFiJobTests(DesktopFixture fixture, BrandProfile brand, PhoneApp phone)
         {
             this.fixture = fixture;
         }

@@ -2,9 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Security.Cryptography;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
@@ -14,88 +11,11 @@ using LanviRo.Model.Interfaces;
 using Solbenex.Components.Common;
 using Solbenex.Components.Device;
 using Solbenex.Repository;
+using LanviRo.Tests;
 using Xunit;
 
 namespace LanviRo.Light.ViewModel.Tests
 {
-    /// <summary>
-    /// The AirSync app of a phone: a listener on 127.0.0.1 at the app's port that answers the DNTP
-    /// requests, signs in the passcode "1234" with the token "secret", and holds one song.
-    /// </summary>
-    public sealed class PhoneApp : IDisposable
-    {
-        private HttpListener listener;
-
-        public PhoneApp()
-        {
-            // The port is the app's own: another test process may hold it for a while.
-            for (DateTime end = DateTime.Now.AddMinutes(3); listener == null; Thread.Sleep(500))
-            {
-                try
-                {
-                    listener = new HttpListener();
-                    listener.Prefixes.Add("http://127.0.0.1:" + DntpDeviceManager.DefaultPort + "/");
-                    listener.Start();
-                }
-                catch (Exception e) when ((e is SocketException || e is HttpListenerException) && DateTime.Now < end)
-                {
-                    listener = null;
-                }
-            }
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        private void Serve()
-        {
-            string passcode = Convert.ToBase64String(SHA1.Create().ComputeHash(Encoding.ASCII.GetBytes("1234")));
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                string path = context.Request.Url.AbsolutePath;
-                string name = context.Request.QueryString["name"];
-                int status = 200;
-                string body = "";
-                if (path == "/device/getprops")
-                    body = "<Properties><Property Name=\"DeviceName\" Value=\"Pat's Phone\"/><Property Name=\"Manufacturer\" Value=\"Pat Phones\"/><Property Name=\"SerialNumber\" Value=\"P1\"/></Properties>";
-                else if (path == "/auth/login")
-                    body = context.Request.QueryString["password"] == passcode ? "secret" : null;
-                else if (path == "/auth/validate")
-                    body = context.Request.QueryString["token"] == "secret" ? "" : null;
-                else if (path == "/device/getprop")
-                    body = name == "TotalCapacity" ? "1000" : name == "FreeCapacity" ? "400" : "";
-                else if (path == "/fs/list")
-                    body = "<dir name=\"/\"><dir name=\"Music/\"><file name=\"song.mp3\" size=\"4\" mod=\"1262304000\"/></dir></dir>";
-                else if (path == "/device/ping")
-                    body = "<Ping/>";
-                else
-                    body = null;
-                if (body == null)
-                {
-                    status = path.StartsWith("/auth/") ? 403 : 404;
-                    body = "";
-                }
-                byte[] bytes = Encoding.UTF8.GetBytes(body);
-                context.Response.StatusCode = status;
-                context.Response.ContentLength64 = bytes.Length;
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-        }
-
-        public void Dispose()
-        {
-            listener.Close();
-        }
-    }
-
     /// <summary>
     /// Light's device jobs (connect, scan, pair, unpair, device options, sync and import pages),
     /// each through the view model or command the window or tray menu binds, on the real model.
@@ -108,6 +28,8 @@ namespace LanviRo.Light.ViewModel.Tests
         public LightDeviceJobTests(LightFixture fixture, PhoneApp phone)
         {
             this.fixture = fixture;
+            // The phone holds one song.
+            phone.Music["song.mp3"] = null;
         }
 
         /// <summary>

@@ -24,7 +24,10 @@ namespace LanviRo.Tests
         {
         }
 
-        public PhoneApp(Func<short> port)
+        /// <summary>
+        /// At the port that port gives (not public: a class fixture has one public constructor).
+        /// </summary>
+        internal PhoneApp(Func<short> port)
             : base(() => port(), null)
         {
         }

@@ -11,26 +11,9 @@ namespace Solbenex.Repository.Tests
 	public class DeviceTests : IDisposable
 	{
 		private readonly TestStick stick = new TestStick();
-		private MediaRepositoryManager manager;
-
 		public void Dispose()
 		{
-			if (manager != null)
-				manager.Dispose();
 			stick.Dispose();
-		}
-
-		/// <summary>
-		/// Announces the connected devices and gives the repository of the stick, as the program
-		/// shows it: through the proxy that keeps the device database.
-		/// </summary>
-		private ProxyMediaRepository OpenStick()
-		{
-			manager = new MediaRepositoryManager(true, false, false, false);
-			List<IMediaRepository> arrived = new List<IMediaRepository>();
-			manager.ArrivedEvent += arrived.Add;
-			manager.AnnounceConnectedRepositories();
-			return arrived.OfType<ProxyMediaRepository>().Single(repository => repository.Name == "Generic device");
 		}
 
 		[Fact]
@@ -38,7 +21,7 @@ namespace Solbenex.Repository.Tests
 		{
 			TestHelpers.WriteMp3(Path.Combine(stick.Folder, "music", "band", "record"), "tune.mp3", "Tune", "band", "record");
 
-			ProxyMediaRepository repository = OpenStick();
+			ProxyMediaRepository repository = stick.Open();
 
 			Assert.True(TestHelpers.WaitFor(() => repository.Media.Any()), "timed out");
 			IMedia tune = repository.Media.Single();
@@ -54,7 +37,7 @@ namespace Solbenex.Repository.Tests
 			{
 				library.WriteMp3("song.mp3", "Song", "singer", "album");
 				IMedia song = library.Open().Media.Single();
-				ProxyMediaRepository repository = OpenStick();
+				ProxyMediaRepository repository = stick.Open();
 
 				IMedia copy = Utilities.InsertMediaSansTranscode(song, repository, null);
 

@@ -26,13 +26,14 @@ namespace Solbenex.Repository.Tests
 		public readonly System.Collections.Generic.List<IPlaylist> CreatedPlaylists = new System.Collections.Generic.List<IPlaylist>();
 
 		/// <summary>
-		/// Opens the library and scans the music folder.
+		/// Opens the library and, where scan holds, scans the music folder.
 		/// </summary>
-		public PersistentLibraryRepository Open()
+		public PersistentLibraryRepository Open(bool scan = true)
 		{
 			Repository = new PersistentLibraryRepository("user-" + Guid.NewGuid().ToString("N"), this, this,
 				new PLRepositoryCreateInfo { MusicPath = MusicFolder }, new UpgradeDbController());
-			Repository.UpdateDatabase(null, null);
+			if (scan)
+				Repository.UpdateDatabase(null, null);
 			return Repository;
 		}
 

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Solbenex.Repository.Tests
 {
@@ -11,6 +13,7 @@ namespace Solbenex.Repository.Tests
 	internal sealed class TestStick : IDisposable
 	{
 		public readonly string Folder;
+		private MediaRepositoryManager manager;
 
 		public TestStick()
 		{
@@ -20,8 +23,23 @@ namespace Solbenex.Repository.Tests
 			Environment.SetEnvironmentVariable("LANVIRO_MSC_PRODUCT", "Acme Player");
 		}
 
+		/// <summary>
+		/// Announces the connected devices and gives the repository of the stick, as the program
+		/// shows it: through the proxy that keeps the device database.
+		/// </summary>
+		public ProxyMediaRepository Open()
+		{
+			manager = new MediaRepositoryManager(true, false, false, false);
+			List<IMediaRepository> arrived = new List<IMediaRepository>();
+			manager.ArrivedEvent += arrived.Add;
+			manager.AnnounceConnectedRepositories();
+			return arrived.OfType<ProxyMediaRepository>().Single(repository => repository.Name == "Generic device");
+		}
+
 		public void Dispose()
 		{
+			if (manager != null)
+				manager.Dispose();
 			Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", null);
 			Environment.SetEnvironmentVariable("LANVIRO_MSC_VENDOR", null);
 			Environment.SetEnvironmentVariable("LANVIRO_MSC_PRODUCT", null);

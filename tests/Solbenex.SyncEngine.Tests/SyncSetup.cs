@@ -1,67 +1,30 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Solbenex.Components.Common;
 using Solbenex.PersistentMediaLibrary;
 using Solbenex.Repository;
-using LanviRo.Tests;
-using Xunit;
-
-// The program's data folders and the stick's folder are process-wide, so the tests run one at a
-// time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+using Solbenex.Repository.Tests;
 
 namespace Solbenex.SyncEngine.Tests
 {
     /// <summary>
-    /// A library over a music folder and a USB music player (a folder the mass-storage classes find
-    /// as a removable drive, LANVIRO_MSC_FOLDER, which takes the shipped generic device profile:
-    /// music under "music/artist/album"), all in a temp folder, and the folder the sync databases
-    /// are kept in.
+    /// A library over a music folder (TestLibrary) and a USB music player (TestStick), in the test
+    /// run's temp folder (TestEnvironment, whose settings make the tests run one at a time), and
+    /// the folder the sync databases are kept in.
     /// </summary>
-    internal sealed class SyncSetup : IDisposable, IPLChangeListener, ILoadingStatus
+    internal sealed class SyncSetup : IDisposable
     {
-        private static readonly string Root = Path.Combine(Path.GetTempPath(), "sync-" + Guid.NewGuid().ToString("N"));
-        private MediaRepositoryManager manager;
-
-        static SyncSetup()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
-            AppDomain.CurrentDomain.ProcessExit += delegate
-            {
-                try
-                {
-                    Directory.Delete(Root, true);
-                }
-                catch (Exception)
-                {
-                    // Files still held by background threads stay behind.
-                }
-            };
-        }
+        private readonly TestLibrary library = new TestLibrary();
+        private readonly TestStick stick = new TestStick();
 
         public SyncSetup()
         {
-            string folder = Path.Combine(Root, Guid.NewGuid().ToString("N"));
-            MusicFolder = Path.Combine(folder, "music");
-            StickFolder = Path.Combine(folder, "stick");
-            DatabaseFolder = Path.Combine(folder, "sync");
-            Directory.CreateDirectory(MusicFolder);
-            Directory.CreateDirectory(StickFolder);
-            Directory.CreateDirectory(DatabaseFolder);
-
-            Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", StickFolder);
-            Environment.SetEnvironmentVariable("LANVIRO_MSC_VENDOR", "Acme");
-            Environment.SetEnvironmentVariable("LANVIRO_MSC_PRODUCT", "Acme Player");
-
-            Library = new PersistentLibraryRepository("user-" + Guid.NewGuid().ToString("N"), this, this,
-                new PLRepositoryCreateInfo { MusicPath = MusicFolder }, new UpgradeDbController());
+            DatabaseFolder = TestEnvironment.NewFolder("sync");
+            Library = library.Open(false);
         }
 
-        public string MusicFolder { get; private set; }
-        public string StickFolder { get; private set; }
+        public string MusicFolder { get { return library.MusicFolder; } }
+        public string StickFolder { get { return stick.Folder; } }
         public string DatabaseFolder { get; private set; }
         public PersistentLibraryRepository Library { get; private set; }
         public ProxyMediaRepository Device { get; private set; }
@@ -71,7 +34,7 @@ namespace Solbenex.SyncEngine.Tests
         /// </summary>
         public IMedia AddSong(string name, string title)
         {
-            string path = TestHelpers.WriteMp3(MusicFolder, name, title, "band", "record");
+            string path = library.WriteMp3(name, title, "band", "record");
             return Library.AddFiles(new[] { path }, null).Single();
         }
 
@@ -98,11 +61,7 @@ namespace Solbenex.SyncEngine.Tests
         /// </summary>
         public ProxyMediaRepository OpenDevice()
         {
-            manager = new MediaRepositoryManager(true, false, false, false);
-            List<IMediaRepository> arrived = new List<IMediaRepository>();
-            manager.ArrivedEvent += arrived.Add;
-            manager.AnnounceConnectedRepositories();
-            Device = arrived.OfType<ProxyMediaRepository>().Single(repository => repository.Name == "Generic device");
+            Device = stick.Open();
             return Device;
         }
 
@@ -128,26 +87,8 @@ namespace Solbenex.SyncEngine.Tests
 
         public void Dispose()
         {
-            if (manager != null)
-                manager.Dispose();
-            Library.Dispose();
-            Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", null);
-            Environment.SetEnvironmentVariable("LANVIRO_MSC_VENDOR", null);
-            Environment.SetEnvironmentVariable("LANVIRO_MSC_PRODUCT", null);
+            stick.Dispose();
+            library.Dispose();
         }
-
-        void IPLChangeListener.CreatedMedia(IMedia media) { }
-        void IPLChangeListener.UpdatedMedia(IMedia media) { }
-        void IPLChangeListener.DeletedMedia(IMedia media) { }
-        void IPLChangeListener.CreatedPlaylist(IPlaylist playlist) { }
-        void IPLChangeListener.UpdatedPlaylist(IPlaylist playlist) { }
-        void IPLChangeListener.DeletedPlaylist(IPlaylist playlist) { }
-        void IPLChangeListener.CreatedImportInfo(IImportInfo importInfo) { }
-        void IPLChangeListener.UpdatedImportInfo(IImportInfo importInfo) { }
-        void IPLChangeListener.DeletedImportInfo(IImportInfo importInfo) { }
-        void IPLChangeListener.CreatedAlbum(IAlbum album) { }
-        void IPLChangeListener.DeletedAlbum(IAlbum album) { }
-        void IPLChangeListener.Error(Exception e) { throw e; }
-        void ILoadingStatus.LoadingStatus(LoadingState state, string item, int percent, LibraryStatistics stats) { }
     }
 }
