@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using LanviRo.Model.Implementation;
 using LanviRo.Model.Implementation.Properties;
 using LanviRo.Model.Interfaces;
