@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
+using LanviRo.Tests;
 using Xunit;
 
 namespace LanviRo.Desktop.Controls.Tests
@@ -26,26 +27,7 @@ namespace LanviRo.Desktop.Controls.Tests
         /// </summary>
         public string Wave(string name, double seconds)
         {
-            string path = Path.Combine(Folder, name);
-            const int rate = 8000;
-            int dataLength = (int)(rate * seconds) * 2;
-            using (var writer = new BinaryWriter(File.Create(path)))
-            {
-                writer.Write(new[] { 'R', 'I', 'F', 'F' });
-                writer.Write(36 + dataLength);
-                writer.Write(new[] { 'W', 'A', 'V', 'E', 'f', 'm', 't', ' ' });
-                writer.Write(16);
-                writer.Write((short)1);
-                writer.Write((short)1);
-                writer.Write(rate);
-                writer.Write(rate * 2);
-                writer.Write((short)2);
-                writer.Write((short)16);
-                writer.Write(new[] { 'd', 'a', 't', 'a' });
-                writer.Write(dataLength);
-                writer.Write(new byte[dataLength]);
-            }
-            return path;
+            return Wav.Write(Path.Combine(Folder, name), 8000, seconds);
         }
 
         public string Picture(string name, Color color)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using LanviRo.Tests;
 using Solbenex.Components.Common;
 using Xunit;
 
@@ -64,25 +65,7 @@ namespace Solbenex.Components.Transcode.Tests
 		string WriteWav(string name, int seconds)
 		{
 			const int rate = 22050;
-			var path = Path.Combine(server.Folder, name);
-			using (var writer = new BinaryWriter(File.Create(path)))
-			{
-				writer.Write("RIFF".ToCharArray());
-				writer.Write(36 + seconds * rate * 2);
-				writer.Write("WAVEfmt ".ToCharArray());
-				writer.Write(16);
-				writer.Write((short)1);
-				writer.Write((short)1);
-				writer.Write(rate);
-				writer.Write(rate * 2);
-				writer.Write((short)2);
-				writer.Write((short)16);
-				writer.Write("data".ToCharArray());
-				writer.Write(seconds * rate * 2);
-				for (var i = 0; i < seconds * rate; i++)
-					writer.Write((short)(8000 * Math.Sin(2 * Math.PI * 440 * i / rate)));
-			}
-			return path;
+			return Wav.Write(Path.Combine(server.Folder, name), rate, seconds, i => (short)(8000 * Math.Sin(2 * Math.PI * 440 * i / rate)));
 		}
 
 		static Profile Mp3Profile()
