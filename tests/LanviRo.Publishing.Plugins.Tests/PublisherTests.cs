@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
-using System.Net;
+using System.Linq;
 using System.Text;
-using System.Threading.Tasks;
 using LanviRo.Publishing.Plugins.Properties;
 using Ninject.Core;
 using Solbenex.Components.Common;
@@ -15,39 +14,15 @@ namespace LanviRo.Publishing.Plugins.Tests
     public class PublisherTests
     {
         [Fact]
-        public async Task SignsInThenUploadsToTheSettingsAddressAndSkipsOtherMediaTypes()
+        public void SignsInThenUploadsToTheSettingsAddressAndSkipsOtherMediaTypes()
         {
-            string root = "http://127.0.0.1:" + WebServer.FreePort() + "/";
-            Settings.Default.YouTubeSignInUri = root + "signin";
-            Settings.Default.YouTubeUploadUri = root + "upload";
-
             string file = Path.GetTempFileName();
             File.WriteAllText(file, "video bytes");
-            using (HttpListener listener = new HttpListener())
+            using (WebServer server = new WebServer(request => Encoding.UTF8.GetBytes("token-1")))
             using (StandardKernel kernel = PublishingPluginManagerTests.CreateKernel())
             {
-                listener.Prefixes.Add(root);
-                listener.Start();
-                string authorization = null, upload = null;
-                Task server = Task.Run(() =>
-                {
-                    for (int i = 0; i < 2; i++)
-                    {
-                        HttpListenerContext context = listener.GetContext();
-                        using (StreamReader reader = new StreamReader(context.Request.InputStream))
-                        {
-                            string body = reader.ReadToEnd();
-                            if (context.Request.Url.AbsolutePath == "/upload")
-                            {
-                                authorization = context.Request.Headers["Authorization"];
-                                upload = body;
-                            }
-                        }
-                        byte[] reply = Encoding.UTF8.GetBytes("token-1");
-                        context.Response.OutputStream.Write(reply, 0, reply.Length);
-                        context.Response.Close();
-                    }
-                });
+                Settings.Default.YouTubeSignInUri = server.BaseUri + "signin";
+                Settings.Default.YouTubeUploadUri = server.BaseUri + "upload";
 
                 IPublishingPluginManager manager = kernel.Get<IPublishingPluginManager>();
                 IAuthenticator authenticator = manager.GetAuthentication(PublishType.YouTube);
@@ -66,12 +41,14 @@ namespace LanviRo.Publishing.Plugins.Tests
                     new PublishableMedia(MediaType.Video, file, values, "video")
                 });
 
-                Assert.Same(server, await Task.WhenAny(server, Task.Delay(10000)));
+                // The server keeps each request as its path, Authorization header, a line break and its body.
+                Assert.Equal(2, server.Requests.Count);
+                string[] upload = server.Requests.Single(r => r.StartsWith("/upload ")).Split(new[] { '\n' }, 2);
                 Assert.Equal(new[] { PublishingItemStatus.Skipped, PublishingItemStatus.Reading, PublishingItemStatus.Uploading, PublishingItemStatus.Completed }, statuses.ToArray());
                 Assert.Equal(PublishingStatus.Completed, end);
-                Assert.Equal("token-1", authorization);
-                Assert.Contains("name=\"Title\"\r\n\r\nMy clip", upload);
-                Assert.Contains("video bytes", upload);
+                Assert.Equal("/upload token-1", upload[0]);
+                Assert.Contains("name=\"Title\"\r\n\r\nMy clip", upload[1]);
+                Assert.Contains("video bytes", upload[1]);
             }
             File.Delete(file);
         }
