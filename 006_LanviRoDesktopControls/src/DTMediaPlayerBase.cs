@@ -154,8 +154,10 @@ namespace LanviRo.Desktop.Controls {
         return;
       }
       disposed = true;
-      SetPlayState(PlayState.Stopped);
-      StopTimer();
+      if (disposing) {
+        SetPlayState(PlayState.Stopped);
+        StopTimer();
+      }
     }
   }
 }

@@ -855,7 +855,8 @@ namespace LanviRo.Desktop.Controls
             if (disposed)
                 return;
             base.Dispose(disposing);
-            UnRegisterVideoControlEvents();
+            if (disposing)
+                UnRegisterVideoControlEvents();
 			try
 			{
 				// A non-null closeEvent marks that the session has not yet been closed here.

@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using LanviRo.Model.Interfaces;
 using Solbenex.Repository;
@@ -58,6 +60,41 @@ namespace LanviRo.Desktop.Controls.Tests
 
                 Assert.True(TestFiles.PumpUntil(() => ended, 3000));
                 Assert.Equal(PlayState.Stopped, player.PlayState);
+            }
+        }
+
+        [Fact]
+        public void PlayingMFPlayerWhoseWindowIsGoneIsFinalizedWithoutAnException()
+        {
+            using (var files = new TestFiles())
+            {
+                var form = new Form();
+                var pane = new VideoPane { Dock = DockStyle.Fill };
+                form.Controls.Add(pane);
+                form.Show();
+                var player = new MFPlayer(new Uri(files.Wave("song.wav", 3.0)), 0, pane);
+                bool ticked = false;
+                player.MediaTimeChanged += (sender, e) => ticked = true;
+                player.Play();
+                Assert.True(TestFiles.PumpUntil(() => ticked, 3000));
+                form.Dispose();
+
+                // The finalizer runs Dispose(false) on its own thread, after the window is gone.
+                Exception thrown = null;
+                var finalizer = new Thread(() =>
+                {
+                    try
+                    {
+                        typeof(MFPlayer).GetMethod("Dispose", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(player, new object[] { false });
+                    }
+                    catch (TargetInvocationException ex)
+                    {
+                        thrown = ex.InnerException;
+                    }
+                });
+                finalizer.Start();
+                finalizer.Join();
+                Assert.Null(thrown);
             }
         }
 
