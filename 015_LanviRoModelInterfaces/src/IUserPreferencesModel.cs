@@ -172,9 +172,9 @@ namespace LanviRo.Model.Interfaces
 		PathMissing,
 
 		/// <summary>
-		/// The folder can't be read, which the model's check reports for a folder that isn't there.
+		/// Another name of PathMissing, which the model's check reports for a folder that isn't there.
 		/// </summary>
-		AccessError,
+		AccessError = PathMissing,
 	}
 
 	/// <summary>

@@ -102,7 +102,7 @@ namespace LanviRo.Model.Implementation.Tests
         {
             UserPreferencesModel prefs = new UserPreferencesModel(new NewUser());
 
-            Assert.Equal(LibrarySourceError.AccessError, prefs.SetLibrarySource(MediaType.Audio, Path.Combine(fixture.Root, "nowhere")));
+            Assert.Equal(LibrarySourceError.PathMissing, prefs.SetLibrarySource(MediaType.Audio, Path.Combine(fixture.Root, "nowhere")));
             Assert.Single(prefs.GetLibrarySourcesFor(MediaType.Audio));
         }
 
