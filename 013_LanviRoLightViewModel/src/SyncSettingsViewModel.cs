@@ -77,7 +77,7 @@ namespace LanviRo.Light.ViewModel
 							{
 								Post(() =>
 								{
-									// Only PathMissing (also named AccessError) and PathTooLong have messages. Any other
+									// Only PathMissing and PathTooLong have messages. Any other
 									// error leaves the text empty but still sets ImportPathError.
 									WarningMessage = errors == LibrarySourceError.PathMissing
 													 ? Properties.Resources.FolderErrorPathMissing
