@@ -9,6 +9,7 @@ using Infragistics.Win.UltraWinTree;
 using LanviRo.Desktop.Forms.Properties;
 using LanviRo.Desktop.Views;
 using LanviRo.Desktop.Interfaces;
+using LanviRo.Model.Implementation;
 using LanviRo.Model.Interfaces;
 using Solbenex.Components.Common;
 using Solbenex.Repository;
@@ -176,6 +177,35 @@ namespace LanviRo.Desktop.Forms.Tests
             PressSync();
             IEnumerable<IMedia> library = fixture.Model.MediaLibrary.GetFilteredMedia(new Predicate<IMedia>[] { media => media.Type == MediaType.Audio && File.Exists(media.Location.LocalPath) }, null, null);
             Assert.Equal(library.Select(media => Path.GetFileName(media.Location.LocalPath)).OrderBy(name => name), SongsOn(folder).OrderBy(name => name));
+        }
+
+        [Fact]
+        public void J16_WithOptimizeAudioOnTheGenericProfileTakesLibraryMp3sAsTheyAre()
+        {
+            string songs = fixture.NewFolder("optimize");
+            string[] files = { DesktopFixture.WriteMp3(songs, "tune one.mp3", "tune one", "optimize artist", "optimize album"),
+                DesktopFixture.WriteMp3(songs, "tune two.mp3", "tune two", "optimize artist", "optimize album") };
+            IPlaylist playlist = DeviceSteps.NewPlaylist(fixture, "Optimize list", DeviceSteps.AddToLibrary(fixture, files));
+            string folder;
+            Connect(out folder);
+            // The stick's settings as Light saves them with "Optimize audio" on, synced as the sidebar's
+            // sync on connect syncs them (the sync page's Sync button puts settings of its own first).
+            SyncSettings settings = new SyncSettings { TranscodeMusic = true };
+            settings.AudioSetting.Enabled = true;
+            settings.AudioSetting.SyncedPlayLists.Add(new SyncPlaylist(playlist.Id));
+            stick.SyncSettings = settings;
+            SyncExecutor executor = fixture.Kernel.Get<SyncExecutor>();
+            bool done = false;
+            EventHandler<SyncResultEventArgs> completed = (sender, e) => done = true;
+            executor.SyncCompleted += completed;
+
+            fixture.OnUi(() => executor.Sync(stick));
+
+            Assert.True(DesktopFixture.WaitFor(() => done), "the sync did not end");
+            executor.SyncCompleted -= completed;
+            foreach (string file in files)
+                Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(folder, "music", "optimize artist", "optimize album", Path.GetFileName(file))));
+            Assert.Empty(Directory.GetFiles(folder, "*.mpg", SearchOption.AllDirectories));
         }
 
         [Fact]

@@ -47,6 +47,8 @@ namespace Solbenex.Components.Common
 		Mpg = 10,
 		MPG = Mpg,
 		Mpeg = Mpg,
+		Mp3 = Mpg,
+		MP3 = Mpg,
 
 		Ogg = 11,
 		OGG = Ogg,
@@ -67,9 +69,6 @@ namespace Solbenex.Components.Common
 
 		Wav = 16,
 		WAV = Wav,
-
-		Mp3 = 17,
-		MP3 = Mp3,
 
 		SVI = 18,
 

@@ -7,7 +7,7 @@ namespace Solbenex.Components.Common
 	{
 		/// <summary>
 		/// The extension, with its dot, that a file of this format and media type takes. Containers
-		/// that hold audio or video under different extensions (ASF, MP4, Matroska) are told apart
+		/// that hold audio or video under different extensions (ASF, MP4, Matroska, MPEG) are told apart
 		/// by the media type. A format without an extension of its own gives an empty string.
 		/// </summary>
 		public static string GetFileExtension(MediaType mediaType, FileFormat fileFormat)
@@ -24,14 +24,13 @@ namespace Solbenex.Components.Common
 				case FileFormat.Mp4: return audio ? ".m4a" : ".mp4";
 				case FileFormat.M4V: return ".m4v";
 				case FileFormat.M4A: return ".m4a";
-				case FileFormat.Mpg: return ".mpg";
+				case FileFormat.Mpg: return audio ? ".mp3" : ".mpg";
 				case FileFormat.Ogg: return ".ogg";
 				case FileFormat.OGM: return ".ogm";
 				case FileFormat.Psp: return ".mp4";
 				case FileFormat.ThreeG2: return ".3g2";
 				case FileFormat.ThreeGp: return ".3gp";
 				case FileFormat.Wav: return ".wav";
-				case FileFormat.Mp3: return ".mp3";
 				case FileFormat.SVI: return ".svi";
 				case FileFormat.Jpeg: return ".jpg";
 				case FileFormat.Gif: return ".gif";
