@@ -69,6 +69,13 @@ namespace LanviRo.Desktop.Forms.Tests
         }
 
         [Fact]
+        public void J14_StickInAtTheStartIsListedWithItsSyncPage()
+        {
+            // DeviceSteps.Start, run by the constructor, starts the desktop with a stick in.
+            Assert.True(DeviceSteps.StartStickShown, "the stick in at the start is not listed with its sync page within 30 s");
+        }
+
+        [Fact]
         public void J14_ConnectedStickIsListedWithItsSyncPageAndGettingStartedStaysInTheSidebar()
         {
             string folder;

@@ -31,6 +31,12 @@ namespace LanviRo.Desktop.Forms.Tests
     {
         private static bool started;
 
+        /// <summary>
+        /// Whether the stick that is in when the desktop starts was listed, with its sync page
+        /// shown, within 30 s of the start.
+        /// </summary>
+        public static bool StartStickShown { get; private set; }
+
         public static ContentContainer Main(DesktopFixture fixture)
         {
             return fixture.OnUi(() => (ContentContainer)fixture.Kernel.Get<IMainFormView>());
@@ -53,8 +59,9 @@ namespace LanviRo.Desktop.Forms.Tests
 
         /// <summary>
         /// The library loaded, then ContentContainer's LoadMenu, LoadSideBar, LoadSidebarLibraryItems and
-        /// LoadDeviceSideBar on the main view placed in the window (once). Sync on connect is
-        /// turned off in the user's preferences, so each test syncs when it asks to.
+        /// LoadDeviceSideBar on the main view placed in the window (once), with a stick in that is
+        /// pulled out once the start has shown it. Sync on connect is turned off in the user's
+        /// preferences, so each test syncs when it asks to.
         /// </summary>
         public static void Start(DesktopFixture fixture)
         {
@@ -70,6 +77,7 @@ namespace LanviRo.Desktop.Forms.Tests
                 // The Wi-Fi scan that starts when Bonjour can't (GettingStartedController) holds 32
                 // pool threads at a time; Mono adds pool threads slowly.
                 ThreadPool.SetMinThreads(64, 64);
+                Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", fixture.NewFolder("start-stick"));
                 fixture.OnUi(() =>
                 {
                     main.Dock = DockStyle.Fill;
@@ -83,10 +91,16 @@ namespace LanviRo.Desktop.Forms.Tests
                 });
                 object libraryController = fixture.Kernel.Get<LanviRo.Desktop.Controllers.SidebarLibraryController>();
                 Assert.True(DesktopFixture.WaitFor(() => (bool)JobSteps.Field(libraryController, "initilized")), "the library sidebar did not start");
+                started = true;
+                IDevice startStick = null;
+                StartStickShown = DesktopFixture.WaitFor(() =>
+                    (startStick = fixture.Kernel.Get<IDeviceModel>().ConnectedDevices.FirstOrDefault(d => d.Present)) != null
+                    && DeviceNode(fixture, startStick) != null && CurrentView(fixture) is SyncDeviceView);
+                if (startStick != null)
+                    Unplug(fixture, startStick);
                 // The device list is loaded (again: later loads only announce what is there) before
                 // a stick is plugged in, so the stick arrives as a new device.
                 fixture.Kernel.Get<IDeviceModel>().LoadConnectedDevices();
-                started = true;
             }
         }
 

@@ -117,13 +117,19 @@ namespace LanviRo.Desktop.Forms.Tests
             // its threads would keep the test host from ending.
             Model.DeviceManager.StopScanForDntpDevices();
             WaitFor(() => !Model.DeviceManager.IsScanInProgress);
-            // The program's quit order (ExitCommand): model, shutdown events, then the window.
-            Model.Dispose();
-            Model.User.PrepareModelForShutdown();
-            Model.User.ShutdownModel();
-            CommonFunctions.Try(() => host.Invoke((MethodInvoker)host.Close));
+            // The program's quit order (ExitCommand): model, shutdown events, then the window. A
+            // desktop that froze in a test (which failed then) never ends it, nor the test host.
+            bool ended = System.Threading.Tasks.Task.Run(() =>
+            {
+                Model.Dispose();
+                Model.User.PrepareModelForShutdown();
+                Model.User.ShutdownModel();
+                CommonFunctions.Try(() => host.Invoke((MethodInvoker)host.Close));
+            }).Wait(60000);
             string root = Root;
             AppDomain.CurrentDomain.ProcessExit += delegate { CommonFunctions.Try(() => Directory.Delete(root, true)); };
+            if (!ended)
+                Environment.Exit(1);
         }
     }
 

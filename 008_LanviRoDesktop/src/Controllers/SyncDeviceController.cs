@@ -155,10 +155,12 @@ namespace LanviRo.Desktop.Controllers
         /// <summary>
         /// Can be called from any thread. Off the UI thread it re-posts itself asynchronously with
         /// BeginInvoke, so the caller does not wait and may return before the view has changed.
+        /// It posts through the main view, whose handle exists before any device is listed, where
+        /// the sync view's handle may not yet.
         /// </summary>
         public void RefreshDeviceView(IDevice d)
         {
-            Control c = (Control)syncDeviceView;
+            Control c = (Control)container.Get<IMainFormView>();
             if (c.InvokeRequired)
             {
                 c.BeginInvoke(new DeviceDelegate(RefreshDeviceView), new object[] { d });
@@ -168,8 +170,8 @@ namespace LanviRo.Desktop.Controllers
                 lock (threadLock)
                 {
                     // The check happens after marshalling, so a device that was switched or
-                    // removed while the call was queued is ignored.
-                    if (device == null || !IsCurrentDevice(d))
+                    // removed while the call was queued is ignored, as is a refresh before Start.
+                    if (device == null || syncExecutor == null || !IsCurrentDevice(d))
                     {
                         return;
                     }
