@@ -233,9 +233,9 @@ namespace Solbenex.PersistentMediaLibrary
                     } else {
                         PLImporterUtil.CopyBaseMedia(mediaData, sourceMediaData);
                         updateList.Add(mediaData);
-                        if (updatedMedia != null)
-                            updatedMedia[mediaData.Uri] = mediaData;
                     }
+                    if (updatedMedia != null)
+                        updatedMedia[mediaData.Uri] = mediaData;
 					// From here on the stored entry, not the freshly built one, gets album data
 					// and is returned, so its identity is kept.
 					sourceMediaData = mediaData;

@@ -378,6 +378,7 @@ namespace Solbenex.PersistentMediaLibrary
                 if (PLImporterUtil.BaseMediaSame(dbMedia, dtMedia) &&
                     PLImporterUtil.MutableMetadataSame(dbMedia, dtMedia))
                 {
+                    if (updatedMedia != null) updatedMedia[dbMedia.Uri] = dbMedia;
                     return null;
                 }
 

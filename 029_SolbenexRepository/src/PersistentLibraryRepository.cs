@@ -174,8 +174,8 @@ namespace Solbenex.Repository
 			using (TimeLogger logger = new TimeLogger("UpdateDatabase", ErrorType.Info))
 			{
 				// protectedMedia and allMedia collect what the importers touch. They feed the
-				// cleanup step below, so anything an importer adds or refreshes must land in one
-				// of them.
+				// cleanup step below, so anything an importer adds, refreshes or finds unchanged
+				// must land in one of them.
 				Dictionary<string, MediaData> protectedMedia = new Dictionary<string, MediaData>();
 				Dictionary<string, MediaData> allMedia = new Dictionary<string, MediaData>();
 

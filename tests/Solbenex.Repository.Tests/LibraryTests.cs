@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text;
 using Solbenex.Components.Common;
@@ -40,6 +41,32 @@ namespace Solbenex.Repository.Tests
 				Assert.Equal("The Band", song.Artist);
 				Assert.Equal("Blue Record", song.Album);
 				Assert.Equal("Blue Record", song.AlbumData.Name);
+			}
+		}
+
+		[Fact]
+		public void SongsAndPlaylistAreKeptFromOneStartToTheNextAndADeletedFilesSongGoes()
+		{
+			using (TestLibrary library = new TestLibrary())
+			{
+				library.WriteMp3("one.mp3", "One", "Band", "Record");
+				string two = library.WriteMp3("two.mp3", "Two", "Band", "Record");
+				PersistentLibraryRepository repository = library.Open();
+				IPlaylist trip = repository.CreatePlaylist("Road trip", MediaCollectionType.Playlist);
+				trip.Media = repository.Media.ToList();
+				trip.Save();
+				string[] ids = trip.Media.Select(song => song.Id).ToArray();
+				repository.Dispose();
+
+				repository = library.Open();
+				Assert.Equal(ids.OrderBy(id => id), repository.Media.Select(song => song.Id).OrderBy(id => id));
+				Assert.Equal(ids, repository.Playlists.Single().Media.Select(song => song.Id));
+				repository.Dispose();
+
+				File.Delete(two);
+				repository = library.Open();
+				Assert.Equal(new[] { "One" }, repository.Media.Select(song => song.Title));
+				Assert.Equal(new[] { "One" }, repository.Playlists.Single().Media.Select(song => song.Title));
 			}
 		}
 

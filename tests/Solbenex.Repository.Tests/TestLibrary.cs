@@ -11,6 +11,8 @@ namespace Solbenex.Repository.Tests
 	/// </summary>
 	internal sealed class TestLibrary : IDisposable, IPLChangeListener, ILoadingStatus
 	{
+		private readonly string userId = "user-" + Guid.NewGuid().ToString("N");
+
 		public TestLibrary()
 		{
 			MusicFolder = TestEnvironment.NewFolder("music");
@@ -26,11 +28,12 @@ namespace Solbenex.Repository.Tests
 		public readonly System.Collections.Generic.List<IPlaylist> CreatedPlaylists = new System.Collections.Generic.List<IPlaylist>();
 
 		/// <summary>
-		/// Opens the library and, where scan holds, scans the music folder.
+		/// Opens the library (the same user's at every call) and, where scan holds, scans the
+		/// music folder.
 		/// </summary>
 		public PersistentLibraryRepository Open(bool scan = true)
 		{
-			Repository = new PersistentLibraryRepository("user-" + Guid.NewGuid().ToString("N"), this, this,
+			Repository = new PersistentLibraryRepository(userId, this, this,
 				new PLRepositoryCreateInfo { MusicPath = MusicFolder }, new UpgradeDbController());
 			if (scan)
 				Repository.UpdateDatabase(null, null);
