@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinTree;
 using LanviRo.Desktop.Forms.Properties;
@@ -151,6 +152,45 @@ namespace LanviRo.Desktop.Forms.Tests
             Assert.Equal(new[] { "bravo.mp3", "charlie.mp3" }, SongsOn(folder).OrderBy(name => name));
             Assert.DoesNotContain(stick.MediaRepository.Media, media => media.Title == "Alpha");
             Assert.Equal(Resources.SuccessfullySynced, result);
+        }
+
+        [Fact]
+        public void J15_SyncOnConnectSyncsTheStickByItselfAndTheNextPlugBringsThePlaylistsNewSong()
+        {
+            string songs = fixture.NewFolder("onconnect");
+            IList<IMedia> added = DeviceSteps.AddToLibrary(fixture, DesktopFixture.WriteMp3(songs, "go.mp3", "Go", "Road Artist", "Road Album"),
+                DesktopFixture.WriteMp3(songs, "drive.mp3", "Drive", "Road Artist", "Road Album"),
+                DesktopFixture.WriteMp3(songs, "arrive.mp3", "Arrive", "Road Artist", "Road Album"));
+            IPlaylist playlist = DeviceSteps.NewPlaylist(fixture, "On connect trip", added.Take(2).ToList());
+            SyncExecutor executor = fixture.Kernel.Get<SyncExecutor>();
+            int synced = 0;
+            EventHandler<SyncResultEventArgs> completed = (sender, e) => Interlocked.Increment(ref synced);
+            executor.SyncCompleted += completed;
+            // Sync on connect, the preference's default.
+            fixture.Model.UserPreferences.DontSyncOnAppStart = false;
+            try
+            {
+                string folder;
+                Connect(out folder);
+                Assert.True(DesktopFixture.WaitFor(() => synced == 1), "the new stick did not sync by itself");
+                // The stick's saved music is the playlist (the page still shows the first plug's
+                // settings), which then gets a third song.
+                stick.SyncSettings.AudioSetting.Enabled = true;
+                stick.SyncSettings.AudioSetting.SyncedPlayLists.Add(new SyncPlaylist(playlist.Id));
+                Task.Run(() => new SaveSyncSettingCommand(stick).Execute()).Wait();
+                DeviceSteps.Fill(fixture, playlist, added);
+                DeviceSteps.Unplug(fixture, stick);
+
+                stick = DeviceSteps.Plug(fixture, folder);
+
+                Assert.True(DesktopFixture.WaitFor(() => synced == 2), "the stick did not sync when it was plugged again");
+                Assert.Equal(new[] { "arrive.mp3", "drive.mp3", "go.mp3" }, SongsOn(folder).OrderBy(name => name));
+            }
+            finally
+            {
+                executor.SyncCompleted -= completed;
+                fixture.Model.UserPreferences.DontSyncOnAppStart = true;
+            }
         }
 
         [Fact]

@@ -116,6 +116,16 @@ namespace LanviRo.Desktop.Forms.Tests
             Directory.CreateDirectory(Path.Combine(staging, "music"));
             if (fill != null)
                 fill(staging);
+            string target = folder;
+            return Plug(fixture, folder, () => Directory.Move(staging, target));
+        }
+
+        /// <summary>
+        /// Plugs in the stick of the folder (insert, when given, puts the folder in place) and
+        /// waits until the sidebar lists it with its Music, Pictures and Videos nodes.
+        /// </summary>
+        public static IDevice Plug(DesktopFixture fixture, string folder, Action insert = null)
+        {
             IDeviceModel devices = fixture.Kernel.Get<IDeviceModel>();
             List<IDevice> arrived = new List<IDevice>();
             EventHandler<DeviceEventArgs> onArrived = (sender, e) => { lock (arrived) arrived.Add(e.Device); };
@@ -123,7 +133,8 @@ namespace LanviRo.Desktop.Forms.Tests
             Environment.SetEnvironmentVariable("LANVIRO_MSC_FOLDER", folder);
             Environment.SetEnvironmentVariable("LANVIRO_MSC_VENDOR", "Acme");
             Environment.SetEnvironmentVariable("LANVIRO_MSC_PRODUCT", "Acme Player");
-            Directory.Move(staging, folder);
+            if (insert != null)
+                insert();
             bool found = DesktopFixture.WaitFor(() => { lock (arrived) return arrived.Any(d => d.Present); });
             devices.DeviceArrived -= onArrived;
             Assert.True(found, "the stick did not arrive");

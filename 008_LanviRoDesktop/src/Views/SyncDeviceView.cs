@@ -1211,8 +1211,9 @@ namespace LanviRo.Desktop.Views
 
         /// <summary>
         /// The selection options are enabled only when the checkbox is enabled and checked and the
-        /// tree has playlists. The return value ignores the playlist count. A checked box with an
-        /// empty tree therefore still counts as sync on, with "all" forced below.
+        /// tree has playlists. The return value is the box's own value: it ignores the playlist
+        /// count, so a checked box with an empty tree still counts as sync on, with "all" forced
+        /// below, and a box disabled while a sync runs reports the value it holds.
         /// </summary>
         private bool SetVideoSyncOptions()
         {
@@ -1230,7 +1231,7 @@ namespace LanviRo.Desktop.Views
             // enable media list if switching to specific playlists
             videoContentTree.Enabled = videoSelectionOptions.Enabled && videoSelectionOptions.CheckedIndex == 1;
 
-            return syncVideoCheck.Enabled && syncVideoCheck.Checked;
+            return syncVideoCheck.Checked;
         }
 
         private bool SetMusicSyncOptions()
@@ -1247,7 +1248,7 @@ namespace LanviRo.Desktop.Views
             // enable media list if switching to specific playlists
             musicContentTree.Enabled = musicSelectionOptions.Enabled && musicSelectionOptions.CheckedIndex == 1;
 
-            return syncMusicCheck.Enabled && syncMusicCheck.Checked;
+            return syncMusicCheck.Checked;
         }
 
         private bool SetSubscriptionsSyncOptions()
@@ -1268,7 +1269,7 @@ namespace LanviRo.Desktop.Views
             // options.
             EnableSubscriptionEpisodeFilter(isChecked);
 
-            return syncSubscriptionsCheck.Enabled && syncSubscriptionsCheck.Checked;
+            return syncSubscriptionsCheck.Checked;
         }
 
         private bool SetPhotoSyncOptions()
