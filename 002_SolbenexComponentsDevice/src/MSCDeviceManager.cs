@@ -66,7 +66,7 @@ namespace Solbenex.Components.Device {
         }
 
         /// <summary>
-        /// Only the explicit Dispose path unsubscribes from DeviceWatcher. Any exception is
+        /// Only the explicit Dispose path unsubscribes from DeviceWatcher and the detector. Any exception is
         /// swallowed and the instance is marked disposed either way.
         /// </summary>
         private void Dispose(bool disposing) {
@@ -271,6 +271,10 @@ namespace Solbenex.Components.Device {
         private void ShutdownWatchers() {
             DeviceWatcher.DeviceAdded -= DeviceWatcherDeviceAdded;
             DeviceWatcher.DeviceRemoved -= DeviceWatcherDeviceRemoved;
+            // The detector keeps watching after this manager is gone, so a disposed manager would
+            // still announce every drive that comes later.
+            driveDetector.DeviceArrived -= driveDetector_DeviceArrived;
+            driveDetector.DeviceRemoved -= driveDetector_DeviceRemoved;
         }
 
 	    /// <summary>
