@@ -66,8 +66,8 @@ namespace Solbenex.Components.Device {
         }
 
         /// <summary>
-        /// Only the explicit Dispose path unsubscribes from DeviceWatcher and the detector. Any exception is
-        /// swallowed and the instance is marked disposed either way.
+        /// Only the explicit Dispose path unsubscribes from DeviceWatcher and the detector. Any
+        /// exception is swallowed and the instance is marked disposed either way.
         /// </summary>
         private void Dispose(bool disposing) {
             try {
