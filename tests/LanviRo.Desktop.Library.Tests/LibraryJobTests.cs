@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -251,11 +253,32 @@ namespace LanviRo.Desktop.Forms.Tests
 
         private List<IMedia> AddSongs(string folder, params string[] titles)
         {
-            var files = titles.Select(title => DesktopFixture.WriteMp3(folder, title + ".mp3", title, "Band", "Album")).ToList();
+            var files = titles.Select(title => WithCover(DesktopFixture.WriteMp3(folder, title + ".mp3", title, "Band", "Album"))).ToList();
             List<IMedia> added = Library.AddFiles(files, null).ToList();
             // Their tags are read in the background; Get Info leaves out songs not read yet.
             Assert.True(DesktopFixture.WaitFor(() => added.All(media => media.Metadata != null)), "the songs' tags were not read");
+            // The library view and Get Info show a song's cover, read from its file in the background
+            // (the file is open meanwhile); once read it is kept, and the file is not opened for it again.
+            foreach (IMedia media in added)
+            {
+                var read = new ManualResetEventSlim();
+                Thumbnail shown = media.GetThumbnail((thumbnail, song) => read.Set());
+                Assert.True(!shown.IsDefault || read.Wait(30000), "the song's cover was not read");
+            }
             return added;
+        }
+
+        private static string WithCover(string path)
+        {
+            using (var cover = new Bitmap(8, 8))
+            using (var png = new MemoryStream())
+            using (TagLib.File file = TagLib.File.Create(path))
+            {
+                cover.Save(png, ImageFormat.Png);
+                file.Tag.Pictures = new TagLib.IPicture[] { new TagLib.Picture(new TagLib.ByteVector(png.ToArray())) };
+                file.Save();
+            }
+            return path;
         }
 
         private string[] Titles()

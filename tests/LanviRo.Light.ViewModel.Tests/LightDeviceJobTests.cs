@@ -98,12 +98,20 @@ namespace LanviRo.Light.ViewModel.Tests
             var command = new ScanForDevicesCommand(Dispatcher.CurrentDispatcher);
             var started = new ManualResetEventSlim();
             var stopped = new ManualResetEventSlim();
-            fixture.Model.DeviceManager.DntpScanStarted += (sender, e) => started.Set();
+            bool offWhileScanning = true;
+            // Read while the scan's start is announced: here no subnet is walked, so the scan may
+            // end as soon as it has started.
+            EventHandler onStarted = (sender, e) =>
+            {
+                offWhileScanning = command.CanExecute(null);
+                started.Set();
+            };
+            fixture.Model.DeviceManager.DntpScanStarted += onStarted;
             fixture.Model.DeviceManager.DntpScanStopped += (sender, e) => stopped.Set();
 
             command.Execute(null);
             Assert.True(started.Wait(30000), "no scan started");
-            bool offWhileScanning = command.CanExecute(null);
+            fixture.Model.DeviceManager.DntpScanStarted -= onStarted;
             fixture.Model.DeviceManager.StopScanForDntpDevices();
             Assert.True(stopped.Wait(60000), "the scan did not stop");
 
