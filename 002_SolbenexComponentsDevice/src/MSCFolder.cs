@@ -12,8 +12,8 @@ namespace Solbenex.Components.Device {
     #region # internal class MSCFolder #
 
     /// <summary>
-    /// canonicalPath is the Windows path without trailing separators. FullPath is drive-root
-    /// relative with forward slashes.
+    /// canonicalPath is the Windows path without trailing separators, except a root's own.
+    /// FullPath is drive-root relative with forward slashes.
     /// </summary>
     internal class MSCFolder : IFolder {
 		#region # fields #
@@ -163,12 +163,13 @@ namespace Solbenex.Components.Device {
         }
 
         /// <summary>
-        /// Joins with "/" because canonicalPath has no trailing separator. For example, "E:\Music"
-        /// plus "a.mp3" gives "E:\Music/a.mp3", which Windows accepts.
+        /// Joins with "/" unless canonicalPath is a root ending in a separator. For example,
+        /// "E:\Music" plus "a.mp3" gives "E:\Music/a.mp3", which Windows accepts, and "E:\" plus
+        /// "a.mp3" gives "E:\a.mp3".
         /// </summary>
         private string GetFullStoragePath(string name) {
             string fullStoragePath = canonicalPath;
-            if (!fullStoragePath.EndsWith("/")) {
+            if (!fullStoragePath.EndsWith("/") && !fullStoragePath.EndsWith("\\")) {
                 fullStoragePath += "/";
             }
             return fullStoragePath + name;
@@ -319,9 +320,9 @@ namespace Solbenex.Components.Device {
 
         private static string NormalizePath(string fullPath) {
             string path = fullPath;
-            // Strips every trailing separator of either kind, e.g. "E:\Music\\" becomes
-            // "E:\Music".
-            while (path.EndsWith("/") || path.EndsWith("\\")) {
+            // Strips every trailing separator of either kind except the root's own, e.g.
+            // "E:\Music\\" becomes "E:\Music" and "E:\" stays "E:\".
+            while ((path.EndsWith("/") || path.EndsWith("\\")) && path.Length > Path.GetPathRoot(path).Length) {
                 path = path.Substring(0, path.Length - 1);
             }
             return path;
