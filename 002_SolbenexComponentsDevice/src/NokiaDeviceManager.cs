@@ -165,6 +165,8 @@ namespace Solbenex.Components.Device {
                                 mDevices[i] = (Connectivity.CONAPI_DEVICE)Marshal.PtrToStructure(ptr, typeof(Connectivity.CONAPI_DEVICE));
                                 ptr = (IntPtr)(ptr.ToInt32() + Marshal.SizeOf(typeof(Connectivity.CONAPI_DEVICE)));
                             }
+                        } else {
+                            mDeviceCount = 0;
                         }
 
                     } finally {
