@@ -12,6 +12,7 @@ namespace Solbenex.Components.Device
     {        
         private Connectivity.CONAPI_FILE_INFO mConaFile;
         private readonly NokiaFolder mParentFolder;
+        private string mName;
         /// <summary>
         /// Upper bound for ModificationDate. FromFileTimeUtc throws for file times past
         /// DateTime.MaxValue, so larger values are rejected before conversion.
@@ -65,7 +66,7 @@ namespace Solbenex.Components.Device
 
         public unsafe string Name
         {
-            get { return new string(mConaFile.pstrName); }
+            get { return mName ?? new string(mConaFile.pstrName); }
             set 
             {
                 // Opens a connection for this rename only, and the using block closes it even when
@@ -77,6 +78,7 @@ namespace Solbenex.Components.Device
                         conaFolderPath = mParentFolder.ConaPath;
                     if (Connectivity.CONARenameFile(fileSystemOpener.Handle, this.Name, value, conaFolderPath) != 0)
                         throw new Exception();
+                    mName = value;
                 }
             }
         }
