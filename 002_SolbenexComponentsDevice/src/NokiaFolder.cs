@@ -79,6 +79,7 @@ namespace Solbenex.Components.Device
                         conaFolderPath = mParentFolder.ConaPath;
                     if (Connectivity.CONARenameFolder(fileSystemOpener.Handle, this.Name, value, conaFolderPath) != 0)
                         throw new Exception();
+                    mFolderName = value;
                 }
             }
         }
