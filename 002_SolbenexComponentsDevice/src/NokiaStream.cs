@@ -15,6 +15,7 @@ namespace Solbenex.Components.Device
 		private FileStream mReadStream;
 		private bool mCancelled = false;
 		private bool mThreadIsDone = false;
+		private Exception mError;
 		private Connectivity.FSCallBack mFileSystemDelegate;
 		private Thread mThread;
 
@@ -103,6 +104,9 @@ namespace Solbenex.Components.Device
 				// Returns 0 only once the copy has ended and all copied bytes are consumed.
 				while (mReadStream.Position >= mReadStream.Length && !mThreadIsDone)
 					Monitor.Wait(this);
+
+				if (mError != null && mReadStream.Position >= mReadStream.Length)
+					throw new IOException("The copy from the device failed.", mError);
 			}
 
 			bytesRead = 0;
@@ -168,16 +172,17 @@ namespace Solbenex.Components.Device
 
 					if (Connectivity.CONARegisterFSNotifyCallback(fsOpener.Handle, 0u, mFileSystemDelegate) == 0)
 					{
-						Connectivity.CONACopyFile(fsOpener.Handle, 18u,
-												  mFile.Name, mFile.Parent.ConaPath, mTmpFilePath);
+						if (Connectivity.CONACopyFile(fsOpener.Handle, 18u,
+												  mFile.Name, mFile.Parent.ConaPath, mTmpFilePath) != 0 && !mCancelled)
+							mError = new IOException("The copy from the device failed.");
 
 						Connectivity.CONARegisterFSNotifyCallback(fsOpener.Handle, 1u, mFileSystemDelegate);
 					}
 
 				}
 			}
-			catch
-			{ }
+			catch (Exception e)
+			{ mError = e; }
 			finally
 			{
 				// Runs even when the copy fails, so waiting readers wake and stop waiting.
