@@ -81,7 +81,7 @@ namespace Solbenex.Components.Device
                   foreach (string subKeyName in allInstKeys) {
                     subKey = enumKey.OpenSubKey(subKeyName);
                     string parentIdPrefix = subKey.GetValue("ParentIdPrefix") as string;
-                    if (usbInstanceIDStr.StartsWith(parentIdPrefix)) {
+                    if (parentIdPrefix != null && usbInstanceIDStr.StartsWith(parentIdPrefix)) {
                       driverKeyName = subKey.GetValue("Driver") as String;
                       break;
                     }
@@ -120,7 +120,7 @@ namespace Solbenex.Components.Device
           GetDevInfo(ss[1], ref vendor, ref product);
         }
         else if (uncPath.StartsWith(@"\??\STORAGE") ||
-                 uncPath.Substring(2).StartsWith(@"\\?\STORAGE")) {
+                 uncPath.StartsWith(@"\\?\STORAGE")) {
 
           string[] parts = uncPath.Split(new char[] { '#' });
 
