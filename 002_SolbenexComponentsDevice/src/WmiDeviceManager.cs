@@ -65,9 +65,12 @@ namespace Solbenex.Components.Device
 			// Only report devices that are supported. We only have WMI device references for supported
 			// devices.
 			List<IPortableDevice> devices = new List<IPortableDevice>();
-			foreach( WmiDevice wmiDevice in attachedDevices.Values )
+			lock ( attachedDevices )
 			{
-				devices.Add( wmiDevice );
+				foreach( WmiDevice wmiDevice in attachedDevices.Values )
+				{
+					devices.Add( wmiDevice );
+				}
 			}
 
 			// Add all the devices that are available.
@@ -141,7 +144,10 @@ namespace Solbenex.Components.Device
 			// TryGetValue throws on a null key.
 			if ( deviceId != null )
 			{
-				attachedDevices.TryGetValue( deviceId, out wmidevice );
+				lock ( attachedDevices )
+				{
+					attachedDevices.TryGetValue( deviceId, out wmidevice );
+				}
 			}
 
 			return wmidevice;
@@ -200,7 +206,10 @@ namespace Solbenex.Components.Device
 			// A device is recorded only while a DeviceArrived handler is attached.
 			if ( device != null && DeviceArrived != null )
 			{
-				attachedDevices[ device.ID ] = device;
+				lock ( attachedDevices )
+				{
+					attachedDevices[ device.ID ] = device;
+				}
 				DeviceArrived( device );
 			}
 		}
@@ -211,7 +220,12 @@ namespace Solbenex.Components.Device
 			{
 				// Remove is false for unsupported or never-recorded IDs, so only tracked devices
 				// raise DeviceRemoved.
-				if ( attachedDevices.Remove( deviceId ) )
+				bool removed;
+				lock ( attachedDevices )
+				{
+					removed = attachedDevices.Remove( deviceId );
+				}
+				if ( removed )
 				{
 					DeviceRemoved( deviceId );
 				}
