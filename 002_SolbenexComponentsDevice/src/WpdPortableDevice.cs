@@ -260,7 +260,11 @@ namespace Solbenex.Components.Device
         {
             // Raises the mount event synchronously and hands back no handle, so callers must
             // accept a null return.
-            mMountEvent();
+            MountDelegate handler = mMountEvent;
+            if (handler != null)
+            {
+                handler();
+            }
             return null;
         }
 
