@@ -111,8 +111,8 @@ namespace Solbenex.Components.Device
 		{
 			get
 			{
-				// Returns true when resolving the persistent id does not throw. Any exception
-				// counts as not existing.
+				// Returns true when resolving the persistent id yields a non-empty object id. Any
+				// exception counts as not existing.
 				try {
 					var pObjectIDs = new PortableDeviceTypesLib.PortableDevicePropVariantCollection() as IPortableDevicePropVariantCollection;
 					tag_inner_PROPVARIANT persistentIdVariant = WpdTags.GetPersistentIdPropVariant(persistentId);
@@ -122,7 +122,17 @@ namespace Solbenex.Components.Device
 					
 					storage.WpdContent.GetObjectIDsFromPersistentUniqueIDs(pObjectIDs, out pSavedObjectIDs);
 					
-					return true;
+					uint count = 0;
+					pSavedObjectIDs.GetCount(ref count);
+					if (count == 0) return false;
+					tag_inner_PROPVARIANT savedIdVariant = new tag_inner_PROPVARIANT();
+					pSavedObjectIDs.GetAt(0, ref savedIdVariant);
+					var idValues = new PortableDeviceTypesLib.PortableDeviceValues() as IPortableDeviceValues;
+					_tagpropertykey idKey = WpdTags.WPD_OBJECT_PERSISTENT_UNIQUE_ID;
+					idValues.SetValue(ref idKey, ref savedIdVariant);
+					string savedId;
+					idValues.GetStringValue(ref idKey, out savedId);
+					return !string.IsNullOrEmpty(savedId);
 				}
 				catch (Exception) { return false; }
 			}

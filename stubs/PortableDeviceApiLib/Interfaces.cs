@@ -28,6 +28,8 @@ namespace PortableDeviceApiLib
     /// <summary>A list of variants (object ids, persistent ids, results).</summary>
     public interface IPortableDevicePropVariantCollection
     {
+        void GetCount(ref uint pcElems);
+        void GetAt(uint dwIndex, ref tag_inner_PROPVARIANT pValue);
         void Add(ref tag_inner_PROPVARIANT pValue);
     }
 
