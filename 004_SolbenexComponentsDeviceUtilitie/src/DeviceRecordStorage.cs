@@ -252,7 +252,7 @@ namespace Solbenex.Components.DeviceUtilities
 
         protected virtual IFolder GetRecordStoreFolder()
         {
-            return GetRecordStoreFolder(Path.Combine(folderPath, recordStoreFolderName));
+            return GetRecordStoreFolder(Path.Combine(folderPath, recordStoreFolderName).Replace(Path.DirectorySeparatorChar, '/'));
         }
 
         /// <summary>
