@@ -67,6 +67,7 @@ namespace Solbenex.Components.DeviceUtilities
                             tempStream.Dispose();
                             tempStream = null;
                             File.Delete(tempfile);
+                            throw;
                         }
                     }
                     finally
