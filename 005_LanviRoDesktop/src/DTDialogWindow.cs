@@ -33,7 +33,7 @@ namespace LanviRo.Desktop
 		{
 			Dialog = child;
 
-			Dialog.Window = new WindowWrapper(interopHelper.Handle);
+			Dialog.Window = new WindowWrapper(interopHelper.EnsureHandle());
 
 			WindowStartupLocation = Dialog.IsOwned ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen;
 
