@@ -431,6 +431,8 @@ namespace LanviRo.Desktop
 						duration = (int)((desktopHeight / excessHeight) * animationDurationMilli);
 						remainingAnimHeight = excessHeight - desktopHeight;
 					}
+					else
+						remainingAnimHeight = excessHeight;
 				}
 			}
 			else
@@ -495,9 +497,10 @@ namespace LanviRo.Desktop
 							// cbData is a byte count, so it is divided by the system character
 							// size to get the character count.
 							var strData = Marshal.PtrToStringAuto(cp.lpData, cp.cbData / Marshal.SystemDefaultCharSize);
-							// The payload text is not used; the subscription is read from the
-							// command line service.
-							var startupSubscription = DTInject.Kernel.Get<ICommandLine>().StartupSubscription;;
+							// The payload text is the other instance's whole command line; the subscription is
+							// the value of its /subscribe: switch.
+							var match = System.Text.RegularExpressions.Regex.Match(strData, "/subscribe:([^\"\\s]+)");
+							var startupSubscription = match.Success ? match.Groups[1].Value : null;
 							if (!string.IsNullOrEmpty(startupSubscription)) 
 								LanviRo.Desktop.Command.SubscribePodcastCommand.SimpleSubscribe(startupSubscription);
 						}
