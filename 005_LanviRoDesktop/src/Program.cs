@@ -698,7 +698,7 @@ namespace LanviRo.Desktop
                 // get the device helper mutex
                 bool isFirst;
                 // The mutex is taken here, and the device helper is asked to shut down, to take
-                // over a running one. The mutex is still assigned to deviceHelperMutex when
+                // over a running one. The mutex is closed and deviceHelperMutex cleared when
                 // ownership cannot be gained.
                 deviceHelperMutex = new Mutex(true, "Global\\lanviRo.DeviceHelper{A1BAA9D2-DBE1-4a4a-BAAF-7E0DC9883F5F}", out isFirst);
                 if (!isFirst)
@@ -722,6 +722,8 @@ namespace LanviRo.Desktop
                     if (!isFirst)
                     {
                         ErrorLog.Default.WriteMessage("unable to gain the device helper mutex");
+                        deviceHelperMutex.Close();
+                        deviceHelperMutex = null;
                     }
                 }
 
