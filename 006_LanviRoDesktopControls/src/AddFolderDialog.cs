@@ -67,8 +67,8 @@ namespace LanviRo.Desktop.Controls
             // other four take shell icons here.
             SetButtonImage(new CShItem(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal)), documents);
             SetButtonImage(new CShItem(System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop)), desktop);
-            SetButtonImage(new CShItem(System.Environment.GetFolderPath(Environment.SpecialFolder.MyComputer)), computer);
-            // Network is fetched by CSIDL rather than by a folder path.
+            SetButtonImage(CShItem.GetCShItem(ShellDll.CSIDL.DRIVES), computer);
+            // Computer and Network are fetched by CSIDL rather than by a folder path.
             SetButtonImage(CShItem.GetCShItem(ShellDll.CSIDL.NETWORK), network);
             
         }
@@ -100,7 +100,10 @@ namespace LanviRo.Desktop.Controls
 
         private void computer_Click(object sender, EventArgs e)
         {
-            ShowNode(System.Environment.GetFolderPath(Environment.SpecialFolder.MyComputer));
+            using (CShItem computerFolder = CShItem.GetCShItem(ShellDll.CSIDL.DRIVES))
+            {
+                explorerTree.ExpandANode(computerFolder);
+            }
         }
 
         private void network_Click(object sender, EventArgs e)
