@@ -234,7 +234,7 @@ namespace LanviRo.Desktop.Controls
 			DrawHorizontalSeparator (graphics, friendPane);
 			
 			DrawDisplayName (graphics, friendDisplayName);
-			DrawDescription (graphics, 224, feedDescription);
+			DrawDescription (graphics, 224, feedDescription, friendPane.ClientRectangle.Size);
 			DrawFriendImage (graphics, friendPane, friendImage);
 		}
 		
@@ -276,12 +276,11 @@ namespace LanviRo.Desktop.Controls
 			}
 		}
 		
-		private static void DrawDescription (Graphics graphics, int xPos, string description)
+		private static void DrawDescription (Graphics graphics, int xPos, string description, Size paneSize)
 		{
-			// Width and height come from the clip bounds, not from the control. With a clip 500
-			// wide, the text box spans x 224 to 497; if the clip is narrower than xPos + 3, the
-			// width is negative.
-			Rectangle descriptionRect = new Rectangle (xPos, 1, (int)graphics.ClipBounds.Width - xPos - 3, (int)graphics.ClipBounds.Height - 2);
+			// Width and height come from the pane size. With a pane 500 wide, the text box spans
+			// x 224 to 497; if the pane is narrower than xPos + 3, the width is negative.
+			Rectangle descriptionRect = new Rectangle (xPos, 1, paneSize.Width - xPos - 3, paneSize.Height - 2);
 			using (Font descriptionFont = new Font (FontFamily.GenericSansSerif, 10f)) {
 				TextRenderer.DrawText (graphics, description, descriptionFont, descriptionRect, Color.White, TextFormatFlags.WordBreak | TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);
 			}	
