@@ -67,7 +67,7 @@ namespace LanviRo.Desktop.Controls {
             MainStatusBarPanel.Visible = ShowStatusBar;
 
 			if (!AllowResizing) {
-				FormBorderStyle = FormBorderStyle.Sizable;
+				FormBorderStyle = FormBorderStyle.FixedSingle;
 				this.Padding = new Padding(5, 6, 5, 5);
 			}
 		}
