@@ -594,6 +594,7 @@ namespace LanviRo.Desktop.Controls {
                     // Steps run in order: detach UI handlers and the video window from the host,
                     // stop notifications, then release interfaces.
                     UnRegisterVideoControlEvents();
+                    GraphControl.OnWndProcMessage -= GraphControl_OnWndProcMessage;
 
                     if (IsVideoSupported()) {
                         if (videoWindow != null) {
