@@ -101,8 +101,7 @@ namespace LanviRo.Desktop.Controls
         {
             base.OnHandleCreated(e);
             ButtonFaceRectangle();
-            // Seeds textColor, which DrawText leaves unchanged for enabled, unpressed Password
-            // buttons.
+            // Seeds textColor before the first DrawText call sets it.
             textColor = ForeColor;
         }
 
@@ -433,10 +432,9 @@ namespace LanviRo.Desktop.Controls
             {
                 textColor = Color.White;
             }
-            else if (ButtonType != ButtonType.Password)
+            else
             {
-                // Password buttons skip this reset, so when enabled and not pressed they keep the
-                // previous textColor. That value is seeded from ForeColor in OnHandleCreated.
+                // Enabled, unpressed buttons of every type, Password included, use ForeColor.
                 textColor = ForeColor;
             }
 
