@@ -19,12 +19,12 @@ namespace LanviRo.Desktop.Controls
     
     /// <summary>
     /// Paints a white header with rounded top corners and a square bottom edge, inset by the
-    /// backdrop border width. With the border width at 1 and a 526 x 32 clip, the path spans 524 x
+    /// backdrop border width. With the border width at 1 and a 526 x 32 panel, the path spans 524 x
     /// 30 from (1, 1).
     /// </summary>
     void pnlTop_Paint (object sender, PaintEventArgs e)
     {
-      var cliprect = e.ClipRectangle;
+      var cliprect = pnlTop.ClientRectangle;
       float noOfPixels = pnlBackdrop.RPBorderWidth;
       float r = pnlBackdrop.RPBorderRadius;
       float X = cliprect.Left + noOfPixels;
