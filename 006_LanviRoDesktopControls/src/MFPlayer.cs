@@ -404,7 +404,7 @@ namespace LanviRo.Desktop.Controls
 				if (audioSupported)
 				{
 					object temp;
-					MFExtern.MFGetService(mediaSession, MFServices.MR_POLICY_VOLUME_SERVICE, typeof(IMFSimpleAudioVolume).GUID, out temp);
+					MFExtern.MFGetService(mediaSession, MFServices.MR_STREAM_VOLUME_SERVICE, typeof(IMFAudioStreamVolume).GUID, out temp);
 					// Without a stream volume control, SetVolume does nothing.
 					if (temp is IMFAudioStreamVolume)
 						audioVolumeControl = (IMFAudioStreamVolume)temp;
@@ -742,7 +742,7 @@ namespace LanviRo.Desktop.Controls
 
 		private void CreateVideoRendererOnMainThread(IMFTopologyNode topologyNode)
 		{
-			if (!CommonFunctions.AppShutdown)
+			if (CommonFunctions.AppShutdown)
 				return;
 			// The renderer binds to the control's window handle, so creation is marshalled to the
 			// thread that owns the control.
@@ -761,9 +761,9 @@ namespace LanviRo.Desktop.Controls
 			}
 			catch (Exception ex)
 			{
-				COMUtil.SafeRelease(topologyNode);
-				// Errors are logged, not rethrown.
+				// Errors are logged and rethrown; the caller releases the node.
 				ErrorLog.Default.WriteError(ex, "");
+				throw;
 			}
 			finally
 			{

@@ -90,6 +90,7 @@ namespace MediaFoundation
     {
         public static readonly Guid MR_VIDEO_RENDER_SERVICE = new Guid("a96fc390-33c0-4cce-aea5-e3536e515331");
         public static readonly Guid MR_POLICY_VOLUME_SERVICE = new Guid("c6cc5a24-12fd-47a1-b171-86b25d1da8c9");
+        public static readonly Guid MR_STREAM_VOLUME_SERVICE = new Guid("f8b5fa2f-32ef-46f5-b172-1321212fb2c4");
     }
 
     public static class MFMediaType

@@ -57,7 +57,7 @@ namespace MediaFoundation
         /// </summary>
         public static void MFGetService(object punkObject, Guid guidService, Guid riid, out object ppvObject)
         {
-            if (guidService == MFServices.MR_POLICY_VOLUME_SERVICE && punkObject is IMFMediaSession)
+            if ((guidService == MFServices.MR_POLICY_VOLUME_SERVICE || guidService == MFServices.MR_STREAM_VOLUME_SERVICE) && punkObject is IMFMediaSession)
             {
                 ppvObject = new AudioStreamVolume();
                 return;
