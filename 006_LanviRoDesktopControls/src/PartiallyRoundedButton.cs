@@ -78,10 +78,17 @@ namespace LanviRo.Desktop.Controls
         protected override void OnHandleCreated(EventArgs e)
         {
             base.OnHandleCreated(e);
-            // The face rectangle is computed only once, when the handle is created, and resizing
-            // afterwards does not update it. Each side is inset by FocusBorderSize: a 100x30
+            // The face rectangle is computed when the handle is created and again on every
+            // resize. Each side is inset by FocusBorderSize: a 100x30
             // button gets a face of (2, 2, 96, 26).
             buttonFaceRectangle = GetButtonFaceRectangle();
+        }
+
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            buttonFaceRectangle = GetButtonFaceRectangle();
+            Invalidate();
         }
 
         Rectangle GetButtonFaceRectangle()
