@@ -211,6 +211,11 @@ namespace LanviRo.Desktop.Controls
 
 			ProgressWheel.HideProgressWheel(progressWheel);
 
+			if (progressTimer != null)
+			{
+				progressTimer.Stop();
+			}
+
 			// if there is a "Progress Completed" message...
 
 			if (Completed && !string.IsNullOrEmpty(ProgressCompletedMessage))
@@ -336,6 +341,13 @@ namespace LanviRo.Desktop.Controls
 					outlinePen.Dispose();
 					disposePen = false;
 				}
+			}
+			if (disposing && progressTimer != null)
+			{
+				progressTimer.Tick -= progressTimer_Tick;
+				progressTimer.Stop();
+				progressTimer.Dispose();
+				progressTimer = null;
 			}
 			base.Dispose(disposing);
 		}
