@@ -87,8 +87,8 @@ namespace LanviRo.Desktop.Controls
 			this.MouseDown -= Caption_MouseDown;
 			this.MouseMove -= Caption_MouseMove;
 			this.MouseUp -= Caption_MouseUp;
-			if (MyParentForm != null) MyParentForm.Dispose ();
-			this.Dispose();
+			if (!RecreatingHandle && MyParentForm != null && !MyParentForm.IsDisposed && !MyParentForm.Disposing) MyParentForm.Dispose ();
+			if (!RecreatingHandle && !IsDisposed && !Disposing) this.Dispose();
 			base.OnHandleDestroyed (e);
 		}
         
@@ -98,7 +98,7 @@ namespace LanviRo.Desktop.Controls
 			// Only this message is handled here: it is sent to the ancestor as a non-client
 			// double-click on its caption, so the window maximizes or restores. All other messages
 			// go to the default handling.
-			if (m.Msg == 0x4E9530)
+			if (m.Msg == WMlbuttondblclk)
 			{
 				// GAparent is 3 here, which GetAncestor takes as the root owner, so the top-level
 				// window receives the click even when the caption is nested in child panels.
