@@ -84,7 +84,7 @@ namespace LanviRo.Desktop.Controls
 		[SecurityPermissionAttribute (SecurityAction.LinkDemand, Flags = SecurityPermissionFlag.UnmanagedCode)]
 		protected override void WndProc (ref Message m)
 		{
-			if (m.Msg == 0x4E9530)
+			if (m.Msg == 0x0203)
 			{
 				// The direct parent window receives the caption double-click, so this label must
 				// sit directly on the window that should maximize or restore.
