@@ -68,6 +68,7 @@ namespace LanviRo.Desktop.Controls
 			// AutoReset is off so the timer fires once per image; ShowImage restarts it only while
 			// playing, so a pause simply lets it lapse.
 			timer = new Timer {Interval = 3000, AutoReset = false};
+			timer.SynchronizingObject = slideshowView as System.ComponentModel.ISynchronizeInvoke;
 			timer.Elapsed += OnTimerElapsed;
 		}
 
@@ -105,8 +106,8 @@ namespace LanviRo.Desktop.Controls
 		}
 
 		/// <summary>
-		/// Elapsed is raised on a thread pool thread, not the UI thread, so ShowNext runs off the
-		/// UI thread here.
+		/// Elapsed is marshalled to the view's thread through the timer's SynchronizingObject when
+		/// the view supports it.
 		/// </summary>
 		private void OnTimerElapsed(object sender, ElapsedEventArgs e)
 		{
