@@ -51,11 +51,11 @@ namespace LanviRo.Desktop.Classes
         
         public IMedia KeyPress(KeyPressEventArgs e)
         {
-            // If the last Reset was over a second ago, start a new prefix. lastCharTime is updated
-            // only in Reset, not on each key, so the window counts from the start of the current
-            // prefix.
+            // If the last key was over a second ago, start a new prefix. lastCharTime is updated
+            // on each key, so the window counts from the previous key.
             if (lastCharTime.AddMilliseconds(1000) < DateTime.Now)
                 Reset();
+            lastCharTime = DateTime.Now;
 
             matchString.Append(e.KeyChar); 
             return FindMatch();
