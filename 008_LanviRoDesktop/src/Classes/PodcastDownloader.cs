@@ -148,7 +148,7 @@ namespace LanviRo.Desktop.Classes
             if (string.IsNullOrEmpty(ext) && episode.Metadata != null)
                 ext = PathUtility.GetFileExtension(episode.Type, episode.Metadata.FileFormat);
 
-            var fileName = Path.ChangeExtension(downloadPath, ext);
+            var fileName = Path.ChangeExtension(downloadPath + ".", ext);
 
             string podcastDir = GetPodcastDir(podcast);
             var basePath = Path.Combine(preferencesModel.SubscriptionDownloadPath, podcastDir);
@@ -167,7 +167,7 @@ namespace LanviRo.Desktop.Classes
             if (nameLength != downloadPath.Length)
             {
                 downloadPath = downloadPath.Substring(0, nameLength);
-                fileName = Path.ChangeExtension(downloadPath, ext);
+                fileName = Path.ChangeExtension(downloadPath + ".", ext);
                 filePath = Path.Combine(basePath, fileName);
             }
 
