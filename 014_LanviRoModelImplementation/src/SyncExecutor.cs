@@ -302,7 +302,7 @@ namespace LanviRo.Model.Implementation
 			{
 				SyncCompleted( sender,
 					new SyncResultEventArgs( 
-						syncDevice, 
+						command.Device, 
 						command.Status != ExecutionStatus.Completed, 
 						forceScanForDevice,
 						command.TotalAudio,
@@ -321,8 +321,11 @@ namespace LanviRo.Model.Implementation
 			// because ExecuteSync starts nothing while Running still sees the finished command.
 			lock ( threadLock )
 			{
-				ResetSyncData();
-				ExecuteSync();
+				if ( executeSyncCommand == command )
+				{
+					ResetSyncData();
+					ExecuteSync();
+				}
 			}
 		}
 
