@@ -54,6 +54,7 @@ namespace LanviRo.Desktop.Command
 					// The whole file is copied into the buffer field, which is not disposed here.
 					// GDI+ needs a Bitmap's source stream to stay open for the Bitmap's lifetime.
 					StreamUtility.CopyStream(stream, buffer, 0L, (ProgressDelegate) null);
+					buffer.Position = 0L;
 					image = new Bitmap(buffer);
 				}
 			}
