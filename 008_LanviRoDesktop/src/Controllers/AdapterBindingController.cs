@@ -177,6 +177,8 @@ namespace LanviRo.Desktop.Controllers
 
         void OnResetAdapterBinding(object sender, EventArgs e)
         {
+            if (device == null)
+                return;
             BindDefaultAdapter();
         }
 
@@ -203,7 +205,7 @@ namespace LanviRo.Desktop.Controllers
 
             adapterBindingView.Cancel -= adapterBindingView_Cancel;
             adapterBindingView.Bind -= adapterBindingView_Bind;
-            // After Stop, any bind or reset throws until SetDevice is called again.
+            // After Stop, any bind throws until SetDevice is called again; a reset is ignored.
             device = null;
         }
         #endregion
