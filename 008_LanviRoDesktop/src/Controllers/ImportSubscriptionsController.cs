@@ -92,6 +92,7 @@ namespace LanviRo.Desktop.Controllers
             ThreadPool.QueueUserWorkItem(state=>
                                              {
                                                  var errors = Resources.ImportFromGoogleErrorMessage + "\n{0}";
+                                                 string failedNames = "";
                                                  string message = Resources.ImportFromGoogleSuccessMessage;
 
 
@@ -107,11 +108,7 @@ namespace LanviRo.Desktop.Controllers
                                                          }
                                                          catch (Exception)
                                                          {
-                                                             string.Format(
-                                                                 CultureInfo.
-                                                                     CurrentUICulture,
-                                                                 errors,
-                                                                 s.Name+"\n");
+                                                             failedNames += s.Name + "\n";
                                                          }
                                                      }
                                                      // The success text is formatted with the number
@@ -133,7 +130,7 @@ namespace LanviRo.Desktop.Controllers
                                                                      CurrentUICulture,
                                                                  "{0}\n\n{1}",
                                                                  message,
-                                                                 errors);
+                                                                 string.Format(CultureInfo.CurrentUICulture, errors, failedNames));
 
                                                  importStatus = ImportStatus.Done;
                                                 dialog.ShowImportResult(message);
