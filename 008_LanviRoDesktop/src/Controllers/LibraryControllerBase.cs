@@ -246,17 +246,23 @@ namespace LanviRo.Desktop.Controllers
 		}
 
         /// <summary>
-        /// Runs off the UI thread. The index is set only after the queue is loaded, so it refers to
-        /// the newly loaded list.
+        /// Queued from a worker thread, then run on the UI thread under the controller lock. The
+        /// index is set only after the queue is loaded, so it refers to the newly loaded list.
         /// </summary>
         protected void PlayMediaItemFromPlayQueue(int index)
 		{
-			// Load the items on another thread.
+			// Queue the load so the caller does not wait for it.
 			ThreadPool.QueueUserWorkItem(
 				delegate
 				{
-					LoadPlayQueue();
-					playQueue.CurrentIndex = index;
+					LibraryView.LibraryView.Invoke(new MethodInvoker(delegate
+					{
+						lock(this)
+						{
+							LoadPlayQueue();
+							playQueue.CurrentIndex = index;
+						}
+					}));
 				});	
 		}
 
