@@ -75,12 +75,13 @@ namespace LanviRo.Desktop.Controllers
                 connectCommand.Completed += command_Completed;
                 connectCommand.CommandError += command_CommandError;
                 manualConnectDialog.ConnectButtonEnabled = false;
+                ManualAirSyncConnectCommand command = connectCommand;
                 // The connect runs on a pool thread so the modal dialog keeps responding; results
                 // come back through Completed or CommandError.
                 ThreadPool.QueueUserWorkItem(
                     state =>
                         {
-                            connectCommand.Execute();
+                            command.Execute();
                             return;
                         });
             }
