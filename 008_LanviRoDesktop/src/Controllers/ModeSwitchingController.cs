@@ -97,6 +97,10 @@ namespace LanviRo.Desktop.Controllers
 
         public void Start()
         {
+            if (registered == true)
+            {
+                Stop();
+            }
             // Gets a view from the container on every Start. After a Stop and a later Start,
             // handlers are attached to the new view.
             switchingView = container.Get<IModeSwitchingView>();
