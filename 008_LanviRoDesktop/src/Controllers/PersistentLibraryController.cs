@@ -327,7 +327,7 @@ namespace LanviRo.Desktop.Controllers
 			// is removed. For example, moving rows 1 and 2 onto row 5 gives a target of 3.
 			foreach (int index in e.IndecesToMove)
 			{
-				if (index < toIndex)
+				if (plMediaSortedAndVisible.FindItemIndex(mediaList[index]) < toIndex)
 					toIndex--;
 				mediaToMove.Add(mediaList[index]);
 				plMediaSortedAndVisible.Remove(mediaList[index]);
