@@ -186,8 +186,8 @@ namespace LanviRo.Desktop.Controllers
                 }
                 else if (!e.Media.CanRead)
                 {
-                    // This handler stays attached after the load ends, and each new selection of
-                    // an unreadable item adds another one.
+                    // The handler is attached once per item and detached when the load ends.
+                    e.Media.StatusChanged -= Item_StatusChanged;
                     e.Media.StatusChanged += Item_StatusChanged;
                     pictureView.ShowProgress();
                 }
@@ -196,6 +196,10 @@ namespace LanviRo.Desktop.Controllers
 
         private void Item_StatusChanged(object sender, MediaStatusEventArgs e)
         {
+            if (e.MediaStatus == MediaStatus.Loaded || e.MediaStatus == MediaStatus.Error)
+            {
+                ((IMedia)sender).StatusChanged -= Item_StatusChanged;
+            }
             // Status changes for items that are no longer selected are ignored; the ids are
             // compared without regard to case.
             if (pictureView.SelectedItem != null && pictureView.SelectedItem.Id.Equals(e.MediaItemId, StringComparison.OrdinalIgnoreCase))
