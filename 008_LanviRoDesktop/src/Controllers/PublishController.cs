@@ -54,6 +54,7 @@ namespace LanviRo.Desktop.Controllers
         /// publish.
         /// </summary>
         private IList<Solbenex.Components.Common.Tuple<string, string>> skippedFiles;
+        private int rejectedCount;
 
         [Ninject.Core.Inject]
         public PublishController(IContainer container, IPublishView publishView, IPublishingPluginManager publishingPluginManager, IDTClipboard dtClipboard)
@@ -281,6 +282,7 @@ namespace LanviRo.Desktop.Controllers
             // records rejected files here.
             skippedFiles = new List<Solbenex.Components.Common.Tuple<string, string>>();
             publishableMediaCollection = CreatePublishableMediaCollection();
+            rejectedCount = skippedFiles.Count;
             // The maximum is sized from the items actually built, so items rejected here take no
             // room on the bar.
             publishView.StartPublish(ProgressPerMedia * publishableMediaCollection.Count);
@@ -351,12 +353,11 @@ namespace LanviRo.Desktop.Controllers
             publisher.Status -= publisher_Status;
             publishView.Cancel -= publishView_Cancel;
 
-            int mediaCount = publishableMediaCollection.Count;
+            int mediaCount = publishableMediaCollection.Count + rejectedCount;
             int skippedCount = skippedFiles.Count;
 
             // A statistic is posted only when at least one item was not skipped. The count
-            // subtracts every skip, including files rejected before upload that never entered the
-            // collection.
+            // includes files rejected before upload, and every skip is subtracted from it.
             if (mediaCount - skippedCount > 0)
             {
                 MediaPublishedType mediaPublishedType = MediaPublishedType.Photo;
