@@ -383,11 +383,19 @@ namespace LanviRo.Desktop.Controllers
 				// Waiting4Confirmation also starts a fresh link request, which serves as the retry
 				// path.
 				case AuthenticationState.Waiting4Confirmation:
+					if (pollCommand != null)
+					{
+						pollCommand.Stopped -= OnPollingStopped;
+						if (pollCommand.Status != RepeatableCommandStatus.Stopped)
+							pollCommand.StopCommand();
+						pollCommand = null;
+					}
 					go2StoreAuthCommand = new OpenBrowserForStoreAuthCommand(Did, Asin);
 					go2StoreAuthCommand.Completed += OnGo2AuthCompleted;
 					go2StoreAuthCommand.CommandError += OnGo2StoreAuthError;
 					// done this way to prevent from being called twice from within the command.
-					ThreadPool.QueueUserWorkItem(state => go2StoreAuthCommand.Execute());
+					var command = go2StoreAuthCommand;
+					ThreadPool.QueueUserWorkItem(state => command.Execute());
 					storeAuthDialog.ShowProgressWheel();
 					break;
 				// when user confirms their store choice we save the token upon request (only if there IS a valid token).
