@@ -129,7 +129,8 @@ namespace LanviRo.Desktop.Controllers
 		{
 			PreferencesModel.SubscriptionDownloadPath = subscriptionDownloadPath;
 			PreferencesModel.DisableAutoSubscriptionDownload = disableAutoDownload;
-			PreferencesModel.EnableSubscriptionDownloadLimit = enableSpaceLimit;
+			if ( spaceLimitErrorMessage == null )
+				PreferencesModel.EnableSubscriptionDownloadLimit = enableSpaceLimit;
 			PreferencesModel.SubscriptionDownloadLimit = spaceLimit;
 
 			IList<IPodcast> changedSubscriptions = PreferencesView.GetChangedSubscriptions();
