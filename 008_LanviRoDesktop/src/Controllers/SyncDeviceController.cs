@@ -673,9 +673,9 @@ namespace LanviRo.Desktop.Controllers
         }
 
         /// <summary>
-        /// The guard covers only the three sync executor events and two view events listed here.
-        /// The other executor events and the view, binder, sidebar and user model subscriptions
-        /// stay attached, and eventsRegistered is reset regardless.
+        /// The guard covers the sync executor events and two view events listed here. The other
+        /// view, binder, sidebar and user model subscriptions stay attached, and eventsRegistered
+        /// is reset regardless.
         /// </summary>
         private void UnRegisterEvents()
         {
@@ -686,6 +686,13 @@ namespace LanviRo.Desktop.Controllers
                     syncExecutor.SyncCompleted -= OnSyncCompleted;
                     syncExecutor.SyncCanceled -= OnSyncCanceled;
                     syncExecutor.SyncProgress -= OnSyncProgress;
+                    syncExecutor.SyncWaiting -= OnSyncWaiting;
+                    syncExecutor.SyncStart -= OnSyncStart;
+                    syncExecutor.SyncError -= OnSyncError;
+                    syncExecutor.PhaseStarted -= syncExecutor_PhaseStarted;
+                    syncExecutor.MediaTaskStarted -= syncExecutor_MediaTaskStarted;
+                    syncExecutor.PlaylistTaskStarted -= syncExecutor_PlaylistTaskStarted;
+                    syncExecutor.PodcastTaskStarted -= syncExecutor_PodcastTaskStarted;
                 }
 
                 if (syncDeviceView != null)
@@ -1655,6 +1662,12 @@ namespace LanviRo.Desktop.Controllers
             DTGlobals.Context.Post(
                 delegate
                 {
+                    lock (threadLock)
+                    {
+                    if (device == null || syncDeviceView == null)
+                    {
+                        return;
+                    }
                     if (!(playlist is IPodcast))
                     {
                         if (SetupPictures(playlists, false))
@@ -1699,6 +1712,7 @@ namespace LanviRo.Desktop.Controllers
                     if(!syncExecutor.IsRunning(device) && !syncExecutor.IsWaiting(device))
                     {
                         EnableSyncSettings();
+                    }
                     }
                 }, null);
         }
