@@ -527,7 +527,7 @@ namespace LanviRo.Desktop.Views
             // last recorded zoom and not from whatever a mode change left there. Both mode buttons
             // are unpushed so ResetPictureViewMode leaves the manual zoom alone on resize and on
             // the next image.
-            if (displayImageCommand == null || displayImageCommand.Status != ExecutionStatus.Completed)
+            if (displayImageCommand != null && displayImageCommand.Status == ExecutionStatus.Completed)
             {
                 pictureControl.ZoomIn();
                 pictureControl.Focus();
@@ -544,7 +544,7 @@ namespace LanviRo.Desktop.Views
             fitModeButton.ToggleState = State.Unpushed;
             actualModeButton.ToggleState = State.Unpushed;
             pictureControl.ZoomFactor = zoomFactor;
-            if (displayImageCommand == null || displayImageCommand.Status != ExecutionStatus.Completed)
+            if (displayImageCommand != null && displayImageCommand.Status == ExecutionStatus.Completed)
             {
                 pictureControl.ZoomOut();
                 pictureControl.Focus();
