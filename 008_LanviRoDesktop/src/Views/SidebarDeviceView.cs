@@ -75,7 +75,9 @@ namespace LanviRo.Desktop.Views {
             }
 
             AddDeviceNode(treeNode, selectDevice);
+            device.NameChanged -= OnDeviceNameChanged;
             device.NameChanged += OnDeviceNameChanged;
+            device.AuthenticationChanged -= OnAuthenticationChanged;
             device.AuthenticationChanged += OnAuthenticationChanged;
         }
 
