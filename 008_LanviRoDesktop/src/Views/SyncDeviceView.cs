@@ -803,7 +803,7 @@ namespace LanviRo.Desktop.Views
 			{
 				tabContainer.Tabs[3].Enabled = value;
                 tabContainer.Tabs[3].Visible = value;
-                pnlMediaSyncSelector.PicturesVisible = false;
+                pnlMediaSyncSelector.PicturesVisible = value;
 			}
 		}
 
