@@ -207,11 +207,10 @@ namespace LanviRo.Desktop.Views
 
 			// Re-encoding the crop makes EditedImage a PNG-format image rather than an in-memory
 			// bitmap.
-			using (System.IO.MemoryStream imageStream = new System.IO.MemoryStream())
-			{
-				mEditedImage.Save(imageStream, ImageFormat.Png);
-				mEditedImage = Image.FromStream(imageStream);
-			}
+			System.IO.MemoryStream imageStream = new System.IO.MemoryStream();
+			mEditedImage.Save(imageStream, ImageFormat.Png);
+			imageStream.Position = 0;
+			mEditedImage = Image.FromStream(imageStream);
 		}
 
 		private void zoomTrackbar_ValueChanged(object sender, EventArgs e)
@@ -309,7 +308,7 @@ namespace LanviRo.Desktop.Views
 
 			// The starting zoom fits the whole image in the panel. A 300 px panel and a 600 px
 			// image give 50%.
-			zoomTrackbar.Value = Math.Min(maxZoomForHeight, maxZoomForWidth);
+			zoomTrackbar.Value = Math.Max(zoomTrackbar.Minimum, Math.Min(zoomTrackbar.Maximum, Math.Min(maxZoomForHeight, maxZoomForWidth)));
 
 			this.UpdateZoomFactorText();
 		}
@@ -325,23 +324,30 @@ namespace LanviRo.Desktop.Views
 				(int)Math.Ceiling(mImage.Width * 0.01 * zoomTrackbar.Value),
 				(int)Math.Ceiling(mImage.Height * 0.01 * zoomTrackbar.Value));
 
-			// Scrolling is enabled only when the scaled image overflows the panel. Maximum is the
-			// overflow, so Value plus the panel size stays inside the image. Example: 1000 px
-			// image, 400 px panel gives Maximum 600, SmallChange 30, LargeChange 120.
+			// Scrolling is enabled only when the scaled image overflows the panel. The highest
+			// reachable Value is the overflow, so Value plus the panel size stays inside the image.
+			// Example: 1000 px image, 400 px panel gives an overflow of 600, SmallChange 30,
+			// LargeChange 120.
 			this.horzScrollBar.Enabled = mDrawnImage.Width > imagePanel.Width;
 			if (horzScrollBar.Enabled)
 			{				
-				horzScrollBar.Maximum = Math.Max(0, mDrawnImage.Width - imagePanel.Width);
-				horzScrollBar.SmallChange = horzScrollBar.Maximum / 20;
-				horzScrollBar.LargeChange = horzScrollBar.Maximum / 5;
+				int horzOverflow = Math.Max(0, mDrawnImage.Width - imagePanel.Width);
+				int horzLargeChange = Math.Max(1, horzOverflow / 5);
+				horzScrollBar.Maximum = horzOverflow + horzLargeChange - 1;
+				horzScrollBar.SmallChange = horzOverflow / 20;
+				horzScrollBar.LargeChange = horzLargeChange;
+				horzScrollBar.Value = Math.Min(horzScrollBar.Value, horzOverflow);
 			}
 
 			this.vertScrollBar.Enabled = mDrawnImage.Height > imagePanel.Height;
 			if (vertScrollBar.Enabled)
 			{
-				vertScrollBar.Maximum = Math.Max(0, mDrawnImage.Height - imagePanel.Height);
-				vertScrollBar.SmallChange = vertScrollBar.Maximum / 20;
-				vertScrollBar.LargeChange = vertScrollBar.Maximum / 5;
+				int vertOverflow = Math.Max(0, mDrawnImage.Height - imagePanel.Height);
+				int vertLargeChange = Math.Max(1, vertOverflow / 5);
+				vertScrollBar.Maximum = vertOverflow + vertLargeChange - 1;
+				vertScrollBar.SmallChange = vertOverflow / 20;
+				vertScrollBar.LargeChange = vertLargeChange;
+				vertScrollBar.Value = Math.Min(vertScrollBar.Value, vertOverflow);
 			}
 
 			this.Invalidate();
@@ -364,13 +370,14 @@ namespace LanviRo.Desktop.Views
 						{
 							imageStream = new System.IO.MemoryStream();
 							image.Save(imageStream, image.RawFormat);
+							imageStream.Position = 0;
 							SetImage(Image.FromStream(imageStream));
 							isOK = true;
 						}
 					}
 					finally
 					{
-						if (imageStream != null)
+						if (imageStream != null && !isOK)
 							imageStream.Close();
 					}
 				}
