@@ -296,6 +296,7 @@ namespace LanviRo.Desktop.Views
 				// The parent is restored before the bounds so the saved bounds apply in the
 				// parent's coordinates.
 				videoPane.Parent = saveParent;
+				videoPane.BringToFront();
 				videoPane.Bounds = saveBounds;
 				if (fullScreenForm != null)
 				{
@@ -435,7 +436,7 @@ namespace LanviRo.Desktop.Views
 		{
 			// activate the root form
 			var form = this.FindForm();
-			if (form != null)
+			if (form != null && !IsFullScreen)
 			{
 				form.ActiveControl = videoPane;
 			}
