@@ -63,11 +63,15 @@ namespace LanviRo.Infrastructure
 				}
 				catch (COMException exception)
 				{
+					Status = ExecutionStatus.Error;
 					ErrorLog.Default.WriteError(exception, GetType().FullName + ".Execute()");
+					asyncOperation.Post(onErrorDelegate, exception);
 				}
 				catch (InvalidComObjectException exception)
 				{
+					Status = ExecutionStatus.Error;
 					ErrorLog.Default.WriteError(exception, GetType().FullName + ".Execute()");
+					asyncOperation.Post(onErrorDelegate, exception);
 				}
 				catch (CancelException exception)
 				{
@@ -92,7 +96,7 @@ namespace LanviRo.Infrastructure
 				}
 				finally
 				{
-					// COM exceptions leave Status at Executing and are reported as Completed.
+					// COM exceptions set Status to Error and are reported through CommandError.
 					switch (Status)
 					{
 						case ExecutionStatus.Initialized:
