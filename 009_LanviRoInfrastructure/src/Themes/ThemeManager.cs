@@ -578,10 +578,10 @@ namespace LanviRo.Infrastructure.Themes
                 {
                     DeliveryRestrictions = ParseDeliveryRestructions(delivResNode);
                 }
-                // "//trackList" searches from the document root, not from this album's node. With
+                // ".//trackList" searches only beneath this album's node. With
                 // no trackList, or one with no child elements, TrackList stays null rather than
                 // empty.
-                XPathNavigator trkListNode = nav.SelectSingleNode("//trackList");
+                XPathNavigator trkListNode = nav.SelectSingleNode(".//trackList");
                 if (trkListNode != null)
                 {
                     var trkIter = trkListNode.SelectChildren(XPathNodeType.Element);
