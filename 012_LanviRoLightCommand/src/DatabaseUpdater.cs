@@ -37,7 +37,8 @@ namespace LanviRo.Light.Command
 				if (DtModel.Instance.UserPreferences.RefreshITunesPlaylists) {
 					reimportITunes.Execute (null);
 				}
-			} else if ((e.DirtyItems & (long)DirtyUserPreferences.RefreshWmpPlaylists) > 0) {
+			}
+			if ((e.DirtyItems & (long)DirtyUserPreferences.RefreshWmpPlaylists) > 0) {
 				if (DtModel.Instance.UserPreferences.RefreshWmpPlaylists) {
 					reimportWmp.Execute (null);
 				}	
