@@ -438,9 +438,10 @@ namespace LanviRo.Light.ViewModel {
 
 		private void LoadSyncSettings() {
 			ThreadPool.QueueUserWorkItem(state => {
-				if (Device != null) {
+				var currentDevice = Device;
+				if (currentDevice != null) {
 					lock (settingsLock) {
-						Device.Refresh();
+						currentDevice.Refresh();
 					}
 					Post(() => {
 						if (Device != null && Device.Present) {
