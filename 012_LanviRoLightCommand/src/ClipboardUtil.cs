@@ -23,8 +23,8 @@ namespace LanviRo.Light.Command
         const string ITUNESPPLAYLIST_DATAFORMAT = "iTunesObjectListName";
         /// <summary>
         /// Returns null when the args are not a drag or carry neither format. A file drop takes
-        /// priority over a playlist drag. MediaItems is lazy, so files are scanned and filtered
-        /// only when it is enumerated.
+        /// priority over a playlist drag. The dropped paths are read at once, but MediaItems is
+        /// lazy, so files are scanned and filtered only when it is enumerated.
         /// </summary>
         public static ClipboardContent GetClipboardContent(System.EventArgs e, ICollection<MediaType> mediaTypes)
         {
@@ -161,12 +161,18 @@ namespace LanviRo.Light.Command
         }
 
         /// <summary>
-        /// Folders are expanded recursively into every file under them. Other paths are passed
-        /// through as they are, even if the file does not exist.
+        /// The dropped paths are read from the data object at once, while the drop is still under
+        /// way. Folders are expanded recursively into every file under them, only when the result
+        /// is enumerated. Other paths are passed through as they are, even if the file does not
+        /// exist.
         /// </summary>
         static IEnumerable<string> DroppedFiles(IDataObject dataObject)
         {
-            var fileDrops = (string[])dataObject.GetData(DataFormats.FileDrop);
+            return DroppedFiles((string[])dataObject.GetData(DataFormats.FileDrop));
+        }
+
+        static IEnumerable<string> DroppedFiles(string[] fileDrops)
+        {
             foreach (var path in fileDrops)
             {
                 if (Directory.Exists(path))

@@ -134,8 +134,8 @@ namespace LanviRo.Light.ViewModel
         public ICommand DropCommand { get; private set; }
 
         /// <summary>
-        /// Drop handler. Content is extracted and copied on a pool thread, while the drag event
-        /// itself is completed synchronously.
+        /// Drop handler. The dropped data is read synchronously; files are scanned and copied on a
+        /// pool thread, while the drag event itself is completed synchronously.
         /// </summary>
         private class DropCommandImpl : ICommand
         {
@@ -167,11 +167,12 @@ namespace LanviRo.Light.ViewModel
                 else
                 {
                     // Prevent asynchronous Drop (from lanviRo) in case Drop event we do an Update in LanviRo => e.Data is an empty IDataObject) 
+                    ClipboardContent content = ClipboardUtil.GetClipboardContent(e, viewModel.supportedMediaTypes);
                     ThreadPool.QueueUserWorkItem((state) =>
                     {
                         // IsDragging is reset on the UI thread only after the copy has been
                         // queued, even if the content was null.
-                        Drop(ClipboardUtil.GetClipboardContent(e, viewModel.supportedMediaTypes));
+                        Drop(content);
                         viewModel.Post(() => viewModel.IsDragging = false);
                     });
 
