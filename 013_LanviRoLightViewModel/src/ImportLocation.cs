@@ -71,9 +71,8 @@ namespace LanviRo.Light.ViewModel
 
         public override int GetHashCode()
         {
-            // This hash is case-sensitive while Equals is not, so two paths differing only in case
-            // compare equal but can hash differently.
-            return this.Location.GetHashCode();
+            // This hash ignores case, as Equals does, so paths differing only in case hash alike.
+            return System.StringComparer.OrdinalIgnoreCase.GetHashCode(this.Location);
         }
     }
 }
