@@ -127,11 +127,15 @@ namespace LanviRo.Light.ViewModel
 			get { return syncSetting; }
 			set
 			{
+				var wasActive = syncSetting != null && syncSetting.Enabled;
 				syncSetting = value;
 				// An empty playlist list means "sync all". IsSyncAll is worked out from the
 				// playlists only, not from albums, artists or genres.
 				IsSyncAll = syncSetting.SyncedPlayLists.Count <= 0;
-				SyncActive = syncSetting.Enabled;
+				if (wasActive != syncSetting.Enabled)
+				{
+					RaisePropertyChanged(SyncActivePropertyName);
+				}
 				// This pushes the new selection into every category already added. Categories
 				// added later get theirs in AddSyncCategory.
 				ApplySettings();
