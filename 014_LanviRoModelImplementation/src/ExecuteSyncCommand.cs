@@ -213,12 +213,12 @@ namespace LanviRo.Model.Implementation
 				IPlaylist list = DtModel.Instance.MediaLibrary.GetPlaylist(id);
 				if (list != null) {
 					if (MediaUtil.IsPlaylistOfType(list, MediaType.Audio)) {
-						// Each assignment overwrites the flag, so only the last AddPlaylist result
-						// decides whether the settings are saved again.
-						settingsChanged = audioSettings.AddPlaylist(id);
+						// Any AddPlaylist that returns true marks the settings to be saved
+						// again.
+						settingsChanged |= audioSettings.AddPlaylist(id);
 					}
 					if (MediaUtil.IsPlaylistOfType(list, MediaType.Video)) {
-						settingsChanged = videoSettings.AddPlaylist(id);
+						settingsChanged |= videoSettings.AddPlaylist(id);
 					}
 				}
 			}
