@@ -285,8 +285,14 @@ namespace LanviRo.Model.Implementation.PersistentMediaLibrary
             FastTreeNode<IUPnPTreeValue> playlistNode;
             if (playlists != null && playlists.Children.TryGetValue(playlist.Id, out playlistNode))
             {
+                IEnumerator<FastTreeNode<IUPnPTreeValue>> entries = GetAllMedia(playlistNode);
+                while (entries.MoveNext())
+                    mediaNodeParents.Remove(entries.Current.Value.Id, playlistNode);
                 playlists.Children.Remove(playlistNode);
+                UpdateContainerUpdateID(GetUPnPId(playlists));
             }
+            if (updateSystemUpdateId)
+                UpdateSystemUpdateID();
         }
 
         #endregion
@@ -652,11 +658,14 @@ namespace LanviRo.Model.Implementation.PersistentMediaLibrary
 
         public FastTreeNode<IUPnPTreeValue> TryGetArtistNode(string name)
         {
-            INode artist = GetNodeByName(name);
-            if (artist == null)
-                return null;
+            lock (root)
+            {
+                INode artist = GetNodeByName(name);
+                if (artist == null)
+                    return null;
 
-            return TryGetNode("0$M$C$" + artist.Id);
+                return TryGetNode("0$M$C$" + artist.Id);
+            }
         }
 
         private bool split(string upnpId, out string parent, out string child)
