@@ -188,6 +188,7 @@ namespace LanviRo.Model.Implementation
                 }
                 catch( AppShutdownException ) { }
                 catch( CancelException) { }
+                catch( Exception e ) { ErrorLog.Default.WriteError(e, "Unable to import from iTunes"); }
                 finally
                 {
                     // Clearing the flag in finally lets later imports start even after a shutdown,
