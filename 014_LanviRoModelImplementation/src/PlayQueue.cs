@@ -119,6 +119,10 @@ namespace LanviRo.Model.Implementation
 						SetPlayOrder ();
 						currentIndex = playOrder.IndexOf (mediaIndex);
 					}
+					else
+					{
+						SetPlayOrder ();
+					}
 
 					shuffleChanged (value);
 				}
