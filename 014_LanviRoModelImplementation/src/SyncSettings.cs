@@ -85,9 +85,12 @@ namespace LanviRo.Model.Implementation {
 							}
 							
 							var newSyncSettings = new SyncSettings {
-								AutoShow = true,
-								TranscodeVideo = true,
-								TranscodeMusic = false,
+								AutoShow = loadedSyncSettings.AutoShow,
+								TranscodeVideo = loadedSyncSettings.TranscodeVideo,
+								TranscodeMusic = loadedSyncSettings.TranscodeMusic,
+								ReverseSync = loadedSyncSettings.ReverseSync,
+								PictureSetting = loadedSyncSettings.PictureSetting,
+								SubscriptionSetting = loadedSyncSettings.SubscriptionSetting,
 								AutoSync = loadedSyncSettings.AutoSync,
 								ImportDeviceMusic = loadedSyncSettings.ImportDeviceMusic,
 								ImportDevicePictures = loadedSyncSettings.ImportDevicePictures,
@@ -105,6 +108,11 @@ namespace LanviRo.Model.Implementation {
 								}
 								newSyncSettings.AudioSetting.SyncedPlayLists.Add(existingSyncPl);
 							}
+							loadedSyncSettings.AudioSetting.SyncedPlayLists.Clear();
+							foreach (ISyncPlaylist keptSyncPl in newSyncSettings.AudioSetting.SyncedPlayLists) {
+								loadedSyncSettings.AudioSetting.SyncedPlayLists.Add(keptSyncPl);
+							}
+							newSyncSettings.AudioSetting = loadedSyncSettings.AudioSetting;
 							
 							
 							
@@ -119,6 +127,11 @@ namespace LanviRo.Model.Implementation {
 								}
 								newSyncSettings.VideoSetting.SyncedPlayLists.Add(existingSyncPl);
 							}
+							loadedSyncSettings.VideoSetting.SyncedPlayLists.Clear();
+							foreach (ISyncPlaylist keptSyncPl in newSyncSettings.VideoSetting.SyncedPlayLists) {
+								loadedSyncSettings.VideoSetting.SyncedPlayLists.Add(keptSyncPl);
+							}
+							newSyncSettings.VideoSetting = loadedSyncSettings.VideoSetting;
 							
 							using (FileStream fileStream = new FileStream(syncFilePath, FileMode.Create, FileAccess.Write)) {
 								IFormatter formatter = new BinaryFormatter();
