@@ -49,7 +49,7 @@ namespace LanviRo.Model.Implementation
             if (isDirty)
             {
                 // Update the Windows Registry that will start lanviRo on device attached
-                using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(regKeyName, true))
+                using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regKeyName))
                 {
                     // DeleteValue with false does not throw when the value is already absent.
                     if (startOnDeviceConnect)
