@@ -93,15 +93,14 @@ namespace LanviRo.Services.Statistics
           }
         }
 
-        using (HttpWebResponse response = LanviRoClient.GetPOSTResponse(new Uri("statistics/actions/new", UriKind.Relative), qs))
+        HttpWebResponse response = LanviRoClient.GetPOSTResponse(new Uri("statistics/actions/new", UriKind.Relative), qs);
+        // A status outside 200-299 becomes a WebException, so DoSendAction applies its retry
+        // rules.
+        if (response.StatusCode < HttpStatusCode.OK || (int)response.StatusCode >= 300)
         {
-          // A status outside 200-299 becomes a WebException, so DoSendAction applies its retry
-          // rules.
-          if (response.StatusCode < HttpStatusCode.OK || (int)response.StatusCode >= 300)
-          {
-            throw new WebException("action error", null, WebExceptionStatus.UnknownError, response);
-          }
+          throw new WebException("action error", null, WebExceptionStatus.UnknownError, response);
         }
+        response.Close();
       }
     }
   }
