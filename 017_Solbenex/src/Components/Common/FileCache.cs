@@ -130,11 +130,15 @@ namespace Solbenex.Components.Common {
 					}
 				}
 
+				this.items = new SerializableDictionary<string, string>();
+
 				if(File.Exists(this.indexPath))
 					File.Delete(this.indexPath);
 
 				if(Directory.Exists(this.folderPath))
 					Directory.Delete(this.folderPath);
+
+				Directory.CreateDirectory(this.folderPath);
 			}
 		}
 
