@@ -48,7 +48,7 @@ namespace Solbenex.Components.Common
 							int pos = tmp.IndexOf(',');
 							if (pos >= 0)
 							{
-								duration = int.Parse(tmp.Substring(0, tmp.IndexOf(',')));
+								duration = (int)double.Parse(tmp.Substring(0, pos), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
 								entryName = tmp.Substring(pos + 1);
 							}
 						}
