@@ -356,7 +356,7 @@ namespace Solbenex.Components.SystemInformation.Windows
 			this.podcastEpisodesPerSubscriptionStdDev = Math.Sqrt( episodesPerSubscriptionM2 / ( subscriptionCount - 1 ) );
 			// Truncated toward zero by the cast to long, in the same unit as track Duration.
 			this.podcastEpisodeDurationMean = (long) durationAvg;
-			this.podcastEpisodeDurationStdDev = (long) Math.Sqrt( durationM2 / ( episodeCount - 1 ) );
+			this.podcastEpisodeDurationStdDev = episodeCount > 1 ? (long) Math.Sqrt( durationM2 / ( episodeCount - 1 ) ) : 0;
 			
 			// With no video episodes the ratio is +Infinity rather than a division by zero. With 6
 			// audio and 2 video episodes it is 3.
