@@ -251,7 +251,8 @@ namespace Solbenex.Components.iTunes
             // reached only when no earlier playlist matches.
             return GetPlaylists().Find(delegate(IPlaylist playlist)
             {
-                return ((XmlPlaylist)playlist).PersistentID == id;
+                XmlPlaylist xmlPlaylist = playlist as XmlPlaylist;
+                return xmlPlaylist != null && xmlPlaylist.PersistentID == id;
             });
         }
 
