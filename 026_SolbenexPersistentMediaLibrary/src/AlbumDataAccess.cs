@@ -518,6 +518,7 @@ namespace Solbenex.PersistentMediaLibrary
                             }
                             fix = "Various Artists";
                             correction[albumName] = fix;
+                            correction[artistAlbum] = fix;
                             break;
                         }
                         if (fix != null)
