@@ -34,7 +34,7 @@ namespace Solbenex.PersistentMediaLibrary {
                     	//get directory info
                     	DirectoryInfo di = new DirectoryInfo(outputDir);
                     	//get files (this gets all files with extension, filter based on filename)
-                    	FileInfo[] fi = di.GetFiles(filename + "*" + extension);
+                    	FileInfo[] fi = Array.FindAll(di.GetFiles(filename + "*" + extension), f => IsOwnFile(f.Name, filename, extension));
                     	if (fi.Length > 1) {
 							// FileInfoCompare decides which entry sorts first, and that entry is
 							// the one deleted.
@@ -58,6 +58,18 @@ namespace Solbenex.PersistentMediaLibrary {
         private static int CountFiles(string dir, string filename, string ext) {
         	DirectoryInfo di=new DirectoryInfo(dir);
         	return di.GetFiles(filename+ "*" + ext).Length;
+        }
+        
+        /// <summary>
+        /// True when name is the playlist file itself or one of its timestamped copies.
+        /// </summary>
+        private static bool IsOwnFile(string name, string filename, string ext) {
+        	if (name.Length < filename.Length + ext.Length || !name.StartsWith(filename, StringComparison.OrdinalIgnoreCase) || !name.EndsWith(ext, StringComparison.OrdinalIgnoreCase)) return false;
+        	string stamp = name.Substring(filename.Length, name.Length - filename.Length - ext.Length);
+        	if (stamp.Length == 0) return true;
+        	if (stamp.Length != 17) return false;
+        	foreach (char c in stamp) if (c < '0' || c > '9') return false;
+        	return true;
         }
     }
 }
