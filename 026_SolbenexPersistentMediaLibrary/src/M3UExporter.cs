@@ -39,7 +39,10 @@ namespace Solbenex.PersistentMediaLibrary {
 		/// Exports all m3u playlists to the path specified
 		/// </summary>
 		public void ExportPlaylists() {
-			// ExportPlaylists does not call VerifyOutputPath, so outputPath must already exist.
+			// ExportPlaylists calls VerifyOutputPath first, so a missing outputPath is created.
+			if (!VerifyOutputPath()) {
+				return;
+			}
 			foreach(PlaylistData pl in dataAccess.GetAll()) {
 				ExportPlaylist(pl,CreateM3UFilePath(pl.Name));
 			}
