@@ -108,10 +108,11 @@ namespace Solbenex.PersistentMediaLibrary
 								.SetMaxResults(pageSize)
 								.SetFetchSize(pageSize))
 							.Add(session.CreateCriteria(typeof(T))
+								.Add(Restrictions.Eq("Deleted", false))
 								.SetProjection(Projections.RowCountInt64()))
 							.List();
-				// The second criteria has no Deleted filter, so totalCount includes deleted rows
-				// while the page excludes them.
+				// The second criteria applies the same Deleted filter, so totalCount counts the
+				// same rows the pages are drawn from.
 				countList = (IList)results[1];
 				totalCount = (long)countList[0];
 				// The first result list is wrapped rather than copied, giving a typed view over
@@ -346,12 +347,12 @@ namespace Solbenex.PersistentMediaLibrary
 
 									metadata.Width = (int)Cast<long>(reader[readerIndex++]);
 									metadata.Height = (int)Cast<long>(reader[readerIndex++]);
-									// Aspect ratios arrive as Decimal and are truncated to int
-									// before assignment to the float property, so 1.5 is stored as
-									// 1.
-									metadata.PixelAspectRatio = (int)Cast<Decimal>(reader[readerIndex++]);
+									// Aspect ratios arrive as Decimal and are converted to the
+									// float property, keeping any fractional part, so 1.5 is
+									// stored as 1.5.
+									metadata.PixelAspectRatio = (float)Cast<Decimal>(reader[readerIndex++]);
 									metadata.ImageEncoding = (ImageEncoding)(int)Cast<long>(reader[readerIndex++]);
-									metadata.DisplayAspectRatio = (int)Cast<Decimal>(reader[readerIndex++]);
+									metadata.DisplayAspectRatio = (float)Cast<Decimal>(reader[readerIndex++]);
 
 									metadata.VideoEncoding = (VideoEncoding)(int)Cast<long>(reader[readerIndex++]);
 									metadata.VideoDuration = (Time)Deserialize<Time>(reader[readerIndex++]);

@@ -53,7 +53,7 @@ namespace PersistentMediaLibrary.Tests
 		}
 
 		[Fact]
-		public void PageLeavesOutDeletedMediaButTheTotalCountsThem()
+		public void PageAndTotalLeaveOutDeletedMedia()
 		{
 			using (var library = new TestLibrary())
 			{
@@ -65,7 +65,7 @@ namespace PersistentMediaLibrary.Tests
 				IList<MediaData> page = access.GetPagedData<MediaData>(0, 10, out total);
 
 				Assert.Equal(new[] { media[1].Id, media[2].Id }, page.Select(m => m.Id).OrderBy(id => id));
-				Assert.Equal(3, total);
+				Assert.Equal(2, total);
 			}
 		}
 
