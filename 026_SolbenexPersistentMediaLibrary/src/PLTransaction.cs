@@ -55,11 +55,16 @@ namespace Solbenex.PersistentMediaLibrary {
     /// <param name="factory">IPLSessionFactory instance.</param>    
     public PLTransaction(IPLSessionFactory factory) {            
       // The lock is taken before the session is opened; if opening the session or beginning the
-      // transaction throws, Dispose never runs and the lock is not released.
+      // transaction throws, Dispose never runs, so the lock is released here instead.
       WaitForWriteLock();
-      session = factory.OpenSession();      
-      ownsSession = true;
-      transaction = session.BeginTransaction();      
+      try {
+        session = factory.OpenSession();      
+        ownsSession = true;
+        transaction = session.BeginTransaction();      
+      } catch {
+        writeLock.Set();
+        throw;
+      }
     }
 
     private static void WaitForWriteLock()
@@ -84,7 +89,12 @@ namespace Solbenex.PersistentMediaLibrary {
       this.session = session;
       ownsSession = false;
       // A session passed in by the caller is used but not closed on Dispose.
-      transaction = session.BeginTransaction();
+      try {
+        transaction = session.BeginTransaction();
+      } catch {
+        writeLock.Set();
+        throw;
+      }
     }
 
     /// <summary>
