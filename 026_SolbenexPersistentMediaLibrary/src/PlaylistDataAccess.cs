@@ -249,6 +249,9 @@ namespace Solbenex.PersistentMediaLibrary
             {
                 PlaylistData pd = @event.Entity as PlaylistData;
                 pd.CreatedDate = System.DateTime.Now;
+                int index = System.Array.IndexOf(@event.Persister.PropertyNames, "CreatedDate");
+                if (index >= 0)
+                    @event.State[index] = pd.CreatedDate;
             }
 
             // Returning false lets the insert go ahead.
