@@ -126,14 +126,15 @@ namespace Solbenex.PersistentMediaLibrary
                 {
                     playlistImportId = PLImporterUtil.MakePlaylistImportId(PLImporterID.WMP, dupeCount++, wmpPlaylist.name);
                 } while (allPlaylists.ContainsKey(playlistImportId));
+                allPlaylists[playlistImportId] = null;
 
                 try
                 {
                     if (plProgress != null) plProgress.OnProgress(wmpPlaylist.name, i + 1);
                     PlaylistData playlistData = ImportPlaylist(wmpPlaylist, playlistImportId, initialImport,
                                                                overwriteModifiedPlaylist);
-                    // Only playlists actually saved or deleted reserve their id; skipped or failed
-                    // ones return null and leave the id free for a later duplicate.
+                    // Every id is reserved above, so skipped or failed playlists keep their id
+                    // and a later duplicate gets its own.
                     if (playlistData != null) allPlaylists[playlistImportId] = playlistData;
                 }
                 catch (Exception ex)
