@@ -26,7 +26,7 @@ namespace LanviRo.PodcastClient.Parser
 			Uri uri;
 			// The return value is ignored; a failed parse leaves uri null, which the next check
 			// turns into a null result.
-			Uri.TryCreate(podcastUri, UriKind.RelativeOrAbsolute, out uri);
+			Uri.TryCreate(podcastUri, UriKind.Absolute, out uri);
             if (uri == null)
             {
                 return null;
