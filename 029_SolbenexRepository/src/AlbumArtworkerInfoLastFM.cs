@@ -20,6 +20,8 @@ namespace Solbenex.Repository
         private const int DefaultTimeout = 15 * 1000; // 15 seconds
         private const int BufferSize = 1024;
         private readonly byte[] readBuffer = new byte[BufferSize];
+        private readonly char[] charBuffer = new char[Encoding.UTF8.GetMaxCharCount(BufferSize)];
+        private readonly Decoder utf8Decoder = Encoding.UTF8.GetDecoder();
         /// <summary>
         /// Signalled once the search response has been fully read, or once the request has failed
         /// or been aborted.
@@ -212,7 +214,7 @@ namespace Solbenex.Repository
             lock (this)
             {
                 httpWebRequest = (HttpWebRequest)WebRequest.Create(urlstring);
-                IAsyncResult result = httpWebRequest.BeginGetResponse(new AsyncCallback(RespCallback), null);
+                IAsyncResult result = httpWebRequest.BeginGetResponse(new AsyncCallback(RespCallback), httpWebRequest);
                 // this line implements the timeout, if there is a timeout, the callback fires and the request becomes aborted
                 ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, TimeoutCallback, httpWebRequest, DefaultTimeout, true);
             }
@@ -240,7 +242,7 @@ namespace Solbenex.Repository
             try
             {
                 // Get the response stream  
-                httpWebResponse = (HttpWebResponse)httpWebRequest.EndGetResponse(asynchronousResult);
+                httpWebResponse = (HttpWebResponse)((HttpWebRequest)asynchronousResult.AsyncState).EndGetResponse(asynchronousResult);
                 responseStream = httpWebResponse.GetResponseStream();
                 // Reading continues in ReadCallBack, which sets allDone, so this path returns
                 // without signalling.
@@ -269,8 +271,9 @@ namespace Solbenex.Repository
                 int read = responseStream.EndRead(asyncResult);
                 if (read > 0)
                 {
-                    // Each chunk of up to 1024 bytes is decoded on its own as ASCII and appended.
-                    responseString.Append(Encoding.ASCII.GetString(readBuffer, 0, read));
+                    // Each chunk of up to 1024 bytes is decoded as UTF-8 and appended; a character
+                    // split across chunks is completed by the next read.
+                    responseString.Append(charBuffer, 0, utf8Decoder.GetChars(readBuffer, 0, read, charBuffer, 0));
                     responseStream.BeginRead(readBuffer, 0, BufferSize, ReadCallBack, null);
                     return;
                 }
@@ -278,7 +281,7 @@ namespace Solbenex.Repository
                 // A read of zero bytes marks the end of the stream.
                 responseStream.Close();
             }
-            catch (WebException ex)
+            catch (Exception ex)
             {
                 ErrorLog.Default.WriteError(ex, "Album art");
                 if (albumArtError == AlbumArtError.None)
