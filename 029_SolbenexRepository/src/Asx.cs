@@ -58,10 +58,13 @@ namespace Solbenex.Repository {
             while (reader.NodeType != XmlNodeType.None) {
                 if (reader.NodeType == XmlNodeType.Element) {
                     // Names are lower-cased before CorrectCase, so reading accepts names in any
-                    // case. The end-element check in ReadEntry compares the raw name, however.
+                    // case. The end-element check in ReadEntry does the same.
                     string elemName = CorrectCase(reader.Name.ToLower());
-                    if (elemName == CorrectCase("title")) 
+                    if (elemName == CorrectCase("title")) {
                         Title = HttpUtility.HtmlDecode(reader.ReadElementContentAsString());
+                        reader.MoveToContent();
+                        continue;
+                    }
                     else if (elemName == CorrectCase("entry"))
                         Items.Add(ReadEntry(reader));
                 }
@@ -75,7 +78,7 @@ namespace Solbenex.Repository {
             reader.Read();
             reader.MoveToContent();
             while (reader.NodeType != XmlNodeType.None) {
-                if (reader.NodeType == XmlNodeType.EndElement && reader.Name == CorrectCase("entry")) break;
+                if (reader.NodeType == XmlNodeType.EndElement && CorrectCase(reader.Name.ToLower()) == CorrectCase("entry")) break;
                 if (reader.NodeType == XmlNodeType.Element) {
                     string elemName = CorrectCase(reader.Name.ToLower());
                     if (elemName == CorrectCase("title")) {
