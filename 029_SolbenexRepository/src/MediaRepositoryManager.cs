@@ -152,7 +152,10 @@ namespace Solbenex.Repository
 
         public void ConnectPersistedDntpDevices()
         {
-            _dntpDeviceManager.ConnectPersistedDevices();
+            if (_dntpDeviceManager != null)
+            {
+                _dntpDeviceManager.ConnectPersistedDevices();
+            }
         }
 
         /// <summary>
@@ -537,7 +540,14 @@ namespace Solbenex.Repository
                     ErrorLog.Default.WriteWarning(message);
                     // Raised on a thread-pool thread, so handlers run apart from the arrival call
                     // and may finish before or after it.
-                    ThreadPool.QueueUserWorkItem(x => deviceRejected(this, new DeviceInfoEventArgs(device.ID, device.ApplicationProtocol)));
+                    ThreadPool.QueueUserWorkItem(x =>
+                    {
+                        var rejected = deviceRejected;
+                        if (rejected != null)
+                        {
+                            rejected(this, new DeviceInfoEventArgs(device.ID, device.ApplicationProtocol));
+                        }
+                    });
                     return null;
                 }
 
