@@ -71,7 +71,8 @@ namespace Solbenex.Repository
 
         private void FixMissingAlbumArtist()
         {
-            Thread.CurrentThread.Name = "AlbumArtistFix";
+            if (Thread.CurrentThread.Name == null)
+                Thread.CurrentThread.Name = "AlbumArtistFix";
             // An import may have begun during the 6-second delay; in that case this run is skipped
             // and the next EndImport schedules another.
             lock (countLock)
