@@ -1535,7 +1535,7 @@ namespace Solbenex.Repository
 						// Paths are compared case-insensitively, as Windows paths are. An
 						// unsupported media type throws before any later entries are examined,
 						// while earlier ones stay changed.
-						if (!this.createInfo.VideosPath.Equals(folderPath, StringComparison.OrdinalIgnoreCase))
+						if (!string.Equals(this.createInfo.VideosPath, folderPath, StringComparison.OrdinalIgnoreCase))
 						{
 							this.createInfo.VideosPath = folderPath;
 							anyChange = true;
@@ -1543,7 +1543,7 @@ namespace Solbenex.Repository
 						break;
 
 					case MediaType.Audio:
-						if (!this.createInfo.MusicPath.Equals(folderPath, StringComparison.OrdinalIgnoreCase))
+						if (!string.Equals(this.createInfo.MusicPath, folderPath, StringComparison.OrdinalIgnoreCase))
 						{
 							this.createInfo.MusicPath = folderPath;
 							anyChange = true;
@@ -1551,7 +1551,7 @@ namespace Solbenex.Repository
 						break;
 
 					case MediaType.Image:
-						if (!this.createInfo.ImagesPath.Equals(folderPath, StringComparison.OrdinalIgnoreCase))
+						if (!string.Equals(this.createInfo.ImagesPath, folderPath, StringComparison.OrdinalIgnoreCase))
 						{
 							this.createInfo.ImagesPath = folderPath;
 							anyChange = true;
