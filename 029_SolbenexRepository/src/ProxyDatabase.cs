@@ -355,13 +355,13 @@ namespace Solbenex.Repository
 					{
 						using (IDbCommand cmd = session.Connection.CreateCommand())
 						{
-							// Rebuilds Albums through a temporary copy. Only _id and Name are
-							// carried over. The other columns start empty, and any mapped column
+							// Rebuilds Albums through a temporary copy. Only _id, Name and ArtistId
+							// are carried over. The other columns start empty, and any mapped column
 							// missing from this layout is added by the SchemaUpdate run that
 							// follows.
 							cmd.CommandText = 
-@"CREATE TEMPORARY TABLE Albums_Backup(_id, Name);
-INSERT INTO Albums_Backup SELECT _id, Name FROM Albums;
+@"CREATE TEMPORARY TABLE Albums_Backup(_id, Name, ArtistId);
+INSERT INTO Albums_Backup SELECT _id, Name, ArtistId FROM Albums;
 DROP TABLE Albums;
 CREATE TABLE Albums ( 
     _id         INTEGER,
@@ -372,7 +372,7 @@ CREATE TABLE Albums (
     ThumbnailId INTEGER,
     PRIMARY KEY ( _id ) 
 );
-INSERT INTO Albums (_id, Name) SELECT _id, Name FROM Albums_Backup;
+INSERT INTO Albums (_id, Name, ArtistId) SELECT _id, Name, ArtistId FROM Albums_Backup;
 DROP TABLE Albums_Backup;";
 							cmd.ExecuteNonQuery();
 						}
