@@ -53,6 +53,7 @@ namespace Solbenex.Repository
         private int? clientRevision;
         private bool pauseScanner;
         private int pauseScannerCount;
+        private bool scannerHoldsLock;
 
         private readonly object writeLock = new object();
         private readonly Dictionary<string, ProxyMedia> mediaProxies = new Dictionary<string, ProxyMedia>();
@@ -592,10 +593,11 @@ namespace Solbenex.Repository
                     lock (writeLock)
                     {
                         // The cached file is discarded and a fresh copy downloaded from the
-                        // device. The open is retried until it succeeds, and each failure is
-                        // logged.
+                        // device. The open is tried up to retryMaxCount times, each failure is
+                        // logged, and the last failure propagates.
                         CloseDatabase(true);
                         bool opened = false;
+                        int openAttempts = 0;
                         while (!opened)
                         {
                             try
@@ -606,6 +608,10 @@ namespace Solbenex.Repository
                             catch (Exception ex)
                             {
                                 ErrorLog.Default.WriteError(ex, "ProxyMediaRepository.RefreshDatabaseIfDntp");
+                                if (++openAttempts >= retryMaxCount)
+                                {
+                                    throw;
+                                }
                             }
                         }
                         LoadCache();
@@ -666,10 +672,17 @@ namespace Solbenex.Repository
             lock (refreshDbTimer)
             {
                 // The flag is checked because a callback may already be queued when the timer is
-                // switched off.
+                // switched off. A refresh that fails is logged here, on the timer thread.
                 if (refreshDbTimerIsActive)
                 {
-                    Refresh();
+                    try
+                    {
+                        Refresh();
+                    }
+                    catch (Exception ex)
+                    {
+                        ErrorLog.Default.WriteError(ex, "ProxyMediaRepository.RefreshDbTimerHandler");
+                    }
                 }
             }
         }
@@ -1397,12 +1410,18 @@ namespace Solbenex.Repository
         {
             if (pauseScanner)
             {
+                scannerHoldsLock = false;
                 scannerLock.Release();
                 while (!stopIndexing && !scannerResumeEvent.WaitOne(500))
                 {
                 }
-                while (!stopIndexing && !scannerLock.WaitOne(500))
+                while (!stopIndexing)
                 {
+                    if (scannerLock.WaitOne(500))
+                    {
+                        scannerHoldsLock = true;
+                        break;
+                    }
                 }
             }
             if (stopIndexing)
@@ -1532,6 +1551,7 @@ namespace Solbenex.Repository
             // The scanner lock is held for the whole scan. PauseIndexing can only obtain it at a
             // FirePeriodicEvent checkpoint or when the scan ends.
             scannerLock.WaitOne();
+            scannerHoldsLock = true;
             try
             {
                 Transact(session =>
@@ -1585,7 +1605,11 @@ namespace Solbenex.Repository
             }
             finally
             {
-                scannerLock.Release();
+                if (scannerHoldsLock)
+                {
+                    scannerHoldsLock = false;
+                    scannerLock.Release();
+                }
             }
         }
 
@@ -1647,6 +1671,15 @@ namespace Solbenex.Repository
                 if (disposing)
                 {
                     refreshDbTimer.Dispose();
+                    realRepository.PresentEvent -= RealRepository_PresentEvent;
+                    IObservableRepository observableRepository = realRepository as IObservableRepository;
+                    if (observableRepository != null)
+                    {
+                        observableRepository.NameChanged -= observableRepository_NameChanged;
+                        observableRepository.AuthenticationChanged -= observableRepository_AuthenticationChanged;
+                        observableRepository.Refreshed -= observableRepository_Refreshed;
+                        observableRepository.SyncCanceled -= observableRepository_SyncCanceled;
+                    }
                 }
                 CloseDatabase(true);
                 if (disposing && clientEntitlement != null)
