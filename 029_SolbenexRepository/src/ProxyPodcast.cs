@@ -233,8 +233,8 @@ namespace Solbenex.Repository {
         }
 
         /// <summary>
-        /// Nothing is saved at all when no thumbnail has been set, including the collection record
-        /// itself.
+        /// The collection record is always saved; thumbnail files and records are written only
+        /// when a thumbnail has been set.
         /// </summary>
         public override void Save() {
         	proxyMediaRepository.Transact(delegate(ISession session) {
@@ -250,11 +250,14 @@ namespace Solbenex.Repository {
 	            		mediaCollectionRecord.Thumbnail.Location = thumbPath;
     	            	session.SaveOrUpdate(mediaCollectionRecord.Thumbnail);
                     }
+                }
                     
                 	// Save is called with saveFileBacking false, so no playlist file is written
                 	// for a podcast.
                 	Save(session, false);
                     
+                if(thumbnail != null)
+                {
                 // A second copy is written under a new file name each time and linked to every
                 // music item of the podcast, so repeated saves add more files.
                 string itemThumbPath = SerializeThumbnail(true);
