@@ -196,11 +196,11 @@ namespace Solbenex.Repository
                 // update from session
                 mediaRecord = mediaRepository.Database.GetByRecordId<MediaRecord>(session, mediaRecord.Id);
 
-                if (mediaRecord != null) // ?? this should be overkill but there were instances where the record was not existing
-                    targetMedia.Record = mediaRecord;
+                if (mediaRecord == null) // ?? this should be overkill but there were instances where the record was not existing
+                    return;
+                targetMedia.Record = mediaRecord;
 
-                // If the reload found nothing, the null record reaches CopyMutableMetadata and
-                // session.Update.
+                // If the reload found nothing, nothing is copied or updated.
                 CopyMutableMetadata(mediaRepository.Database, session, sourceMedia, mediaRecord);
                 session.Update(mediaRecord);
             });
