@@ -49,6 +49,14 @@ namespace Solbenex.Repository
                             upgradeDbCommand.Execute();
                         });
 
+                    upgradeDBDialog.Shown += delegate
+                        {
+                            if (upgradeComplete)
+                            {
+                                upgradeDBDialog.Close();
+                            }
+                        };
+
                     autoEvent.WaitOne(dialogDelay);
 
                     // The modal dialog appears only for slow upgrades. ShowDialog blocks until the
@@ -125,7 +133,7 @@ namespace Solbenex.Repository
 
         private void CloseDialog()
         {
-            if (upgradeDBDialog != null && !upgradeDBDialog.IsDisposed)
+            if (upgradeDBDialog != null && !upgradeDBDialog.IsDisposed && upgradeDBDialog.IsHandleCreated)
             {
                 // Completion arrives on a pool thread, so closing is sent to the dialog's UI
                 // thread.
@@ -213,7 +221,7 @@ namespace Solbenex.Repository
                     }
                 }
             }
-            catch (HibernateException ex)
+            catch (Exception ex)
             {
                 ErrorLog.Default.WriteError(ex, "Unable to count modified playlists: schema v" + schemaVersion);
             }
