@@ -623,7 +623,21 @@ namespace Solbenex.SyncEngine
 
 		private void OnPostUpdatePlaylistEvent(PlaylistSyncRecord entity)
 		{
+			RemoveEntriesOf(lhsPlaylistIdIndex, entity);
+			RemoveEntriesOf(rhsPlaylistIdIndex, entity);
+			RemoveEntriesOf(lhsPodcastIdIndex, entity);
+			RemoveEntriesOf(rhsPodcastIdIndex, entity);
 			CacheInsert(entity);
+		}
+
+		private static void RemoveEntriesOf(Dictionary<string, PlaylistSyncRecord> index, PlaylistSyncRecord entity)
+		{
+			List<string> keys = new List<string>();
+			foreach (KeyValuePair<string, PlaylistSyncRecord> pair in index)
+				if (ReferenceEquals(pair.Value, entity))
+					keys.Add(pair.Key);
+			foreach (string key in keys)
+				index.Remove(key);
 		}
 
 		private void OnPostInsertPlaylistEvent(PlaylistSyncRecord entity)
