@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using System.Diagnostics;
 using System.Reflection;
 using System.IO;
@@ -412,7 +413,7 @@ namespace Solbenex.Components.Transcode
 			args.Add(string.Format("{0}", (targetRect.Right - video.Right)));
 			args.Add("-aspect");
 			// The output aspect is that of the whole padded frame, not of the picture inside it.
-			args.Add(string.Format("{0}", ((float)targetRect.Width / targetRect.Height)));
+			args.Add(string.Format(CultureInfo.InvariantCulture, "{0}", ((float)targetRect.Width / targetRect.Height)));
 		}
 
 		static void StartTranscoderServer()
@@ -541,13 +542,13 @@ namespace Solbenex.Components.Transcode
 					args.Add("-s");
 					args.Add(string.Format("{0}x{1}", videoSettings.FrameWidth, videoSettings.FrameHeight));
 					args.Add("-aspect");
-					args.Add(string.Format("{0}", videoMetadata.DisplayAspectRatio));
+					args.Add(string.Format(CultureInfo.InvariantCulture, "{0}", videoMetadata.DisplayAspectRatio));
 				}
 
 				if (videoSettings.FrameRate.TicksPerFrame > 0)
 				{
 					args.Add("-r");
-					args.Add(string.Format("{0:F}", videoSettings.FrameRate.FramesPerSecond));
+					args.Add(string.Format(CultureInfo.InvariantCulture, "{0:F}", videoSettings.FrameRate.FramesPerSecond));
 				}
 
 				if (videoSettings.AverageBitrate.HasValue && videoSettings.AverageBitrate.Value > 0)
@@ -595,7 +596,7 @@ namespace Solbenex.Components.Transcode
 				if (videoSettings.QuantizerScaleCompression.HasValue)
 				{
 					args.Add("-qcomp");
-					args.Add(string.Format("{0}", videoSettings.QuantizerScaleCompression.Value));
+					args.Add(string.Format(CultureInfo.InvariantCulture, "{0}", videoSettings.QuantizerScaleCompression.Value));
 				}
 
 				if (! string.IsNullOrEmpty(videoSettings.MotionEstimationMethod))
