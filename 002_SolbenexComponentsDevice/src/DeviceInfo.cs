@@ -282,7 +282,7 @@ namespace Solbenex.Components.Device
         }
       }
       else if (val2.StartsWith(@"\??\STORAGE") ||
-               val2.Substring(2).StartsWith(@"\\?\STORAGE")) {
+               val2.StartsWith(@"\\?\STORAGE")) {
         String[] parts = val2.Split("#".ToCharArray());
 
         // Only removable media entries ending in "&RM" are handled; removing those three
