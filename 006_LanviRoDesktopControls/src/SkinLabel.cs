@@ -76,8 +76,8 @@ namespace LanviRo.Desktop.Controls
 			this.MouseDown -= Caption_MouseDown;
 			this.MouseMove -= Caption_MouseMove;
 			this.MouseUp -= Caption_MouseUp;
-			if (MyParentForm != null) MyParentForm.Dispose ();
-			this.Dispose();
+			if (!RecreatingHandle && MyParentForm != null && !MyParentForm.IsDisposed && !MyParentForm.Disposing) MyParentForm.Dispose ();
+			if (!RecreatingHandle && !IsDisposed && !Disposing) this.Dispose();
 			base.OnHandleDestroyed (e);
 		}
         
