@@ -54,7 +54,7 @@ namespace Solbenex.PersistentMediaLibrary {
 		private string CreateM3UFilePath(string playlistName) {
 			//sanitize and add m3u extention, look for exisitng m3u file
 			string m3uFilename = CommonFunctions.Sanitize(playlistName);
-            m3uFilename = Path.ChangeExtension(m3uFilename, ".m3u");
+            m3uFilename = Path.ChangeExtension(m3uFilename + ".", ".m3u");
             string fullPath = Path.Combine(outputPath, m3uFilename);
             // Gives a free file name, so an existing playlist file with the same sanitized name is
             // never overwritten by this export.
