@@ -861,7 +861,8 @@ namespace LanviRo.Desktop.Views
                 // bitmap goes through the same error path as a failed load.
                 displayImageCommand = new PictureViewerDisplayPictureCommand(currentMediaItem);
                 displayImageCommand.Completed += displayImageCommand_Completed;
-                ThreadPool.QueueUserWorkItem((d) => displayImageCommand.Execute());
+                PictureViewerDisplayPictureCommand command = displayImageCommand;
+                ThreadPool.QueueUserWorkItem((d) => command.Execute());
             }
         }
 
