@@ -182,6 +182,16 @@ namespace LanviRo.Desktop.Podcasts.Tests
         }
 
         [Fact]
+        public void J28_AnEpisodeWithAPeriodInItsTitle_IsStoredUnderItsWholeTitle()
+        {
+            Start();
+            // A new subscription's newest episode downloads by itself (the subscription roboter).
+            IPodcast podcast = Subscribe("Lectures", "Lecture No. 5");
+            Assert.True(DesktopFixture.WaitFor(() => Episode(podcast).Status == MediaStatus.Downloaded));
+            Assert.StartsWith("Lecture No. 5", Path.GetFileName(Episode(podcast).Location.LocalPath));
+        }
+
+        [Fact]
         public void J29_RefreshAPodcastAndUnsubscribeIt_ShowsTheNewEpisodeThenDropsThePodcast()
         {
             IPodcast daily = Subscribe("Daily", "Monday");
