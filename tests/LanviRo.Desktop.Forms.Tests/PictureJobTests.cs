@@ -17,7 +17,7 @@ namespace LanviRo.Desktop.Forms.Tests
 {
     /// <summary>
     /// Pictures job (J09): the sidebar's Pictures node, a picture opened from the library view in
-    /// the picture view, and the slideshow started there.
+    /// the picture view and zoomed there, and the slideshow started there.
     /// </summary>
     [Collection("Desktop")]
     public class PictureJobTests
@@ -84,6 +84,37 @@ namespace LanviRo.Desktop.Forms.Tests
             // Closing the slideshow goes back to the picture it ended on.
             fixture.OnUi(() => Application.OpenForms.OfType<Slideshow>().Single().Close());
             Assert.Equal(pictures[0].Id, view.SelectedItem.Id);
+        }
+
+        [Fact]
+        public void J09_UpAndDownKeys_ZoomTheShownPicture()
+        {
+            JobSteps.WaitForLibrary(fixture);
+            string folder = fixture.NewFolder("zoom");
+            List<IMedia> pictures = fixture.Model.MediaLibrary.AddFiles(new List<string>
+            {
+                WritePicture(folder, "z.png", Color.Lime, ImageFormat.Png),
+            }, null).ToList();
+
+            ViewSteps.SelectNode(fixture, "librarypicturesnodekey");
+            PersistentLibraryController library = (PersistentLibraryController)fixture.Kernel.Get<IPersistentLibraryController>();
+            object libraryView = JobSteps.Field(library, "persistentLibraryView");
+            ViewMediaEventArgs click = new ViewMediaEventArgs(pictures, new List<IMedia>(), 0);
+            fixture.OnUi(() => typeof(LibraryViewBase).GetMethod("thumbnailViewer_OnViewMedia", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(libraryView, new object[] { libraryView, click }));
+
+            PictureView view = (PictureView)fixture.Kernel.Get<IPictureView>();
+            Control image = (Control)JobSteps.Field(view, "pictureControl");
+            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => ShownColor(image)).G > 200), "the picture is not shown");
+
+            // The arrow keys the picture control passes on: up zooms in, down zooms back out.
+            PictureViewController controller = fixture.Kernel.Get<PictureViewController>();
+            PropertyInfo zoom = image.GetType().GetProperty("ZoomFactor");
+            fixture.OnUi(() => JobSteps.Call(controller, "OnPictureView_KeyDown", view, new KeyEventArgs(Keys.Up)));
+            double zoomedIn = fixture.OnUi(() => (double)zoom.GetValue(image, null));
+            fixture.OnUi(() => JobSteps.Call(controller, "OnPictureView_KeyDown", view, new KeyEventArgs(Keys.Down)));
+            double zoomedOut = fixture.OnUi(() => (double)zoom.GetValue(image, null));
+            Assert.True(zoomedIn > zoomedOut, "the picture was not zoomed");
         }
     }
 }
