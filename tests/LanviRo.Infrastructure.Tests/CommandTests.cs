@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Xunit;
 
@@ -137,6 +138,29 @@ namespace LanviRo.Infrastructure.Tests
 			WithPoolContext(() =>
 			{
 				var failure = new InvalidOperationException("disk gone");
+				var command = new LoggingCommand("command", new List<string>()) { Failure = failure };
+				var errored = new ManualResetEvent(false);
+				Exception reported = null;
+				bool completed = false;
+				command.CommandError += (s, e) => { reported = e.Exception; errored.Set(); };
+				command.Completed += (s, e) => completed = true;
+
+				command.Execute();
+
+				Assert.True(errored.WaitOne(5000));
+				Assert.Same(failure, reported);
+				Assert.Equal(ExecutionStatus.Error, command.Status);
+				Assert.False(completed);
+			});
+		}
+
+		[Fact]
+		public void CommandWhoseDeviceCallFailsReportsTheErrorAndDoesNotComplete()
+		{
+			WithPoolContext(() =>
+			{
+				// A device that is gone fails its COM calls, as the portable device API does.
+				var failure = new COMException("The portable device is not open.", unchecked((int)0x80042002));
 				var command = new LoggingCommand("command", new List<string>()) { Failure = failure };
 				var errored = new ManualResetEvent(false);
 				Exception reported = null;
