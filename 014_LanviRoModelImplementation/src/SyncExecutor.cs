@@ -331,15 +331,15 @@ namespace LanviRo.Model.Implementation
 
 		private void OnSyncCanceled( object sender, EventArgs e )
 		{
-			SyncCancelOrError( null );
+			SyncCancelOrError( (IExecuteSyncCommand)sender, null );
 		}
 
 		private void OnSyncError( object sender, ExceptionEventArgs e )
 		{
-			SyncCancelOrError( e.Exception.Message );
+			SyncCancelOrError( (IExecuteSyncCommand)sender, e.Exception.Message );
 		}
 
-		private void SyncCancelOrError( string errorMessage )
+		private void SyncCancelOrError( IExecuteSyncCommand command, string errorMessage )
 		{
 			try
 			{
@@ -347,10 +347,10 @@ namespace LanviRo.Model.Implementation
 				// passes null and raises only SyncCanceled.
 				if ( errorMessage != null )
 				{
-					SyncError( this, new SyncErrorEventArgs( syncDevice, errorMessage ) );
+					SyncError( this, new SyncErrorEventArgs( command.Device, errorMessage ) );
 				}
 
-				SyncCanceled( this, new DeviceEventArgs( syncDevice ) );
+				SyncCanceled( this, new DeviceEventArgs( command.Device ) );
 			}
 			catch( Exception ex )
 			{
@@ -361,8 +361,11 @@ namespace LanviRo.Model.Implementation
 			// starts after either a cancel or an error.
 			lock ( threadLock )
 			{
-				ResetSyncData();
-				ExecuteSync();
+				if ( executeSyncCommand == command )
+				{
+					ResetSyncData();
+					ExecuteSync();
+				}
 			}
 		}
 
