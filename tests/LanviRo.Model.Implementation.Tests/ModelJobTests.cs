@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using LanviRo.Infrastructure.Data;
 using LanviRo.Model.Implementation.Properties;
@@ -154,6 +155,32 @@ namespace LanviRo.Model.Implementation.Tests
             Assert.Equal(1, sync.TotalAudio);
             Assert.Contains(Directory.GetFiles(folder, "*.mp3", SearchOption.AllDirectories), f => Path.GetFileName(f) != "onstick.mp3");
             Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void MigratingThePlaylistsKeepsADevicesOtherSyncSettings()
+        {
+            SyncSettings settings = new SyncSettings { ReverseSync = true, TranscodeMusic = true };
+            settings.AudioSetting.Enabled = true;
+            settings.AudioSetting.SyncedArtists.Add(new SyncPlaylist("Artist of Travel"));
+            settings.PictureSetting.Enabled = true;
+            settings.PictureSetting.SyncedAlbums.Add(new SyncPlaylist("Holidays"));
+            string file = Path.Combine(CommonFunctions.LocalDataFolderPath(fixture.Model.User.Id), Guid.NewGuid().ToString("N") + "." + Device.SYNC_SETTINGS_EXT);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            using (FileStream stream = new FileStream(file, FileMode.Create, FileAccess.Write))
+                new BinaryFormatter().Serialize(stream, settings);
+
+            Library.MigratePlaylists(ExportTarget.NoExport, fixture.NewFolder("export"));
+
+            ISyncSettings read;
+            using (FileStream stream = new FileStream(file, FileMode.Open, FileAccess.Read))
+                read = (ISyncSettings)new BinaryFormatter().Deserialize(stream);
+            File.Delete(file);
+            Assert.True(read.ReverseSync);
+            Assert.True(read.TranscodeMusic);
+            Assert.Equal("Artist of Travel", read.AudioSetting.SyncedArtists.Single().Id);
+            Assert.True(read.PictureSetting.Enabled);
+            Assert.Equal("Holidays", read.PictureSetting.SyncedAlbums.Single().Id);
         }
 
         [Fact]
