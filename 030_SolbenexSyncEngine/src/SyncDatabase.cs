@@ -630,10 +630,10 @@ namespace Solbenex.SyncEngine
 			CacheInsert(entity);
 		}
 
-		private static void RemoveEntriesOf(Dictionary<string, PlaylistSyncRecord> index, PlaylistSyncRecord entity)
+		private static void RemoveEntriesOf<T>(Dictionary<string, T> index, T entity) where T : class
 		{
 			List<string> keys = new List<string>();
-			foreach (KeyValuePair<string, PlaylistSyncRecord> pair in index)
+			foreach (KeyValuePair<string, T> pair in index)
 				if (ReferenceEquals(pair.Value, entity))
 					keys.Add(pair.Key);
 			foreach (string key in keys)
@@ -653,6 +653,8 @@ namespace Solbenex.SyncEngine
 
 		private void OnPostUpdateMediaEvent(MediaSyncRecord entity)
 		{
+			RemoveEntriesOf(lhsMediaIdIndex, entity);
+			RemoveEntriesOf(rhsMediaIdIndex, entity);
 			CacheInsert(entity);
 		}
 
