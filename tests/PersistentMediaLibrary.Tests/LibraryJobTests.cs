@@ -44,6 +44,25 @@ namespace PersistentMediaLibrary.Tests
 		}
 
 		[Fact]
+		public void FolderImportPutsAnAlbumOfTwoArtistsUnderVariousArtists()
+		{
+			using (var library = new TestLibrary())
+			{
+				library.WriteMp3("one.mp3", "One", "Band", "Record");
+				library.WriteMp3("two.mp3", "Two", "Band", "Record");
+				library.WriteMp3("three.mp3", "Three", "Guest", "Record");
+				var importer = new FileSystemImporter(library.MediaFolder, library.SessionFactory, MediaType.Audio,
+					new Dictionary<string, MediaData>(), null, null, new Dictionary<string, IAlbumData>());
+
+				importer.Scan(null);
+
+				IList<MediaData> media = new MediaDataAccess(library.SessionFactory).GetAllNotDeleted<MediaData>();
+				Assert.Equal(3, media.Count);
+				Assert.All(media, m => Assert.Equal("Various Artists", m.AlbumData.Artist));
+			}
+		}
+
+		[Fact]
 		public void PlaylistTakesAddsReordersAndRemovals()
 		{
 			using (var library = new TestLibrary())
