@@ -725,7 +725,7 @@ namespace Solbenex.Repository
                         }
 
                         var arrivedId = idMap[key].Item1;
-                        var device = _dntpDeviceManager.GetDevice(arrivedId);
+                        var device = _dntpDeviceManager != null ? _dntpDeviceManager.GetDevice(arrivedId) : null;
                         var isDeviceMounted = device != null && device.IsMounted; 
                         if (device != null && !isDeviceMounted)
                         {
