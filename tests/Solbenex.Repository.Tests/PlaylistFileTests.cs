@@ -47,6 +47,17 @@ namespace Solbenex.Repository.Tests
 		}
 
 		[Fact]
+		public void AsxInMediaPlayerCaseOnOneLineKeepsEveryEntry()
+		{
+			string text = "<Asx version=\"3.0\"><Title>Mix</Title><Entry><Ref href=\"..\\Music\\a.mp3\"/></Entry><Entry><Ref href=\"..\\Music\\b.mp3\"/></Entry></Asx>";
+
+			Asx read = new Asx();
+			read.Read(new MemoryStream(Encoding.UTF8.GetBytes(text)));
+			Assert.Equal("Mix", read.Title);
+			Assert.Equal(new[] { @"..\Music\a.mp3", @"..\Music\b.mp3" }, read.Items.Select(item => item.FilePath).ToArray());
+		}
+
+		[Fact]
 		public void PlaEntriesAreWrittenAndReadBack()
 		{
 			MemoryStream file = new MemoryStream();
