@@ -31,6 +31,23 @@ namespace Solbenex.Repository.Tests
 		}
 
 		[Fact]
+		public void PodcastWithoutArtworkIsSavedOnTheStick()
+		{
+			TestHelpers.WriteMp3(Path.Combine(stick.Folder, "music", "news", "news"), "episode.mp3", "Episode", "news", "news");
+			ProxyMediaRepository repository = stick.Open();
+			Assert.True(TestHelpers.WaitFor(() => repository.Media.Any()), "timed out");
+
+			IPodcast podcast = repository.CreatePodcast("News");
+			podcast.Url = "http://example.com/news.xml";
+			podcast.Media = repository.Media.ToList();
+			podcast.Save();
+
+			IPodcast saved = repository.GetPodcastsBySignature("http://example.com/news.xml").Single();
+			Assert.Equal("News", saved.Name);
+			Assert.Equal(new[] { "episode.mp3" }, saved.Media.Select(media => media.FileName).ToArray());
+		}
+
+		[Fact]
 		public void LibrarySongIsCopiedOntoTheStickAndDeletedAgain()
 		{
 			using (TestLibrary library = new TestLibrary())
