@@ -19,7 +19,7 @@ namespace Solbenex.Components.Device
 			// query.
 			mConaRootFolderInfo = rootConaFolderInfo;
 			mFileSystemOpener = fsOpener;
-			mRootFolder = new NokiaFolder(this, (String)new string(rootConaFolderInfo.pstrName), fsOpener);
+			mRootFolder = new NokiaFolder(this, new string(rootConaFolderInfo.pstrName), fsOpener);
 			// The store named "c:" is exposed through its "Data" subfolder rather than its top
 			// level.
 			if (mRootFolder.ConaName.ToLower() == "c:")
@@ -40,7 +40,7 @@ namespace Solbenex.Components.Device
 
 		public IPortableDevice Device
 		{
-			get { return mParentDevice as IPortableDevice; }
+			get { return mParentDevice; }
 		}
 
 		/// <summary>
@@ -68,7 +68,7 @@ namespace Solbenex.Components.Device
 
 		public IFolder RootFolder
 		{
-			get { return mRootFolder as IFolder; }
+			get { return mRootFolder; }
 		}
 
 		public string ConaPath
@@ -90,7 +90,7 @@ namespace Solbenex.Components.Device
 			total = 0;
 			free = 0;
 			// Opens and disposes its own file-system handle on each call.
-			using (ConaFileSystemOpener fsOpener = mParentDevice.OpenFileSystem() as ConaFileSystemOpener)
+			using (ConaFileSystemOpener fsOpener = mParentDevice.OpenFileSystem())
 			{
 
 				// Memory values are refreshed before they are read.

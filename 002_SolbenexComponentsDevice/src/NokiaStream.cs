@@ -167,7 +167,7 @@ namespace Solbenex.Components.Device
 		{
 			try
 			{
-				using (ConaFileSystemOpener fsOpener = ((NokiaDevice)mFile.Storage.Device).OpenFileSystem() as ConaFileSystemOpener)
+				using (ConaFileSystemOpener fsOpener = ((NokiaDevice)mFile.Storage.Device).OpenFileSystem())
 				{
 
 					if (Connectivity.CONARegisterFSNotifyCallback(fsOpener.Handle, 0u, mFileSystemDelegate) == 0)
