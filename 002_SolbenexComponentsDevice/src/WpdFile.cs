@@ -72,7 +72,7 @@ namespace Solbenex.Components.Device
 		
 		public ulong Size
 		{
-			get { return (ulong)values.GetULong(WpdTags.WPD_OBJECT_SIZE); }
+			get { return values.GetULong(WpdTags.WPD_OBJECT_SIZE); }
 		}
 		
 		public DateTime ModificationDate

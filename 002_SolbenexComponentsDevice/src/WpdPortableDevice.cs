@@ -194,7 +194,7 @@ namespace Solbenex.Components.Device
                         WpdStorage storage = new WpdStorage(this, storageObjectId);
                         // Storages with zero capacity, or whose root folder cannot list children,
                         // are left out.
-                        if ((storage.TotalCapacity > 0) && (((WpdFolder)(object)storage.RootFolder).CanEnumerateChildren()))
+                        if ((storage.TotalCapacity > 0) && (((WpdFolder)storage.RootFolder).CanEnumerateChildren()))
                         {
                             storages.Add(storage);
                         }
