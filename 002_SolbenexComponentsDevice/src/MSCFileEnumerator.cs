@@ -32,8 +32,7 @@ namespace Solbenex.Components.Device {
 		    // Any listing failure, such as a missing folder or denied access, leaves fileCount at
 		    // 0, so enumeration is empty rather than throwing.
 		    try {
-		        var array = directoryInfo.GetFiles();
-                fileInfo = array;
+		        fileInfo = directoryInfo.GetFiles();
                 fileCount = fileInfo.Length;
 		    } catch (Exception) {
 		    }

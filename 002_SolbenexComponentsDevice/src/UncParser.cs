@@ -169,7 +169,7 @@ namespace Solbenex.Components.Device
       }
 
       RegistryKey x, y;
-      string parentIdPref, devName;
+      string parentIdPref;
 
       // Returns the device key name (Disk&Ven_…&Prod_…) whose instance has the given
       // ParentIdPrefix, for GetDevInfo to split.
@@ -181,8 +181,7 @@ namespace Solbenex.Components.Device
             if (y != null) {
               parentIdPref = (String)y.GetValue("ParentIdPrefix");
               if (parentIdPref == devId) {
-                devName = xName;
-                return devName;
+                return xName;
               }
             }
           }

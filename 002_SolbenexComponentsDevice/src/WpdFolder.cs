@@ -54,8 +54,7 @@ namespace Solbenex.Components.Device
 		{
 			get {
 				// A new enumerator is made on each access, so every pass queries the device.
-				Enumerable<string> enumerable = new Enumerable<string>(new WpdObjectEnumerator(storage.WpdContent, objectId));
-				return enumerable;
+				return new Enumerable<string>(new WpdObjectEnumerator(storage.WpdContent, objectId));
 			}
 		}
 		#endregion
