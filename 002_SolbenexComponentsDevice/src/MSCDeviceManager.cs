@@ -113,8 +113,8 @@ namespace Solbenex.Components.Device {
 			    // this loop throws.
 			    drivesInitialized = true;
                 // need to get all of the removable devices and monitor them for suprise removal.
-                List<MSCDevice> portableDevies = MSCDevice.GetPortableDevices();
-                foreach (MSCDevice device in portableDevies) {
+                List<MSCDevice> portableDevices = MSCDevice.GetPortableDevices();
+                foreach (MSCDevice device in portableDevices) {
                     string driveLetter = NormalizeDriveLetter(device.Drive);
                     if (!driveToIdMap.ContainsKey(driveLetter)) {
                         ErrorLog.Default.WriteMessage("unknown portable device: " + device.Drive);
