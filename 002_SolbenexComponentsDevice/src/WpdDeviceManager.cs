@@ -43,18 +43,18 @@ namespace Solbenex.Components.Device
 				DEV_BROADCAST_HDR broadcastHdr = (DEV_BROADCAST_HDR)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_HDR));
 				if (broadcastHdr.dbcc_devicetype == DBT_DEVTYP_DEVICEINTERFACE)
 				{
-					WinDeviceNotification.DEV_BROADCAST_DEVICEINTERFACE broadcastDeviceInteface = (WinDeviceNotification.DEV_BROADCAST_DEVICEINTERFACE)Marshal.PtrToStructure(lParam, typeof(WinDeviceNotification.DEV_BROADCAST_DEVICEINTERFACE));
+					WinDeviceNotification.DEV_BROADCAST_DEVICEINTERFACE broadcastDeviceInterface = (WinDeviceNotification.DEV_BROADCAST_DEVICEINTERFACE)Marshal.PtrToStructure(lParam, typeof(WinDeviceNotification.DEV_BROADCAST_DEVICEINTERFACE));
 					// Only arrivals of the portable-device interface class are opened. Other
 					// interface classes are ignored.
-					if (broadcastDeviceInteface.dbcc_classguid == guidDevInterface) {
+					if (broadcastDeviceInterface.dbcc_classguid == guidDevInterface) {
 						PortableDevice device = new PortableDevice();
 						IPortableDeviceValues clientInfo = (IPortableDeviceValues)new PortableDeviceTypesLib.PortableDeviceValues();
-						device.Open(broadcastDeviceInteface.dbcc_name, clientInfo);
+						device.Open(broadcastDeviceInterface.dbcc_name, clientInfo);
 						
-						WpdPortableDevice dev = new WpdPortableDevice(device, broadcastDeviceInteface.dbcc_name);
+						WpdPortableDevice dev = new WpdPortableDevice(device, broadcastDeviceInterface.dbcc_name);
 						// The key is the interface name, which OnEvent looks up on removal. A
 						// repeated arrival for the same name replaces the earlier entry.
-						attachedDevices[broadcastDeviceInteface.dbcc_name] = dev;
+						attachedDevices[broadcastDeviceInterface.dbcc_name] = dev;
 						dev.Advise(wpdEventCallback);
 						if (deviceArrived != null) deviceArrived(dev);
 					}
