@@ -85,11 +85,11 @@ namespace Solbenex.Components.Device
 			else if (CacheIsDirty) {
 				// Ids already cached, so a refresh adds only new children and keeps the existing
 				// instances.
-				Dictionary<string, IStorageObject> sos2 = new Dictionary<string, IStorageObject>();
-				foreach (WpdStorageObject f in childFolders) { sos2[f.objectId] = f; }
-				foreach (WpdStorageObject f in childFiles) { sos2[f.objectId] = f; }
+				Dictionary<string, IStorageObject> cachedObjects = new Dictionary<string, IStorageObject>();
+				foreach (WpdStorageObject f in childFolders) { cachedObjects[f.objectId] = f; }
+				foreach (WpdStorageObject f in childFiles) { cachedObjects[f.objectId] = f; }
 				foreach (string objId in StorageObjectIds) {
-					if (!sos2.ContainsKey(objId)) {
+					if (!cachedObjects.ContainsKey(objId)) {
 						CacheChildStorageObject(objId);
 					}
 				}
