@@ -250,15 +250,15 @@ namespace Solbenex.Components.Device
         RegistryKey x, y;
         string strippedInstanceID;
 
-        foreach (string yName in enumKey.GetSubKeyNames()) {
-          x = enumKey.OpenSubKey(yName);
+        foreach (string xName in enumKey.GetSubKeyNames()) {
+          x = enumKey.OpenSubKey(xName);
           if (x != null) {
-            foreach (string zName in x.GetSubKeyNames()) {
-              y = x.OpenSubKey(zName);
+            foreach (string yName in x.GetSubKeyNames()) {
+              y = x.OpenSubKey(yName);
               // Instances lacking ParentIdPrefix give an empty string, which only matches an empty
               // instanceID.
               strippedInstanceID = StripInstanceID((String)y.GetValue("ParentIdPrefix", ""));
-              if (zName.ToLower() == instanceID.ToLower() || strippedInstanceID.ToLower() == instanceID.ToLower()) {
+              if (yName.ToLower() == instanceID.ToLower() || strippedInstanceID.ToLower() == instanceID.ToLower()) {
                 driverKeyName = y.GetValue("Driver") as String;
                 break;
               }
