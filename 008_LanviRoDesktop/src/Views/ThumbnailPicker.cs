@@ -297,14 +297,14 @@ namespace LanviRo.Desktop.Views
 		{
 			// The lowest zoom keeps the scaled image at least as large as the crop frame. A 100 px
 			// frame on a 400 px image gives 25%.
-			int minZoomForWidth = (int)(100 * mCropWidth / image.Width);
-			int minZoomForHeight = (int)(100 * mCropHeight / image.Height);
+			int minZoomForWidth = 100 * mCropWidth / image.Width;
+			int minZoomForHeight = 100 * mCropHeight / image.Height;
 
 			zoomTrackbar.Minimum = Math.Max(minZoomForHeight, minZoomForWidth);
 			zoomTrackbar.Maximum = zoomTrackbar.Minimum + 200;
 
-			int maxZoomForWidth = (int)(100 * panelWidth / image.Width);
-			int maxZoomForHeight = (int)(100 * panelHeight / image.Height);
+			int maxZoomForWidth = 100 * panelWidth / image.Width;
+			int maxZoomForHeight = 100 * panelHeight / image.Height;
 
 			// The starting zoom fits the whole image in the panel. A 300 px panel and a 600 px
 			// image give 50%.
