@@ -512,7 +512,7 @@ namespace LanviRo.Desktop.Views
                                        // example, a 206 px indicator with a radius of 6 gives 200
                                        // px.
                                        var width = deviceCapacityIndicator.Width - (int)deviceCapacityIndicator.RPBorderRadius;
-                                       var usedStorage = (double)((totalCapacity - freeCapacity) * 100) / (double)totalCapacity;
+                                       var usedStorage = (double)((totalCapacity - freeCapacity) * 100) / totalCapacity;
                                        // Rounding up makes any used space show at least 1%. For
                                        // example, total 16 GB and free 4 GB gives 75, so the fill
                                        // is 200 * 75 / 100 = 150 px. The multiplication comes
