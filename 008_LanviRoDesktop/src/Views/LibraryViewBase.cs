@@ -818,8 +818,7 @@ namespace LanviRo.Desktop.Views
             }
             string title = Resources.DeleteMediaTitle;
             // Returns true only when the user confirms the delete action in the dialog.
-            bool remove = CommonDesktopFunctions.ShowActionDialog(title, caption, Resources.DeleteCaption);
-            return remove;
+            return CommonDesktopFunctions.ShowActionDialog(title, caption, Resources.DeleteCaption);
         }
 
         public void ShowNoMediaSelectedToRemoveAlert(string dialogCaption)
