@@ -230,23 +230,23 @@ namespace LanviRo.Desktop.Views
 
         private void CreateWarningImage(IConvertible id, Control control, int warningImageYOffset)
         {
-            var pictureBox1 = new PictureBox();
-            valuesPanel.Controls.Add(pictureBox1);
-            ((ISupportInitialize) (pictureBox1)).BeginInit();
-            valuesPanel.Controls.Add(pictureBox1);
-            pictureBox1.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            pictureBox1.Image = Resources.ErrorExclamation;
+            var warningImage = new PictureBox();
+            valuesPanel.Controls.Add(warningImage);
+            ((ISupportInitialize) (warningImage)).BeginInit();
+            valuesPanel.Controls.Add(warningImage);
+            warningImage.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            warningImage.Image = Resources.ErrorExclamation;
             // Placed just past the value control's right edge, so the value control must already
             // be located and sized.
-            pictureBox1.Location = new Point(control.Right + WarningImageValueEndXOffset, control.Top + warningImageYOffset);
+            warningImage.Location = new Point(control.Right + WarningImageValueEndXOffset, control.Top + warningImageYOffset);
             // The "WARN" suffix keeps this name distinct from the value control, which is named by
             // the bare id; GetWarningControl finds it by this name.
-            pictureBox1.Name = IdToString(id) + WarningName;
-            pictureBox1.Size = new Size(16, 16);
-            pictureBox1.TabIndex = 0;
-            pictureBox1.TabStop = false;
-            pictureBox1.Visible = false;
-            ((ISupportInitialize) (pictureBox1)).EndInit();
+            warningImage.Name = IdToString(id) + WarningName;
+            warningImage.Size = new Size(16, 16);
+            warningImage.TabIndex = 0;
+            warningImage.TabStop = false;
+            warningImage.Visible = false;
+            ((ISupportInitialize) (warningImage)).EndInit();
         }
 
         private Control CreateTextBox(int id, MetadataType metadataType, int min, int max, object defaultValue, int labelYPosition, int tabIndex)
