@@ -36,7 +36,7 @@ namespace LanviRo.Desktop.Classes
             {
                 errorString = Resources.EnterPasswordAlert;
             }else
-                if(isDTPassword && password.Length < 6)
+                if(isDTPassword && password.Length < CommonConstants.MinDTPasswordLength)
                 {
                     errorString = Resources.EnterPasswordLengthAlert;
                 }
@@ -62,7 +62,7 @@ namespace LanviRo.Desktop.Classes
             {
                 errorString = Resources.EnterUserNameAlert;
             }
-            else if (username.Length > 100)
+            else if (username.Length > CommonConstants.MaxDTUsernameLength)
             {
                 errorString = Resources.UserNameTooLongAlert;
             }
@@ -117,7 +117,7 @@ namespace LanviRo.Desktop.Classes
                     }
 
                     // Check string length is no more than 50 characters
-                    if (errorString == null && mailAddress.Address.Length > 50)
+                    if (errorString == null && mailAddress.Address.Length > CommonConstants.MaxEmailAddressLength)
                     {
                         errorString = Resources.EmailLengthAlert;
                     }
