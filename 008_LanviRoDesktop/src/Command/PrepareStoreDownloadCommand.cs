@@ -98,10 +98,9 @@ namespace LanviRo.Desktop.Command
 			// into the default folder instead.
 			if (albumPath.Length > 240)
 				albumPath = path;
-			int max_path = CommonFunctions.MaxPath;
 			// This is the room left for the file name once the folder and one separator are
 			// counted. For example, MaxPath 260 with a 200-character folder leaves 59.
-			int alottedFilenameLength = max_path - (albumPath.Length + 1);
+			int alottedFilenameLength = CommonFunctions.MaxPath - (albumPath.Length + 1);
 			if (alottedFilenameLength < (filename.Length + ext.Length))
 			{
 				// The title is trimmed so that title, separator and extension fit. With 59
@@ -110,8 +109,7 @@ namespace LanviRo.Desktop.Command
 				filename = filename.Substring(0, maxFilenameLenWithoutExtension);
 			}
 			filename += ext;
-			string targetPath = Path.Combine(albumPath, filename);
-			return targetPath;
+			return Path.Combine(albumPath, filename);
 		}
 	}
 }
