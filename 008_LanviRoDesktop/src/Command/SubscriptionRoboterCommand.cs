@@ -147,11 +147,11 @@ namespace LanviRo.Desktop.Command
 			}
 		}
 
-		public void ManualUpdate(IList<IPodcast> podcastsTopdate)
+		public void ManualUpdate(IList<IPodcast> podcastsToUpdate)
 		{
 			lock (podcastChanges)
 			{
-				foreach (IPodcast p in podcastsTopdate)
+				foreach (IPodcast p in podcastsToUpdate)
 					podcastChanges.Append(new SubscriptionChange(p, SubscriptionChangeEvent.Updated));
 			}
 			ManualUpdate();
