@@ -217,9 +217,9 @@ namespace LanviRo.Desktop.Controllers
 
         private void OnPictureView_SendItems(object sender, EventArgs e)
         {
-            var cMd = container.Get<ISendMediaCommand>();
-            cMd.MediaItems = new[] { pictureView.SelectedItem };
-            cMd.Execute();
+            var sendCommand = container.Get<ISendMediaCommand>();
+            sendCommand.MediaItems = new[] { pictureView.SelectedItem };
+            sendCommand.Execute();
         }
 
         static void pictureView_PublishMediaItems(object sender, PublishMediaItemsEventArgs e)
