@@ -595,7 +595,7 @@ namespace LanviRo.Desktop.Controllers
                             error = ValidateString((string)value, metadata, mediaItem);
                             break;
                         case MetadataType.Integer:
-                            error = Validateint((int)value, metadata, mediaItem);
+                            error = ValidateInt((int)value, metadata, mediaItem);
                             break;
                     }
                     break;
@@ -637,7 +637,7 @@ namespace LanviRo.Desktop.Controllers
         /// <summary>
         /// Range check only, with the same last-check-wins order as ValidateString.
         /// </summary>
-        private static string Validateint(int number, PublishableMetadata metadata, IMedia media)
+        private static string ValidateInt(int number, PublishableMetadata metadata, IMedia media)
         {
             string error = null;
             if (number < metadata.Min)
