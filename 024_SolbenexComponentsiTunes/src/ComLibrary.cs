@@ -142,8 +142,8 @@ namespace Solbenex.Components.iTunes
             // overwrite the high half. For example, high=1 and low=-1 give 0x1FFFFFFFF, formatted
             // as "1FFFFFFFF". Without the mask the result would be all F's. Output is upper-case
             // hex with no leading zeros: high=0 and low=255 give "FF".
-            long LongPrefix = (high << 32) | (low & uint.MaxValue);
-            return string.Format("{0:X}", LongPrefix);
+            long persistentId = (high << 32) | (low & uint.MaxValue);
+            return string.Format("{0:X}", persistentId);
         }
         
         private IITUserPlaylist GetFolderPlaylist(string name)
