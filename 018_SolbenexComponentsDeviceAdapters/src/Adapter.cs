@@ -537,7 +537,7 @@ namespace Solbenex.Components.DeviceAdapters {
             if (this.protocolFieldSpecified) {
                 return System.Enum.GetName(typeof(Protocol), this.protocolField);
             }
-            return "<Empty>";
+            return _.EmptyValue;
         }
     }
 
@@ -1644,7 +1644,7 @@ namespace Solbenex.Components.DeviceAdapters {
             _.RemoveTrailing(sb);
 
             if (sb.Length <= 0) {
-                sb.Append("<Empty>");
+                sb.Append(_.EmptyValue);
             }
 
             return sb.ToString();
