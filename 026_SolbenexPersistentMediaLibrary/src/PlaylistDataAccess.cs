@@ -188,8 +188,7 @@ namespace Solbenex.PersistentMediaLibrary
             using (TimeLogger log = new TimeLogger("PlaylistDataAccess.GetAll"))
             {
                 // GetAllWithCleanup is given "MEDIA_PLAYLIST" as an argument.
-                IList<PlaylistData> playlists = PLHelper.GetAllWithCleanup<PlaylistData>(sessionFactory, "MEDIA_PLAYLIST" );
-                return playlists;
+                return PLHelper.GetAllWithCleanup<PlaylistData>(sessionFactory, "MEDIA_PLAYLIST" );
             }
         }
 
