@@ -78,29 +78,29 @@ namespace LanviRo.Light.Command
 			}
 		}
 
-		private EventHandler cx;
+		private EventHandler canExecuteChanged;
 		public event EventHandler CanExecuteChanged
 		{
 			add
 			{
-				EventHandler cur = this.cx;
+				EventHandler cur = this.canExecuteChanged;
 				EventHandler orig;
 
 				// Lock-free subscribe: delegates are immutable, so build the combined one and
-				// retry if another thread swapped cx between the read and the exchange.
+				// retry if another thread swapped canExecuteChanged between the read and the exchange.
 				do {
 					orig = cur;
-					cur = System.Threading.Interlocked.CompareExchange<EventHandler> ( ref this.cx, orig + value, orig );				
+					cur = System.Threading.Interlocked.CompareExchange<EventHandler> ( ref this.canExecuteChanged, orig + value, orig );				
 				} while ( (object)cur != (object)orig );
 			}
 			remove
 			{
-				EventHandler cur = this.cx;
+				EventHandler cur = this.canExecuteChanged;
 				EventHandler orig;
 
 				do {
 					orig = cur;
-					cur = System.Threading.Interlocked.CompareExchange<EventHandler> ( ref this.cx, orig - value, orig );				
+					cur = System.Threading.Interlocked.CompareExchange<EventHandler> ( ref this.canExecuteChanged, orig - value, orig );				
 				} while ( (object)cur != (object)orig );
 			}
 		}
