@@ -71,7 +71,7 @@ namespace LanviRo.Light.Controls
                     
                     // PieceValue is read as bytes; 3,221,225,472 bytes is 3072 MB, which is over
                     // 1024 and so shows as "3 GB".
-                    double value = ((double)this.piePiece.PieceValue / 1024 / 1024);
+                    double value = (this.piePiece.PieceValue / 1024 / 1024);
                     string unit = "MB";
                     if (value > 1024)
                     {
