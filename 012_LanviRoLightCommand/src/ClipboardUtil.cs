@@ -28,7 +28,7 @@ namespace LanviRo.Light.Command
         /// </summary>
         public static ClipboardContent GetClipboardContent(System.EventArgs e, ICollection<MediaType> mediaTypes)
         {
-            var content = (ClipboardContent) null;
+            ClipboardContent content = null;
             var args = e as DragEventArgs;
             if (args != null)
             {
