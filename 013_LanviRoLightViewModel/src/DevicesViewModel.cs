@@ -49,10 +49,10 @@ namespace LanviRo.Light.ViewModel
         /// <summary>
         /// The empty default handlers let these events be raised without a null check.
         /// </summary>
-        public event EventHandler<DeviceViewModelEventArgs> ShowDeviceView = (param0, param1) => { };
-        public event EventHandler<DeviceViewModelEventArgs> CloseDeviceView = (param0, param1) => { };
-        public event EventHandler<DeviceViewModelEventArgs> DeviceRequirsAuth = (param0, param1) => { };
-        public event EventHandler<BalloonEventArgs> DeviceNotSupported = (param0, param1) => { };
+        public event EventHandler<DeviceViewModelEventArgs> ShowDeviceView = (sender, e) => { };
+        public event EventHandler<DeviceViewModelEventArgs> CloseDeviceView = (sender, e) => { };
+        public event EventHandler<DeviceViewModelEventArgs> DeviceRequirsAuth = (sender, e) => { };
+        public event EventHandler<BalloonEventArgs> DeviceNotSupported = (sender, e) => { };
 
         #endregion
         #region Methods
