@@ -30,12 +30,12 @@ namespace LanviRo.Infrastructure
 			// Count is taken before the batch starts and becomes the start index in the Add event.
 			// For example, with 3 items present, adding 2 reports index 3.
 			int count = this.Count;
-			bool num = false;
+			bool lockTaken = false;
 			object obj = null;
 			try
 			{
 				// The lock is released only if Enter actually took it.
-				System.Threading.Monitor.Enter(obj = this.syncRoot, ref num);
+				System.Threading.Monitor.Enter(obj = this.syncRoot, ref lockTaken);
 				foreach (T t in items)
 				{
 					try
@@ -52,7 +52,7 @@ namespace LanviRo.Infrastructure
 			}
 			finally
 			{
-				if (num)
+				if (lockTaken)
 				{
 					System.Threading.Monitor.Exit(obj);
 				}
@@ -94,16 +94,16 @@ namespace LanviRo.Infrastructure
 		private readonly object syncRoot = new object();
 		protected override void InsertItem(int index, T item)
 		{
-			bool num = false;
+			bool lockTaken = false;
 			object obj = null;
 			try
 			{
-				System.Threading.Monitor.Enter(obj = this.syncRoot, ref num);
+				System.Threading.Monitor.Enter(obj = this.syncRoot, ref lockTaken);
 				base.InsertItem(index, item);
 			}
 			finally
 			{
-				if (num)
+				if (lockTaken)
 				{
 					System.Threading.Monitor.Exit(obj);
 				}
@@ -116,16 +116,16 @@ namespace LanviRo.Infrastructure
 		{
 			// The item is read before removal so the Remove event can carry it.
 			T t1 = base[index];
-			bool num = false;
+			bool lockTaken = false;
 			object obj = null;
 			try
 			{
-				System.Threading.Monitor.Enter(obj = this.syncRoot, ref num);
+				System.Threading.Monitor.Enter(obj = this.syncRoot, ref lockTaken);
 				base.RemoveItem(index);
 			}
 			finally
 			{
-				if (num)
+				if (lockTaken)
 				{
 					System.Threading.Monitor.Exit(obj);
 				}
@@ -136,16 +136,16 @@ namespace LanviRo.Infrastructure
 		}
 		protected override void SetItem(int index, T item)
 		{
-			bool num = false;
+			bool lockTaken = false;
 			object obj = null;
 			try
 			{
-				System.Threading.Monitor.Enter(obj = this.syncRoot, ref num);
+				System.Threading.Monitor.Enter(obj = this.syncRoot, ref lockTaken);
 				base.SetItem(index, item);
 			}
 			finally
 			{
-				if (num)
+				if (lockTaken)
 				{
 					System.Threading.Monitor.Exit(obj);
 				}
