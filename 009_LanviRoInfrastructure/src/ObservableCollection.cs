@@ -46,7 +46,7 @@ namespace LanviRo.Infrastructure
 					}
 					catch (IndexOutOfRangeException ex)
 					{
-						Solbenex.Components.Common.ErrorLog.Default.WriteError((Exception)ex, "LanviRo.Infrastructure.ObservableCollection.AddRange()");
+						Solbenex.Components.Common.ErrorLog.Default.WriteError(ex, "LanviRo.Infrastructure.ObservableCollection.AddRange()");
 					}
 				}
 			}
@@ -177,7 +177,7 @@ namespace LanviRo.Infrastructure
 		}
 		private void OnCollectionChanged(NotifyCollectionChangedAction action, IEnumerable<T> items, int index)
 		{
-			this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(action, (System.Collections.IEnumerable)items, index));
+			this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(action, items, index));
 		}
 		private void OnCollectionChanged(NotifyCollectionChangedAction action, T item, int newIndex, int oldIndex)
 		{
