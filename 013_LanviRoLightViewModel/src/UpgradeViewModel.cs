@@ -111,7 +111,7 @@ namespace LanviRo.Light.ViewModel
             }
             else
             {
-                if (e.ErrorCode != -1)
+                if (e.ErrorCode != UpdateAppCommand.NO_ERROR_CODE)
                 {
                     Error = String.Format(CultureInfo.CurrentUICulture, Resources.UpgradeError, e.ErrorCode);    
                 }
