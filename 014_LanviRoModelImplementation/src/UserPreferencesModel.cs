@@ -407,7 +407,7 @@ namespace LanviRo.Model.Implementation
                 if (dontScanITunes != value)
                 {
                     dontScanITunes = value;
-                    dirtyItems |= 1 << 0;
+                    dirtyItems |= (long)UserPreferenceItem.DontScanITunes;
                 }
             }
         }
@@ -423,7 +423,7 @@ namespace LanviRo.Model.Implementation
                 if (dontScanWmp != value)
                 {
                     dontScanWmp = value;
-                    dirtyItems |= 1 << 1;
+                    dirtyItems |= (long)UserPreferenceItem.DontScanWmp;
                 }
             }
         }
@@ -439,7 +439,7 @@ namespace LanviRo.Model.Implementation
                 if (refreshITunesPlaylists != value)
                 {
                     refreshITunesPlaylists = value;
-                    dirtyItems |= 1 << 2;
+                    dirtyItems |= (long)UserPreferenceItem.RefreshITunesPlaylists;
                 }
             }
         }
@@ -455,7 +455,7 @@ namespace LanviRo.Model.Implementation
                 if (refreshWMPPlaylists != value)
                 {
                     refreshWMPPlaylists = value;
-                    dirtyItems |= 1 << 3;
+                    dirtyItems |= (long)UserPreferenceItem.RefreshWmpPlaylists;
                 }
             }
         }
@@ -471,7 +471,7 @@ namespace LanviRo.Model.Implementation
                 if (hideSyncAlerts != value)
                 {
                     hideSyncAlerts = value;
-                    dirtyItems |= 1 << 8;
+                    dirtyItems |= (long)UserPreferenceItem.HideSyncAlerts;
                 }
             }
         }
@@ -487,7 +487,7 @@ namespace LanviRo.Model.Implementation
                 if (dontSyncOnAppStart != value)
                 {
                     dontSyncOnAppStart = value;
-                    dirtyItems |= 1 << 10;
+                    dirtyItems |= (long)UserPreferenceItem.DontSyncOnAppStart;
                 }
             }
         }
@@ -505,7 +505,7 @@ namespace LanviRo.Model.Implementation
                     wifiAutoSyncInterval = value;
                     // Bit numbers are arbitrary, but each property should own its own bit. Bits
                     // from 31 up need the 1L long shift, because an int shift would wrap.
-                    dirtyItems |= 1L << 39;
+                    dirtyItems |= (long)UserPreferenceItem.WifiAutoSyncInterval;
                 }
             }
         }
@@ -521,7 +521,7 @@ namespace LanviRo.Model.Implementation
                 if (dontShowMusicLoadError != value)
                 {
                     dontShowMusicLoadError = value;
-                    dirtyItems |= 1 << 11;
+                    dirtyItems |= (long)UserPreferenceItem.DontShowMusicLoadError;
                 }
             }
         }
@@ -537,7 +537,7 @@ namespace LanviRo.Model.Implementation
                 if (dontShowDRMDialogOnSync != value)
                 {
                     dontShowDRMDialogOnSync = value;
-                    dirtyItems |= 1 << 27;
+                    dirtyItems |= (long)UserPreferenceItem.DontShowDRMDialogOnSync;
                 }
             }
         }
@@ -553,7 +553,7 @@ namespace LanviRo.Model.Implementation
                 if (showAdvanceSyncOptions != value)
                 {
                     showAdvanceSyncOptions = value;
-                    dirtyItems |= 1 << 12;
+                    dirtyItems |= (long)UserPreferenceItem.ShowAdvanceSyncOptions;
                 }
             }
         }
@@ -569,7 +569,7 @@ namespace LanviRo.Model.Implementation
                 if (showTopNewReleases != value)
                 {
                     showTopNewReleases = value;
-                    dirtyItems |= 1 << 29;
+                    dirtyItems |= (long)UserPreferenceItem.ShowTopNewReleases;
                 }
             }
         }
@@ -585,7 +585,7 @@ namespace LanviRo.Model.Implementation
                 if (purchasePlaylist != value)
                 {
                     purchasePlaylist = value;
-                    dirtyItems |= 1 << 28;
+                    dirtyItems |= (long)UserPreferenceItem.PurchasePlaylist;
                 }
             }
         }
@@ -601,7 +601,7 @@ namespace LanviRo.Model.Implementation
                 if (purchaseWithoutConfirmation != value)
                 {
                     purchaseWithoutConfirmation = value;
-                    dirtyItems |= 1 << 30;
+                    dirtyItems |= (long)UserPreferenceItem.PurchaseWithoutConfirmation;
                 }
             }
         }
@@ -617,7 +617,7 @@ namespace LanviRo.Model.Implementation
                 if (subscriptionDownloadPath != value)
                 {
                     subscriptionDownloadPath = value;
-                    dirtyItems |= 1L << 31;
+                    dirtyItems |= (long)UserPreferenceItem.SubscriptionDownloadPath;
                 }
             }
         }
@@ -632,7 +632,7 @@ namespace LanviRo.Model.Implementation
                     subscriptionDownloadLimit = value;
                     // This shares bit 31 with SubscriptionDownloadPath, so listeners cannot tell
                     // these two changes apart.
-                    dirtyItems |= 1L << 31;
+                    dirtyItems |= (long)UserPreferenceItem.SubscriptionDownloadPath;
                 }
             }
         }
@@ -645,7 +645,7 @@ namespace LanviRo.Model.Implementation
                 if (enableSubscriptionDownloadLimit != value)
                 {
                     enableSubscriptionDownloadLimit = value;
-                    dirtyItems |= 1L << 33;
+                    dirtyItems |= (long)UserPreferenceItem.EnableSubscriptionDownloadLimit;
                 }
             }
         }
@@ -658,7 +658,7 @@ namespace LanviRo.Model.Implementation
                 if (disableAutoSubscriptionDownload != value)
                 {
                     disableAutoSubscriptionDownload = value;
-                    dirtyItems |= 1L << 34;
+                    dirtyItems |= (long)UserPreferenceItem.DisableAutoSubscriptionDownload;
                 }
             }
         }
@@ -671,7 +671,7 @@ namespace LanviRo.Model.Implementation
                 if (showActivitiesViewAtStartup != value)
                 {
                     showActivitiesViewAtStartup = value;
-                    dirtyItems |= 1L << 35;
+                    dirtyItems |= (long)UserPreferenceItem.ShowActivitiesViewAtStartup;
                 }
             }
         }
@@ -687,7 +687,7 @@ namespace LanviRo.Model.Implementation
                 if (ui != value)
                 {
                     ui = value;
-                    dirtyItems |= 1 << 7;
+                    dirtyItems |= (long)UserPreferenceItem.Ui;
                 }
             }
         }
@@ -703,7 +703,7 @@ namespace LanviRo.Model.Implementation
                 if (mediaPlayerOpen != value)
                 {
                     mediaPlayerOpen = value;
-                    dirtyItems |= 1L << 36;
+                    dirtyItems |= (long)UserPreferenceItem.MediaPlayerDrawerOpen;
                 }
             }
         }
@@ -719,7 +719,7 @@ namespace LanviRo.Model.Implementation
                 if (logTracing != value)
                 {
                     logTracing = value;
-                    dirtyItems |= 1L << 40;
+                    dirtyItems |= (long)UserPreferenceItem.LogTracing;
                 }
             }
         }
@@ -735,7 +735,7 @@ namespace LanviRo.Model.Implementation
                 if (disableBonjour != value)
                 {
                     disableBonjour = value;
-                    dirtyItems |= 1L << 41;
+                    dirtyItems |= (long)UserPreferenceItem.DislabeBonjour;
                 }
             }
         }
@@ -751,7 +751,7 @@ namespace LanviRo.Model.Implementation
                 if (dumpAirSyncFileSystem != value)
                 {
                     dumpAirSyncFileSystem = value;
-                    dirtyItems |= 1L << 42;
+                    dirtyItems |= (long)UserPreferenceItem.DumpAirSyncFileSystem;
                 }
             }
         }
@@ -782,7 +782,7 @@ namespace LanviRo.Model.Implementation
                 if (dontSwitchToUnpairedDevice != value)
                 {
                     dontSwitchToUnpairedDevice = value;
-                    dirtyItems |= 1L << 43;
+                    dirtyItems |= (long)UserPreferenceItem.DontSwitchToUnpairedDevice;
                 }
             }
         }
@@ -798,7 +798,7 @@ namespace LanviRo.Model.Implementation
                 if (mainFormSplitPosition != value)
                 {
                     mainFormSplitPosition = value;
-                    dirtyItems |= 1 << 4;
+                    dirtyItems |= (long)UserPreferenceItem.MainFormSplitPosition;
                 }
             }
         }
@@ -814,7 +814,7 @@ namespace LanviRo.Model.Implementation
                 if (publishSplitPosition != value)
                 {
                     publishSplitPosition = value;
-                    dirtyItems |= 1 << 9;
+                    dirtyItems |= (long)UserPreferenceItem.PublishSplitPosition;
                 }
             }
         }
@@ -830,7 +830,7 @@ namespace LanviRo.Model.Implementation
                 if (mediaBrowserSplitPosition != value)
                 {
                     mediaBrowserSplitPosition = value;
-                    dirtyItems |= 1 << 14;
+                    dirtyItems |= (long)UserPreferenceItem.MediaBrowserSplitPosition;
                 }
             }
         }
@@ -846,7 +846,7 @@ namespace LanviRo.Model.Implementation
                 // The column state setters mark dirty on every assignment, even when the same
                 // object is assigned again.
                 plPicturesColumnState = value;
-                dirtyItems |= 1 << 15;
+                dirtyItems |= (long)UserPreferenceItem.PLPicturesColumnState;
             }
         }
 
@@ -859,7 +859,7 @@ namespace LanviRo.Model.Implementation
             set
             {
                 plVideosColumnState = value;
-                dirtyItems |= 1 << 16;
+                dirtyItems |= (long)UserPreferenceItem.PLVideosColumnState;
             }
         }
 
@@ -872,7 +872,7 @@ namespace LanviRo.Model.Implementation
             set
             {
                 plMusicColumnState = value;
-                dirtyItems |= 1 << 17;
+                dirtyItems |= (long)UserPreferenceItem.PLMusicColumnState;
             }
         }
 
@@ -885,7 +885,7 @@ namespace LanviRo.Model.Implementation
             set
             {
                 plPlaylistColumnState = value;
-                dirtyItems |= 1 << 18;
+                dirtyItems |= (long)UserPreferenceItem.PLPlaylistColumnState;
             }
         }
 
@@ -900,7 +900,7 @@ namespace LanviRo.Model.Implementation
                 if (picturesViewMode != value)
                 {
                     picturesViewMode = value;
-                    dirtyItems |= 1 << 22;
+                    dirtyItems |= (long)UserPreferenceItem.PicturesViewMode;
                 }
             }
         }
@@ -916,7 +916,7 @@ namespace LanviRo.Model.Implementation
                 if (videosViewMode != value)
                 {
                     videosViewMode = value;
-                    dirtyItems |= 1 << 23;
+                    dirtyItems |= (long)UserPreferenceItem.VideosViewMode;
                 }
             }
         }
@@ -932,7 +932,7 @@ namespace LanviRo.Model.Implementation
                 if (musicViewMode != value)
                 {
                     musicViewMode = value;
-                    dirtyItems |= 1 << 24;
+                    dirtyItems |= (long)UserPreferenceItem.MusicViewMode;
                 }
             }
         }
@@ -950,7 +950,7 @@ namespace LanviRo.Model.Implementation
                 if (playlistViewMode != value)
                 {
                     playlistViewMode = value;
-                    dirtyItems |= 1 << 25;
+                    dirtyItems |= (long)UserPreferenceItem.PlaylistViewMode;
                 }
             }
         }
@@ -966,7 +966,7 @@ namespace LanviRo.Model.Implementation
                 if (episodesViewMode != value)
                 {
                     episodesViewMode = value;
-                    dirtyItems |= 1 << 26;
+                    dirtyItems |= (long)UserPreferenceItem.EpisodesViewMode;
                 }
             }
         }
@@ -980,7 +980,7 @@ namespace LanviRo.Model.Implementation
             set
             {
                 devicePicturesColumnState = value;
-                dirtyItems |= 1 << 20;
+                dirtyItems |= (long)UserPreferenceItem.DevicePicturesColumnState;
             }
         }
 
@@ -993,7 +993,7 @@ namespace LanviRo.Model.Implementation
             set
             {
                 deviceVideosColumnState = value;
-                dirtyItems |= 1 << 21;
+                dirtyItems |= (long)UserPreferenceItem.DeviceVideosColumnState;
             }
         }
 
@@ -1006,7 +1006,7 @@ namespace LanviRo.Model.Implementation
             set
             {
                 deviceMusicColumnState = value;
-                dirtyItems |= 1 << 19;
+                dirtyItems |= (long)UserPreferenceItem.DeviceMusicColumnState;
             }
         }
 
@@ -1021,7 +1021,7 @@ namespace LanviRo.Model.Implementation
                 if (musicPlayerVolume != value)
                 {
                     musicPlayerVolume = value;
-                    dirtyItems |= 1 << 6;
+                    dirtyItems |= (long)UserPreferenceItem.MusicPlayerVolume;
                 }
             }
         }
@@ -1037,7 +1037,7 @@ namespace LanviRo.Model.Implementation
                 if (musicPlayerVolumeMute != value)
                 {
                     musicPlayerVolumeMute = value;
-                    dirtyItems |= 1L << 37;
+                    dirtyItems |= (long)UserPreferenceItem.MusicPlayerVolumeMute;
                 }
             }
         }
@@ -1053,7 +1053,7 @@ namespace LanviRo.Model.Implementation
                 if (thumbnailIconSize != value)
                 {
                     thumbnailIconSize = value;
-                    dirtyItems |= 1 << 13;
+                    dirtyItems |= (long)UserPreferenceItem.ThumbnailIconSize;
                 }
             }
         }
@@ -1069,7 +1069,7 @@ namespace LanviRo.Model.Implementation
                 if (syncResultsShowOption != value)
                 {
                     syncResultsShowOption = value;
-                    dirtyItems |= 1L << 38;
+                    dirtyItems |= (long)UserPreferenceItem.SyncResultsShowOption;
                 }
             }
         }
@@ -1085,7 +1085,7 @@ namespace LanviRo.Model.Implementation
                 if (shareOverUpnp != value)
                 {
                     shareOverUpnp = value;
-                    dirtyItems |= 1L << 44;
+                    dirtyItems |= (long)UserPreferenceItem.ShareOverUpnp;
                 }
             }
         }
@@ -1101,7 +1101,7 @@ namespace LanviRo.Model.Implementation
                 if (friendlyUpnpName != value)
                 {
                     friendlyUpnpName = value;
-                    dirtyItems |= 1L << 45;
+                    dirtyItems |= (long)UserPreferenceItem.FriendlyUpnpName;
                 }
             }
         }
@@ -1117,7 +1117,7 @@ namespace LanviRo.Model.Implementation
                 if (lastValidManualConnectIP != value)
                 {
                     lastValidManualConnectIP = value;
-                    dirtyItems |= 1L << 46;
+                    dirtyItems |= (long)UserPreferenceItem.LastValidManualConnectIP;
                 }
             }
         }
@@ -1133,7 +1133,7 @@ namespace LanviRo.Model.Implementation
                 if (logDomains != value)
                 {
                     logDomains = value;
-                    dirtyItems |= 1L << 52;
+                    dirtyItems |= (long)UserPreferenceItem.LogDomains;
                 }
             }
         }
@@ -1146,7 +1146,7 @@ namespace LanviRo.Model.Implementation
                 if (hideAirSyncAlerts != value)
                 {
                     hideAirSyncAlerts = value;
-                    dirtyItems |= 1L << 53;
+                    dirtyItems |= (long)UserPreferenceItem.HideAirSyncAlerts;
                 }
             }
         }
@@ -1168,7 +1168,7 @@ namespace LanviRo.Model.Implementation
                 if (youTubeToken != newValue)
                 {
                     youTubeToken = newValue;
-                    dirtyItems |= 1L << 48;
+                    dirtyItems |= (long)UserPreferenceItem.YouTubeToken;
                 }
             }
         }
@@ -1185,7 +1185,7 @@ namespace LanviRo.Model.Implementation
                 if (youTubeUsername != newValue)
                 {
                     youTubeUsername = newValue;
-                    dirtyItems |= 1L << 49;
+                    dirtyItems |= (long)UserPreferenceItem.YouTubeUsername;
                 }
             }
         }
@@ -1202,7 +1202,7 @@ namespace LanviRo.Model.Implementation
                 if (flickrToken != newValue)
                 {
                     flickrToken = newValue;
-                    dirtyItems |= 1L << 50;
+                    dirtyItems |= (long)UserPreferenceItem.FlickrToken;
                 }
             }
         }
@@ -1219,7 +1219,7 @@ namespace LanviRo.Model.Implementation
                 if (amazonToken != newValue)
                 {
                     amazonToken = newValue;
-                    dirtyItems |= 1L << 51;
+                    dirtyItems |= (long)UserPreferenceItem.AmazonToken;
                 }
             }
         }
@@ -1243,7 +1243,7 @@ namespace LanviRo.Model.Implementation
                 if (isLanviRoSync != value)
                 {
                     isLanviRoSync = value;
-                    dirtyItems |= 1L << 54;
+                    dirtyItems |= (long)UserPreferenceItem.IsLanviRoSync;
                 }
             }
         }
@@ -1256,7 +1256,7 @@ namespace LanviRo.Model.Implementation
                 if (isSyncSettingsReusable != value)
                 {
                     isSyncSettingsReusable = value;
-                    dirtyItems |= 1L << 56;
+                    dirtyItems |= (long)UserPreferenceItem.IsSyncSettingsReusable;
                 }
             }
         }
@@ -1269,7 +1269,7 @@ namespace LanviRo.Model.Implementation
                 if (airSyncSerials != value)
                 {
                     airSyncSerials = value;
-                    dirtyItems |= 1L << 55;
+                    dirtyItems |= (long)UserPreferenceItem.AirSyncSerials;
                 }
             }
         }
@@ -1307,7 +1307,7 @@ namespace LanviRo.Model.Implementation
             // FormStateModel.
             formStateModels[formKey] = (FormStateModel)formStateModel;
             // This marks dirty on every call, even when the stored state did not change.
-            dirtyItems |= 1 << 5;
+            dirtyItems |= (long)UserPreferenceItem.FormState;
         }
 
         #endregion
@@ -1427,7 +1427,7 @@ namespace LanviRo.Model.Implementation
                 }
 
                 // mark as dirty
-                dirtyItems |= 1L << 47;
+                dirtyItems |= (long)UserPreferenceItem.LibrarySources;
 
                 return error;
             }
@@ -1489,7 +1489,7 @@ namespace LanviRo.Model.Implementation
                 }
 
                 // check for library location changes
-                if ((dirtyItems & (1L << 47)) != 0)
+                if ((dirtyItems & (long)UserPreferenceItem.LibrarySources) != 0)
                 {
                     OnRootFolderChanged(this.photoRootChanged, this.audioRootChanged, this.videoRootChanged);
                 }
