@@ -483,8 +483,7 @@ namespace LanviRo.Model.Implementation
                 // A null or empty folder filter means the whole library. Otherwise only media
                 // under that path are filtered.
                 IEnumerable<PLMedia> containsKeyCollection = string.IsNullOrEmpty(folderFilter) ? (IEnumerable<PLMedia>) mediaFolderTree : mediaFolderTree.GetMediaForPath(folderFilter);
-                MediaCollection filteredMedia = GetFilteredMediaCommon(predicates, containsKeyCollection, mediaChangeListener);
-                return filteredMedia;
+                return GetFilteredMediaCommon(predicates, containsKeyCollection, mediaChangeListener);
             }
         }
 

@@ -82,8 +82,7 @@ namespace LanviRo.Model.Implementation
 		{
 			lock ( threadLock )
 			{
-				bool b = Running && syncDevice != null && syncDevice.Id.Equals( aDevice.Id );
-				return b;
+				return Running && syncDevice != null && syncDevice.Id.Equals( aDevice.Id );
 			}
 		}
 

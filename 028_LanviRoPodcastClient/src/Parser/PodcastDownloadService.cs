@@ -114,8 +114,7 @@ namespace LanviRo.PodcastClient.Parser
                 saveSettings.CharacterEncoding = Encoding.UTF8;
                 feed.Resource.Save(podcastStream, saveSettings);
 
-                IPodcastData podcast = podcastFactory.CreatePodcast(podcastStream, podcastUri);
-                return podcast;
+                return podcastFactory.CreatePodcast(podcastStream, podcastUri);
             }
         }
 
