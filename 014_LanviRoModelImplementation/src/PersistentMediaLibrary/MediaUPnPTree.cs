@@ -11,7 +11,7 @@ namespace LanviRo.Model.Implementation.PersistentMediaLibrary
 {
     public class MediaUPnPTree : IMediaUPnPTree
     {
-        private ContainerUpdateDelegate dp;
+        private ContainerUpdateDelegate containerUpdateHandler;
         /// <summary>
         /// When set, changes are not queued for announcement at all.
         /// </summary>
@@ -53,9 +53,9 @@ namespace LanviRo.Model.Implementation.PersistentMediaLibrary
 
                 do
                 {
-                    oldHandler = dp;
+                    oldHandler = containerUpdateHandler;
                     changed = (ContainerUpdateDelegate)System.Delegate.Combine(oldHandler, value);
-                } while (System.Threading.Interlocked.CompareExchange(ref dp, changed, oldHandler) != oldHandler);
+                } while (System.Threading.Interlocked.CompareExchange(ref containerUpdateHandler, changed, oldHandler) != oldHandler);
             }
 
             remove
@@ -65,9 +65,9 @@ namespace LanviRo.Model.Implementation.PersistentMediaLibrary
 
                 do
                 {
-                    oldHandler = dp;
+                    oldHandler = containerUpdateHandler;
                     changed = (ContainerUpdateDelegate)System.Delegate.Remove(oldHandler, value);
-                } while (System.Threading.Interlocked.CompareExchange(ref dp, changed, oldHandler) != oldHandler);
+                } while (System.Threading.Interlocked.CompareExchange(ref containerUpdateHandler, changed, oldHandler) != oldHandler);
             }
         }  
         
@@ -154,7 +154,7 @@ namespace LanviRo.Model.Implementation.PersistentMediaLibrary
                                         // The handler list is read without a lock, which is
                                         // acceptable because add and remove replace the delegate
                                         // as a whole and never mutate it.
-                                        if (dp != null) dp(upnpid, updateID);
+                                        if (containerUpdateHandler != null) containerUpdateHandler(upnpid, updateID);
                                     }
                                     updated.Clear();
                                 }
