@@ -154,7 +154,7 @@ namespace LanviRo.Desktop.Controls
         {
             // The item title shows only in Details view and only when the first column is not the
             // UserOrdering column.
-            return ((viewMode == View.Details) && ((long)ColumnLayout[0].ColumnId != (long)ColumnId.UserOrdering));
+            return ((viewMode == View.Details) && (ColumnLayout[0].ColumnId != ColumnId.UserOrdering));
         }
 
         private bool ShowItemTitle()
@@ -229,7 +229,7 @@ namespace LanviRo.Desktop.Controls
             sortColumnID = ColumnLayout[columnIndex].ColumnId;
 
             // The UserOrdering column has only one order, so it is always treated as ascending.
-            if ((long)sortColumnID == (long)ColumnId.UserOrdering)
+            if (sortColumnID == ColumnId.UserOrdering)
                 sortAscending = true;
 
             MediaListView.BeginUpdate();
@@ -287,7 +287,7 @@ namespace LanviRo.Desktop.Controls
 
             // To allow the dates to be drawn, only show
             // if more space left
-            if ((columnID == ColumnId.CreationDate) || ((long)columnID == (long)ColumnId.DateAdded) || ((long)columnID == (long)ColumnId.LastPlayedDate))
+            if ((columnID == ColumnId.CreationDate) || (columnID == ColumnId.DateAdded) || (columnID == ColumnId.LastPlayedDate))
                 return 110;
             return MinimumColumnWidth(columnIndex);
         }
@@ -298,9 +298,9 @@ namespace LanviRo.Desktop.Controls
             // The last column, which fills the remaining space, and the fixed UserOrdering,
             // Indicator and Rating columns cannot be resized by the user.
             if (e.ColumnIndex == (ColumnLayout.Count - 1) ||
-                (long)columnId == (long)ColumnId.UserOrdering ||
-                (long)columnId == (long)ColumnId.Indicator ||
-                (long)columnId == (long)ColumnId.Rating)
+                columnId == ColumnId.UserOrdering ||
+                columnId == ColumnId.Indicator ||
+                columnId == ColumnId.Rating)
             {
                 e.NewWidth = ColumnLayout[e.ColumnIndex].Width;
                 e.Cancel = true;
@@ -349,7 +349,7 @@ namespace LanviRo.Desktop.Controls
 
         void OnColumnClick(object sender, ColumnClickEventArgs e)
         {
-            if ((long)ColumnLayout[e.Column].ColumnId == (long)ColumnId.Indicator)
+            if (ColumnLayout[e.Column].ColumnId == ColumnId.Indicator)
                 return;
 
             SortOrder newSortOrder;
@@ -404,8 +404,8 @@ namespace LanviRo.Desktop.Controls
             // A leading Indicator or UserOrdering column gets a fixed 20 pixel width instead of its
             // stored width.
             var layoutOrIndex = ColumnLayout[0].ColumnId;
-            if ((long)layoutOrIndex == (long)ColumnId.Indicator ||
-                (long)layoutOrIndex == (long)ColumnId.UserOrdering)
+            if (layoutOrIndex == ColumnId.Indicator ||
+                layoutOrIndex == ColumnId.UserOrdering)
             {
                 startIndex = 1;
                 MediaListView.Columns[0].Width = 20;
@@ -435,7 +435,7 @@ namespace LanviRo.Desktop.Controls
 
         private bool IsPlayListUserOrderingColumn(int columnIndex)
         {
-            return ((long)ColumnLayout[columnIndex].ColumnId == (long)ColumnId.UserOrdering);
+            return (ColumnLayout[columnIndex].ColumnId == ColumnId.UserOrdering);
         }
 
         void AddColumns()
@@ -454,7 +454,7 @@ namespace LanviRo.Desktop.Controls
         {
             var columnHeader = new ColumnHeader { Text = ColumnIdToName (columnInfo.ColumnId) };
             if ((columnInfo.ColumnId == ColumnId.Size) ||
-                (long)columnInfo.ColumnId == (long)ColumnId.Duration)
+                columnInfo.ColumnId == ColumnId.Duration)
             {
                 // HACK: add some space to make header text align correctly when set to right alignment
                 columnHeader.Text += "   ";
@@ -580,7 +580,7 @@ namespace LanviRo.Desktop.Controls
             if ((mediaListViewItem == null) 
                 || (columnId <= 0) 
                 || (columnId >= ColumnLayout.Count)
-                || ((long)(ColumnId) MediaListView.Columns[columnId].Tag != (long)ColumnId.Rating)
+                || ((ColumnId) MediaListView.Columns[columnId].Tag != ColumnId.Rating)
                 )
                 return false;
 
@@ -668,7 +668,7 @@ namespace LanviRo.Desktop.Controls
                     mediaListViewItem.Media = media;
 
                     // Item text is a single space when the title is hidden.
-                    mediaListViewItem.Text = (showItemTitle && (long)columnLayout[0].ColumnId != (long)ColumnId.UserOrdering)
+                    mediaListViewItem.Text = (showItemTitle && columnLayout[0].ColumnId != ColumnId.UserOrdering)
                                                  ? media.Title
                                                  : " ";
 
@@ -711,7 +711,7 @@ namespace LanviRo.Desktop.Controls
                 item.SubItems.Clear();
                 // columnLayout[0] is read before the null check below, so a null layout throws
                 // here.
-                item.Text = (long)columnLayout[0].ColumnId != (long)ColumnId.UserOrdering ? item.Media.Title : " ";
+                item.Text = columnLayout[0].ColumnId != ColumnId.UserOrdering ? item.Media.Title : " ";
                 if (columnLayout != null)
                     AddSubItems (item, item.Media, columnLayout);
             }
@@ -734,7 +734,7 @@ namespace LanviRo.Desktop.Controls
             {
                 var sValue = ViewSettings.MediaFieldToString (columnInfo.ColumnId, media);
                 var subitem = new ListViewItem.ListViewSubItem {Text = sValue};
-                if ((long)columnInfo.ColumnId == (long)ColumnId.Size)
+                if (columnInfo.ColumnId == ColumnId.Size)
                     subitem.Tag = media.Size;
                 listViewMediaItem.SubItems.Add (subitem);
             }
