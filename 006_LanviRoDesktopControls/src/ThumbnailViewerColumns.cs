@@ -403,9 +403,9 @@ namespace LanviRo.Desktop.Controls
 
             // A leading Indicator or UserOrdering column gets a fixed 20 pixel width instead of its
             // stored width.
-            var layoutOrIndex = ColumnLayout[0].ColumnId;
-            if (layoutOrIndex == ColumnId.Indicator ||
-                layoutOrIndex == ColumnId.UserOrdering)
+            var firstColumnId = ColumnLayout[0].ColumnId;
+            if (firstColumnId == ColumnId.Indicator ||
+                firstColumnId == ColumnId.UserOrdering)
             {
                 startIndex = 1;
                 MediaListView.Columns[0].Width = 20;
@@ -574,13 +574,13 @@ namespace LanviRo.Desktop.Controls
                 return false;
             var wpt = CommonFunctions.PointFromLParam (message.LParam);
             var mediaListViewItem = (MediaListViewItem) MediaListView.GetItemAt (wpt.X, wpt.Y);
-            var columnId = GetColumnIndex (wpt);
+            var columnIndex = GetColumnIndex (wpt);
             // Ignored unless the click is on an item, in a column after the first, and on the
             // Rating column.
             if ((mediaListViewItem == null) 
-                || (columnId <= 0) 
-                || (columnId >= ColumnLayout.Count)
-                || ((ColumnId) MediaListView.Columns[columnId].Tag != ColumnId.Rating)
+                || (columnIndex <= 0) 
+                || (columnIndex >= ColumnLayout.Count)
+                || ((ColumnId) MediaListView.Columns[columnIndex].Tag != ColumnId.Rating)
                 )
                 return false;
 
@@ -589,7 +589,7 @@ namespace LanviRo.Desktop.Controls
             mediaListViewItem.Selected = true;
 
             var hScrollPosition = MediaListView.HorizontalScrollPosition;
-            var columnHeaderBounds = MediaListView.GetHeaderItemRect (columnId);
+            var columnHeaderBounds = MediaListView.GetHeaderItemRect (columnIndex);
             var itemBounds = MediaListView.GetItemRect(mediaListViewItem.Index);
             itemBounds.Width = columnHeaderBounds.Width;
             itemBounds.X = columnHeaderBounds.X;
