@@ -29,17 +29,17 @@ namespace LanviRo.Desktop
         {
             var graphics = Graphics.FromHwnd(windowHandle);
 
-            var thickness = graphics.DpiX;
+            var dpiX = graphics.DpiX;
 
-            var height = graphics.DpiY;
+            var dpiY = graphics.DpiY;
 
             var margins = new Margins
                               {
-                                  cxLeftWidth = Convert.ToInt32(left*(thickness/96f)),
-                                  cxRightWidth = Convert.ToInt32(right*(thickness/96f)),
-                                  cyTopHeight = Convert.ToInt32(top*(thickness/96f)),
+                                  cxLeftWidth = Convert.ToInt32(left*(dpiX/96f)),
+                                  cxRightWidth = Convert.ToInt32(right*(dpiX/96f)),
+                                  cyTopHeight = Convert.ToInt32(top*(dpiX/96f)),
                                   cyBottomHeight =
-                                      Convert.ToInt32(bottom*(thickness/96f))
+                                      Convert.ToInt32(bottom*(dpiX/96f))
                               };
 
             return margins;
