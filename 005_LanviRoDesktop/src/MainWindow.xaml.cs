@@ -406,7 +406,7 @@ namespace LanviRo.Desktop
 			UpdateLayout();
 
 			double toHeight = ActualHeight;
-			var duration = (int) animationDurationMilli;
+			var duration = animationDurationMilli;
 			if (expand)
 			{
 				var excessHeight = (mediaPlayerControl.ExpandedHeight - mediaPlayerControl.CollapsedHeight);
