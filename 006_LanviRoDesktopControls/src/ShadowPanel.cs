@@ -33,8 +33,8 @@ namespace LanviRo.Desktop.Controls
             Graphics g = e.Graphics;
 
             // put images into brush
-            TextureBrush DownLineBrush = new TextureBrush((Image)shadowDown, WrapMode.Tile);
-            TextureBrush RightLineBrush = new TextureBrush((Image)shadowRight, WrapMode.Tile);
+            TextureBrush DownLineBrush = new TextureBrush(shadowDown, WrapMode.Tile);
+            TextureBrush RightLineBrush = new TextureBrush(shadowRight, WrapMode.Tile);
 
             // move brushes orign
             DownLineBrush.TranslateTransform(0, this.Height - shadowSize);
