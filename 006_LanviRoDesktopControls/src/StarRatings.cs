@@ -144,8 +144,8 @@ namespace LanviRo.Desktop.Controls
             }
             else
             {
-                Point f = new Point(rectangle.Left + (rectangle.Width / 2), rectangle.Top + (rectangle.Height / 2));
-                graphics.DrawRectangle(Pens.Black, f.X - 1, f.Y - 1, 2, 2);
+                Point center = new Point(rectangle.Left + (rectangle.Width / 2), rectangle.Top + (rectangle.Height / 2));
+                graphics.DrawRectangle(Pens.Black, center.X - 1, center.Y - 1, 2, 2);
             }
         }
 
