@@ -27,14 +27,14 @@ namespace LanviRo.Desktop.Controls {
             this.Podcast = podcast;
 
             // fill controls
-            int pn = podcast.Media.Count;
+            int episodeCount = podcast.Media.Count;
             string lastPublish = FuzzyTime.ToRelativeDate(podcast.LastUpdate);
             // A single episode uses a format that takes only the date. Every other count,
             // including zero, also passes the count.
-            if (pn == 1) {
+            if (episodeCount == 1) {
                 countAndLastPublishTime.Text = string.Format(Resources.PodcastEpisodeAndLastPublishTime, lastPublish);
             } else {
-                countAndLastPublishTime.Text = string.Format(Resources.PodcastCountAndLastPublishTime, pn, lastPublish);
+                countAndLastPublishTime.Text = string.Format(Resources.PodcastCountAndLastPublishTime, episodeCount, lastPublish);
             }
             lblTitle.Text = podcast.Name;
             linkLabel.Text = podcast.Homepage;
