@@ -17,7 +17,7 @@ namespace LanviRo.Desktop.Controls
     {
         #region Constants
         // Font to use for the notifier
-        static Font f = new Font(new FontFamily("Arial"), 10.0f, FontStyle.Bold);
+        static Font notifierFont = new Font(new FontFamily("Arial"), 10.0f, FontStyle.Bold);
         // Text color for the unplayed episodes notifier (also used for drawing borders).
         static Color blackColor = Color.FromArgb(32, 32, 32);
         // Notifier brush.
@@ -101,10 +101,10 @@ namespace LanviRo.Desktop.Controls
                     // black, which gives a light embossed look.
                     using (Brush shadowBrush = new SolidBrush(Color.FromArgb(72, Color.White)))
                     {
-                        graphics.DrawString(unplayedCount.ToString(), f, shadowBrush, new RectangleF(notifierRectangle.X, notifierRectangle.Y + 1, notifierRectangle.Width, notifierRectangle.Height), centeredFormat);
+                        graphics.DrawString(unplayedCount.ToString(), notifierFont, shadowBrush, new RectangleF(notifierRectangle.X, notifierRectangle.Y + 1, notifierRectangle.Width, notifierRectangle.Height), centeredFormat);
                     }
 
-                    graphics.DrawString(unplayedCount.ToString(), f, blackBrush, notifierRectangle, centeredFormat);
+                    graphics.DrawString(unplayedCount.ToString(), notifierFont, blackBrush, notifierRectangle, centeredFormat);
                 }
             }
 
@@ -202,10 +202,10 @@ namespace LanviRo.Desktop.Controls
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
-            if (f != null)
+            if (notifierFont != null)
             {
-                f.Dispose();
-                f = null;
+                notifierFont.Dispose();
+                notifierFont = null;
             }
             if (blackBrush != null)
             {
