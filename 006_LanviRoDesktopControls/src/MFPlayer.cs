@@ -324,9 +324,9 @@ namespace LanviRo.Desktop.Controls
 						switch (mediaEventType)
 						{
 							case MediaEventType.MESessionTopologyStatus:
-								int topoStatus1;
-								pEvent.GetUINT32(MFAttributesClsid.MF_EVENT_TOPOLOGY_STATUS, out topoStatus1);
-								MFTopoStatus enumStatus = (MFTopoStatus)topoStatus1;
+								int topologyStatus;
+								pEvent.GetUINT32(MFAttributesClsid.MF_EVENT_TOPOLOGY_STATUS, out topologyStatus);
+								MFTopoStatus enumStatus = (MFTopoStatus)topologyStatus;
 								switch (enumStatus)
 								{
 									// Only the Ready status triggers setup; other topology
