@@ -575,7 +575,7 @@ namespace LanviRo.Desktop.Controls
 		{
 			// Convert.ToInt64 rounds to nearest, ties to even, and throws OverflowException beyond
 			// the Int64 range. For example, 2.5 s -> 25,000,000.
-			return Convert.ToInt64(seconds * 10000000);
+			return Convert.ToInt64(seconds * ONE_SECOND);
 		}
 
 		private void CreateSession()
