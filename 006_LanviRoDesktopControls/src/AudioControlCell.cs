@@ -178,13 +178,13 @@ namespace LanviRo.Desktop.Controls
 			}
 			// The cell value must be a boxed int row number, compared with PlaybackRow; any other
 			// type throws.
-			bool flag = PlaybackRow == (int)value;
+			bool isPlaybackItem = PlaybackRow == (int)value;
 			// The button is shown on the hovered row and on the playing row; other rows show the
 			// track number or stay blank.
-			if (CurrentRowHighlight == rowIndex || flag)
+			if (CurrentRowHighlight == rowIndex || isPlaybackItem)
 			{
 				Rectangle bounds = GetButtonRect(cellBounds);
-				AudioPlaybackUtil.DrawPlayPauseButton(graphics, flag, PlaybackStatus, ButtonStatusAt(rowIndex), bounds, DataGridView.Font);
+				AudioPlaybackUtil.DrawPlayPauseButton(graphics, isPlaybackItem, PlaybackStatus, ButtonStatusAt(rowIndex), bounds, DataGridView.Font);
 			}
 			else if (ShowTrackNumber)
 			{
