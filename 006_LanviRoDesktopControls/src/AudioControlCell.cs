@@ -60,8 +60,7 @@ namespace LanviRo.Desktop.Controls
 
 		public override object Clone()
 		{
-			AudioControlCell audioControlCell = base.Clone() as AudioControlCell;
-			return audioControlCell;
+			return base.Clone() as AudioControlCell;
 		}
 
 		private void DataGridView_MouseMove(object sender, MouseEventArgs e)
@@ -145,8 +144,7 @@ namespace LanviRo.Desktop.Controls
 		{
 			// Looks up by the captured cell, because the mouse may now be over another cell.
 			Rectangle cellDisplayRectangle = DataGridView.GetCellDisplayRectangle(CapturedCell.Y, CapturedCell.X, false);
-			bool result = GetButtonRect(cellDisplayRectangle).Contains(new Point(x, y));
-			return result;
+			return GetButtonRect(cellDisplayRectangle).Contains(new Point(x, y));
 		}
 
 		protected override void OnMouseDown(DataGridViewCellMouseEventArgs e)
