@@ -36,8 +36,7 @@ namespace LanviRo.Desktop
         public static IWin32Window GetIWin32Window(Visual visual)
         {
             var hwndSource = PresentationSource.FromVisual(visual) as HwndSource;
-            IWin32Window window = new OldWindow(hwndSource.Handle);
-            return window;
+            return new OldWindow(hwndSource.Handle);
         }
 
         /// <summary>
