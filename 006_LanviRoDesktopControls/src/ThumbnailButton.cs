@@ -70,12 +70,12 @@ namespace LanviRo.Desktop.Controls {
 		private static GraphicsPath MakeButtonPath(Rectangle r) {
 			// Top-left corner that centres the button horizontally and puts its middle two thirds
 			// down the thumbnail: for a 120 by 90 rectangle at 0,0 this gives 30,35.
-			var newButtonCenter = new Point(r.X + r.Width / 2 - ThumbnailButton.ButtonSize.Width / 2 , r.Y + 2 * r.Height / 3 - ThumbnailButton.ButtonSize.Height / 2);
+			var buttonTopLeft = new Point(r.X + r.Width / 2 - ThumbnailButton.ButtonSize.Width / 2 , r.Y + 2 * r.Height / 3 - ThumbnailButton.ButtonSize.Height / 2);
 			// Works on a clone because Transform changes the path in place, and the shared
 			// template must stay at the origin.
 			var buttonPath = (GraphicsPath)ThumbnailButton.ButtonPath.Clone();
 			var mat = new Matrix();
-			mat.Translate(newButtonCenter.X, newButtonCenter.Y);
+			mat.Translate(buttonTopLeft.X, buttonTopLeft.Y);
 			buttonPath.Transform(mat);
 			return buttonPath;
 		}
