@@ -136,17 +136,17 @@ namespace LanviRo.Desktop.Controls {
             int hr = 0;
 
             // Local files are passed as a path, anything else as the full URI string.
-            string filter = this.MediaUri.IsFile ? this.MediaUri.LocalPath : MediaUri.AbsoluteUri;
+            string mediaFilePath = this.MediaUri.IsFile ? this.MediaUri.LocalPath : MediaUri.AbsoluteUri;
             // use the high perf ASF filter where possible
-            bool usedHighPerfFilter = PathUtility.GetMediaType(System.IO.Path.GetExtension(filter)) == MediaType.Audio;
+            bool usedHighPerfFilter = PathUtility.GetMediaType(System.IO.Path.GetExtension(mediaFilePath)) == MediaType.Audio;
 
             if (usedHighPerfFilter)
-                hr = RenderUsingAsfFilter(graphBuilder, filter);
+                hr = RenderUsingAsfFilter(graphBuilder, mediaFilePath);
             
             // If the ASF route fails with a negative HRESULT, the generic RenderFile path is tried
             // instead.
             if (!usedHighPerfFilter || hr < 0)
-                hr = graphBuilder.RenderFile(filter, null);
+                hr = graphBuilder.RenderFile(mediaFilePath, null);
 
             return hr;
         }
