@@ -811,17 +811,17 @@ namespace LanviRo.Desktop.Controls
             {
                 // The whole source frame (normalized 0–1) fills the control. For example, a
                 // 640×360 control gets the destination rect (0,0)-(640,360).
-                var ri = new MFRect();
-                var nr = new MFVideoNormalizedRect();
-                nr.left = 0;
-                nr.right = 1;
-                nr.top = 0;
-                nr.bottom = 1;
-                ri.left = 0;
-                ri.top = 0;
-                ri.right = GraphControl.AsControl.Width;
-                ri.bottom = GraphControl.AsControl.Height;
-                videoDisplayControl.SetVideoPosition(nr, ri);
+                var destinationRect = new MFRect();
+                var sourceRect = new MFVideoNormalizedRect();
+                sourceRect.left = 0;
+                sourceRect.right = 1;
+                sourceRect.top = 0;
+                sourceRect.bottom = 1;
+                destinationRect.left = 0;
+                destinationRect.top = 0;
+                destinationRect.right = GraphControl.AsControl.Width;
+                destinationRect.bottom = GraphControl.AsControl.Height;
+                videoDisplayControl.SetVideoPosition(sourceRect, destinationRect);
             }
             catch (Exception ex)
             {
