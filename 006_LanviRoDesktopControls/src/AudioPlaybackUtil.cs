@@ -71,8 +71,8 @@ namespace LanviRo.Desktop.Controls
                 Matrix matrix2 = new Matrix();
                 // The play triangle only is shifted by one pixel in X; the value is added, so it
                 // moves right.
-                float moveLeftSlightly = isPlaying ? 0 : 1;
-                float translateX = imageRect.Location.X + imageRect.Width / 2.0f - ((pathSize.Width + 2 * pathSize.Left) / 2.0f) + moveLeftSlightly;
+                float moveRightSlightly = isPlaying ? 0 : 1;
+                float translateX = imageRect.Location.X + imageRect.Width / 2.0f - ((pathSize.Width + 2 * pathSize.Left) / 2.0f) + moveRightSlightly;
                 float translateY = imageRect.Location.Y + imageRect.Height / 2.0f - ((pathSize.Height + 2 * pathSize.Top) / 2.0f);
                 matrix2.Translate(translateX, translateY);
                 pathIcon.Transform(matrix2);
