@@ -356,8 +356,8 @@ namespace LanviRo.Desktop.Controls
 		private int SetDropIndex(DragEventArgs e)
 		{
 			int newDropIndex;
-			Point scrollOffset = listView.PointToClient(new Point(e.X, e.Y));
-			ListViewItem itemUnderPoint = MyGetItemAt(scrollOffset);
+			Point clientPoint = listView.PointToClient(new Point(e.X, e.Y));
+			ListViewItem itemUnderPoint = MyGetItemAt(clientPoint);
 			if (itemUnderPoint == null)
 			{
 				newDropIndex = -1;
@@ -366,7 +366,7 @@ namespace LanviRo.Desktop.Controls
 			{
 				newDropIndex = itemUnderPoint.Index;
 				// A point in the lower half of a row gives the slot after that row.
-				if (scrollOffset.Y > itemUnderPoint.Bounds.Top + itemUnderPoint.Bounds.Height / 2)
+				if (clientPoint.Y > itemUnderPoint.Bounds.Top + itemUnderPoint.Bounds.Height / 2)
 				{
 					newDropIndex++;
 				}
