@@ -185,13 +185,13 @@ namespace LanviRo.Desktop.Controls
 			Point cursorOffset = default(Point);
 			if (selectedItem != null)
 			{
-				Rectangle tempRect = listView.GetItemRect(listView.SelectedIndices[0], ItemBoundsPortion.Label);
+				Rectangle firstSelectedRect = listView.GetItemRect(listView.SelectedIndices[0], ItemBoundsPortion.Label);
 				Rectangle itemRect = listView.GetItemRect(selectedItem.Index, ItemBoundsPortion.Label);
 				// The 6 and 4 pixel offsets place the drag image a little up and left of the
 				// cursor. X comes from the row under the cursor, Y from the first selected row,
 				// because the image starts at that row.
 				cursorOffset.X = mousePos.X - itemRect.Left - 6;
-				cursorOffset.Y = mousePos.Y - tempRect.Top - 4;
+				cursorOffset.Y = mousePos.Y - firstSelectedRect.Top - 4;
 			}
 			return cursorOffset;
 		}
@@ -389,11 +389,11 @@ namespace LanviRo.Desktop.Controls
 			int top = listView.TopItem.Index;
 			for (int i = top; i < listView.Items.Count; i++)
 			{
-				Rectangle temp = listView.Items[i].Bounds;
-				temp.X = 0;
-				temp.Width = listView.Width;
+				Rectangle rowBounds = listView.Items[i].Bounds;
+				rowBounds.X = 0;
+				rowBounds.Width = listView.Width;
 				// Only Y is tested, so a point beside the row text still hits that row.
-				if (point.Y > temp.Top && point.Y <= temp.Bottom)
+				if (point.Y > rowBounds.Top && point.Y <= rowBounds.Bottom)
 				{
 					return listView.Items[i];
 				}
