@@ -206,7 +206,7 @@ namespace LanviRo.Desktop.Controls
 
         private void InitHeight()
         {
-            int yScroll = this.dataGridView.Columns[0].HeaderCell.Size.Height;
+            int headerHeight = this.dataGridView.Columns[0].HeaderCell.Size.Height;
             int rowHeights = 0;
             foreach (DataGridViewRow row in this.dataGridView.Rows)
             {
@@ -215,7 +215,7 @@ namespace LanviRo.Desktop.Controls
             // Sizes both the grid and the control to the header plus every row, so the grid never
             // scrolls. For example, a 23 px header and 10 rows of 30 px give 323 px. This must run
             // after InitTracks, because rows exist only once the grid is bound.
-            this.dataGridView.Height = (this.Height = yScroll + rowHeights);
+            this.dataGridView.Height = (this.Height = headerHeight + rowHeights);
         }
 
         private void InitTracks(IList<ThemeManager.Track> tracksFound, int sequenceStart)
