@@ -230,8 +230,8 @@ namespace Solbenex.Repository
 						// refresh never marks media as seen.
 						iTunesImporter importer = new iTunesImporter(sessionFactory, fileMedia, null, null, allProtectedMedia, allAlbums);
 						PLProgress plProgress = new PLProgress(de);
-						OverwriteModifiedPlaylistHandler odd = playlistData => onITunesPlaylistImportConflict(playlistData);
-						ReimportPlaylists(importer, plProgress, odd);
+						OverwriteModifiedPlaylistHandler overwriteModifiedPlaylist = playlistData => onITunesPlaylistImportConflict(playlistData);
+						ReimportPlaylists(importer, plProgress, overwriteModifiedPlaylist);
 					}
 				}
 
@@ -265,8 +265,8 @@ namespace Solbenex.Repository
 
 							WmpImporter importer = new WmpImporter(this.sessionFactory, fileMedia, null, null, allAlbums);
 							PLProgress plProgress = new PLProgress(PLImportProgressDelegate);
-							OverwriteModifiedPlaylistHandler odd = playlistData => onWmpPlaylistImportConflict(playlistData);
-							PersistentLibraryRepository.ReimportPlaylists(importer, plProgress, odd);
+							OverwriteModifiedPlaylistHandler overwriteModifiedPlaylist = playlistData => onWmpPlaylistImportConflict(playlistData);
+							PersistentLibraryRepository.ReimportPlaylists(importer, plProgress, overwriteModifiedPlaylist);
 						}
 						catch (AppShutdownException)
 						{
