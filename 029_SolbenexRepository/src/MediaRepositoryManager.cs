@@ -326,11 +326,11 @@ namespace Solbenex.Repository
 
                     // Drops any drive prefix and switches to forward slashes, so "C:\a\b" becomes
                     // "/a/b" relative to the storage root.
-                    var trimExample = iTunesFolderPath.IndexOf(':');
+                    var colonIndex = iTunesFolderPath.IndexOf(':');
 
-                    if (trimExample >= 0)
+                    if (colonIndex >= 0)
                     {
-                        iTunesFolderPath = iTunesFolderPath.Substring(trimExample + 1);
+                        iTunesFolderPath = iTunesFolderPath.Substring(colonIndex + 1);
                     }
 
                     iTunesFolderPath = iTunesFolderPath.Replace('\\', '/');
