@@ -21,11 +21,10 @@ namespace Solbenex.Repository
             var control = CommonFunctions.MainApplicationControl;
             if (control != null)
             {
-                var dele = control;
                 // Subscription and listening are queued onto the main control's thread, which owns
                 // the window handle that receives device notifications. Without a main control, no
                 // arrival or departure event is ever raised.
-                dele.BeginInvoke((MethodInvoker)delegate()
+                control.BeginInvoke((MethodInvoker)delegate()
                 {
                     Device.IPodConnected += new Device.IPodConnectedHandler(Device_IPodConnected);
                     Device.IPodDisconnected += new Device.IPodDisconnectedHandler(Device_IPodDisconnected);
