@@ -40,8 +40,7 @@ namespace Solbenex.Repository
         {
             get
             {
-                MediaType type = ConvertMediaType( track.MediaType );
-                return type;
+                return ConvertMediaType( track.MediaType );
             }
         }
 
