@@ -232,10 +232,10 @@ namespace Solbenex.Repository {
     private static void WriteHeaderBytes ( BinaryWriter bw ) {
       // Header is FF FF 00 followed by the version byte. Each record after it is a length-prefixed
       // UTF-8 key, an Int64 position and an Int32 size.
-      bw.Write ( (byte) Byte.MaxValue );
-      bw.Write ( (byte) Byte.MaxValue );
-      bw.Write ( (byte) Byte.MinValue );
-      bw.Write ( (byte) ThumbnailCache.CacheVersion3 );
+      bw.Write ( Byte.MaxValue );
+      bw.Write ( Byte.MaxValue );
+      bw.Write ( Byte.MinValue );
+      bw.Write ( ThumbnailCache.CacheVersion3 );
     }
 
     private void Load ( ) {
