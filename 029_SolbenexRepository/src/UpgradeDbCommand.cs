@@ -379,7 +379,7 @@ namespace Solbenex.Repository
 				// Percent already used by earlier parts. It is zero for the first part because
 				// (part - 1) is zero.
 				int previousPercent = (int)Math.Round(
-					((double)partPercent * progress.Total) * (part - 1));
+					(partPercent * progress.Total) * (part - 1));
 				
 				// Spreads this part's share over subTotal items. For example, with subTotal = 200
 				// and subCount = 50 and a single part, this gives round(100 / 200 * 50) = 25.
