@@ -973,7 +973,7 @@ namespace Solbenex.Repository
             {
                 if (mProgress != null)
                 {
-                    mProgress((double)percentComplete);
+                    mProgress(percentComplete);
                 }
             }
             catch
