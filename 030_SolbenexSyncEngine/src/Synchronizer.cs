@@ -2352,9 +2352,9 @@ namespace Solbenex.SyncEngine
 				
 				// Only the record mapped by the device id is removed. It is removed whether or not
 				// the device media was found.
-				MediaSyncRecord numberOne = database.GetByRhsMediaId (deviceMediaId);
-				if (numberOne != null) {
-					session.Delete (numberOne);
+				MediaSyncRecord mediaSyncRecord = database.GetByRhsMediaId (deviceMediaId);
+				if (mediaSyncRecord != null) {
+					session.Delete (mediaSyncRecord);
 				}
 				
 			});
