@@ -364,23 +364,23 @@ namespace Solbenex.SyncEngine
 				int m = 0;
 				foreach (MediaSyncRecord msr in mediaSyncRecords) {
 
-					IMedia t = desktopRepository.GetMedia (msr.LhsMediaId);
+					IMedia desktopMedia = desktopRepository.GetMedia (msr.LhsMediaId);
 
-					IMedia d = (indexableDeviceRepository == null)
+					IMedia deviceMedia = (indexableDeviceRepository == null)
 						? this.deviceRepository.GetMedia (msr.RhsMediaId)
 						: indexableDeviceRepository.GetIndexedMedia (msr.RhsMediaId);
 
-					if (t != null && d != null) {
+					if (desktopMedia != null && deviceMedia != null) {
 						// A side counts as dirty when its metadata date is later than the date
 						// stored at the last sync. Dates that are equal mean no change.
-						bool isDesktopDirty = (msr.LhsModificationDate < t.MetadataModDate);
-						bool isDeviceDirty = (msr.RhsModificationDate < d.MetadataModDate);
+						bool isDesktopDirty = (msr.LhsModificationDate < desktopMedia.MetadataModDate);
+						bool isDeviceDirty = (msr.RhsModificationDate < deviceMedia.MetadataModDate);
 
 						// If both are dirty, most recent wins
 						if (isDesktopDirty && isDeviceDirty) {
 							// When both sides are dirty, the later date wins. On an exact tie the
 							// desktop wins, because the else branch clears the device flag.
-							if (t.MetadataModDate < d.MetadataModDate) {
+							if (desktopMedia.MetadataModDate < deviceMedia.MetadataModDate) {
 								isDesktopDirty = false;
 							} else {
 								isDeviceDirty = false;
