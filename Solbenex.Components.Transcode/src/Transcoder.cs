@@ -518,7 +518,7 @@ namespace Solbenex.Components.Transcode
             if (profile.MaxDuration.Ticks > 0)
             {
                 args.Add("-t");
-                args.Add(profile.MaxDuration.Seconds.ToString());
+                args.Add(profile.MaxDuration.Seconds.ToString(CultureInfo.InvariantCulture));
             }
 
 			// Video profile
