@@ -97,7 +97,7 @@ namespace LanviRo.Model.Implementation {
 								ImportDeviceVideos = loadedSyncSettings.ImportDeviceVideos
 							};
 							
-							newSyncSettings.AudioSetting.Enabled = loadedSyncSettings.AudioSetting.Enabled;
+							var keptAudioPlaylists = new List<ISyncPlaylist>();
 							foreach (ISyncPlaylist existingSyncPl in loadedSyncSettings.AudioSetting.SyncedPlayLists) {
 								if (idMap.ContainsKey(existingSyncPl.Id)) {
 									string mappedId = idMap[existingSyncPl.Id];
@@ -106,17 +106,17 @@ namespace LanviRo.Model.Implementation {
 									}
 									existingSyncPl.Id = mappedId;
 								}
-								newSyncSettings.AudioSetting.SyncedPlayLists.Add(existingSyncPl);
+								keptAudioPlaylists.Add(existingSyncPl);
 							}
 							loadedSyncSettings.AudioSetting.SyncedPlayLists.Clear();
-							foreach (ISyncPlaylist keptSyncPl in newSyncSettings.AudioSetting.SyncedPlayLists) {
+							foreach (ISyncPlaylist keptSyncPl in keptAudioPlaylists) {
 								loadedSyncSettings.AudioSetting.SyncedPlayLists.Add(keptSyncPl);
 							}
 							newSyncSettings.AudioSetting = loadedSyncSettings.AudioSetting;
 							
 							
 							
-							newSyncSettings.VideoSetting.Enabled = loadedSyncSettings.VideoSetting.Enabled;
+							var keptVideoPlaylists = new List<ISyncPlaylist>();
 							foreach (ISyncPlaylist existingSyncPl in loadedSyncSettings.VideoSetting.SyncedPlayLists) {
 								if (idMap.ContainsKey(existingSyncPl.Id)) {
 									string mappedId = idMap[existingSyncPl.Id];
@@ -125,10 +125,10 @@ namespace LanviRo.Model.Implementation {
 									}
 									existingSyncPl.Id = mappedId;
 								}
-								newSyncSettings.VideoSetting.SyncedPlayLists.Add(existingSyncPl);
+								keptVideoPlaylists.Add(existingSyncPl);
 							}
 							loadedSyncSettings.VideoSetting.SyncedPlayLists.Clear();
-							foreach (ISyncPlaylist keptSyncPl in newSyncSettings.VideoSetting.SyncedPlayLists) {
+							foreach (ISyncPlaylist keptSyncPl in keptVideoPlaylists) {
 								loadedSyncSettings.VideoSetting.SyncedPlayLists.Add(keptSyncPl);
 							}
 							newSyncSettings.VideoSetting = loadedSyncSettings.VideoSetting;
