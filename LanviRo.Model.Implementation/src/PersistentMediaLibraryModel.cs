@@ -224,7 +224,6 @@ namespace LanviRo.Model.Implementation
                 }
                 catch( AppShutdownException ) { }
                 catch( CancelException ) { }
-                catch( COMException e ) { ErrorLog.Default.WriteError(e, "Unable to import from WMP"); }
                 catch( Exception e ) { ErrorLog.Default.WriteError(e, "Unable to import from WMP"); }
                 finally
                 {

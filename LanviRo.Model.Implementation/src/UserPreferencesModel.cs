@@ -503,8 +503,7 @@ namespace LanviRo.Model.Implementation
                 if (wifiAutoSyncInterval != value)
                 {
                     wifiAutoSyncInterval = value;
-                    // Bit numbers are arbitrary, but each property should own its own bit. Bits
-                    // from 31 up need the 1L long shift, because an int shift would wrap.
+                    // Each property owns its own UserPreferenceItem flag.
                     dirtyItems |= (long)UserPreferenceItem.WifiAutoSyncInterval;
                 }
             }
