@@ -127,12 +127,7 @@ namespace Solbenex.Components.Device
 					if (count == 0) return false;
 					tag_inner_PROPVARIANT savedIdVariant = new tag_inner_PROPVARIANT();
 					pSavedObjectIDs.GetAt(0, ref savedIdVariant);
-					var idValues = new PortableDeviceTypesLib.PortableDeviceValues() as IPortableDeviceValues;
-					_tagpropertykey idKey = WpdTags.WPD_OBJECT_PERSISTENT_UNIQUE_ID;
-					idValues.SetValue(ref idKey, ref savedIdVariant);
-					string savedId;
-					idValues.GetStringValue(ref idKey, out savedId);
-					return !string.IsNullOrEmpty(savedId);
+					return savedIdVariant.vt == WpdTags.VT_LPWSTR && !string.IsNullOrEmpty(Marshal.PtrToStringUni(savedIdVariant.pwszVal));
 				}
 				catch (Exception) { return false; }
 			}

@@ -10,7 +10,7 @@ namespace Solbenex.Components.Device
     /// </summary>
     public static class WpdTags
     {
-        private const ushort VT_LPWSTR = 31;
+        internal const ushort VT_LPWSTR = 31;
 
         private static readonly Guid ObjectProperties = new Guid("EF6B490D-5CD8-437A-AFFC-DA8B60EE4A3C");
         private static readonly Guid DeviceProperties = new Guid("26D4979A-E643-4626-9E2B-736DC0C92FDC");
