@@ -246,24 +246,20 @@ namespace LanviRo.Desktop.Controllers
 		}
 
         /// <summary>
-        /// Queued from a worker thread, then run on the UI thread under the controller lock. The
-        /// index is set only after the queue is loaded, so it refers to the newly loaded list.
+        /// Posted to the UI thread, where it runs under the controller lock. The index is set only
+        /// after the queue is loaded, so it refers to the newly loaded list.
         /// </summary>
         protected void PlayMediaItemFromPlayQueue(int index)
 		{
-			// Queue the load so the caller does not wait for it.
-			ThreadPool.QueueUserWorkItem(
-				delegate
+			// Post the load so the caller does not wait for it.
+			LibraryView.LibraryView.BeginInvoke(new MethodInvoker(delegate
+			{
+				lock(this)
 				{
-					LibraryView.LibraryView.Invoke(new MethodInvoker(delegate
-					{
-						lock(this)
-						{
-							LoadPlayQueue();
-							playQueue.CurrentIndex = index;
-						}
-					}));
-				});	
+					LoadPlayQueue();
+					playQueue.CurrentIndex = index;
+				}
+			}));
 		}
 
         /// <summary>
