@@ -144,6 +144,9 @@ namespace LanviRo.Desktop.Podcasts.Tests
             subscribe();
 
             Assert.True(DesktopFixture.WaitFor(() => Model.GetPodcastByUri(new Uri(feed)) != null));
+            // The podcast is in the model before the dialog hears the subscription finish; until then its button
+            // stays disabled and a second click would be ignored.
+            Assert.True(DesktopFixture.WaitFor(() => fixture.OnUi(() => ((Button)JobSteps.Field(dialog, "btnSubscribe")).Enabled)));
             Assert.Equal(2, Model.GetPodcastByUri(new Uri(feed)).Media.Count);
             Assert.True(Shows(Show(null), Model.GetAllSubscriptions(null).Cast<IPlaylist>().Select(p => p.Name).OrderBy(n => n).ToArray()));
 
