@@ -1,11 +1,13 @@
 namespace LanviRo.Infrastructure
 {
     /// <summary>
-    /// Only adds and removals are reported; there is no reset or replace.
+    /// Adds, removals and replacements (an item set through the indexer) are reported; there is
+    /// no reset or move.
     /// </summary>
     public enum NotifyCollectionChangedAction
     {
         Add,
-        Remove
+        Remove,
+        Replace
     }
 }

@@ -6,8 +6,9 @@ using System.Collections.ObjectModel;
 namespace LanviRo.Infrastructure
 {
 	/// <summary>
-	/// Only Add and Remove fill the item lists; other actions leave both lists empty and both
-	/// indexes 0.
+	/// Add fills NewItems, Remove fills OldItems, and Replace (through its own constructor) fills
+	/// both with the one index; a constructor given another action leaves both lists empty and
+	/// both indexes 0.
 	/// </summary>
 	public class NotifyCollectionChangedEventArgs : EventArgs
 	{
@@ -72,6 +73,24 @@ namespace LanviRo.Infrastructure
 					oldItems.Add(item);
 					break;
 			}
+		}
+
+		/// <summary>
+		/// A Replace at one index: the new item in NewItems, the item it replaced in OldItems, and
+		/// both starting indexes set to that index.
+		/// </summary>
+		public NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction action, object newItem, object oldItem,
+											  int index)
+		{
+			if (action != NotifyCollectionChangedAction.Replace)
+			{
+				throw new ArgumentException("Only Replace has a new and an old item.", "action");
+			}
+			this.action = action;
+			newStartingIndex = index;
+			oldStartingIndex = index;
+			newItems.Add(newItem);
+			oldItems.Add(oldItem);
 		}
 
 		public NotifyCollectionChangedAction Action

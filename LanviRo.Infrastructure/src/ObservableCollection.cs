@@ -136,6 +136,8 @@ namespace LanviRo.Infrastructure
 		}
 		protected override void SetItem(int index, T item)
 		{
+			// The item is read before it is replaced so the Replace event can carry it.
+			T oldItem = base[index];
 			bool lockTaken = false;
 			object obj = null;
 			try
@@ -152,6 +154,7 @@ namespace LanviRo.Infrastructure
 			}
 			// Replacing an item leaves Count unchanged, so only the indexer change is announced.
 			this.OnPropertyChanged(ObservableCollection<T>.itemName);
+			this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, item, oldItem, index));
 		}
 		protected virtual void OnPropertyChanged(PropertyChangedEventArgs e)
 		{
