@@ -64,11 +64,15 @@ namespace Solbenex.Components.DeviceAdapters {
             }
         }
 
+        /// <summary>
+        /// The adapter with the given guid, or null when none with that guid is loaded (the
+        /// collection's indexer alone would throw KeyNotFoundException).
+        /// </summary>
         public Adapter Get(String adapterGuid)
         {
             lock (padlock)
             {
-                return this.adaptercollection[adapterGuid];
+                return this.adaptercollection.Contains(adapterGuid) ? this.adaptercollection[adapterGuid] : null;
             }
         }
 
