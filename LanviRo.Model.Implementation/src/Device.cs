@@ -511,7 +511,9 @@ namespace LanviRo.Model.Implementation
                 {
                     using (var s = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                     {
-                        var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                        // The file is read back only as sync settings: any other type in it
+                        // fails the read, which is logged below like any unreadable file.
+                        var formatter = SyncSettingsBinder.CreateFormatter();
                         syncSettings = (ISyncSettings)formatter.Deserialize(s);
                     }
                 }

@@ -80,7 +80,7 @@ namespace LanviRo.Model.Implementation {
 						if (File.Exists(syncFilePath)) {
 							ISyncSettings loadedSyncSettings = null;
 							using (FileStream fs = new FileStream(syncFilePath, FileMode.Open, FileAccess.Read)) {
-								IFormatter formatter = new BinaryFormatter();
+								IFormatter formatter = SyncSettingsBinder.CreateFormatter();
 								loadedSyncSettings = (ISyncSettings)formatter.Deserialize(fs);
 							}
 							
