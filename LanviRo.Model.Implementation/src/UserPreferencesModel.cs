@@ -1155,7 +1155,8 @@ namespace LanviRo.Model.Implementation
             get
             {
                 // The field keeps only the encrypted form, and that is what goes into the XML
-                // file. Null stays null and is never passed to encryption.
+                // file, as EncryptedYouTubeToken; this plain form is read from older files but
+                // never written. Null stays null and is never passed to encryption.
                 return youTubeToken != null ? Utility.DecryptString(youTubeToken) : null;
             }
             set
@@ -1167,6 +1168,33 @@ namespace LanviRo.Model.Implementation
                 if (youTubeToken != newValue)
                 {
                     youTubeToken = newValue;
+                    dirtyItems |= (long)UserPreferenceItem.YouTubeToken;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Keeps the plain YouTubeToken out of the prefs file, which holds EncryptedYouTubeToken
+        /// instead. A file written before then still has the plain element: it is read, and the
+        /// value encrypted as it is set.
+        /// </summary>
+        public bool ShouldSerializeYouTubeToken()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// YouTubeToken encrypted for the current user, as the prefs file keeps it; for the XML
+        /// serializer.
+        /// </summary>
+        public string EncryptedYouTubeToken
+        {
+            get { return youTubeToken; }
+            set
+            {
+                if (youTubeToken != value)
+                {
+                    youTubeToken = value;
                     dirtyItems |= (long)UserPreferenceItem.YouTubeToken;
                 }
             }
@@ -1189,6 +1217,33 @@ namespace LanviRo.Model.Implementation
             }
         }
 
+        /// <summary>
+        /// Keeps the plain YouTubeUsername out of the prefs file, which holds EncryptedYouTubeUsername
+        /// instead. A file written before then still has the plain element: it is read, and the
+        /// value encrypted as it is set.
+        /// </summary>
+        public bool ShouldSerializeYouTubeUsername()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// YouTubeUsername encrypted for the current user, as the prefs file keeps it; for the XML
+        /// serializer.
+        /// </summary>
+        public string EncryptedYouTubeUsername
+        {
+            get { return youTubeUsername; }
+            set
+            {
+                if (youTubeUsername != value)
+                {
+                    youTubeUsername = value;
+                    dirtyItems |= (long)UserPreferenceItem.YouTubeUsername;
+                }
+            }
+        }
+
         public string FlickrToken
         {
             get
@@ -1206,6 +1261,33 @@ namespace LanviRo.Model.Implementation
             }
         }
 
+        /// <summary>
+        /// Keeps the plain FlickrToken out of the prefs file, which holds EncryptedFlickrToken
+        /// instead. A file written before then still has the plain element: it is read, and the
+        /// value encrypted as it is set.
+        /// </summary>
+        public bool ShouldSerializeFlickrToken()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// FlickrToken encrypted for the current user, as the prefs file keeps it; for the XML
+        /// serializer.
+        /// </summary>
+        public string EncryptedFlickrToken
+        {
+            get { return flickrToken; }
+            set
+            {
+                if (flickrToken != value)
+                {
+                    flickrToken = value;
+                    dirtyItems |= (long)UserPreferenceItem.FlickrToken;
+                }
+            }
+        }
+
         public string AmazonToken
         {
             get
@@ -1218,6 +1300,33 @@ namespace LanviRo.Model.Implementation
                 if (amazonToken != newValue)
                 {
                     amazonToken = newValue;
+                    dirtyItems |= (long)UserPreferenceItem.AmazonToken;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Keeps the plain AmazonToken out of the prefs file, which holds EncryptedAmazonToken
+        /// instead. A file written before then still has the plain element: it is read, and the
+        /// value encrypted as it is set.
+        /// </summary>
+        public bool ShouldSerializeAmazonToken()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// AmazonToken encrypted for the current user, as the prefs file keeps it; for the XML
+        /// serializer.
+        /// </summary>
+        public string EncryptedAmazonToken
+        {
+            get { return amazonToken; }
+            set
+            {
+                if (amazonToken != value)
+                {
+                    amazonToken = value;
                     dirtyItems |= (long)UserPreferenceItem.AmazonToken;
                 }
             }

@@ -106,6 +106,75 @@ namespace LanviRo.Model.Implementation.Tests
             Assert.Single(prefs.GetLibrarySourcesFor(MediaType.Audio));
         }
 
+        [Fact]
+        public void TheTokensAreKeptEncryptedInThePrefsFileAndReadBack()
+        {
+            NewUser user = new NewUser();
+            UserPreferencesModel prefs = new UserPreferencesModel(user);
+            prefs.YouTubeToken = "yt-token-1";
+            prefs.YouTubeUsername = "yt-name-1";
+            prefs.FlickrToken = "flickr-token-1";
+            prefs.AmazonToken = "amazon-token-1";
+
+            prefs.SaveAndNotifyIfDirty();
+
+            string file = File.ReadAllText(PrefsFile(user));
+            foreach (string plain in new[] { "yt-token-1", "yt-name-1", "flickr-token-1", "amazon-token-1" })
+            {
+                Assert.DoesNotContain(plain, file);
+            }
+            foreach (string name in new[] { "YouTubeToken", "YouTubeUsername", "FlickrToken", "AmazonToken" })
+            {
+                Assert.Contains("<Encrypted" + name + ">", file);
+                Assert.DoesNotContain("<" + name + ">", file);
+            }
+            UserPreferencesModel read = new UserPreferencesModel(user);
+            Assert.Equal("yt-token-1", read.YouTubeToken);
+            Assert.Equal("yt-name-1", read.YouTubeUsername);
+            Assert.Equal("flickr-token-1", read.FlickrToken);
+            Assert.Equal("amazon-token-1", read.AmazonToken);
+        }
+
+        [Fact]
+        public void APrefsFileWithPlainTokensStillLoadsAndItsNextSaveEncryptsThem()
+        {
+            NewUser user = new NewUser();
+            // As the prefs file was written while the tokens went into it in plain text.
+            Directory.CreateDirectory(Path.GetDirectoryName(PrefsFile(user)));
+            File.WriteAllText(PrefsFile(user),
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n" +
+                "<UserPreferencesModel xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\">\n" +
+                "  <HideAirSyncAlerts>false</HideAirSyncAlerts>\n" +
+                "  <YouTubeToken>old-yt-token</YouTubeToken>\n" +
+                "  <YouTubeUsername>old-yt-name</YouTubeUsername>\n" +
+                "  <FlickrToken>old-flickr-token</FlickrToken>\n" +
+                "</UserPreferencesModel>\n");
+
+            UserPreferencesModel prefs = new UserPreferencesModel(user);
+
+            Assert.Equal("old-yt-token", prefs.YouTubeToken);
+            Assert.Equal("old-yt-name", prefs.YouTubeUsername);
+            Assert.Equal("old-flickr-token", prefs.FlickrToken);
+            Assert.Null(prefs.AmazonToken);
+
+            prefs.HideAirSyncAlerts = true;
+            prefs.SaveAndNotifyIfDirty();
+
+            string file = File.ReadAllText(PrefsFile(user));
+            Assert.DoesNotContain("old-yt-token", file);
+            Assert.DoesNotContain("old-yt-name", file);
+            Assert.DoesNotContain("old-flickr-token", file);
+            UserPreferencesModel read = new UserPreferencesModel(user);
+            Assert.Equal("old-yt-token", read.YouTubeToken);
+            Assert.Equal("old-flickr-token", read.FlickrToken);
+            Assert.True(read.HideAirSyncAlerts);
+        }
+
+        private static string PrefsFile(IUserModel user)
+        {
+            return Path.Combine(CommonFunctions.LocalDataFolderPath(user.Id), "user.config");
+        }
+
         /// <summary>
         /// A user seen for the first time.
         /// </summary>
