@@ -208,7 +208,7 @@ namespace LanviRo.Desktop.Controls
                     result = (x.Size == y.Size) ? 0 : ((x.Size < y.Size) ? -1 : 1);
                     break;
                 case ColumnId.DateAdded:
-                    result = DateTime.Compare(x.CreationDate, y.CreationDate);
+                    result = DateTime.Compare(x.AddedDate, y.AddedDate);
                     break;
                 case ColumnId.TrackNumber:
                     result = CompareIntAudioMetadata(x, y, Solbenex.Repository.MediaUtil.GetTrackNumber);
@@ -217,7 +217,7 @@ namespace LanviRo.Desktop.Controls
                     result = CompareUserOrder(x, y);
                     break;
                 case ColumnId.CreationDate:
-                    result = DateTime.Compare(x.AddedDate, y.AddedDate);
+                    result = DateTime.Compare(x.CreationDate, y.CreationDate);
                     break;
                 case ColumnId.FileFormat:
                     result = string.Compare(Solbenex.Repository.MediaUtil.FileFormatString(x),

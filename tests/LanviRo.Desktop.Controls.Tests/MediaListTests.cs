@@ -40,6 +40,20 @@ namespace LanviRo.Desktop.Controls.Tests
         }
 
         [Fact]
+        public void DateColumnsSortByTheirOwnDates()
+        {
+            IMedia createdFirst = new DatedMedia("createdFirst", new DateTime(2001, 1, 1), new DateTime(2003, 1, 1));
+            IMedia addedFirst = new DatedMedia("addedFirst", new DateTime(2002, 1, 1), new DateTime(2002, 6, 1));
+            var media = new List<IMedia> { createdFirst, addedFirst };
+
+            media.Sort(new MediaComparer(ColumnId.DateAdded, true, ColumnId.Name));
+            Assert.Same(addedFirst, media[0]);
+
+            media.Sort(new MediaComparer(ColumnId.CreationDate, true, ColumnId.Name));
+            Assert.Same(createdFirst, media[0]);
+        }
+
+        [Fact]
         public void ComparerOrdersByArtistIgnoringTheLeadingArticle()
         {
             Assert.Equal(new[] { "The Beatles", "Coldplay", "a-ha" }.OrderBy(s => s, new MediaStringComparer()),
@@ -55,6 +69,28 @@ namespace LanviRo.Desktop.Controls.Tests
             builder.Add(new[] { new FilterBuilder.Info(Guid.NewGuid(), "Pictures", ".jpg"), new FilterBuilder.Info(music, "Audio", new[] { "c.MP3", "d.ogg" }) });
 
             Assert.Equal("Music files (*.mp3,*.wma,*.ogg)|*.mp3;*.wma;*.ogg|Pictures files (*.jpg)|*.jpg", builder.MakeFilter());
+        }
+
+        private sealed class DatedMedia : FileMedia
+        {
+            private readonly DateTime created;
+            private readonly DateTime added;
+
+            public DatedMedia(string path, DateTime created, DateTime added) : base(path)
+            {
+                this.created = created;
+                this.added = added;
+            }
+
+            public override DateTime CreationDate
+            {
+                get { return created; }
+            }
+
+            public override DateTime AddedDate
+            {
+                get { return added; }
+            }
         }
     }
 }
