@@ -409,7 +409,7 @@ namespace LanviRo.Desktop.Controls
                         this.SetPlaybackStatus(StreamingPlaybackStatus.Stopped);
                     }
 
-                    var play = AudioControlCell.PlaybackStatus != StreamingPlaybackStatus.Playing;
+                    var play = AudioControlCell.PlaybackStatus != StreamingPlaybackStatus.Stopped;
 
                     this.PreviewTrack(this, new TrackPlaybackEventArgs(track, play));
                 }

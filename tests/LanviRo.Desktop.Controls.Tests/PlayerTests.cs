@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.XPath;
+using LanviRo.Infrastructure.Themes;
 using LanviRo.Model.Interfaces;
 using Solbenex.Repository;
 using Xunit;
@@ -108,6 +112,29 @@ namespace LanviRo.Desktop.Controls.Tests
                 IMedia missing = new FileMedia(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".mp3"));
 
                 Assert.ThrowsAny<Exception>(() => PlayerUtil.CreateMediaPlayer(missing, 10, pane));
+            }
+        }
+
+        [Fact]
+        public void ClickOnThePreviewOfThePlayingSongAsksToStopIt()
+        {
+            using (var form = new Form())
+            {
+                var songs = new SongListControl();
+                form.Controls.Add(songs);
+                form.Show();
+                var nav = new XPathDocument(new StringReader("<track><title>Song</title></track>")).CreateNavigator().SelectSingleNode("track");
+                songs.ShowSearchResults(new List<ThemeManager.Track> { new ThemeManager.Track(nav, 0) }, 0);
+                var requests = new List<bool>();
+                songs.PreviewTrack += (sender, e) => requests.Add(e.Playback);
+                MethodInfo click = typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.Instance | BindingFlags.NonPublic);
+                var previewCell = new DataGridViewCellEventArgs(songs.dataGridView.Columns[SongListControl.PreviewColumn].Index, 0);
+
+                click.Invoke(songs.dataGridView, new object[] { previewCell });
+                songs.SetPlaybackStatus(StreamingPlaybackStatus.Playing);
+                click.Invoke(songs.dataGridView, new object[] { previewCell });
+
+                Assert.Equal(new[] { true, false }, requests);
             }
         }
 
