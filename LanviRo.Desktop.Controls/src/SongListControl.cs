@@ -149,7 +149,7 @@ namespace LanviRo.Desktop.Controls
             {
                 e.SortResult = e.RowIndex1 < e.RowIndex2 ? -1 : 0;
 
-                e.SortResult = e.SortResult != 0 || e.RowIndex1 <= e.RowIndex2 ? 0 : 1;
+                e.SortResult = e.SortResult != 0 || e.RowIndex1 <= e.RowIndex2 ? e.SortResult : 1;
             }
 
             e.Handled = true;
