@@ -57,6 +57,8 @@ namespace LanviRo.Importers
             string fmtMap = ImporterUtilities.Parse(pageSource, @"fmt_map\"": \""(?<FMTMAP>[^\""]+)", "FMTMAP");
             fmtMap = HttpUtility.UrlDecode(fmtMap);
             uint format = 0;
+            // Worst to best: 5 and 34 are Flash video, 34 (360p) below the MP4 formats 22 (720p) and 37 (1080p)
+            uint[] ranking = { 5, 18, 34, 22, 37 };
             if (!string.IsNullOrEmpty(fmtMap))
             {
                 var formats = fmtMap.Split(',');
@@ -71,7 +73,7 @@ namespace LanviRo.Importers
                         {
                             if (fmt == 37 || fmt == 34 || fmt == 22 || fmt == 18 || fmt == 5)
                             {
-                                if (format < fmt)
+                                if (Array.IndexOf(ranking, format) < Array.IndexOf(ranking, fmt))
                                     format = fmt;
                             }
                         }
@@ -113,7 +115,7 @@ namespace LanviRo.Importers
             if (link2 == null)
                 return null;
 
-            string videoTitle = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", title, format > 5 ? "mp4" : "flv");
+            string videoTitle = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", title, format == 5 || format == 34 ? "flv" : "mp4");
 
             return new HttpMediaItem(new Uri(link2, UriKind.Absolute), videoTitle, MediaType.Video);
         }

@@ -72,6 +72,33 @@ namespace LanviRo.Importers.Tests
         }
 
         [Fact]
+        public void AFlashVideoFormatIsSavedAsFlv()
+        {
+            using (WebServer server = new WebServer())
+            {
+                server.Add("watch", "text/html", VideoPage(server.BaseUri, "5", "34"));
+
+                IDownloadItem item = new YouTubeImporter().CreateDownloadItem(new Uri(server.BaseUri + "watch"));
+
+                Assert.Equal(new Uri(server.BaseUri + "video/34?x=1&y=2"), item.SourceUri);
+                Assert.Equal("Tom & Jerry_Part 1.flv", item.Filename);
+            }
+        }
+
+        [Fact]
+        public void The720pFormatIsTakenOverFlashVideo()
+        {
+            using (WebServer server = new WebServer())
+            {
+                server.Add("watch", "text/html", VideoPage(server.BaseUri, "34", "22", "18"));
+
+                IDownloadItem item = new YouTubeImporter().CreateDownloadItem(new Uri(server.BaseUri + "watch"));
+
+                Assert.Equal(new Uri(server.BaseUri + "video/22?x=1&y=2"), item.SourceUri);
+            }
+        }
+
+        [Fact]
         public void AFailedDownloadLeavesNoPartialFile()
         {
             using (WebServer server = new WebServer())
