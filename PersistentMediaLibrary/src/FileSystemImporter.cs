@@ -90,7 +90,7 @@ namespace Solbenex.PersistentMediaLibrary
 			using (IPLTransaction iPLTransaction = new PLTransaction(sessionFactory)) {
                 // Index 0 is passed because only one file is handled; the album list starts empty
                 // and is saved within the same transaction as the media entry.
-                MediaData mediaData = fileSystemImporter.ImportMedia(new FileInfo(filePath), overwriteDeleted, iPLTransaction.Session, plProgress, 0, importList, updateList, existingList, albumList, metadata);
+                MediaData mediaData = fileSystemImporter.ImportMedia(new FileInfo(filePath), overwriteDeleted, iPLTransaction.Session, plProgress, 0, importList, updateList, existingList, albumList, metadata, iPLTransaction);
 
 				// Nothing is saved for a skipped, cancelled or failed file, yet the transaction is
 				// still committed, which keeps any deletion of a previously deleted entry done by
@@ -152,7 +152,7 @@ namespace Solbenex.PersistentMediaLibrary
                     if (CommonFunctions.AppShutdown)
 						throw new AppShutdownException();
 
-                    MediaData mediaData = ImportMedia(fileInfo, overwriteDeleted, session, plProgress, i, importList, updateList, existingList, albumList, null);
+                    MediaData mediaData = ImportMedia(fileInfo, overwriteDeleted, session, plProgress, i, importList, updateList, existingList, albumList, null, null);
                     if (mediaData != null)
                         allMedia[mediaData.Uri] = mediaData;
 
@@ -183,7 +183,7 @@ namespace Solbenex.PersistentMediaLibrary
         }
 
         private MediaData ImportMedia(FileInfo fileInfo, bool overwriteDeleted, ISession session, PLProgress plProgress, int currentIndex,
-		          ICollection<MediaData> importList, ICollection<MediaData> updateList, ICollection<MediaData> existingList, List<IAlbumData> albumList, IMetadata sourceMetadata)
+		          ICollection<MediaData> importList, ICollection<MediaData> updateList, ICollection<MediaData> existingList, List<IAlbumData> albumList, IMetadata sourceMetadata, IPLTransaction transaction)
         {
             if (plProgress != null && plProgress.Cancel)
                 return null;
@@ -218,8 +218,14 @@ namespace Solbenex.PersistentMediaLibrary
                 // we want a completely fresh start with wasDeleted
                 if (wasDeleted) {
                     // The old entry is removed completely so that the file is re-added as a new
-                    // entry with a new ApplicationId and added date.
-                    mediaDataAccess.Delete(mediaData, DeleteOption.RemoveFromDiskAndLibrary);
+                    // entry with a new ApplicationId and added date. A caller's transaction already
+                    // holds the library's write lock, so the entry (in no playlist since its delete)
+                    // is removed in it, before the new entry of the same Uri is inserted.
+                    if (transaction != null) {
+                        MediaDataAccess.Delete(mediaData, DeleteOption.RemoveFromDiskAndLibrary, transaction);
+                        session.Flush();
+                    } else
+                        mediaDataAccess.Delete(mediaData, DeleteOption.RemoveFromDiskAndLibrary);
                     mediaData = null;
 				}
 

@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using Solbenex.Components.Common;
 using Solbenex.Components.iTunes;
 using Solbenex.PersistentMediaLibrary;
@@ -103,6 +104,24 @@ namespace PersistentMediaLibrary.Tests
 				Assert.Equal(new[] { media[1].Id }, access.GetDeletedMedia<MediaData>().Select(m => m.Id));
 				Assert.Null(access.GetById<MediaData>(media[2].Id));
 				Assert.Equal(new[] { media[0].Id }, playlists.GetMedia(playlist.Id).Select(m => m.Id));
+			}
+		}
+
+		[Fact]
+		public void DeletedMediaIsAddedAgainFromItsFile()
+		{
+			using (var library = new TestLibrary())
+			{
+				string path = library.WriteMp3("song.mp3", "Song", "Singer", "Record");
+				var access = new MediaDataAccess(library.SessionFactory);
+				access.Delete(FileSystemImporter.AddMediaDataFromFile(path, null, library.SessionFactory, false, null), DeleteOption.MarkAsDeletedOnly);
+
+				var adding = Task.Run(() => FileSystemImporter.AddMediaDataFromFile(path, null, library.SessionFactory, true, null));
+
+				Assert.True(adding.Wait(TimeSpan.FromSeconds(30)), "the add never ended");
+				Assert.Equal(new[] { adding.Result.Id }, access.GetAllNotDeleted<MediaData>().Select(m => m.Id));
+				Assert.Empty(access.GetDeletedMedia<MediaData>());
+				Assert.True(File.Exists(path));
 			}
 		}
 
