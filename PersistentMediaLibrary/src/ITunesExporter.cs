@@ -54,14 +54,19 @@ namespace Solbenex.PersistentMediaLibrary {
         public void ExportPlaylists() {
             foreach (var playlist in playlistAccess.GetAll()) {
                 // The last part of the import id is looked up among the iTunes persistent IDs.
-                // With no match, iPlaylist stays null and a new iTunes playlist is created.
+                // With no match, iPlaylist stays null and a new iTunes playlist is created, whose
+                // id becomes the playlist's import id so that the next export finds it.
                 var importId = PLImporterUtil.GetLastPartOfImportId(playlist.ImportId);
                 IPlaylist iPlaylist = null;
                 this.iTunesPlaylists.TryGetValue(importId, out iPlaylist);
                 // A playlist with nothing exportable is skipped and the loop goes on. Any other
                 // exception ends the whole export.
                 try {
-                    ExportPlaylist(playlist, iPlaylist, null);
+                    IPlaylist exportedPlaylist = ExportPlaylist(playlist, iPlaylist, null);
+                    if (iPlaylist == null && exportedPlaylist != null) {
+                        playlist.ImportId = iTunesImporter.MakeImportId(exportedPlaylist);
+                        playlistAccess.SaveOrUpdate(playlist);
+                    }
                 } catch (ITunesPlaylistEmptyException) {
                 	// Ignore playlists with no supported content
                 }
