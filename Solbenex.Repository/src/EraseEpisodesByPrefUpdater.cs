@@ -18,14 +18,13 @@ namespace Solbenex.Repository
 
         public void Update(IPodcast podcast)
         {
-            // An empty podcast returns early and leaves the previous result in place, because the
-            // clear below is skipped.
+            // Cleared first, so an empty podcast returns early with an empty result.
+            this.MissingEpisodes.Clear();
+
             if ((podcast.Media.Count < 1))
             {
                 return;
             }
-
-            this.MissingEpisodes.Clear();
 
             PLSubscriptionPreference sp = (PLSubscriptionPreference)podcast.SubscriptionPreference;
 

@@ -90,5 +90,26 @@ namespace Solbenex.Repository.Tests
 				Assert.Equal(new[] { "first", "second" }, updated.Select(episode => episode.Title).OrderBy(title => title).ToArray());
 			}
 		}
+
+		[Fact]
+		public void PodcastWithoutEpisodesLeavesNoEpisodeOfTheLastPodcastToDownload()
+		{
+			using (WebServer server = new WebServer())
+			using (TestLibrary library = new TestLibrary())
+			{
+				PersistentLibraryRepository repository = library.Open();
+				Assert.Equal(SubscriptionStatus.Successful, repository.Subscribe(new Uri(server.Add("show.rss", Rss(server.BaseUri, "first")))));
+				Assert.Equal(SubscriptionStatus.Successful, repository.Subscribe(new Uri(server.Add("quiet.rss", Rss(server.BaseUri)))));
+				IPodcast show = library.CreatedPlaylists.OfType<IPodcast>().Single(podcast => podcast.Media.Count == 1);
+				IPodcast quiet = library.CreatedPlaylists.OfType<IPodcast>().Single(podcast => podcast.Media.Count == 0);
+				MissingEpisodesByPrefUpdater updater = new MissingEpisodesByPrefUpdater();
+
+				show.AcceptUpdate(updater);
+				Assert.Equal(new[] { "first" }, updater.MissingEpisodes.Select(episode => episode.Title).ToArray());
+				quiet.AcceptUpdate(updater);
+
+				Assert.Empty(updater.MissingEpisodes);
+			}
+		}
 	}
 }
