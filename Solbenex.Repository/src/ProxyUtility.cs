@@ -246,9 +246,11 @@ namespace Solbenex.Repository
 
             mediaRecord.Rating = sourceMedia.Rating;
 
-            // This stores the source track number as given, without the disc-times-1000 encoding
-            // done in UpdateRecord.
-            mediaRecord.TrackNumber = sourceMetadata.AudioMetadata.TrackNumber;
+            // Audio takes the disc-times-1000 encoding of UpdateRecord, so disc 2 track 3 stores
+            // 2003 here too.
+            mediaRecord.TrackNumber = (mediaRecord.Type == MediaType.AUDIO)
+                ? Math.Max(Math.Min(sourceMetadata.AudioMetadata.DiscNumber, 9), 1) * 1000 + sourceMetadata.AudioMetadata.TrackNumber
+                : sourceMetadata.AudioMetadata.TrackNumber;
         }
 
         public static IMetadata AsMetadata(MediaRecord mediaRecord)

@@ -16,6 +16,17 @@ namespace Solbenex.Repository.Tests
 			stick.Dispose();
 		}
 
+		/// <summary>
+		/// The media's row in the stick's database, read under the repository's lock: the scan takes
+		/// it too when it closes and reopens the database at its end.
+		/// </summary>
+		private static MediaRecord RecordOf(ProxyMediaRepository repository, string mediaId)
+		{
+			MediaRecord record = null;
+			repository.Transact(session => record = repository.Database.GetByMediaId<MediaRecord>(session, mediaId));
+			return record;
+		}
+
 		[Fact]
 		public void StickOpensAsADeviceRepositoryListingItsMedia()
 		{
@@ -61,13 +72,34 @@ namespace Solbenex.Repository.Tests
 				string file = Path.Combine(stick.Folder, "music", "singer", "album", "song.mp3");
 				Assert.True(File.Exists(file));
 				Assert.Same(copy, repository.GetMedia(copy.Id));
-				MediaRecord record = repository.Database.Query(session => repository.Database.GetByMediaId<MediaRecord>(session, copy.Id));
+				MediaRecord record = RecordOf(repository, copy.Id);
 				Assert.Equal("Song", record.Title);
 				Assert.Equal("singer", record.ArtistRecord.Name);
 
 				Assert.Equal(new[] { copy }, repository.Delete(new List<IMedia> { copy }, null));
 				Assert.False(File.Exists(file));
-				Assert.Null(repository.Database.Query(session => repository.Database.GetByMediaId<MediaRecord>(session, copy.Id)));
+				Assert.Null(RecordOf(repository, copy.Id));
+			}
+		}
+
+		[Fact]
+		public void LibrarySongCopiedOntoTheStickKeepsItsDiscInTheTrackNumber()
+		{
+			using (TestLibrary library = new TestLibrary())
+			{
+				string path = library.WriteMp3("second.mp3", "Second", "duo", "double");
+				using (TagLib.File file = TagLib.File.Create(path))
+				{
+					file.Tag.Disc = 2;
+					file.Tag.Track = 3;
+					file.Save();
+				}
+				IMedia song = library.Open().Media.Single();
+				ProxyMediaRepository repository = stick.Open();
+
+				IMedia copy = Utilities.InsertMediaSansTranscode(song, repository, null);
+
+				Assert.Equal(2003, RecordOf(repository, copy.Id).TrackNumber);
 			}
 		}
 	}
