@@ -26,12 +26,11 @@ namespace LanviRo.Light.ViewModel
             this.balloonErrorCommand = balloonCommand;
             libraryModel = DtModel.Instance.MediaLibrary;
             libraryModel.LoadingStateChange += OnLoadingStateChange;
-            // The library may already be loaded before Start runs, so stats are checked right
-            // away. In that case the root-folder subscription and LibraryReady only happen through
-            // a later LoadingDone change event.
+            // The library may already be loaded before Start runs, so that load is handled right
+            // away as if its LoadingDone change event had come now.
             if (libraryModel.LoadingState >= Solbenex.Repository.LoadingState.LoadingDone)
             {
-                VerifyLibraryStats();
+                OnLoadingStateChange(libraryModel, new LoadingStateEventArgs(Solbenex.Repository.LoadingState.LoadingDone, null, 0));
             }
         }
 
@@ -61,8 +60,8 @@ namespace LanviRo.Light.ViewModel
             {
                 VerifyLibraryStats();
                 this.userPrefs = DtModel.Instance.UserPreferences;
-                // Each LoadingDone event adds another handler, so a repeated load would forward every
-                // root-folder change more than once.
+                // Removed first, so a repeated load still forwards each root-folder change once.
+                this.userPrefs.RootFolderChanged -= this.OnRootFolderChanged;
                 this.userPrefs.RootFolderChanged += this.OnRootFolderChanged;
                 this.Post(() => LibraryReady(this, EventArgs.Empty));
             }

@@ -88,5 +88,20 @@ namespace LanviRo.Light.ViewModel.Tests
             Assert.True(reported, "the library was never reported ready");
             Assert.Null(error);
         }
+
+        [Fact]
+        public void LibraryLoadedBeforeTheTrayStartsIsReportedReady()
+        {
+            bool ready = false;
+            var observer = new LibraryObserver(Dispatcher.CurrentDispatcher);
+            observer.LibraryReady += (sender, e) => ready = true;
+
+            // The fixture's launch update has loaded the library already.
+            observer.Start(new BalloonErrorCommand((title, message) => { }));
+            bool reported = LightSyncJobTests.PumpUntil(() => ready);
+            observer.Cleanup();
+
+            Assert.True(reported, "the loaded library was never reported ready");
+        }
     }
 }
