@@ -29,13 +29,6 @@ namespace Solbenex.Components.Common
         /// </summary>
         private static void Crash(object exception, Action sendLog)
         {
-            // The log is sent only when no debugger is attached, and it is sent before the fatal
-            // entry is written.
-            if (!Debugger.IsAttached)
-            {
-                sendLog();
-            }
-
             // ExceptionObject can be any object, so non-Exception values are logged through their
             // string form only.
             var ex = exception as Exception;
@@ -46,6 +39,13 @@ namespace Solbenex.Components.Common
             else
             {
                 ErrorLog.Default.WriteFatalError(string.Format("Crash due to unhandled exception: {0}", exception));
+            }
+
+            // The log is sent only when no debugger is attached, and only after the fatal entry is
+            // written, so the sent log holds the crash.
+            if (!Debugger.IsAttached)
+            {
+                sendLog();
             }
         }
 
