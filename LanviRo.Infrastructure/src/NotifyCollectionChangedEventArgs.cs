@@ -6,9 +6,8 @@ using System.Collections.ObjectModel;
 namespace LanviRo.Infrastructure
 {
 	/// <summary>
-	/// Add fills NewItems, Remove fills OldItems, and Replace (through its own constructor) fills
-	/// both with the one index; a constructor given another action leaves both lists empty and
-	/// both indexes 0.
+	/// Add fills NewItems, Remove fills OldItems, and the Replace constructor fills both with the
+	/// one index; any other action leaves both lists empty and both indexes 0.
 	/// </summary>
 	public class NotifyCollectionChangedEventArgs : EventArgs
 	{
@@ -82,10 +81,6 @@ namespace LanviRo.Infrastructure
 		public NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction action, object newItem, object oldItem,
 											  int index)
 		{
-			if (action != NotifyCollectionChangedAction.Replace)
-			{
-				throw new ArgumentException("Only Replace has a new and an old item.", "action");
-			}
 			this.action = action;
 			newStartingIndex = index;
 			oldStartingIndex = index;
