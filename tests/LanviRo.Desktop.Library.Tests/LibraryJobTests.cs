@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using ExpTreeLib;
 using LanviRo.Desktop.Classes;
+using LanviRo.Desktop.Command;
 using LanviRo.Desktop.Controllers;
 using LanviRo.Desktop.Controls;
 using LanviRo.Desktop.Interfaces;
@@ -153,6 +154,27 @@ namespace LanviRo.Desktop.Forms.Tests
                 dialog => dialog.btnLeft.PerformClick());
 
             Assert.True(DesktopFixture.WaitFor(() => !Titles().Contains("Short lived") && !Shown(library).Contains("Short lived")), "the song stays");
+            Assert.True(File.Exists(MediaUtil.GetFile(media[0])), "the file is gone");
+        }
+
+        [Fact]
+        public void J05_MoveToTrashCanceledWhileTheLibraryDeletes_KeepsTheSongAndItsFile()
+        {
+            StartLibrary();
+            List<IMedia> media = AddSongs(fixture.NewFolder("trash"), "Kept on cancel");
+            // Move to Trash queues the command on the user interface thread.
+            var command = fixture.OnUi(() => new DeletePLMediaCommand(media, DeleteOption.RemoveFromDiskAndLibrary));
+            // The user presses the progress view's Cancel while the library deletes the song.
+            command.AsyncProgress += (sender, e) =>
+            {
+                if (e.ItemIndex >= 0)
+                    command.Cancel();
+            };
+
+            fixture.OnUi(() => fixture.Kernel.Get<AsyncExecutor>().AddCommand(command));
+            WaitForCommands();
+
+            Assert.Contains("Kept on cancel", Titles());
             Assert.True(File.Exists(MediaUtil.GetFile(media[0])), "the file is gone");
         }
 

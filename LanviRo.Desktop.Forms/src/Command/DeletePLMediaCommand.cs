@@ -42,6 +42,9 @@ namespace LanviRo.Desktop.Command
             var mediaLibrary = DtModel.Instance.MediaLibrary;
             var plProgress = new PLProgress(DeleteProgressDelegate, media.Count);
             mediaLibrary.Delete(media, deleteOption, plProgress);
+            // A canceled library removal keeps every media, so their files stay as well.
+            if (plProgress.Cancel)
+                return;
 
             // Files are deleted only after the library removal, and only for media that still
             // resolve to an existing local or network file. They go to the Recycle Bin, and only
