@@ -194,6 +194,31 @@ namespace LanviRo.Desktop.Forms.Tests
         }
 
         [Fact]
+        public void J15_SyncOnConnectWithNoPlaylistInTheLoadedLibrarySyncsTheStick()
+        {
+            // A loaded library without playlists: the stick takes all its music.
+            foreach (IPlaylist playlist in fixture.Model.MediaLibrary.GetFilteredPlaylists(null, null))
+                playlist.Delete();
+            Assert.True(DesktopFixture.WaitFor(() => fixture.Model.MediaLibrary.GetFilteredPlaylists(null, null).Count == 0), "the playlists were not deleted");
+            SyncExecutor executor = fixture.Kernel.Get<SyncExecutor>();
+            int synced = 0;
+            EventHandler<SyncResultEventArgs> completed = (sender, e) => Interlocked.Increment(ref synced);
+            executor.SyncCompleted += completed;
+            fixture.Model.UserPreferences.DontSyncOnAppStart = false;
+            try
+            {
+                string folder;
+                Connect(out folder);
+                Assert.True(DesktopFixture.WaitFor(() => synced == 1), "the new stick did not sync by itself");
+            }
+            finally
+            {
+                executor.SyncCompleted -= completed;
+                fixture.Model.UserPreferences.DontSyncOnAppStart = true;
+            }
+        }
+
+        [Fact]
         public void J16_OnlyTheTickedPlaylistSyncs()
         {
             string songs = fixture.NewFolder("j16");

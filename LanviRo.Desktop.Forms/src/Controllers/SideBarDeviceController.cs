@@ -223,10 +223,11 @@ namespace LanviRo.Desktop.Controllers
                 }
                 var playlists = persistentMediaLibraryModel.GetFilteredPlaylists(null, null);
                 int playlistCount = playlists.Count;
-                // The library counts as not ready while still loading or while it has no
-                // playlists; such devices are parked in pendingSyncDevices and synced from
-                // persistentMediaLibraryModel_LoadingStateChange instead of now.
-                if (persistentMediaLibraryModel.LoadingState < LoadingState.LoadingDone || playlistCount == 0)
+                // The library counts as not ready while still loading, or while it has no
+                // playlists and is not yet imported; such devices are parked in pendingSyncDevices
+                // and synced from persistentMediaLibraryModel_LoadingStateChange instead of now.
+                if (persistentMediaLibraryModel.LoadingState < LoadingState.LoadingDone ||
+                    (playlistCount == 0 && persistentMediaLibraryModel.LoadingState < LoadingState.Done))
                 {
                     // Assume the library is unloaded, we remember 
                     // this sync device request until the model has decided to load
