@@ -180,6 +180,74 @@ namespace LanviRo.Desktop.Forms.Tests
         }
 
         [Fact]
+        public void J20_SpaceOnTheConnectDialogsCancel_ClosesItOnce()
+        {
+            StartDevices();
+            TopMenuView menu = JobSteps.Menu(fixture);
+            int closes = 0;
+            EventHandler counted = (sender, e) =>
+            {
+                if (sender is AirSyncDialog)
+                    closes++;
+            };
+            ShowDialogHandler user = (sender, e) => ShowModal((DTDialogBase)sender, () =>
+            {
+                // Space pressed and let go on the focused Cancel button.
+                Button cancel = (Button)JobSteps.Field(sender, "cancelButton");
+                cancel.Focus();
+                JobSteps.Call(cancel, "OnKeyDown", new KeyEventArgs(Keys.Space));
+                JobSteps.Call(cancel, "OnKeyUp", new KeyEventArgs(Keys.Space));
+            });
+            ContentContainer main = Main;
+            main.CloseDialog += counted;
+            main.ShowModal += user;
+            try
+            {
+                fixture.OnUi(() => JobSteps.Click(menu, "airSyncMenuItem"));
+            }
+            finally
+            {
+                main.ShowModal -= user;
+                main.CloseDialog -= counted;
+            }
+
+            Assert.Equal(1, closes);
+        }
+
+        [Fact]
+        public void J20_SpaceOnTheConnectDialogsConnect_ConnectsOnce()
+        {
+            StartDevices();
+            TopMenuView menu = JobSteps.Menu(fixture);
+            int connects = 0;
+            ShowDialogHandler user = (sender, e) => ShowModal((DTDialogBase)sender, () =>
+            {
+                AirSyncDialog shown = (AirSyncDialog)sender;
+                shown.ConnectClicked += delegate { connects++; };
+                string[] parts = PhoneId.Split('.');
+                for (int i = 0; i < parts.Length; i++)
+                    ((TextBox)JobSteps.Field(shown, "ip" + (i + 1))).Text = parts[i];
+                // Space pressed and let go on the focused Connect button.
+                Button connect = (Button)JobSteps.Field(shown, "connectButton");
+                connect.Focus();
+                JobSteps.Call(connect, "OnKeyDown", new KeyEventArgs(Keys.Space));
+                JobSteps.Call(connect, "OnKeyUp", new KeyEventArgs(Keys.Space));
+            });
+            ContentContainer main = Main;
+            main.ShowModal += user;
+            try
+            {
+                fixture.OnUi(() => JobSteps.Click(menu, "airSyncMenuItem"));
+            }
+            finally
+            {
+                main.ShowModal -= user;
+            }
+
+            Assert.Equal(1, connects);
+        }
+
+        [Fact]
         public void J21_PasscodeOnThePhonesPage_PairsItAndLogOutInTheSidebarUnpairsIt()
         {
             UltraTree tree = StartDevices();

@@ -223,7 +223,8 @@ namespace LanviRo.Desktop.Views
 
 		private void connectButton_KeyDown(object sender, KeyEventArgs e)
 		{
-			if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Space)
+			// Space already clicks the button; Enter is passed on here.
+			if (e.KeyCode == Keys.Enter)
 			{
 				ConnectClicked(this, EventArgs.Empty);
 			}
@@ -231,7 +232,8 @@ namespace LanviRo.Desktop.Views
 
 		private void cancelButton_KeyDown(object sender, KeyEventArgs e)
 		{
-			if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Space)
+			// Space already clicks the button; Enter is passed on here.
+			if (e.KeyCode == Keys.Enter)
 			{
 				CancelClicked(this, EventArgs.Empty);
 			}
