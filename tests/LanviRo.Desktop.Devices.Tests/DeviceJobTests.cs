@@ -162,17 +162,11 @@ namespace LanviRo.Desktop.Forms.Tests
                 DesktopFixture.WriteMp3(songs, "drive.mp3", "Drive", "Road Artist", "Road Album"),
                 DesktopFixture.WriteMp3(songs, "arrive.mp3", "Arrive", "Road Artist", "Road Album"));
             IPlaylist playlist = DeviceSteps.NewPlaylist(fixture, "On connect trip", added.Take(2).ToList());
-            SyncExecutor executor = fixture.Kernel.Get<SyncExecutor>();
-            int synced = 0;
-            EventHandler<SyncResultEventArgs> completed = (sender, e) => Interlocked.Increment(ref synced);
-            executor.SyncCompleted += completed;
-            // Sync on connect, the preference's default.
-            fixture.Model.UserPreferences.DontSyncOnAppStart = false;
-            try
+            WithSyncOnConnect(synced =>
             {
                 string folder;
                 Connect(out folder);
-                Assert.True(DesktopFixture.WaitFor(() => synced == 1), "the new stick did not sync by itself");
+                Assert.True(DesktopFixture.WaitFor(() => synced() == 1), "the new stick did not sync by itself");
                 // The stick's saved music is the playlist (the page still shows the first plug's
                 // settings), which then gets a third song.
                 stick.SyncSettings.AudioSetting.Enabled = true;
@@ -183,14 +177,9 @@ namespace LanviRo.Desktop.Forms.Tests
 
                 stick = DeviceSteps.Plug(fixture, folder);
 
-                Assert.True(DesktopFixture.WaitFor(() => synced == 2), "the stick did not sync when it was plugged again");
+                Assert.True(DesktopFixture.WaitFor(() => synced() == 2), "the stick did not sync when it was plugged again");
                 Assert.Equal(new[] { "arrive.mp3", "drive.mp3", "go.mp3" }, SongsOn(folder).OrderBy(name => name));
-            }
-            finally
-            {
-                executor.SyncCompleted -= completed;
-                fixture.Model.UserPreferences.DontSyncOnAppStart = true;
-            }
+            });
         }
 
         [Fact]
@@ -200,6 +189,20 @@ namespace LanviRo.Desktop.Forms.Tests
             foreach (IPlaylist playlist in fixture.Model.MediaLibrary.GetFilteredPlaylists(null, null))
                 playlist.Delete();
             Assert.True(DesktopFixture.WaitFor(() => fixture.Model.MediaLibrary.GetFilteredPlaylists(null, null).Count == 0), "the playlists were not deleted");
+            WithSyncOnConnect(synced =>
+            {
+                string folder;
+                Connect(out folder);
+                Assert.True(DesktopFixture.WaitFor(() => synced() == 1), "the new stick did not sync by itself");
+            });
+        }
+
+        /// <summary>
+        /// Runs the steps with sync on connect, the preference's default, turned on; they read how
+        /// many syncs have completed since.
+        /// </summary>
+        private void WithSyncOnConnect(Action<Func<int>> steps)
+        {
             SyncExecutor executor = fixture.Kernel.Get<SyncExecutor>();
             int synced = 0;
             EventHandler<SyncResultEventArgs> completed = (sender, e) => Interlocked.Increment(ref synced);
@@ -207,9 +210,7 @@ namespace LanviRo.Desktop.Forms.Tests
             fixture.Model.UserPreferences.DontSyncOnAppStart = false;
             try
             {
-                string folder;
-                Connect(out folder);
-                Assert.True(DesktopFixture.WaitFor(() => synced == 1), "the new stick did not sync by itself");
+                steps(() => Volatile.Read(ref synced));
             }
             finally
             {

@@ -149,20 +149,13 @@ namespace LanviRo.Desktop.Forms.Tests
             }
         }
 
-        [Fact]
-        public void J20_AddAirSyncDeviceFromTheFileMenu_ConnectsThePhoneByItsAddressAndListsIt()
+        /// <summary>
+        /// The user opens Add Wi-Fi Device from the file menu and acts on the dialog once it is shown.
+        /// </summary>
+        private void OnConnectDialog(Action<AirSyncDialog> act)
         {
-            UltraTree tree = StartDevices();
             TopMenuView menu = JobSteps.Menu(fixture);
-            AirSyncDialog shown = null;
-            ShowDialogHandler user = (sender, e) => ShowModal((DTDialogBase)sender, () =>
-            {
-                shown = (AirSyncDialog)sender;
-                string[] parts = PhoneId.Split('.');
-                for (int i = 0; i < parts.Length; i++)
-                    ((TextBox)JobSteps.Field(shown, "ip" + (i + 1))).Text = parts[i];
-                ((Button)JobSteps.Field(shown, "connectButton")).PerformClick();
-            });
+            ShowDialogHandler user = (sender, e) => ShowModal((DTDialogBase)sender, () => act((AirSyncDialog)sender));
             ContentContainer main = Main;
             main.ShowModal += user;
             try
@@ -173,6 +166,40 @@ namespace LanviRo.Desktop.Forms.Tests
             {
                 main.ShowModal -= user;
             }
+        }
+
+        /// <summary>
+        /// The user types the phone's address into the dialog's four boxes.
+        /// </summary>
+        private static void EnterPhoneAddress(AirSyncDialog shown)
+        {
+            string[] parts = PhoneId.Split('.');
+            for (int i = 0; i < parts.Length; i++)
+                ((TextBox)JobSteps.Field(shown, "ip" + (i + 1))).Text = parts[i];
+        }
+
+        /// <summary>
+        /// Space pressed and let go on the focused button.
+        /// </summary>
+        private static void PressSpace(AirSyncDialog shown, string buttonName)
+        {
+            Button button = (Button)JobSteps.Field(shown, buttonName);
+            button.Focus();
+            JobSteps.Call(button, "OnKeyDown", new KeyEventArgs(Keys.Space));
+            JobSteps.Call(button, "OnKeyUp", new KeyEventArgs(Keys.Space));
+        }
+
+        [Fact]
+        public void J20_AddAirSyncDeviceFromTheFileMenu_ConnectsThePhoneByItsAddressAndListsIt()
+        {
+            UltraTree tree = StartDevices();
+            AirSyncDialog shown = null;
+            OnConnectDialog(dialog =>
+            {
+                shown = dialog;
+                EnterPhoneAddress(dialog);
+                ((Button)JobSteps.Field(dialog, "connectButton")).PerformClick();
+            });
 
             Assert.NotNull(shown);
             Assert.Equal(PhoneId, fixture.Model.UserPreferences.LastValidManualConnectIP);
@@ -183,31 +210,20 @@ namespace LanviRo.Desktop.Forms.Tests
         public void J20_SpaceOnTheConnectDialogsCancel_ClosesItOnce()
         {
             StartDevices();
-            TopMenuView menu = JobSteps.Menu(fixture);
             int closes = 0;
             EventHandler counted = (sender, e) =>
             {
                 if (sender is AirSyncDialog)
                     closes++;
             };
-            ShowDialogHandler user = (sender, e) => ShowModal((DTDialogBase)sender, () =>
-            {
-                // Space pressed and let go on the focused Cancel button.
-                Button cancel = (Button)JobSteps.Field(sender, "cancelButton");
-                cancel.Focus();
-                JobSteps.Call(cancel, "OnKeyDown", new KeyEventArgs(Keys.Space));
-                JobSteps.Call(cancel, "OnKeyUp", new KeyEventArgs(Keys.Space));
-            });
             ContentContainer main = Main;
             main.CloseDialog += counted;
-            main.ShowModal += user;
             try
             {
-                fixture.OnUi(() => JobSteps.Click(menu, "airSyncMenuItem"));
+                OnConnectDialog(dialog => PressSpace(dialog, "cancelButton"));
             }
             finally
             {
-                main.ShowModal -= user;
                 main.CloseDialog -= counted;
             }
 
@@ -218,31 +234,13 @@ namespace LanviRo.Desktop.Forms.Tests
         public void J20_SpaceOnTheConnectDialogsConnect_ConnectsOnce()
         {
             StartDevices();
-            TopMenuView menu = JobSteps.Menu(fixture);
             int connects = 0;
-            ShowDialogHandler user = (sender, e) => ShowModal((DTDialogBase)sender, () =>
+            OnConnectDialog(dialog =>
             {
-                AirSyncDialog shown = (AirSyncDialog)sender;
-                shown.ConnectClicked += delegate { connects++; };
-                string[] parts = PhoneId.Split('.');
-                for (int i = 0; i < parts.Length; i++)
-                    ((TextBox)JobSteps.Field(shown, "ip" + (i + 1))).Text = parts[i];
-                // Space pressed and let go on the focused Connect button.
-                Button connect = (Button)JobSteps.Field(shown, "connectButton");
-                connect.Focus();
-                JobSteps.Call(connect, "OnKeyDown", new KeyEventArgs(Keys.Space));
-                JobSteps.Call(connect, "OnKeyUp", new KeyEventArgs(Keys.Space));
+                dialog.ConnectClicked += delegate { connects++; };
+                EnterPhoneAddress(dialog);
+                PressSpace(dialog, "connectButton");
             });
-            ContentContainer main = Main;
-            main.ShowModal += user;
-            try
-            {
-                fixture.OnUi(() => JobSteps.Click(menu, "airSyncMenuItem"));
-            }
-            finally
-            {
-                main.ShowModal -= user;
-            }
 
             Assert.Equal(1, connects);
         }
