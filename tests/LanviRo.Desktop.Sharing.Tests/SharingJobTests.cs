@@ -67,6 +67,29 @@ namespace LanviRo.Desktop.Forms.Tests
         }
 
         /// <summary>
+        /// The program quits (every controller is stopped) while a typed link is still being turned
+        /// into a download; the link's end then finds the import view closed.
+        /// </summary>
+        [Fact]
+        public void J30_QuitWhileALinkIsBeingResolved_EndsTheLinkQuietly()
+        {
+            bool ended = false;
+            CreateDownloadItemCommand command = fixture.OnUi(() =>
+            {
+                ImportController controller = new ImportController(fixture.Kernel.Get<IContainer>(), fixture.Kernel.Get<ActivityController>());
+                CreateDownloadItemCommand resolving = new CreateDownloadItemCommand { DownloadLink = new Uri("http://127.0.0.1/clip.mp3") };
+                // As CreateDownload: the controller's handlers, then the command runs on another thread.
+                JobSteps.Call(controller, "RegisterCommandEvents", resolving);
+                resolving.Completed += delegate { ended = true; };
+                controller.Stop();
+                return resolving;
+            });
+            command.Execute();
+            // A handler that throws keeps the ones after it from running.
+            Assert.True(DesktopFixture.WaitFor(() => ended), "the link's end failed on the closed import view");
+        }
+
+        /// <summary>
         /// The store's search, sign-in and purchase services are at addresses fixed in the code, so
         /// only what runs before them is tested: a buy while signed out asks to sign in first.
         /// </summary>

@@ -105,6 +105,11 @@ namespace LanviRo.Desktop.Controllers
             // Each command is unsubscribed as soon as it ends, so the controller keeps no handlers
             // on finished commands.
             UnregisterCommandEvents((ICreateDownloadItemCommand)sender);
+            // After Stop (the program quits) the view is closed and there is nothing to show.
+            if (importView == null)
+            {
+                return;
+            }
 
             importView.HideBusy();
             importView.ShowError(LanviRo.Desktop.Forms.Properties.Resources.DownloadWasCancelled);
@@ -113,6 +118,10 @@ namespace LanviRo.Desktop.Controllers
         private void createDownloadCommand_Error(object sender, ExceptionEventArgs e)
         {
             UnregisterCommandEvents((ICreateDownloadItemCommand)sender);
+            if (importView == null)
+            {
+                return;
+            }
 
             importView.HideBusy();
             importView.ShowError(e.Exception.Message);
@@ -121,6 +130,10 @@ namespace LanviRo.Desktop.Controllers
         private void createDownloadCommand_Completed(object sender, EventArgs e)
         {
             UnregisterCommandEvents((ICreateDownloadItemCommand)sender);
+            if (importView == null)
+            {
+                return;
+            }
 
             importView.HideBusy();
 
