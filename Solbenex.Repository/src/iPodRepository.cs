@@ -428,13 +428,13 @@ namespace Solbenex.Repository {
 			if(metadata.Type == MediaType.Video) {
 				IVideoMetadata videoMetadata = metadata.VideoMetadata;
 				// Video passes only if every check holds: M4V, MPEG-4 Part 2 or H.264, at most
-				// 640x480, frame duration within NTSC, and at most 2.5 Mbit/s. For example,
+				// 640x480, frames no faster than NTSC, and at most 2.5 Mbit/s. For example,
 				// 720x480 fails on width.
 				requiresTranscode |= metadata.FileFormat != FileFormat.M4V;
 
 				requiresTranscode |= videoMetadata.Encoding != VideoEncoding.Mpeg4Part2 && videoMetadata.Encoding != VideoEncoding.H264;
 				requiresTranscode |= videoMetadata.Width  > 640 || videoMetadata.Height > 480;
-				requiresTranscode |= videoMetadata.FrameRate.TicksPerFrame > FrameRate.NTSC.TicksPerFrame;
+				requiresTranscode |= videoMetadata.FrameRate.TicksPerFrame < FrameRate.NTSC.TicksPerFrame;
 				requiresTranscode |= videoMetadata.AverageBitrate > 2500000;
 				if(metadata.HasAudio) {
 					// Any audio track must be AAC, at most 160 kbit/s and 48 kHz, and mono or
