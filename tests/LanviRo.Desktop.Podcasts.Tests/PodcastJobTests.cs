@@ -100,11 +100,50 @@ namespace LanviRo.Desktop.Podcasts.Tests
             return Model.GetPodcastByUri(new Uri(podcast.Url)).First();
         }
 
+        /// <summary>
+        /// Subscribes through the library and waits until the podcast controller has heard the library
+        /// tell of the new podcast, last with its update; heard later, that update would show the
+        /// subscriptions list over a podcast opened in between.
+        /// </summary>
         private IPodcast Subscribe(string name, params string[] episodes)
         {
+            Start();
             Uri feed = new Uri(site.AddFeed(name + ".rss", name, episodes));
+            var notices = new PlaylistNotices();
+            var library = (IPersistentMediaLibraryModel)Model;
+            library.RegisterChangeListener(notices);
             Assert.Equal(SubscriptionStatus.Successful, Model.Subscribe(feed));
-            return Model.GetPodcastByUri(feed);
+            IPodcast podcast = Model.GetPodcastByUri(feed);
+            Assert.True(DesktopFixture.WaitFor(() => notices.Updated(podcast)));
+            library.UnregisterChangeListener(notices);
+            return podcast;
+        }
+
+        /// <summary>
+        /// The library's notices reach its listeners one by one on the library's own thread, so this
+        /// listener, registered after the podcast controller, hears each notice after it.
+        /// </summary>
+        private sealed class PlaylistNotices : IMediaChangeListener
+        {
+            private readonly List<string> updated = new List<string>();
+
+            public bool Updated(IPlaylist playlist)
+            {
+                lock (updated)
+                    return updated.Contains(playlist.Id);
+            }
+
+            public void UpdatedPlaylist(IPlaylist playlist, LoadingState loadingState)
+            {
+                lock (updated)
+                    updated.Add(playlist.Id);
+            }
+
+            public void CreatedMedia(IMedia media, LoadingState loadingState) {}
+            public void UpdatedMedia(IMedia media, LoadingState loadingState) {}
+            public void DeletedMedia(IMedia media, LoadingState loadingState) {}
+            public void CreatedPlaylist(IPlaylist playlist, LoadingState loadingState) {}
+            public void DeletedPlaylist(IPlaylist playlist, LoadingState loadingState) {}
         }
 
         /// <summary>
